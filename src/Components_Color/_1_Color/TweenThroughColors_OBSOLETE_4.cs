@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Braravel.Types;
-using Braravel.Types.Utils;
 
 namespace Braravel.Components.Components_Color._1_Color
 {

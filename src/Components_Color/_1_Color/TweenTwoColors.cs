@@ -7,7 +7,6 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Util;
 
 using Rhino;
 using Rhino.Collections;

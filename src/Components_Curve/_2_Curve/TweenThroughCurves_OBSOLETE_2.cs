@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using XformComponents.General;
 using Braravel.Properties;
 
 namespace Braravel.Components.Components_Curve._2_Curve

@@ -5,7 +5,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Input;
-using Rhino.Input.Custom;
 using Rhino.Geometry;
 
 namespace Braravel.Components.Components_Curve._2_Curve

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using Rhino.DocObjects;
 
 namespace Braravel.Components.Components_Curve._3_Curve
 {

@@ -39,13 +39,13 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             // A missing or invalid input curve ends the solve with no output.
             if (!DA.GetData(0, ref iC)) { return; }
             if (!iC.IsValid) { return; }
-            GH_Convert.ToCurve(iC, out Curve c, GH_Conversion.Both);
+            Curve c = null; GH_Convert.ToCurve(iC, ref c, GH_Conversion.Both);
             DA.GetData(0, ref c);
 
             GH_Curve iG1 = new GH_Curve();
             if (!DA.GetData(1, ref iG1)) { return; }
             if (!iG1.IsValid) { return; }
-            GH_Convert.ToCurve(iG1, out Curve g1, GH_Conversion.Both);
+            Curve g1 = null; GH_Convert.ToCurve(iG1, ref g1, GH_Conversion.Both);
             DA.GetData(1, ref g1);
 
             GH_Curve iG2 = new GH_Curve();
@@ -54,7 +54,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             bool g2Exists = DA.GetData(2, ref iG2);
             if (g2Exists) {
                 if (!iG2.IsValid) { return; }
-                GH_Convert.ToCurve(iG2, out g2, GH_Conversion.Both);
+                GH_Convert.ToCurve(iG2, ref g2, GH_Conversion.Both);
                 DA.GetData(2, ref g2);
             }
 

@@ -4,10 +4,7 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Rhino.Commands;
 using Rhino.Geometry;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 
 namespace Braravel.Components.Components_Curve._3_Curve
 {

@@ -11,8 +11,6 @@ namespace Braravel.Components.Components_Curve._3_Curve
     using Rhino.Geometry;
     using Rhino.Collections;
     using Braravel.Properties;
-    using ClipperLib;
-    using Grasshopper.Kernel.Geometry;
     using System.Linq;
     #endregion
     #endregion

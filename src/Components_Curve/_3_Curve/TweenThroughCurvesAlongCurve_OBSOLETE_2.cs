@@ -46,7 +46,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             // output.
             if (!DA.GetData(1, ref iG1)) { return; }
             if (!iG1.IsValid) { return; }
-            GH_Convert.ToCurve(iG1, out Curve g1, GH_Conversion.Both);
+            Curve g1 = null; GH_Convert.ToCurve(iG1, ref g1, GH_Conversion.Both);
             DA.GetData(1, ref g1);
 
             GH_Curve iG2 = new GH_Curve();
@@ -56,7 +56,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             bool g2Exists = DA.GetData(2, ref iG2);
             if (g2Exists) {
                 if (!iG2.IsValid) { return; }
-                GH_Convert.ToCurve(iG2, out g2, GH_Conversion.Both);
+                GH_Convert.ToCurve(iG2, ref g2, GH_Conversion.Both);
                 DA.GetData(2, ref g2);
             }
 

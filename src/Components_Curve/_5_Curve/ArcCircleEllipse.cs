@@ -1,4 +1,5 @@
 using System;
+using Rhino;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Types;

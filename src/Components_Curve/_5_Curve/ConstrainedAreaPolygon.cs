@@ -10,15 +10,10 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Rhino.UI;
-using Rhino.Commands;
 using Rhino.Display;
 
 using Grasshopper.Kernel;
-using Grasshopper.GUI.Canvas.Interaction;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Gradient;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.Plugin;
 
 namespace Braravel.Components.Components_Curve._5_Curve
 {

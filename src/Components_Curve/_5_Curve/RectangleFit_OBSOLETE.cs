@@ -9,15 +9,10 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 using Rhino.UI;
-using Rhino.Commands;
 using Rhino.Display;
 
 using Grasshopper.Kernel;
-using Grasshopper.GUI.Canvas.Interaction;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Gradient;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.Plugin;
 
 namespace Braravel.Components.Components_Curve._5_Curve
 {
@@ -69,7 +64,7 @@ namespace Braravel.Components.Components_Curve._5_Curve
             Plane.FitPlaneToPoints(pointsIn, out pointsPlane);
             for(int i = 0; i < pointsIn.Count; i++)
             {
-                GeometryBase pointGeo = new Point(pointsIn[i]);
+                GeometryBase pointGeo = new Rhino.Geometry.Point(pointsIn[i]);
                 // This box is measured in the coordinates of the fitted plane, not world
                 // coordinates.
                 BoundingBox pointBbox = pointGeo.GetBoundingBox(pointsPlane);

@@ -4,7 +4,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Braravel.Properties;
-using Braravel.Types;
 using Rhino.Collections;
 
 namespace Braravel.Components.Components_Curve._6_Curve

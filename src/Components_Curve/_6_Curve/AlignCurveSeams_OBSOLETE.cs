@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Braravel.Types;
 
 namespace Braravel.Components.Components_Curve._6_Curve
 {

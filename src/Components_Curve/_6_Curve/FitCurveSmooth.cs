@@ -3,7 +3,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Braravel.Properties;
-using Braravel.Types;
 using Grasshopper.Kernel.Types;
 
 namespace Braravel.Components.Components_Curve._6_Curve

@@ -6,7 +6,6 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
-using Rhino.DocObjects;
 
 namespace Braravel.Components.Components_Curve._7_Curve
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Grasshopper.Kernel;
 using System.Drawing;
-using Grasshopper.Kernel.Special;
 using System.Linq;
 using Rhino.DocObjects;
 using Grasshopper.Kernel.Types;

@@ -1,7 +1,6 @@
 using System;
 using Grasshopper.Kernel;
 using System.Drawing;
-using Grasshopper.Kernel.Special;
 using System.Linq;
 using Rhino.DocObjects;
 using Grasshopper.Kernel.Types;

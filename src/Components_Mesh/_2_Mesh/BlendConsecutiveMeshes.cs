@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
 using Rhino.Input;
-using Rhino.Input.Custom;
 using System.Linq;
 using GH = Grasshopper;
 using Braravel.Properties;

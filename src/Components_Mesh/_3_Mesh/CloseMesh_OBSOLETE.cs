@@ -1,4 +1,5 @@
 using System;
+using Rhino;
 using System.Linq;
 using System.Windows.Forms;
 using Grasshopper.Kernel;

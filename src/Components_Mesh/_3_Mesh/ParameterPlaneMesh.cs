@@ -6,10 +6,7 @@ using Rhino.Geometry.Collections;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.Kernel.Parameters.Hints;
 using Braravel.Properties;
-using Grasshopper.GUI;
-using Grasshopper.Kernel.Special;
 
 namespace Braravel.Components.Components_Mesh._3_Mesh
 {

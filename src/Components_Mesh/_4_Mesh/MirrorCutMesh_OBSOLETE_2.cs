@@ -8,7 +8,6 @@ using Grasshopper.Kernel;
 
 using Rhino;
 using Rhino.Geometry;
-using Rhino.DocObjects;
 using Rhino.Collections;
 
 using Braravel.Properties;

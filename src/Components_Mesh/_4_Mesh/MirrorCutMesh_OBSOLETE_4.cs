@@ -6,7 +6,6 @@ using Rhino.Geometry;
 using Rhino.Collections;
 using Grasshopper.Kernel;
 
-using Braravel.Types;
 using Braravel.Properties;
 
 namespace Braravel.Components.Components_Mesh._4_Mesh

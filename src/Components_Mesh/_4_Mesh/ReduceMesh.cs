@@ -48,7 +48,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             // Reduction always runs first, and any face-type conversion is applied afterwards.
             // That conversion can change the face count again.
             if (T == 0) { M.Reduce(F, D, A, N); }
-            else if (T == 1) { M.Reduce(F, D, A, N); M.Faces.ConvertTrianglesToQuads(2 * RhinoMath.DegreesToRadians(1), 0.0); }
+            else if (T == 1) { M.Reduce(F, D, A, N); M.Faces.ConvertTrianglesToQuads(2 * RhinoMath.ToRadians(1), 0.0); }
             else if (T == 2) { M.Reduce(F, D, A, N); M.Faces.ConvertQuadsToTriangles(); }
             // The count is read before normals and compaction run, so the reported difference
             // reflects only the reduction and conversion.

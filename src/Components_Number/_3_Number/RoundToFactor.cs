@@ -5,8 +5,6 @@ using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
 
 using Grasshopper.Kernel;
-using GH_IO;
-using GH_IO.Serialization;
 
 using Braravel.Properties;
 using System.Windows.Forms;

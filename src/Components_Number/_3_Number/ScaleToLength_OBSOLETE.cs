@@ -5,6 +5,7 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Types;
+using Grasshopper.Kernel.Types.Transforms;
 
 using Braravel.Properties;
 

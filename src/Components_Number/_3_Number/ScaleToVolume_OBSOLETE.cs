@@ -4,6 +4,7 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Grasshopper.Kernel.Types;
+using Grasshopper.Kernel.Types.Transforms;
 
 using Braravel.Properties;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
-using Braravel.Types;
 using Rhino;
 
 namespace Braravel.Components.Components_Plane._2_Plane

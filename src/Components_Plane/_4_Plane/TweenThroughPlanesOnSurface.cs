@@ -278,7 +278,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
                             Quaternion.Rotation(plane_A, plane_B).GetRotation(out rotation_angle, out rotation_axis);
                             // Angles above pi become negative, so the rotation takes the shorter
                             // direction. For example, 3*pi/2 becomes -pi/2.
-                            rotation_angle = rotation_angle > Rhino.RhinoMath.Pi ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
+                            rotation_angle = rotation_angle > Math.PI ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
                             tween_result.Rotate(tweens_in_start_part_of_index[index] * rotation_angle, rotation_axis, tween_result.Origin); // rotate the tween plane towards B based on the factor and direction
                             tween_result_plane = new Plane(projected_points[index], tween_result.XAxis, tween_result.YAxis);
                             tweens.Add(tween_result_plane);
@@ -425,7 +425,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
                             double rotation_angle = 0;
                             Vector3d rotation_axis = new Vector3d();
                             Quaternion.Rotation(plane_A, plane_B).GetRotation(out rotation_angle, out rotation_axis);
-                            rotation_angle = rotation_angle > Rhino.RhinoMath.Pi ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
+                            rotation_angle = rotation_angle > Math.PI ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
                             tween_result.Rotate(current_tween_in_start_part_of_index * rotation_angle, rotation_axis, tween_result.Origin); // rotate the tween plane towards B based on the factor and direction
                             tween_result_plane = new Plane(projected_points[index], tween_result.XAxis, tween_result.YAxis);
                             tweens.Add(tween_result_plane);

@@ -99,7 +99,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
                     // Angles above pi are turned into the equivalent negative angle, so the
                     // partial rotation takes the shorter way round. For example, 3*pi/2 becomes
                     // -pi/2.
-                    rotation_angle = rotation_angle > Rhino.RhinoMath.Pi ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
+                    rotation_angle = rotation_angle > Math.PI ? rotation_angle - Rhino.RhinoMath.TwoPI : rotation_angle; // Used to figure out when we're going more "forward" or "backward" in our rotation
                     // The fraction scales the angle, so fraction 0 keeps A's axes and fraction 1
                     // reaches B's.
                     tween_result.Rotate(tween_factor_in_start_part * rotation_angle, rotation_axis, tween_result.Origin); // rotate the tween plane towards B based on the factor and direction

@@ -5,8 +5,6 @@ using System;
 using System.Drawing;
 using System.Collections.Generic;
 using System.Linq;
-using Braravel.Types;
-using Braravel.Parameters;
 using Braravel.Properties;
 
 namespace Braravel.Components.Components_Point._1_Point 

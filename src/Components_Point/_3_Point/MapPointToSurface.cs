@@ -5,7 +5,6 @@ using GH = Grasshopper;
 using GHK = Grasshopper.Kernel;
 using GHP = Grasshopper.Kernel.Parameters;
 using GHT = Grasshopper.Kernel.Types;
-using GHG = Grasshopper.GUI;
 using RH = Rhino.Geometry;
 
 using Braravel.Properties;

@@ -6,14 +6,11 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.Display;
 using Rhino.DocObjects;
-using Rhino.DocObjects.Tables;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
 using Grasshopper.Kernel.Types.Transforms;
-using Grasshopper.GUI.Canvas;
 
 using Braravel.Properties;
 

@@ -9,8 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 
-using Braravel.Types;
-using Braravel.Parameters;
 using Braravel.Properties;
 
 namespace Braravel.Components.Components_Point._4_Point 

@@ -8,10 +8,8 @@ using Rhino.Geometry;
 using Rhino.Display;
 using Rhino.Collections;
 using Rhino.DocObjects;
-using Rhino.DocObjects.Tables;
 using Grasshopper;
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Exceptions;
 
 using Braravel.Properties;
 

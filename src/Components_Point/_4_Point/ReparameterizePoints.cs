@@ -7,13 +7,10 @@ using Rhino;
 using Rhino.Geometry;
 using Rhino.Display;
 using Rhino.DocObjects;
-using Rhino.DocObjects.Tables;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.Kernel.Special;
 using Grasshopper.Kernel.Types;
-using Grasshopper.GUI.Canvas;
 
 using Braravel.Properties;
 

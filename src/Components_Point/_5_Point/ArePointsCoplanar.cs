@@ -7,13 +7,7 @@ using System;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
 using Rhino.Collections;
-using GH_IO;
-using GH_IO.Serialization;
 
-using Braravel.Types;
-using Braravel.Functions;
-using Braravel.ClassExtensions;
-using Braravel.MathCore;
 
 #endregion
 

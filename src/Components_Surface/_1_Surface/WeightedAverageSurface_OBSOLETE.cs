@@ -4,7 +4,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Grasshopper.Kernel.Special;
 using Grasshopper;
 using Rhino.Geometry;
 using Braravel.Properties;

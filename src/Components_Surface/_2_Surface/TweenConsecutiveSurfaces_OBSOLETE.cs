@@ -318,7 +318,6 @@ namespace Braravel.Components.Components_Surface._2_Surface
                                     }
 
                                     Curve[] splitCurves = refCrv.Split(ptParamList);
-                                    Interval normalDomain = new Interval(0.0, 1.0);
                                     splitCurves[s].Domain = normalDomain;
 
                                     // The factor is used as a fraction of arc length along the

@@ -308,7 +308,6 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             }
 
                             Curve[] splitCurves = refCrv.Split(ptParamList);
-                            Interval normalDomain = new Interval(0.0, 1.0);
                             splitCurves[earlySrf].Domain = normalDomain;
 
                             // The fraction is measured along arc length of the piece, so spacing

@@ -8,7 +8,6 @@ using System.Security.Permissions;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
-using Grasshopper.Kernel.Geometry;
 using Grasshopper.Kernel.Types;
 
 using Rhino;

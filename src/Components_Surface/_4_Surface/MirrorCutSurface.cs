@@ -6,7 +6,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Collections;
-using Rhino.DocObjects;
 using Rhino.Geometry;
 using Braravel.Properties;
 
@@ -136,7 +135,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             bool intersectCheck = false;
 
             // An empty result is taken to mean the reach plane does not cross the surface.
-            Brep[] mirrorCutSrfsNoFlip = origSrf.Trim(reachPlane, this.DocumentTolerance());
+            Brep[] mirrorCutSrfsNoFlip = origSrf.Trim(reachPlane, DocumentTolerance());
 
             if (mirrorCutSrfsNoFlip.Length == 0)
             {
@@ -228,7 +227,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                         {
                             List<Brep> srfsToJoin = new List<Brep>() { mirrorCutSrfsNoFlipPureDup[i], mirrorCutSrfsNoFlipPureMirrDup[i] };
 
-                            Brep[] joinedBrep = Brep.JoinBreps(srfsToJoin, this.DocumentTolerance());
+                            Brep[] joinedBrep = Brep.JoinBreps(srfsToJoin, DocumentTolerance());
 
                             mirrorCutSrfs.AddRange(joinedBrep);
                         }
@@ -252,7 +251,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                             // are cut edges to bridge. All other edges are outer boundary.
                             double crvDistToReach = offsetPlane.DistanceTo(mirrCutSrfNakedCrvs[j].PointAtNormalizedLength(0.5));
 
-                            if (crvDistToReach <= this.DocumentTolerance() && crvDistToReach >= -this.DocumentTolerance())
+                            if (crvDistToReach <= DocumentTolerance() && crvDistToReach >= -DocumentTolerance())
                             {
                                 reachCurves.Add(mirrCutSrfNakedCrvs[j]);
                                 // Pairing by index j assumes the mirrored copy returns its naked
@@ -289,7 +288,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                         joinReachBreps.AddRange(mirrorCutSrfsNoFlipPureDup);
                         joinReachBreps.AddRange(mirrorCutSrfsNoFlipPureMirrDup);
                         joinReachBreps.AddRange(connSrfs);
-                        Brep[] joinedReachBreps = Brep.JoinBreps(joinReachBreps, this.DocumentTolerance());
+                        Brep[] joinedReachBreps = Brep.JoinBreps(joinReachBreps, DocumentTolerance());
 
                         mirrorCutSrfs.AddRange(joinedReachBreps);
                     }
@@ -408,8 +407,8 @@ namespace Braravel.Components.Components_Surface._4_Surface
                                 // Trimming with the mirror plane and with its flipped copy keeps
                                 // opposite halves. The first list holds the kept side and the
                                 // second the mirrored side.
-                                Brep[] tempSplits1 = joinedReachBreps[i].Trim(mirPlane, this.DocumentTolerance());
-                                Brep[] tempSplits2 = joinedReachBreps[i].Trim(mirNormPlaneFlipped, this.DocumentTolerance());
+                                Brep[] tempSplits1 = joinedReachBreps[i].Trim(mirPlane, DocumentTolerance());
+                                Brep[] tempSplits2 = joinedReachBreps[i].Trim(mirNormPlaneFlipped, DocumentTolerance());
                                 mirrorCutSrfsNoExist1.AddRange(tempSplits1);
                                 mirrorCutSrfsNoExist2.AddRange(tempSplits2);
                             }

@@ -6,7 +6,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Collections;
-using Rhino.DocObjects;
 using Rhino.Geometry;
 using Braravel.Properties;
 
@@ -93,11 +92,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
 
                     if (dist2 == 0.0)
                     {
-                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist, this.DocumentTolerance(), false, solid);
+                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist, DocumentTolerance(), false, solid);
                     }
                     else if (dist + dist2 == 0.0)
                     {
-                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist, this.DocumentTolerance(), true, solid);
+                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist, DocumentTolerance(), true, solid);
                     }
                     else if (dist2 != 0.0 && ((dist + dist2) != 0.0) & solid)
                     {
@@ -105,15 +104,15 @@ namespace Braravel.Components.Components_Surface._4_Surface
                         // offset by dist - dist2 so it lands at Distance from the original: with 3
                         // and -1, the second step is 4. The solid closes between the two offset
                         // sheets, not the original face.
-                        Brep offsetBrepFirstWrong = Brep.CreateFromOffsetFace(orig.Faces[i], dist2, this.DocumentTolerance(), false, false);
-                        offsetBrep = Brep.CreateFromOffsetFace(offsetBrepFirstWrong.Faces[0], dist + -dist2, this.DocumentTolerance(), false, true);
+                        Brep offsetBrepFirstWrong = Brep.CreateFromOffsetFace(orig.Faces[i], dist2, DocumentTolerance(), false, false);
+                        offsetBrep = Brep.CreateFromOffsetFace(offsetBrepFirstWrong.Faces[0], dist + -dist2, DocumentTolerance(), false, true);
                     }
                     else if (dist2 != 0.0 && (dist + dist2) != 0.0 && !solid)
                     {
                         // These are the same two sheets as above, appended into one brep without
                         // joining.
-                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist2, this.DocumentTolerance(), false, false);
-                        Brep offsetBrepOpposite = Brep.CreateFromOffsetFace(offsetBrep.Faces[0], dist + -dist2, this.DocumentTolerance(), false, false);
+                        offsetBrep = Brep.CreateFromOffsetFace(orig.Faces[i], dist2, DocumentTolerance(), false, false);
+                        Brep offsetBrepOpposite = Brep.CreateFromOffsetFace(offsetBrep.Faces[0], dist + -dist2, DocumentTolerance(), false, false);
                         offsetBrep.Append(offsetBrepOpposite);
                     }
 

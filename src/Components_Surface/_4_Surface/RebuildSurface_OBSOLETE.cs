@@ -5,7 +5,6 @@ using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Collections;
-using Rhino.DocObjects;
 using Rhino.Geometry;
 using Braravel.Properties;
 

@@ -6,8 +6,6 @@ using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 
 using Rhino;
 using Rhino.DocObjects;

@@ -89,7 +89,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
             {
                 List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
                 CurveKnotStyle chord = CurveKnotStyle.Chord;
-                CurveKnotStyle sqrt = CurveKnotStyle.Sqrt;
+                CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRoot;
                 CurveKnotStyle uniform = CurveKnotStyle.Uniform;
 
                 knotStyles.Add(chord);

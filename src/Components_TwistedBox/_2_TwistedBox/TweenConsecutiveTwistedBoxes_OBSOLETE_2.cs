@@ -115,7 +115,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                 if (interpolateInput != 0 || twistedBoxInput.Count >= 3 || degreeInput != 1)
                 {
                     CurveKnotStyle chord = CurveKnotStyle.Chord;
-                    CurveKnotStyle sqrt = CurveKnotStyle.Sqrt;
+                    CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRoot;
                     CurveKnotStyle uniform = CurveKnotStyle.Uniform;
 
                     knotStyles.Add(chord);

@@ -133,7 +133,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                     if ( isLoopback == false )
                     {
                         CurveKnotStyle chord = CurveKnotStyle.Chord;
-                        CurveKnotStyle sqrt = CurveKnotStyle.Sqrt;
+                        CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRoot;
                         CurveKnotStyle uni = CurveKnotStyle.Uniform;
 
                         styles.Add(chord);
@@ -143,7 +143,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                     else
                     {
                         CurveKnotStyle chord = CurveKnotStyle.ChordPeriodic;
-                        CurveKnotStyle sqrt = CurveKnotStyle.SqrtPeriodic;
+                        CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRootPeriodic;
                         CurveKnotStyle uni = CurveKnotStyle.UniformPeriodic;
 
                         styles.Add(chord);

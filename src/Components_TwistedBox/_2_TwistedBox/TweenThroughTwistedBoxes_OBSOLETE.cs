@@ -128,7 +128,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                     // Reordering it changes which knot style each input value selects.
                     List<CurveKnotStyle> styles = new List<CurveKnotStyle>();
                     CurveKnotStyle chord = CurveKnotStyle.Chord;
-                    CurveKnotStyle sqrt = CurveKnotStyle.Sqrt;
+                    CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRoot;
                     CurveKnotStyle uni = CurveKnotStyle.Uniform; 
                     
                     styles.Add(chord);

@@ -225,7 +225,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                     CurveKnotStyle linear_parameter = CurveKnotStyle.Chord;
 
                     // DECLARE CURVE KNOT STYLE FOR CHORD PARAMETER
-                    CurveKnotStyle chord_parameter = CurveKnotStyle.SqrtChord;
+                    CurveKnotStyle chord_parameter = CurveKnotStyle.ChordSquareRoot;
 
                     // DECLARE CURVE KNOT STYLE FOR UNIFORM PARAMETER
                     CurveKnotStyle uniform_parameter = CurveKnotStyle.Uniform;

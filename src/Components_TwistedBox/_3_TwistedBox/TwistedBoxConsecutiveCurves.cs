@@ -7,8 +7,6 @@ using Rhino.Geometry;
 using Grasshopper;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
-using Grasshopper.GUI;
-using Grasshopper.GUI.Canvas;
 using SquishyXMorphs;
 using Braravel.Properties;
 

@@ -8,7 +8,6 @@ using Braravel.Properties;
 using Rhino;
 using Rhino.Collections;
 using Rhino.Display;
-using Rhino.DocObjects;
 using Rhino.Geometry;
 using SquishyXMorphs;
 using Parameter_TwistedBox = SquishyXMorphs.Parameter_TwistedBox;

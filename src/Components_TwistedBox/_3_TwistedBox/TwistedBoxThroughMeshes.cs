@@ -6,10 +6,7 @@ using System.Drawing;
 using Rhino.Geometry;
 
 using Grasshopper.Kernel;
-using Grasshopper.Kernel.Geometry;
 using Grasshopper.Kernel.Parameters;
-using Grasshopper.GUI.Canvas;
-using Grasshopper.GUI;
 
 using SquishyXMorphs;
 

@@ -7,12 +7,8 @@ using Grasshopper.Kernel.Types;
 using Rhino.Geometry;
 using System.Drawing;
 using SquishyXMorphs;
-using Grasshopper.GUI.Canvas;
-using Grasshopper.GUI;
 using System.Windows.Forms;
 
-using Braravel.Parameters;
-using Braravel.Utilities;
 
 namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 {

@@ -39,7 +39,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
 
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            var tbOutput = new PelteNiaMorphs.Parameter_TwistedBox();
+            var tbOutput = new SquishyXMorphs.Parameter_TwistedBox();
             pManager.AddParameter(tbOutput, "Twisted Boxes", "TB", "Resulting strip twisted boxes", GH_ParamAccess.list);
         }
 
@@ -72,7 +72,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             DA.GetData(4, ref weighted);
 
             //Local Variables
-            var twistedBoxes = new List<PelteNiaMorphs.GH_TwistedBox>();
+            var twistedBoxes = new List<SquishyXMorphs.GH_TwistedBox>();
 
             #region Check for Single Divisions
             // A single parameter gets 0.0 put before it so one box still runs from the rail start
@@ -117,7 +117,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 {
                     // Corners 0 to 3 go round the face on the rails, corners 4 to 7 are the
                     // matching points on the offset edges in the same order.
-                    var tb = new PelteNiaMorphs.GH_TwistedBox();
+                    var tb = new SquishyXMorphs.GH_TwistedBox();
                     tb.Corner(0, rail1.PointAtNormalizedLength(p1[i]));
                     tb.Corner(1, rail2.PointAtNormalizedLength(p1[i]));
                     tb.Corner(2, rail2.PointAtNormalizedLength(p1[i + 1]));
@@ -130,7 +130,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 }
                 else
                 {
-                    var tb = new PelteNiaMorphs.GH_TwistedBox();
+                    var tb = new SquishyXMorphs.GH_TwistedBox();
                     tb.Corner(0, rail1.PointAt(p1[i]));
                     tb.Corner(1, rail2.PointAt(p1[i]));
                     tb.Corner(2, rail2.PointAt(p1[i + 1]));

@@ -52,7 +52,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
 
         protected override void RegisterOutputParams(GH_Component.GH_OutputParamManager pManager)
         {
-            var tbOutput = new PelteNiaMorphs.Parameter_TwistedBox();
+            var tbOutput = new SquishyXMorphs.Parameter_TwistedBox();
             pManager.AddParameter(tbOutput, "Twisted Boxes", "TB", "Resulting strip twisted boxes", GH_ParamAccess.list);
         }
 
@@ -88,7 +88,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             DA.GetData(5, ref weighted);
 
             //Local Variables
-            var twistedBoxes = new List<PelteNiaMorphs.GH_TwistedBox>();
+            var twistedBoxes = new List<SquishyXMorphs.GH_TwistedBox>();
 
             #region Check for Single Divisions
             // A single parameter gets 0.0 put before it so the loop below still makes one box,
@@ -162,7 +162,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 {
                     // Corners 0 to 3 form the start end, Rail 1, Rail 2, offset by Rail 2, offset
                     // by Rail 1; corners 4 to 7 repeat that order at the next parameter.
-                    var tb = new PelteNiaMorphs.GH_TwistedBox();
+                    var tb = new SquishyXMorphs.GH_TwistedBox();
                     tb.Corner(0, rail1.PointAtNormalizedLength(p1[i]));
                     tb.Corner(1, rail2.PointAtNormalizedLength(p2[i]));
                     tb.Corner(2, insideRail.PointAtNormalizedLength(p2[i]));
@@ -175,7 +175,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 }
                 else
                 {
-                    var tb = new PelteNiaMorphs.GH_TwistedBox();
+                    var tb = new SquishyXMorphs.GH_TwistedBox();
                     tb.Corner(0, rail1.PointAt(p1[i]));
                     tb.Corner(1, rail2.PointAt(p2[i]));
                     tb.Corner(2, insideRail.PointAt(p2[i]));

@@ -6,7 +6,6 @@ using System.Linq;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
-using pw = Braravel.Braravel_Wisdom;
 
 using SquishyXMorphs;
 using System.Threading.Tasks;

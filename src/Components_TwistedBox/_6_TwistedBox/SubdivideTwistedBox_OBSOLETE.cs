@@ -5,7 +5,6 @@ using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino;
 using Rhino.Geometry;
-using pw = Braravel.Braravel_Wisdom;
 
 using SquishyXMorphs;
 

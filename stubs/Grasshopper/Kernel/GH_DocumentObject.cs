@@ -1,0 +1,40 @@
+// Stand-in for the Grasshopper host's document object, written from the plug-in's calls.
+using System;
+using System.Drawing;
+
+namespace Grasshopper.Kernel
+{
+    /// <summary>
+    /// What every object on the canvas has: names, tab placement, identity and icon.
+    /// </summary>
+    public abstract class GH_DocumentObject
+    {
+        public string Name { get; set; }
+
+        public string NickName { get; set; }
+
+        public string Description { get; set; }
+
+        public string Category { get; set; }
+
+        public string SubCategory { get; set; }
+
+        public abstract Guid ComponentGuid { get; }
+
+        public virtual GH_Exposure Exposure
+        {
+            get { return GH_Exposure.primary; }
+        }
+
+        protected virtual Bitmap Icon
+        {
+            get { return null; }
+        }
+
+        /// <summary>The icon as the host reads it.</summary>
+        public Bitmap Icon_24x24
+        {
+            get { return Icon; }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for the Grasshopper host's parameter interface, written from the plug-in's calls.
+using System;
+using Grasshopper.Kernel.Data;
+
+namespace Grasshopper.Kernel
+{
+    /// <summary>
+    /// An input or output of a component: its names, access, goo type and data.
+    /// </summary>
+    public interface IGH_Param
+    {
+        string Name { get; set; }
+
+        string NickName { get; set; }
+
+        string Description { get; set; }
+
+        GH_ParamAccess Access { get; set; }
+
+        bool Optional { get; set; }
+
+        bool Hidden { get; set; }
+
+        /// <summary>The goo type the parameter holds.</summary>
+        Type Type { get; }
+
+        string TypeName { get; }
+
+        /// <summary>The data given to (inputs) or made by (outputs) the component.</summary>
+        IGH_Structure VolatileData { get; }
+
+        /// <summary>The parameter's own data: the defaults an input uses when given nothing.</summary>
+        IGH_Structure PersistentData { get; }
+
+        /// <summary>
+        /// Puts the data, cast to the parameter's goo, at the index of the branch (appended when
+        /// the index is negative or past the end). False when it cannot be cast.
+        /// </summary>
+        bool AddVolatileData(GH_Path path, int index, object data);
+
+        void ClearData();
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the twisted box parameter of Grasshopper's morph library, written from the plug-in's calls.
+using Grasshopper.Kernel.Parameters;
+
+namespace SquishyXMorphs
+{
+    public class Parameter_TwistedBox : GH_PersistentParam<GH_TwistedBox>
+    {
+        public Parameter_TwistedBox()
+        {
+            Name = "Twisted Box";
+            NickName = "TBox";
+            Description = "Contains a collection of twisted boxes";
+        }
+    }
+}

@@ -1,0 +1,92 @@
+// Stand-in for the Grasshopper host's arc goo, written from the plug-in's calls.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+    /// <summary>
+    /// An Arc; casts from arcs, circles and arc-shaped curves. A transform that does not keep it
+    /// round, and a morph, give a curve goo.
+    /// </summary>
+    public class GH_Arc : GH_GeometricGoo<Arc>
+    {
+        public GH_Arc()
+        {
+        }
+
+        public GH_Arc(Arc value)
+            : base(value)
+        {
+        }
+
+        public GH_Arc(GH_Arc other)
+            : base(other)
+        {
+        }
+
+        public override bool IsValid
+        {
+            get { return m_value.IsValid; }
+        }
+
+        public override string TypeName
+        {
+            get { return "Arc"; }
+        }
+
+        public override string TypeDescription
+        {
+            get { return "A circular arc"; }
+        }
+
+        /// <summary>"Arc (R:r A:degrees)".</summary>
+        public override string ToString()
+        {
+            return "Arc (R:" + GooCast.Format(m_value.Radius) + " A:" + GooCast.Format(m_value.AngleDegrees) + ")";
+        }
+
+        public override bool CastFrom(object source)
+        {
+            if (!GooCast.TryArc(source, out Arc value))
+            {
+                return false;
+            }
+            m_value = value;
+            return true;
+        }
+
+        public override BoundingBox Boundingbox
+        {
+            get { return m_value.BoundingBox(); }
+        }
+
+        public override BoundingBox GetBoundingBox(Transform xform)
+        {
+            return new ArcCurve(m_value).GetBoundingBox(xform);
+        }
+
+        public override IGH_GeometricGoo DuplicateGeometry()
+        {
+            return new GH_Arc(m_value);
+        }
+
+        public override IGH_GeometricGoo Transform(Transform xform)
+        {
+            if (GooCast.KeepsFrame(xform, m_value.Plane, false, true, out Plane moved))
+            {
+                Arc a = m_value;
+                if (a.Transform(xform))
+                {
+                    return new GH_Arc(a);
+                }
+            }
+            NurbsCurve curve = m_value.ToNurbsCurve();
+            curve.Transform(xform);
+            return new GH_Curve(curve);
+        }
+
+        public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
+        {
+            return new GH_Curve(GooCast.MorphCurve(new ArcCurve(m_value), xmorph));
+        }
+    }
+}

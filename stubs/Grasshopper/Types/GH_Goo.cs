@@ -1,0 +1,66 @@
+// Stand-in for the Grasshopper host's goo base class, written from the plug-in's calls.
+namespace Grasshopper.Kernel.Types
+{
+    /// <summary>
+    /// Base of every goo: holds a value of type T. CastTo gives the goo itself, its value, the
+    /// value's plain conversions (number to integer, point to vector, curve to line...), or another
+    /// goo that casts from this one.
+    /// </summary>
+    public abstract class GH_Goo<T> : IGH_Goo
+    {
+        protected T m_value;
+
+        public GH_Goo()
+        {
+        }
+
+        public GH_Goo(T value)
+        {
+            m_value = value;
+        }
+
+        public GH_Goo(GH_Goo<T> other)
+        {
+            if (other != null)
+            {
+                m_value = other.m_value;
+            }
+        }
+
+        public virtual T Value
+        {
+            get { return m_value; }
+            set { m_value = value; }
+        }
+
+        public abstract bool IsValid { get; }
+
+        public virtual string IsValidWhyNot
+        {
+            get { return IsValid ? string.Empty : "This " + TypeName + " is not valid"; }
+        }
+
+        public abstract string TypeName { get; }
+
+        public abstract string TypeDescription { get; }
+
+        public abstract IGH_Goo Duplicate();
+
+        public abstract override string ToString();
+
+        public virtual bool CastFrom(object source)
+        {
+            return false;
+        }
+
+        public virtual bool CastTo<Q>(out Q target)
+        {
+            return GooCast.CastTo(this, m_value, out target);
+        }
+
+        public virtual object ScriptVariable()
+        {
+            return m_value;
+        }
+    }
+}

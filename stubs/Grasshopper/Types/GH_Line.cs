@@ -1,0 +1,79 @@
+// Stand-in for the Grasshopper host's line goo, written from the plug-in's calls.
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel.Types
+{
+    /// <summary>A Line; casts from lines, two-point polylines and linear curves.</summary>
+    public class GH_Line : GH_GeometricGoo<Line>
+    {
+        public GH_Line()
+        {
+        }
+
+        public GH_Line(Line value)
+            : base(value)
+        {
+        }
+
+        public GH_Line(GH_Line other)
+            : base(other)
+        {
+        }
+
+        public override bool IsValid
+        {
+            get { return m_value.IsValid; }
+        }
+
+        public override string TypeName
+        {
+            get { return "Line"; }
+        }
+
+        public override string TypeDescription
+        {
+            get { return "A line segment"; }
+        }
+
+        public override string ToString()
+        {
+            return "Line (L:" + GooCast.Format(m_value.Length) + ")";
+        }
+
+        public override bool CastFrom(object source)
+        {
+            if (!GooCast.TryLine(source, out Line value))
+            {
+                return false;
+            }
+            m_value = value;
+            return true;
+        }
+
+        public override BoundingBox Boundingbox
+        {
+            get { return m_value.BoundingBox; }
+        }
+
+        public override BoundingBox GetBoundingBox(Transform xform)
+        {
+            return new BoundingBox(new[] { m_value.From, m_value.To }, xform);
+        }
+
+        public override IGH_GeometricGoo DuplicateGeometry()
+        {
+            return new GH_Line(m_value);
+        }
+
+        public override IGH_GeometricGoo Transform(Transform xform)
+        {
+            return new GH_Line(new Line(xform * m_value.From, xform * m_value.To));
+        }
+
+        /// <summary>Both end points are morphed (a line's two control points).</summary>
+        public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
+        {
+            return new GH_Line(new Line(xmorph.MorphPoint(m_value.From), xmorph.MorphPoint(m_value.To)));
+        }
+    }
+}
