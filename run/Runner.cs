@@ -63,7 +63,7 @@ namespace Braravel.Run
                 Instances.DocumentTolerance = doc?.Settings.ModelAbsoluteTolerance ?? 0.001;
                 Instances.DocumentAngleTolerance = doc?.Settings.ModelAngleToleranceRadians ?? Math.PI / 180.0;
 
-                var component = Solve(args[0], doc, inputs);
+                var component = Solve(args[0], doc, inputs.ToArray());
                 Print(component, output);
                 if (bakePath != null) Bake(component, bakePath, output);
                 return 0;
@@ -82,7 +82,10 @@ namespace Braravel.Run
         /// </summary>
         public static GH_Component Solve(string component, params string[] inputs) => Solve(component, null, inputs);
 
-        private static GH_Component Solve(string name, File3dm doc, IEnumerable<string> inputs)
+        /// <summary>
+        /// The same, with "NICK=@NAME" taking the objects of the document so named.
+        /// </summary>
+        public static GH_Component Solve(string name, File3dm doc, params string[] inputs)
         {
             var found = Components.FirstOrDefault(c => c.NickName == name && c.Exposure != GH_Exposure.hidden)
                 ?? Components.FirstOrDefault(c => c.GetType().Name == name || c.GetType().FullName == name)
