@@ -549,12 +549,14 @@ namespace Rhino.Geometry
         /// </summary>
         internal static double RefineClosest(Curve c, Point3d p, double t, double lo, double hi)
         {
-            Func<double, double> f = s =>
+            // Each bracket end is evaluated from inside the bracket, so a kink at the end does not
+            // lend it the next span's tangent.
+            Func<double, CurveEvaluationSide, double> f = (s, side) =>
             {
-                var d = c.DerivativeAt(s, 1);
+                var d = c.DerivativeAt(s, 1, side);
                 return d[1] * (d[0] - new Vector3d(p));
             };
-            double flo = f(lo), fhi = f(hi);
+            double flo = f(lo, CurveEvaluationSide.Above), fhi = f(hi, CurveEvaluationSide.Below);
             if (!(flo < 0.0 && fhi > 0.0))
             {
                 // No minimum strictly inside: one of the ends (or t itself) is the best.
@@ -570,7 +572,7 @@ namespace Rhino.Geometry
                 }
                 return best;
             }
-            double x = Math.Max(lo, Math.Min(hi, t));
+            double x = t > lo && t < hi ? t : 0.5 * (lo + hi);
             for (int iter = 0; iter < 100; iter++)
             {
                 var d = c.DerivativeAt(x, 2);
