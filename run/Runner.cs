@@ -22,15 +22,15 @@ namespace Braravel.Run
     public static class Runner
     {
         private const string Usage =
-            "usage: Braravel.Run.exe [COMPONENT [--doc IN.3dm] [--bake OUT.3dm] [INPUT=VALUE | INPUT{0;1}=VALUE | INPUT=@NAME ...]]";
+            "usage: Braravel.Run.exe [COMPONENT [--doc IN.3dm] [--bake OUT.3dm] [INPUT=VALUE | INPUT{0;1}=VALUE | INPUT=@NAME | #INDEX=VALUE ...]]";
 
-        private static IList<GH_Component> components;
+        private static readonly Lazy<IList<GH_Component>> components =
+            new Lazy<IList<GH_Component>>(() => Instances.ComponentServer.LoadAssembly(Assembly.Load("Braravel")));
 
         /// <summary>
         /// Every component of Braravel.dll, loaded once through the component server.
         /// </summary>
-        public static IList<GH_Component> Components =>
-            components ??= Instances.ComponentServer.LoadAssembly(Assembly.Load("Braravel"));
+        public static IList<GH_Component> Components => components.Value;
 
         public static int Main(string[] args) => Run(args, Console.Out);
 
@@ -104,7 +104,9 @@ namespace Braravel.Run
                     if (!GH_Path.TryParse(nick.Substring(brace), out path)) throw new ArgumentException("bad path in " + input);
                     nick = nick.Substring(0, brace);
                 }
-                var param = component.Params.Input.FirstOrDefault(p => p.NickName == nick)
+                // "#i" names the input by its index, for inputs that share a nickname.
+                var param = (nick.StartsWith("#") && int.TryParse(nick.Substring(1), out int at) && at >= 0 && at < component.Params.Input.Count
+                        ? component.Params.Input[at] : component.Params.Input.FirstOrDefault(p => p.NickName == nick))
                     ?? throw new ArgumentException($"{component.NickName} has no input {nick}");
                 foreach (object data in Values(value, doc))
                 {

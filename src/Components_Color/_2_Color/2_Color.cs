@@ -74,6 +74,7 @@ namespace Braravel.Components.Components_Color._2_Color
             if (inCols.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot mirror cut with one color, it will be mirrored normally.");
+                mirIndAbs = 0;
             }
             else if (mirIndAbs > inCols.Count - 1)
             {
@@ -646,6 +647,7 @@ namespace Braravel.Components.Components_Color._2_Color
             if (inCols.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot mirror cut with one color, it will be mirrored normally.");
+                mirIndAbs = 0;
             }
             else if (mirIndAbs > inCols.Count - 1)
             {

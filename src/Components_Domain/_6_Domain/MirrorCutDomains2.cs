@@ -230,7 +230,7 @@ namespace Braravel.Components.Components_Domain._6_Domain
                 {
                     for (int i = 0; i < outputCutUVDomain2Kept.Count; i++)
                     {
-                        if (inputIndex >= 0)
+                        if (inputIndex < 0)
                         {
                             Interval cutDomainU = new Interval(outputCutUVDomain2Cut[i].U0 * -1,
                                 outputCutUVDomain2Cut[i].U1 * -1);

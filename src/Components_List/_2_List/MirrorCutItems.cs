@@ -65,6 +65,7 @@ namespace Braravel.Components.Components_List._2_List
             if (itemSet.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Cannot mirror cut with one list item, it will be mirrored normally.");
+                fixedIndex = 0;
             }
             else if (fixedIndex > itemSet.Count -1)
             {

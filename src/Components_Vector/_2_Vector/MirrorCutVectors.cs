@@ -88,6 +88,7 @@ namespace Braravel.Components.Components_Vector._2_Vector
             if (Vectors.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot mirror cut with one vector, it will be mirrored normally.");
+                MirrorVal = 0;
             }
             else if (MirrorVal > (Vectors.Count - 1))
             {
