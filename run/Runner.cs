@@ -60,9 +60,6 @@ namespace Braravel.Run
                     doc = File.Exists(docPath) ? File3dm.Read(docPath) : null;
                     if (doc == null) throw new ArgumentException("cannot read " + docPath);
                 }
-                Instances.DocumentTolerance = doc?.Settings.ModelAbsoluteTolerance ?? 0.001;
-                Instances.DocumentAngleTolerance = doc?.Settings.ModelAngleToleranceRadians ?? Math.PI / 180.0;
-
                 var component = Solve(args[0], doc, inputs.ToArray());
                 Print(component, output);
                 if (bakePath != null) Bake(component, bakePath, output);
@@ -83,13 +80,16 @@ namespace Braravel.Run
         public static GH_Component Solve(string component, params string[] inputs) => Solve(component, null, inputs);
 
         /// <summary>
-        /// The same, with "NICK=@NAME" taking the objects of the document so named.
+        /// The same, with "NICK=@NAME" taking the objects of the document so named, and the document's
+        /// tolerances (Rhino's defaults without one).
         /// </summary>
         public static GH_Component Solve(string name, File3dm doc, params string[] inputs)
         {
             var found = Components.FirstOrDefault(c => c.NickName == name && c.Exposure != GH_Exposure.hidden)
                 ?? Components.FirstOrDefault(c => c.GetType().Name == name || c.GetType().FullName == name)
                 ?? throw new ArgumentException("unknown component " + name);
+            Instances.DocumentTolerance = doc?.Settings.ModelAbsoluteTolerance ?? 0.001;
+            Instances.DocumentAngleTolerance = doc?.Settings.ModelAngleToleranceRadians ?? Math.PI / 180.0;
             var component = (GH_Component)Activator.CreateInstance(found.GetType());
             var counts = new Dictionary<string, int>();
             foreach (string input in inputs)

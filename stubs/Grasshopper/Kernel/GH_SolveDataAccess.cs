@@ -61,12 +61,21 @@ namespace Grasshopper.Kernel
                 return false;
             }
             T value;
-            if (!Cast(goo, out value))
+            if (!Cast(Own(goo), out value))
             {
                 return false;
             }
             destination = value;
             return true;
+        }
+
+        /// <summary>
+        /// Geometry is handed out as a copy, so that a component transforming its input in place leaves
+        /// the input's data (repeated by longest-list matching) as it was.
+        /// </summary>
+        static IGH_Goo Own(IGH_Goo goo)
+        {
+            return goo is IGH_GeometricGoo geometry ? geometry.DuplicateGeometry() : goo;
         }
 
         public bool GetData<T>(string name, ref T destination)
@@ -93,7 +102,7 @@ namespace Grasshopper.Kernel
             {
                 IGH_Goo goo = item as IGH_Goo;
                 T value;
-                if (goo != null && Cast(goo, out value))
+                if (goo != null && Cast(Own(goo), out value))
                 {
                     list.Add(value);
                 }

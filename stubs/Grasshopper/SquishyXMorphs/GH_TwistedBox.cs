@@ -475,12 +475,11 @@ namespace SquishyXMorphs
         /// </summary>
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            var result = new GH_TwistedBox(this);
             for (int i = 0; i < 8; i++)
             {
-                result.m_value[i].Transform(xform);
+                m_value[i].Transform(xform);
             }
-            return result;
+            return this;
         }
 
         /// <summary>

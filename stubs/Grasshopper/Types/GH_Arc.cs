@@ -76,7 +76,8 @@ namespace Grasshopper.Kernel.Types
                 Arc a = m_value;
                 if (a.Transform(xform))
                 {
-                    return new GH_Arc(a);
+                    m_value = a;
+                    return this;
                 }
             }
             NurbsCurve curve = m_value.ToNurbsCurve();

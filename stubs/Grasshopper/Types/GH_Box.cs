@@ -79,7 +79,8 @@ namespace Grasshopper.Kernel.Types
                 {
                     corners[i] = xform * corners[i];
                 }
-                return new GH_Box(new Box(moved, corners));
+                m_value = new Box(moved, corners);
+                return this;
             }
             Brep brep = m_value.ToBrep();
             brep.Transform(xform);

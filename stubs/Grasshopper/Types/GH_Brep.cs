@@ -75,9 +75,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            Brep copy = m_value?.DuplicateBrep();
-            copy?.Transform(xform);
-            return new GH_Brep(copy);
+            m_value?.Transform(xform);
+            return this;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)

@@ -76,7 +76,8 @@ namespace Grasshopper.Kernel.Types
                 Circle c = m_value;
                 if (c.Transform(xform))
                 {
-                    return new GH_Circle(c);
+                    m_value = c;
+                    return this;
                 }
             }
             NurbsCurve curve = m_value.ToNurbsCurve();

@@ -96,9 +96,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            Curve copy = m_value?.DuplicateCurve();
-            copy?.Transform(xform);
-            return new GH_Curve(copy);
+            m_value?.Transform(xform);
+            return this;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)

@@ -67,7 +67,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            return new GH_Line(new Line(xform * m_value.From, xform * m_value.To));
+            m_value = new Line(xform * m_value.From, xform * m_value.To);
+            return this;
         }
 
         /// <summary>Both end points are morphed (a line's two control points).</summary>

@@ -72,9 +72,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            Mesh copy = m_value?.DuplicateMesh();
-            copy?.Transform(xform);
-            return new GH_Mesh(copy);
+            m_value?.Transform(xform);
+            return this;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)

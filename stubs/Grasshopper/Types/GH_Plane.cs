@@ -76,9 +76,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            Plane p = m_value;
-            p.Transform(xform);
-            return new GH_Plane(p);
+            m_value.Transform(xform);
+            return this;
         }
 
         /// <summary>The origin and the tips of the unit X and Y axes are morphed; the plane goes through them.</summary>

@@ -84,7 +84,8 @@ namespace Grasshopper.Kernel.Types
                 double sy = (xform * plane.YAxis).Length;
                 Interval x = m_value.X;
                 Interval y = m_value.Y;
-                return new GH_Rectangle(new Rectangle3d(moved, new Interval(x.T0 * sx, x.T1 * sx), new Interval(y.T0 * sy, y.T1 * sy)));
+                m_value = new Rectangle3d(moved, new Interval(x.T0 * sx, x.T1 * sx), new Interval(y.T0 * sy, y.T1 * sy));
+                return this;
             }
             var curve = new PolylineCurve(m_value.ToPolyline());
             curve.Transform(xform);

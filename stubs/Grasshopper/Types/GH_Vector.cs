@@ -71,7 +71,8 @@ namespace Grasshopper.Kernel.Types
 
         public override IGH_GeometricGoo Transform(Transform xform)
         {
-            return new GH_Vector(xform * m_value);
+            m_value = xform * m_value;
+            return this;
         }
 
         public override IGH_GeometricGoo Morph(SpaceMorph xmorph)
