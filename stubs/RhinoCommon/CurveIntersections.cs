@@ -178,7 +178,8 @@ namespace Rhino.Geometry.Intersect
                 {
                     double a = s0 > 0 ? Boundary(ts[s0 - 1], ts[s0]) : ts[s0];
                     double b = s1 + 1 < n ? Boundary(ts[s1 + 1], ts[s1]) : ts[s1];
-                    if (curve.PointAt(a).DistanceTo(curve.PointAt(b)) > 10.0 * tol)
+                    // Measured along the curve: a closed curve lying in the plane ends where it starts.
+                    if (CurveMeasure.Length(curve, a, b) > 10.0 * tol)
                     {
                         hits.Add(new Hit { T0 = a, T1 = b, Overlap = true });
                         for (int k = s0; k <= s1; k++)
@@ -242,9 +243,28 @@ namespace Rhino.Geometry.Intersect
             return true;
         }
 
-        /// <summary>Where |F| comes within tolerance between outside (off) and inside (on).</summary>
+        /// <summary>
+        /// Where an overlap starts between a sample outside it (off) and one inside (on): where the
+        /// curve reaches the plane, else where |F| comes within tolerance.
+        /// </summary>
         double Boundary(double off, double on)
         {
+            // A vertex on the plane, or a crossing, rather than a point a tolerance short of it.
+            double fOff = F(off), fOn = F(on);
+            if (fOn == 0.0)
+                return on;
+            if (fOff * fOn < 0.0)
+            {
+                for (int iter = 0; iter < 60; iter++)
+                {
+                    double m = 0.5 * (off + on);
+                    if (F(m) * fOff > 0.0)
+                        off = m;
+                    else
+                        on = m;
+                }
+                return on;
+            }
             for (int iter = 0; iter < 60; iter++)
             {
                 double m = 0.5 * (off + on);
