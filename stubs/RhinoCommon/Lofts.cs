@@ -18,7 +18,7 @@ namespace Rhino.Geometry
         extension(Brep)
         {
             /// <summary>
-            /// Surface through the curves in the given order (U along the curves, V across them), with
+            /// Surface through the curves in the given order (U across the curves, from the first to the last, V along them), with
             /// optional apex points before the first / after the last (Point3d.Unset = none). Empty on failure.
             /// </summary>
             public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
@@ -172,7 +172,7 @@ namespace Rhino.Geometry
                 : InterpolateAcross(rows, t, degree, closed, out knots, out across);
             if (!ok)
                 return null;
-            return BuildSurface(sec, knots, degree, across, false);
+            return BuildSurface(sec, knots, degree, across, true);
         }
 
         /// <summary>Mean distance between corresponding control points of two rows.</summary>
@@ -571,7 +571,7 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// The NURBS surface of the sections (one direction) and the rows across (other direction).
-        /// acrossFirst puts the across direction on U (sweeps: U along the rail). Null when a weight
+        /// acrossFirst puts the across direction on U (lofts: U across the sections; sweeps: U along the rail). Null when a weight
         /// is not positive or the surface is not valid.
         /// </summary>
         internal static NurbsSurface BuildSurface(Sections sec, double[] acrossKnots, int acrossDegree, Point4d[][] across, bool acrossFirst)
