@@ -199,29 +199,24 @@ namespace Grasshopper.Kernel
             return AddParam(list, param, name, nickname, description, access);
         }
 
-        /// <summary>Registers a component's inputs; each Add returns the new input's index.</summary>
-        public class GH_InputParamManager
+        /// <summary>What the input and output managers share: the parameters, and each Add returns the new one's index.</summary>
+        public abstract class GH_ParamManager
         {
-            private readonly GH_Component owner;
+            private readonly List<IGH_Param> list;
 
-            internal GH_InputParamManager(GH_Component owner)
+            internal GH_ParamManager(List<IGH_Param> list)
             {
-                this.owner = owner;
+                this.list = list;
             }
 
-            private List<IGH_Param> List
+            protected List<IGH_Param> List
             {
-                get { return owner.Params.Input; }
+                get { return list; }
             }
 
             public IGH_Param this[int index]
             {
                 get { return List[index]; }
-            }
-
-            public int ParamCount
-            {
-                get { return List.Count; }
             }
 
             public void HideParameter(int index)
@@ -239,19 +234,9 @@ namespace Grasshopper.Kernel
                 return AddParam(List, new Param_Boolean(), name, nickname, description, access);
             }
 
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default)
-            {
-                return AddParam(List, new Param_Boolean(), name, nickname, description, access, new[] { new GH_Boolean(@default) });
-            }
-
             public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access)
             {
                 return AddParam(List, new Param_Integer(), name, nickname, description, access);
-            }
-
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default)
-            {
-                return AddParam(List, new Param_Integer(), name, nickname, description, access, new[] { new GH_Integer(@default) });
             }
 
             public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access)
@@ -259,29 +244,9 @@ namespace Grasshopper.Kernel
                 return AddParam(List, new Param_Number(), name, nickname, description, access);
             }
 
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default)
-            {
-                return AddParam(List, new Param_Number(), name, nickname, description, access, new[] { new GH_Number(@default) });
-            }
-
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<double> @default)
-            {
-                return AddParam(List, new Param_Number(), name, nickname, description, access, @default.Select(d => new GH_Number(d)));
-            }
-
             public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access)
             {
                 return AddParam(List, new Param_Interval(), name, nickname, description, access);
-            }
-
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default)
-            {
-                return AddParam(List, new Param_Interval(), name, nickname, description, access, new[] { new GH_Interval(@default) });
-            }
-
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<Interval> @default)
-            {
-                return AddParam(List, new Param_Interval(), name, nickname, description, access, @default.Select(d => new GH_Interval(d)));
             }
 
             public int AddInterval2DParameter(string name, string nickname, string description, GH_ParamAccess access)
@@ -294,29 +259,9 @@ namespace Grasshopper.Kernel
                 return AddParam(List, new Param_Plane(), name, nickname, description, access);
             }
 
-            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default)
-            {
-                return AddParam(List, new Param_Plane(), name, nickname, description, access, new[] { new GH_Plane(@default) });
-            }
-
             public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access)
             {
                 return AddParam(List, new Param_Rectangle(), name, nickname, description, access);
-            }
-
-            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access, Rectangle3d @default)
-            {
-                return AddParam(List, new Param_Rectangle(), name, nickname, description, access, new[] { new GH_Rectangle(@default) });
-            }
-
-            public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Box(), name, nickname, description, access);
-            }
-
-            public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access, Box @default)
-            {
-                return AddParam(List, new Param_Box(), name, nickname, description, access, new[] { new GH_Box(@default) });
             }
 
             public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access)
@@ -375,129 +320,69 @@ namespace Grasshopper.Kernel
             }
         }
 
-        /// <summary>Registers a component's outputs; each Add returns the new output's index.</summary>
-        public class GH_OutputParamManager
+        /// <summary>Registers a component's inputs, with the overloads that give default data.</summary>
+        public class GH_InputParamManager : GH_ParamManager
         {
-            private readonly GH_Component owner;
-
-            internal GH_OutputParamManager(GH_Component owner)
+            internal GH_InputParamManager(GH_Component owner) : base(owner.Params.Input)
             {
-                this.owner = owner;
             }
 
-            private List<IGH_Param> List
+            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access, bool @default)
             {
-                get { return owner.Params.Output; }
+                return AddParam(List, new Param_Boolean(), name, nickname, description, access, new[] { new GH_Boolean(@default) });
             }
 
-            public IGH_Param this[int index]
+            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access, int @default)
             {
-                get { return List[index]; }
+                return AddParam(List, new Param_Integer(), name, nickname, description, access, new[] { new GH_Integer(@default) });
             }
 
-            public int ParamCount
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, double @default)
             {
-                get { return List.Count; }
+                return AddParam(List, new Param_Number(), name, nickname, description, access, new[] { new GH_Number(@default) });
             }
 
-            public void HideParameter(int index)
+            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<double> @default)
             {
-                List[index].Hidden = true;
+                return AddParam(List, new Param_Number(), name, nickname, description, access, @default.Select(d => new GH_Number(d)));
             }
 
-            public int AddParameter(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access)
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, Interval @default)
             {
-                return AddParam(List, p, name, nickname, description, access);
+                return AddParam(List, new Param_Interval(), name, nickname, description, access, new[] { new GH_Interval(@default) });
             }
 
-            public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access)
+            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access, IEnumerable<Interval> @default)
             {
-                return AddParam(List, new Param_Boolean(), name, nickname, description, access);
+                return AddParam(List, new Param_Interval(), name, nickname, description, access, @default.Select(d => new GH_Interval(d)));
             }
 
-            public int AddIntegerParameter(string name, string nickname, string description, GH_ParamAccess access)
+            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access, Plane @default)
             {
-                return AddParam(List, new Param_Integer(), name, nickname, description, access);
+                return AddParam(List, new Param_Plane(), name, nickname, description, access, new[] { new GH_Plane(@default) });
             }
 
-            public int AddNumberParameter(string name, string nickname, string description, GH_ParamAccess access)
+            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access, Rectangle3d @default)
             {
-                return AddParam(List, new Param_Number(), name, nickname, description, access);
+                return AddParam(List, new Param_Rectangle(), name, nickname, description, access, new[] { new GH_Rectangle(@default) });
             }
 
-            public int AddIntervalParameter(string name, string nickname, string description, GH_ParamAccess access)
+            public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access)
             {
-                return AddParam(List, new Param_Interval(), name, nickname, description, access);
+                return AddParam(List, new Param_Box(), name, nickname, description, access);
             }
 
-            public int AddInterval2DParameter(string name, string nickname, string description, GH_ParamAccess access)
+            public int AddBoxParameter(string name, string nickname, string description, GH_ParamAccess access, Box @default)
             {
-                return AddParam(List, new Param_Interval2D(), name, nickname, description, access);
+                return AddParam(List, new Param_Box(), name, nickname, description, access, new[] { new GH_Box(@default) });
             }
+        }
 
-            public int AddPlaneParameter(string name, string nickname, string description, GH_ParamAccess access)
+        /// <summary>Registers a component's outputs.</summary>
+        public class GH_OutputParamManager : GH_ParamManager
+        {
+            internal GH_OutputParamManager(GH_Component owner) : base(owner.Params.Output)
             {
-                return AddParam(List, new Param_Plane(), name, nickname, description, access);
-            }
-
-            public int AddRectangleParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Rectangle(), name, nickname, description, access);
-            }
-
-            public int AddCurveParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Curve(), name, nickname, description, access);
-            }
-
-            public int AddSurfaceParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Surface(), name, nickname, description, access);
-            }
-
-            public int AddBrepParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Brep(), name, nickname, description, access);
-            }
-
-            public int AddMeshParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Mesh(), name, nickname, description, access);
-            }
-
-            public int AddPointParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Point(), name, nickname, description, access);
-            }
-
-            public int AddVectorParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Vector(), name, nickname, description, access);
-            }
-
-            public int AddLineParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Line(), name, nickname, description, access);
-            }
-
-            public int AddColourParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Colour(), name, nickname, description, access);
-            }
-
-            public int AddTransformParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Transform(), name, nickname, description, access);
-            }
-
-            public int AddGenericParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_GenericObject(), name, nickname, description, access);
-            }
-
-            public int AddGeometryParameter(string name, string nickname, string description, GH_ParamAccess access)
-            {
-                return AddParam(List, new Param_Geometry(), name, nickname, description, access);
             }
         }
     }
