@@ -379,6 +379,11 @@ namespace Rhino.Geometry
             {
                 return nurbs;
             }
+            // A face's normal follows its orientation; the offset goes along its surface's own normal.
+            if (s is BrepFace face && face.OrientationIsReversed)
+            {
+                distance = -distance;
+            }
             if (s.IsPlanar(1e-9 * Math.Max(1.0, s.GetBoundingBox(false).Diagonal.Length)))
             {
                 // A plane moves as a whole: the exact offset.

@@ -211,9 +211,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 if (equalized == true)
                 {
                     double oldMin1 = 0.0;
-                    double oldMax1 = 1.0;
+                    double oldMax1 = (double)surfaces.Count - 1;
                     double newMin1 = 0.0;
-                    double newMax1 = (double)surfaces.Count - 1;
+                    double newMax1 = 1.0;
 
                     for (int i = 0; i < lenW.Count; i++)
                     {
@@ -229,9 +229,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 if (equalized == false)
                 {
                     double oldMin0 = 0.0;
-                    double oldMax0 = (double)surfaces.Count - 1;
+                    double oldMax0 = 1.0;
                     double newMin0 = 0.0;
-                    double newMax0 = 1.0;
+                    double newMax0 = (double)surfaces.Count - 1;
 
                     for (int i = 0; i < lenW.Count; i++)
                     {
