@@ -70,8 +70,11 @@ namespace Rhino.Geometry
             return box.IsValid ? Math.Max(box.Diagonal.Length, 1e-9) : 1.0;
         }
 
-        /// <summary>One kink-free segment offset: lines and arcs exactly, other curves by fitting.</summary>
-        static Curve OffsetSegment(Curve seg, Vector3d z, double d, double tol)
+        /// <summary>
+        /// One kink-free segment offset, in order along it: lines and arcs exactly, other curves by
+        /// fitting (several pieces where stretches nearer to the curve than d had to go).
+        /// </summary>
+        static Curve[] OffsetSegment(Curve seg, Vector3d z, double d, double tol)
         {
             double exact = 1e-9 * Size(seg);
             if (seg.IsLinear(exact))
@@ -80,7 +83,7 @@ namespace Rhino.Geometry
                 Vector3d n = SideNormal(b - a, z);
                 if (!n.IsValid)
                     return null;
-                return new LineCurve(a + d * n, b + d * n);
+                return new Curve[] { new LineCurve(a + d * n, b + d * n) };
             }
             Circle circle;
             if (seg.IsClosed && seg.TryGetCircle(out circle, exact))
@@ -93,7 +96,7 @@ namespace Rhino.Geometry
                     if (!(r > tol))
                         return null;
                     circle.Radius = r;
-                    return new ArcCurve(circle);
+                    return new Curve[] { new ArcCurve(circle) };
                 }
             }
             Arc arc;
@@ -106,7 +109,7 @@ namespace Rhino.Geometry
                     if (!(r > tol))
                         return null;
                     arc.Radius = r;
-                    return new ArcCurve(arc);
+                    return new Curve[] { new ArcCurve(arc) };
                 }
             }
             bool closed = seg.IsClosed;
@@ -124,8 +127,115 @@ namespace Rhino.Geometry
             }
             if (pts.Count < 2)
                 return null;
-            var fitted = CurveFitting.FitPoints(pts, 3, tol, closed);
-            return fitted == null ? null : RemoveLoops(fitted, seg, Math.Abs(d), tol);
+            // Loops (where d passes the radius of curvature) are cut out of the samples before
+            // fitting, and samples still nearer to the curve than d are dropped: a fit through a
+            // cusp swings far off. What is left is fitted run by run.
+            if (closed)
+                pts.Add(pts[0]);
+            var runs = DropInside(CutLoops(pts, seg, z, Math.Abs(d), tol), seg, Math.Abs(d), Math.Max(10.0 * tol, 1e-2 * Math.Abs(d)));
+            if (runs.Count == 0)
+                return null;
+            if (runs.Count == 1 && runs[0].Count == pts.Count)
+            {
+                if (closed)
+                    pts.RemoveAt(pts.Count - 1);
+                var whole = CurveFitting.FitPoints(pts, 3, tol, closed);
+                return whole == null ? null : new[] { RemoveLoops(whole, seg, Math.Abs(d), tol) };
+            }
+            var fits = new List<Curve>();
+            foreach (var run in runs)
+            {
+                Curve f = run.Count == 2 ? new LineCurve(run[0], run[1]) : CurveFitting.FitPoints(run, 3, tol, false);
+                if (f != null)
+                    fits.Add(f);
+            }
+            if (fits.Count < 2)
+                return fits.Count == 0 ? null : fits.ToArray();
+            return Curve.JoinCurves(fits, Math.Max(tol, 1e-9 * Size(seg)), true);
+        }
+
+        /// <summary>
+        /// Splits offset samples into runs at the loops they make: where a segment crosses a later
+        /// one and a sample between lies nearer to the original than the offset distance, the
+        /// loop is dropped and the runs meet at the crossing.
+        /// </summary>
+        static List<List<Point3d>> CutLoops(List<Point3d> pts, Curve original, Vector3d z, double distance, double tol)
+        {
+            int n = pts.Count;
+            var plane = new Plane(pts[0], z);
+            var p2 = new Point2d[n];
+            for (int i = 0; i < n; i++)
+                p2[i] = To2d(plane, pts[i]);
+            double slack = Math.Max(tol, 1e-6 * distance);
+            var runs = new List<List<Point3d>>();
+            var current = new List<Point3d> { pts[0] };
+            int k = 0;
+            while (k + 1 < n)
+            {
+                int cutAt = -1;
+                double cutU = 0.0;
+                for (int j = n - 2; j >= k + 2; j--)
+                {
+                    if (k == 0 && j == n - 2 && pts[0].DistanceTo(pts[n - 1]) <= 1e-12)
+                        continue;
+                    double u, v;
+                    if (!SegmentCross(p2[k], p2[k + 1], p2[j], p2[j + 1], out u, out v))
+                        continue;
+                    bool inside = false;
+                    for (int m = k + 1; m <= j && !inside; m++)
+                    {
+                        double t;
+                        inside = original.ClosestPoint(pts[m], out t) && original.PointAt(t).DistanceTo(pts[m]) < distance - slack;
+                    }
+                    if (inside)
+                    {
+                        cutAt = j;
+                        cutU = u;
+                        break;
+                    }
+                }
+                if (cutAt < 0)
+                {
+                    current.Add(pts[k + 1]);
+                    k++;
+                    continue;
+                }
+                Point3d x = pts[k] + cutU * (pts[k + 1] - pts[k]);
+                current.Add(x);
+                runs.Add(current);
+                current = new List<Point3d> { x, pts[cutAt + 1] };
+                k = cutAt + 1;
+            }
+            runs.Add(current);
+            runs.RemoveAll(r => r.Count < 2);
+            return runs;
+        }
+
+        /// <summary>Splits runs where samples (not their end points) lie nearer to the original than distance.</summary>
+        static List<List<Point3d>> DropInside(List<List<Point3d>> runs, Curve original, double distance, double slack)
+        {
+            var result = new List<List<Point3d>>();
+            foreach (var run in runs)
+            {
+                var current = new List<Point3d>();
+                for (int m = 0; m < run.Count; m++)
+                {
+                    double t;
+                    bool inside = m > 0 && m < run.Count - 1 && original.ClosestPoint(run[m], out t)
+                        && original.PointAt(t).DistanceTo(run[m]) < distance - slack;
+                    if (!inside)
+                    {
+                        current.Add(run[m]);
+                        continue;
+                    }
+                    if (current.Count >= 2)
+                        result.Add(current);
+                    current = new List<Point3d>();
+                }
+                if (current.Count >= 2)
+                    result.Add(current);
+            }
+            return result;
         }
 
         /// <summary>
@@ -310,9 +420,11 @@ namespace Rhino.Geometry
             if (segs == null || segs.Length == 0)
                 return null;
             int n = segs.Length;
-            var offs = new Curve[n];
+            // Each segment's offset pieces in order; corners work on the last piece of one segment
+            // and the first of the next.
+            var parts = new List<Curve>[n];
             for (int i = 0; i < n; i++)
-                offs[i] = OffsetSegment(segs[i], z, distance, tol);
+                parts[i] = new List<Curve>(OffsetSegment(segs[i], z, distance, tol) ?? new Curve[0]);
             bool closed = c.IsClosed;
             var fills = new List<Curve>[n];
             int corners = closed ? n : n - 1;
@@ -322,9 +434,10 @@ namespace Rhino.Geometry
             {
                 int j = (i + 1) % n;
                 fills[i] = new List<Curve>();
-                Curve a = offs[i], b = offs[j];
-                if (a == null || b == null)
+                if (parts[i].Count == 0 || parts[j].Count == 0)
                     continue;
+                int li = parts[i].Count - 1;
+                Curve a = parts[i][li], b = parts[j][0];
                 Vector3d ta = segs[i].TangentAtEnd, tb = segs[j].TangentAtStart;
                 double angle = Vector3d.VectorAngle(ta, tb);
                 if (!(angle > 1e-6) || a.PointAtEnd.DistanceTo(b.PointAtStart) <= 1e-9 * Size(c))
@@ -342,8 +455,8 @@ namespace Rhino.Geometry
                         var cb = b.Trim(xb, b.Domain.T1);
                         if (ca != null && cb != null)
                         {
-                            offs[i] = ca;
-                            offs[j] = cb;
+                            parts[i][li] = ca;
+                            parts[j][0] = cb;
                         }
                     }
                     continue;
@@ -362,11 +475,11 @@ namespace Rhino.Geometry
                         {
                             Point3d x = la.PointAt(sa);
                             if (IsLine(a))
-                                offs[i] = new LineCurve(a.PointAtStart, x);
+                                parts[i][li] = new LineCurve(parts[i][li].PointAtStart, x);
                             else
                                 fills[i].Add(new LineCurve(pa, x));
-                            if (IsLine(offs[j]))
-                                offs[j] = new LineCurve(x, offs[j].PointAtEnd);
+                            if (IsLine(parts[j][0]))
+                                parts[j][0] = new LineCurve(x, parts[j][0].PointAtEnd);
                             else
                                 fills[i].Add(new LineCurve(x, pb));
                         }
@@ -402,12 +515,19 @@ namespace Rhino.Geometry
             }
             var pieces = new List<Curve>();
             bool allLines = true;
+            double reach = Math.Abs(distance) - Math.Max(10.0 * tol, 1e-3 * Math.Abs(distance));
             for (int i = 0; i < n; i++)
             {
-                if (offs[i] != null)
+                foreach (var part in parts[i])
                 {
-                    pieces.Add(offs[i]);
-                    allLines &= IsLine(offs[i]);
+                    // A piece whose middle came nearer to the curve than the distance was turned
+                    // inside out by the corners (an inward offset wider than the shape): it goes.
+                    double t;
+                    Point3d mid = part.PointAtNormalizedLength(0.5);
+                    if (c.ClosestPoint(mid, out t) && c.PointAt(t).DistanceTo(mid) < reach)
+                        continue;
+                    pieces.Add(part);
+                    allLines &= IsLine(part);
                 }
                 if (fills[i] != null)
                 {

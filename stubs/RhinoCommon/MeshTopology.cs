@@ -159,7 +159,7 @@ namespace Rhino.Geometry
                     }
                     var polyline = new Polyline(chain.Count);
                     foreach (int tv in chain)
-                        polyline.Add(new Point3d(topo[tv]));
+                        polyline.Add(mesh.Vertices.Point3dAt(topo.MeshVertexIndices(tv)[0]));
                     result.Add(polyline);
                 }
                 return result.ToArray();
