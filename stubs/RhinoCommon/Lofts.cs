@@ -18,8 +18,9 @@ namespace Rhino.Geometry
         extension(Brep)
         {
             /// <summary>
-            /// Surface through the curves in the given order (U across the curves, from the first to the last, V along them), with
-            /// optional apex points before the first / after the last (Point3d.Unset = none). Empty on failure.
+            /// Surface through the curves in the given order (U across them, from the first to the last;
+            /// V along them), with optional apex points before the first / after the last
+            /// (Point3d.Unset = none). Empty on failure.
             /// </summary>
             public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
             {
