@@ -739,7 +739,9 @@ namespace Rhino.Geometry
             nodes[uv.Count - 1] = path.Domain.T1;
             double tol = Math.Max(tolerance, 1e-9);
             Curve result = null;
-            for (int per = 2; per <= 256; per *= 2)
+            // At most about a thousand samples, checked at no more than 64 places, so that a tolerance
+            // the samples cannot reach costs bounded time.
+            for (int per = 2; per <= 256 && (per == 2 || per * (nodes.Length - 1) <= 1024); per *= 2)
             {
                 var samples = new List<Point3d>();
                 var checks = new List<Point3d>();
@@ -761,12 +763,13 @@ namespace Rhino.Geometry
                 }
                 result = c;
                 double err = 0.0;
-                foreach (Point3d q in checks)
+                int stride = Math.Max(1, checks.Count / 64);
+                for (int j = 0; j < checks.Count; j += stride)
                 {
                     double t;
-                    if (c.ClosestPoint(q, out t))
+                    if (c.ClosestPoint(checks[j], out t))
                     {
-                        err = Math.Max(err, c.PointAt(t).DistanceTo(q));
+                        err = Math.Max(err, c.PointAt(t).DistanceTo(checks[j]));
                     }
                 }
                 if (err <= tol)
