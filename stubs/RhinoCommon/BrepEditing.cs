@@ -10,8 +10,8 @@
 // points on their own breaks, creases kept), with the face's trims; solids are closed by ruled
 // walls; shells offset the kept faces inward and meet them where the offset surfaces meet.
 // Where a result cannot match Rhino exactly (how new edges and offset surfaces are approximated,
-// where fitted control points fall, trims copied by normalised parameters), it gives the
-// plainest honest result.
+// where fitted control points fall, trims copied by normalised parameters, reversed or swapped
+// with a surface lying on the face's own shape), it gives the plainest honest result.
 using System;
 using System.Collections.Generic;
 using Rhino.Geometry.Collections;
@@ -24,7 +24,7 @@ namespace Rhino.Geometry
         {
             /// <summary>
             /// The parts of the brep behind the plane (opposite its normal); what lies in front is
-            /// cut away. The brep itself is not changed.
+            /// cut away; none when the plane cuts nothing. The brep itself is not changed.
             /// </summary>
             public Brep[] Trim(Plane cutter, double intersectionTolerance)
             {
@@ -1091,15 +1091,22 @@ namespace Rhino.Geometry
                 {
                     double u = gu[i], v = gv[j];
                     Vector3d n = Vector3d.Zero;
+                    var near = new List<Vector3d>();
                     foreach (double a in new[] { -1.0, 1.0 })
                         foreach (double b in new[] { -1.0, 1.0 })
                         {
                             double uu = Math.Max(du.T0, Math.Min(du.T1, u + a * eu)), vv = Math.Max(dv.T0, Math.Min(dv.T1, v + b * ev));
-                            n += BrepGeom.Normal(s, uu, vv);
+                            near.Add(BrepGeom.Normal(s, uu, vv));
+                            n += near[near.Count - 1];
                         }
                     if (!n.Unitize())
                         n = BrepGeom.Normal(s, u, v);
-                    target[i, j] = s.PointAt(u, v) + n * d;
+                    // on a crease the point goes out along the mean normal as far as the offsets of
+                    // the faces on either side meet (d over the cosine of the half angle)
+                    double c = 1.0;
+                    foreach (var m in near)
+                        c = Math.Min(c, n * m);
+                    target[i, j] = s.PointAt(u, v) + n * (d / Math.Max(c, 0.2));
                 }
             // interpolate along u for each v column, then along v
             double[,] au = Basis(ku, pu, cu, gu), av = Basis(kv, pv, cv, gv);
@@ -1281,17 +1288,65 @@ namespace Rhino.Geometry
             return result;
         }
 
-        /// <summary>The face's loops on another surface (parameters mapped by normalising the domains), edges rebuilt on it.</summary>
-        static BrepEditFace OnSurface(BrepEditFace src, Surface target, bool reversed, double tol)
+        /// <summary>
+        /// The face's loops on another surface (parameters mapped by normalising the domains), edges
+        /// rebuilt on it. With match, a target lying on the source's shape but reversed or
+        /// transposed gets the loops reversed or transposed with it, so they keep their place.
+        /// </summary>
+        static BrepEditFace OnSurface(BrepEditFace src, Surface target, bool reversed, double tol, bool match = false)
         {
             Interval a0 = src.Surface.Domain(0), a1 = src.Surface.Domain(1);
             Interval b0 = target.Domain(0), b1 = target.Domain(1);
-            var xf = new Transform(1.0);
-            xf[0, 0] = b0.Length / a0.Length;
-            xf[0, 3] = b0.T0 - a0.T0 * xf[0, 0];
-            xf[1, 1] = b1.Length / a1.Length;
-            xf[1, 3] = b1.T0 - a1.T0 * xf[1, 1];
-            bool same = a0.EpsilonEquals(b0, 1e-12) && a1.EpsilonEquals(b1, 1e-12);
+            Transform Map(int k)
+            {
+                // normalised source (s, t) to normalised target: bit 0 flips s, bit 1 flips t, bit 2 swaps
+                var n = Transform.Identity;
+                n[0, 0] = 1.0 / a0.Length;
+                n[0, 3] = -a0.T0 / a0.Length;
+                n[1, 1] = 1.0 / a1.Length;
+                n[1, 3] = -a1.T0 / a1.Length;
+                var f = Transform.Identity;
+                if ((k & 1) != 0) { f[0, 0] = -1; f[0, 3] = 1; }
+                if ((k & 2) != 0) { f[1, 1] = -1; f[1, 3] = 1; }
+                var w = Transform.Identity;
+                if ((k & 4) != 0) { w[0, 0] = 0; w[0, 1] = 1; w[1, 0] = 1; w[1, 1] = 0; }
+                var d = Transform.Identity;
+                d[0, 0] = b0.Length;
+                d[0, 3] = b0.T0;
+                d[1, 1] = b1.Length;
+                d[1, 3] = b1.T0;
+                return d * w * f * n;
+            }
+            double Misfit(Transform m)
+            {
+                double worst = 0;
+                for (int i = 0; i <= 4; i++)
+                    for (int j = 0; j <= 4; j++)
+                    {
+                        var uv = new Point3d(a0.ParameterAt(i / 4.0), a1.ParameterAt(j / 4.0), 0);
+                        var q = m * uv;
+                        worst = Math.Max(worst, src.Surface.PointAt(uv.X, uv.Y).DistanceTo(target.PointAt(q.X, q.Y)));
+                    }
+                return worst;
+            }
+            int pick = 0;
+            if (match)
+            {
+                double best = Misfit(Map(0));
+                for (int k = 1; k < 8 && best > tol; k++)
+                {
+                    double e = Misfit(Map(k));
+                    if (e <= 10 * tol && e < best)
+                    {
+                        best = e;
+                        pick = k;
+                    }
+                }
+            }
+            var xf = Map(pick);
+            // a single flip or a swap mirrors the loops, which then run backwards
+            bool mirrored = ((pick & 1) ^ ((pick >> 1) & 1) ^ ((pick >> 2) & 1)) != 0;
+            bool same = pick == 0 && a0.EpsilonEquals(b0, 1e-12) && a1.EpsilonEquals(b1, 1e-12);
             var face = new BrepEditFace { Surface = target, Reversed = reversed };
             foreach (var loop in src.Loops)
             {
@@ -1301,8 +1356,12 @@ namespace Rhino.Geometry
                     Curve c2 = seg.C2.DuplicateCurve();
                     if (!same)
                         c2.Transform(xf);
+                    if (mirrored)
+                        c2.Reverse();
                     nl.Segs.Add(new BrepEditSeg { C2 = c2, C3 = BrepGeom.EdgeFromUv(target, c2, tol) });
                 }
+                if (mirrored)
+                    nl.Segs.Reverse();
                 face.Loops.Add(nl);
             }
             return face;
@@ -1314,7 +1373,7 @@ namespace Rhino.Geometry
                 return null;
             double tol = BrepModel.Tol(tolerance);
             var src = BrepModel.DecomposeFace(trimSource);
-            var face = OnSurface(src, (Surface)surfaceSource.Duplicate(), src.Reversed, tol);
+            var face = OnSurface(src, (Surface)surfaceSource.Duplicate(), src.Reversed, tol, true);
             var built = BrepModel.Build(new[] { face }, tol, false, -1);
             if (built.Count != 1 || !built[0].IsValid)
                 return null;
@@ -1753,6 +1812,30 @@ namespace Rhino.Geometry
                         if (a.C2.PointAtEnd.DistanceTo(b.C2.PointAtStart) > 0)
                             b.C2.SetStartPoint(a.C2.PointAtEnd);
                     }
+                // thickened outward a plane's trims reach past its sides: the plane grows to hold them
+                if (affine)
+                {
+                    Interval du = os.Domain(0), dv = os.Domain(1);
+                    foreach (var loop in face.Loops)
+                        foreach (var seg in loop.Segs)
+                        {
+                            var box = seg.C2.GetBoundingBox(true);
+                            du = Interval.FromUnion(du, new Interval(box.Min.X, box.Max.X));
+                            dv = Interval.FromUnion(dv, new Interval(box.Min.Y, box.Max.Y));
+                        }
+                    if (du != os.Domain(0) || dv != os.Domain(1))
+                    {
+                        var grown = NurbsSurface.Create(3, false, 2, 2, 2, 2);
+                        grown.KnotsU[0] = du.T0;
+                        grown.KnotsU[1] = du.T1;
+                        grown.KnotsV[0] = dv.T0;
+                        grown.KnotsV[1] = dv.T1;
+                        for (int i = 0; i < 2; i++)
+                            for (int j = 0; j < 2; j++)
+                                grown.Points.SetPoint(i, j, map * new Point3d(du[i], dv[j], 0));
+                        face.Surface = grown;
+                    }
+                }
                 innerFaces.Add(face);
             }
             result.AddRange(innerFaces);

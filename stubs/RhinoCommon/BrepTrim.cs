@@ -52,13 +52,16 @@ namespace Rhino.Geometry
                 return new Brep[0];
             double tol = BrepModel.Tol(tolerance);
             var kept = new List<BrepEditFace>();
+            bool whole = true;
             foreach (var face in BrepModel.Decompose(brep))
             {
                 var pieces = CutFace(face, cutter, tol, out _);
                 if (pieces != null)
                     kept.AddRange(pieces);
+                whole &= pieces != null && pieces.Count == 1 && pieces[0] == face;
             }
-            if (kept.Count == 0)
+            // nothing cut (the brep wholly behind the plane) gives no result, as a plane missing it
+            if (kept.Count == 0 || whole)
                 return new Brep[0];
             return BrepModel.Build(kept, tol, true, -1).ToArray();
         }
