@@ -50,7 +50,7 @@ public static class CurveMeasuring
             return true;
         }
 
-        /// <summary>Parameters at fractions (0..1) of the arc length; null on failure.</summary>
+        /// <summary>Parameters at fractions (0..1) of the arc length, to full precision (absoluteTolerance is not used); null on failure.</summary>
         public double[] NormalizedLengthParameters(double[] s, double absoluteTolerance)
         {
             if (!CurveMeasure.Usable(curve) || s == null)
@@ -162,8 +162,7 @@ public static class CurveMeasuring
             t = RhinoMath.UnsetValue;
             if (!CurveMeasure.Usable(curve) || !testPoint.IsValid)
                 return false;
-            double d;
-            return CurveMeasure.Closest(curve, testPoint, out t, out d);
+            return CurveMeasure.Closest(curve, testPoint, out t, out _);
         }
 
         /// <summary>The closest pair of points between this curve and another.</summary>
@@ -218,7 +217,8 @@ public static class CurveMeasuring
         /// many pieces of equal length first, each split into at most subSegmentCount parts to meet
         /// the other limits (0 = no further split); otherwise the curve's spans are split until every
         /// given limit holds (maximum turn between vertex tangents, sag / chord ratio, sag, edge length).
-        /// A limit of 0 is not applied.
+        /// A limit of 0 is not applied; with none at all, tangents turn at most 5 degrees between
+        /// vertices. maxAspectRatio is not used, and the start point is always kept.
         /// </summary>
         public PolylineCurve ToPolyline(int mainSegmentCount, int subSegmentCount, double maxAngleRadians,
             double maxChordLengthRatio, double maxAspectRatio, double tolerance, double minEdgeLength,
@@ -249,7 +249,7 @@ public static class CurveMeasuring
 
 namespace Rhino.Geometry
 {
-    /// <summary>The numerical work behind CurveMeasuring (also used by the other curve stand-ins).</summary>
+    /// <summary>The numerical work behind CurveMeasuring (also used by the curve/plane intersection).</summary>
     internal static class CurveMeasure
     {
         internal const double FractionSlack = 1e-9;
@@ -670,8 +670,7 @@ namespace Rhino.Geometry
                 }
                 if (!(nd < dist))
                 {
-                    double sd;
-                    if (!Closest(b, a.PointAt(ta), out nb, out sd) || !Closest(a, b.PointAt(nb), out na, out sd))
+                    if (!Closest(b, a.PointAt(ta), out nb, out _) || !Closest(a, b.PointAt(nb), out na, out _))
                         return;
                     nd = a.PointAt(na).DistanceTo(b.PointAt(nb));
                     if (!(nd < dist))

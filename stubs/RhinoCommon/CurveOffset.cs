@@ -715,11 +715,11 @@ namespace Rhino.Geometry
         }
 
         /// <summary>
-        /// Parameter intervals of c where inside(t) holds: even samples, then bisection at each change.
+        /// Parameter intervals of c where inside(t) holds: 32 even samples per span, then bisection at each change.
         /// </summary>
-        static List<Interval> InsideIntervals(Curve c, Func<double, bool> inside, int perSpan)
+        static List<Interval> InsideIntervals(Curve c, Func<double, bool> inside)
         {
-            var ts = Samples(c, perSpan);
+            var ts = Samples(c, 32);
             var flags = new bool[ts.Count];
             for (int i = 0; i < ts.Count; i++)
                 flags[i] = inside(ts[i]);
@@ -770,7 +770,7 @@ namespace Rhino.Geometry
             if (pc == null || !pc.Transform(Transform.ProjectAlong(plane, dir)))
                 return;
             Func<double, bool> inside = t => region.Contains(pc.PointAt(t));
-            foreach (var iv in InsideIntervals(pc, inside, 32))
+            foreach (var iv in InsideIntervals(pc, inside))
             {
                 var piece = iv.T0 <= pc.Domain.T0 && iv.T1 >= pc.Domain.T1 ? pc : pc.Trim(iv);
                 if (piece != null && piece.GetLength() > tol)

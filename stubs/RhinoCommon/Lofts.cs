@@ -9,60 +9,66 @@
 // honest result.
 using System;
 using System.Collections.Generic;
+using Rhino.Geometry;
 using Rhino.Geometry.Intersect;
+
+/// <summary>
+/// The static members as extension members. The class is in the global namespace so that, like
+/// the real static members, they are found wherever Brep is, also in files that name Rhino.Geometry
+/// in full or through an alias instead of importing it.
+/// </summary>
+public static class Lofts
+{
+    extension(Brep)
+    {
+        /// <summary>
+        /// Surface through the curves in the given order (U across them, from the first to the last;
+        /// V along them), with optional apex points before the first / after the last
+        /// (Point3d.Unset = none). Empty on failure.
+        /// </summary>
+        public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
+        {
+            return LoftMaking.AsBreps(LoftMaking.Loft(curves, start, end, loftType, closed));
+        }
+
+        /// <summary>One-rail sweep of one shape (U along the rail, V along the shape). Empty on failure.</summary>
+        public static Brep[] CreateFromSweep(Curve rail, Curve shape, bool closed, double tolerance)
+        {
+            return LoftMaking.AsBreps(LoftMaking.Sweep1(rail, new[] { shape }, closed, tolerance));
+        }
+
+        /// <summary>One-rail sweep through several shapes placed along the rail. Empty on failure.</summary>
+        public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance)
+        {
+            return LoftMaking.AsBreps(LoftMaking.Sweep1(rail, shapes, closed, tolerance));
+        }
+
+        /// <summary>Two-rail sweep of one shape spanning rail1 to rail2. Empty on failure.</summary>
+        public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance)
+        {
+            return LoftMaking.AsBreps(LoftMaking.Sweep2(rail1, rail2, new[] { shape }, closed, tolerance));
+        }
+
+        /// <summary>Two-rail sweep through several shapes spanning rail1 to rail2. Empty on failure.</summary>
+        public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance)
+        {
+            return LoftMaking.AsBreps(LoftMaking.Sweep2(rail1, rail2, shapes, closed, tolerance));
+        }
+
+        /// <summary>
+        /// Coons patch bounded by 2, 3 or 4 curves (2: ruled between them; 3: one side collapsed to a
+        /// point; 4: all four sides). Null on failure.
+        /// </summary>
+        public static Brep CreateEdgeSurface(IEnumerable<Curve> curves)
+        {
+            NurbsSurface s = LoftMaking.EdgeSurface(curves);
+            return s == null ? null : Brep.CreateFromSurface(s);
+        }
+    }
+}
 
 namespace Rhino.Geometry
 {
-    public static class Lofts
-    {
-        extension(Brep)
-        {
-            /// <summary>
-            /// Surface through the curves in the given order (U across them, from the first to the last;
-            /// V along them), with optional apex points before the first / after the last
-            /// (Point3d.Unset = none). Empty on failure.
-            /// </summary>
-            public static Brep[] CreateFromLoft(IEnumerable<Curve> curves, Point3d start, Point3d end, LoftType loftType, bool closed)
-            {
-                return LoftMaking.AsBreps(LoftMaking.Loft(curves, start, end, loftType, closed));
-            }
-
-            /// <summary>One-rail sweep of one shape (U along the rail, V along the shape). Empty on failure.</summary>
-            public static Brep[] CreateFromSweep(Curve rail, Curve shape, bool closed, double tolerance)
-            {
-                return LoftMaking.AsBreps(LoftMaking.Sweep1(rail, new[] { shape }, closed, tolerance));
-            }
-
-            /// <summary>One-rail sweep through several shapes placed along the rail. Empty on failure.</summary>
-            public static Brep[] CreateFromSweep(Curve rail, IEnumerable<Curve> shapes, bool closed, double tolerance)
-            {
-                return LoftMaking.AsBreps(LoftMaking.Sweep1(rail, shapes, closed, tolerance));
-            }
-
-            /// <summary>Two-rail sweep of one shape spanning rail1 to rail2. Empty on failure.</summary>
-            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, Curve shape, bool closed, double tolerance)
-            {
-                return LoftMaking.AsBreps(LoftMaking.Sweep2(rail1, rail2, new[] { shape }, closed, tolerance));
-            }
-
-            /// <summary>Two-rail sweep through several shapes spanning rail1 to rail2. Empty on failure.</summary>
-            public static Brep[] CreateFromSweep(Curve rail1, Curve rail2, IEnumerable<Curve> shapes, bool closed, double tolerance)
-            {
-                return LoftMaking.AsBreps(LoftMaking.Sweep2(rail1, rail2, shapes, closed, tolerance));
-            }
-
-            /// <summary>
-            /// Coons patch bounded by 2, 3 or 4 curves (2: ruled between them; 3: one side collapsed to a
-            /// point; 4: all four sides). Null on failure.
-            /// </summary>
-            public static Brep CreateEdgeSurface(IEnumerable<Curve> curves)
-            {
-                NurbsSurface s = LoftMaking.EdgeSurface(curves);
-                return s == null ? null : Brep.CreateFromSurface(s);
-            }
-        }
-    }
-
     /// <summary>The numerical work behind Lofts.</summary>
     internal static class LoftMaking
     {
@@ -440,7 +446,7 @@ namespace Rhino.Geometry
             var t = new double[n + 1];
             for (int i = 0; i <= n; i++)
                 t[i] = i;
-            knots = PeriodicKnots(t, p, out double[] fundamental);
+            knots = PeriodicKnots(t, p, out _);
             cvs = new Point4d[n + p][];
             for (int j = 0; j < n + p; j++)
                 cvs[j] = rows[j % n];
@@ -1130,9 +1136,8 @@ namespace Rhino.Geometry
             foreach (NurbsCurve nc in chain)
                 size = Math.Max(size, nc.GetBoundingBox(false).Diagonal.Length);
             double lineTol = 1e-8 * Math.Max(1.0, size);
-            Point3d apex = right.PointAtEnd;
-            if (top == null)
-                apex = new Point3d((right.PointAtEnd.X + left.PointAtEnd.X) / 2, (right.PointAtEnd.Y + left.PointAtEnd.Y) / 2, (right.PointAtEnd.Z + left.PointAtEnd.Z) / 2);
+            // The point a three-sided patch collapses its fourth side to.
+            Point3d apex = Mid(right.PointAtEnd, left.PointAtEnd);
 
             if (left.IsLinear(lineTol) && right.IsLinear(lineTol))
                 return Ruled(bottom, top ?? PointLike(bottom, apex));

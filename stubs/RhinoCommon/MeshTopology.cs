@@ -4,222 +4,228 @@
 // edges are chained into polylines in the winding of their faces.
 using System;
 using System.Collections.Generic;
+using Rhino.Geometry;
 
-namespace Rhino.Geometry
+/// <summary>
+/// The members as extension members. The class is in the global namespace so that, like the real
+/// members, they are found wherever a Mesh is, also in files that name Rhino.Geometry in full or
+/// through an alias instead of importing it.
+/// </summary>
+public static class MeshTopologyExtensions
 {
-    public static class MeshTopologyExtensions
+    extension(Mesh mesh)
     {
-        extension(Mesh mesh)
+        /// <summary>Number of pieces whose faces are joined through shared edges.</summary>
+        public int DisjointMeshCount
         {
-            /// <summary>Number of pieces whose faces are joined through shared edges.</summary>
-            public int DisjointMeshCount
+            get
             {
-                get
-                {
-                    int count;
-                    MeshAlgorithms.FaceComponents(mesh, out count);
-                    return count;
-                }
+                int count;
+                MeshAlgorithms.FaceComponents(mesh, out count);
+                return count;
             }
+        }
 
-            /// <summary>
-            /// Makes the winding of neighbouring faces agree, piece by piece, walking from face to
-            /// face over manifold edges. In each piece the orientation held by most faces is kept.
-            /// Returns the number of faces flipped. Vertex normals are left as they are.
-            /// </summary>
-            public int UnifyNormals()
+        /// <summary>
+        /// Makes the winding of neighbouring faces agree, piece by piece, walking from face to
+        /// face over manifold edges. In each piece the orientation held by most faces is kept.
+        /// Returns the number of faces flipped. Vertex normals are left as they are.
+        /// </summary>
+        public int UnifyNormals()
+        {
+            if (mesh == null || mesh.Faces.Count == 0)
+                return 0;
+            var cycles = MeshAlgorithms.FaceTopologyCycles(mesh);
+            var edges = MeshAlgorithms.EdgeMap(cycles);
+            int faceCount = cycles.Length;
+            var flip = new bool[faceCount];
+            var visited = new bool[faceCount];
+            int flipped = 0;
+            var queue = new Queue<int>();
+            var piece = new List<int>();
+            for (int seed = 0; seed < faceCount; seed++)
             {
-                if (mesh == null || mesh.Faces.Count == 0)
-                    return 0;
-                var cycles = MeshAlgorithms.FaceTopologyCycles(mesh);
-                var edges = MeshAlgorithms.EdgeMap(cycles);
-                int faceCount = cycles.Length;
-                var flip = new bool[faceCount];
-                var visited = new bool[faceCount];
-                int flipped = 0;
-                var queue = new Queue<int>();
-                var piece = new List<int>();
-                for (int seed = 0; seed < faceCount; seed++)
+                if (visited[seed])
+                    continue;
+                piece.Clear();
+                visited[seed] = true;
+                queue.Enqueue(seed);
+                while (queue.Count > 0)
                 {
-                    if (visited[seed])
-                        continue;
-                    piece.Clear();
-                    visited[seed] = true;
-                    queue.Enqueue(seed);
-                    while (queue.Count > 0)
+                    int f = queue.Dequeue();
+                    piece.Add(f);
+                    int[] c = cycles[f];
+                    for (int k = 0; k < c.Length; k++)
                     {
-                        int f = queue.Dequeue();
-                        piece.Add(f);
-                        int[] c = cycles[f];
-                        for (int k = 0; k < c.Length; k++)
-                        {
-                            int a = c[k];
-                            int b = c[(k + 1) % c.Length];
-                            if (a == b)
-                                continue;
-                            List<MeshAlgorithms.EdgeUse> uses = edges[MeshAlgorithms.EdgeKey(a, b)];
-                            if (uses.Count != 2)
-                                continue;
-                            MeshAlgorithms.EdgeUse other = uses[0].Face == f ? uses[1] : uses[0];
-                            if (other.Face == f || visited[other.Face])
-                                continue;
-                            // Direction of the edge in f as it will be after f's own flip.
-                            int start = flip[f] ? b : a;
-                            // The neighbour must run the edge the other way; if it runs it the
-                            // same way it is flipped.
-                            flip[other.Face] = other.From == start;
-                            visited[other.Face] = true;
-                            queue.Enqueue(other.Face);
-                        }
+                        int a = c[k];
+                        int b = c[(k + 1) % c.Length];
+                        if (a == b)
+                            continue;
+                        List<MeshAlgorithms.EdgeUse> uses = edges[MeshAlgorithms.EdgeKey(a, b)];
+                        if (uses.Count != 2)
+                            continue;
+                        MeshAlgorithms.EdgeUse other = uses[0].Face == f ? uses[1] : uses[0];
+                        if (other.Face == f || visited[other.Face])
+                            continue;
+                        // Direction of the edge in f as it will be after f's own flip.
+                        int start = flip[f] ? b : a;
+                        // The neighbour must run the edge the other way; if it runs it the
+                        // same way it is flipped.
+                        flip[other.Face] = other.From == start;
+                        visited[other.Face] = true;
+                        queue.Enqueue(other.Face);
                     }
-                    int count = 0;
-                    foreach (int f in piece)
-                        if (flip[f])
-                            count++;
-                    if (2 * count > piece.Count)
-                    {
-                        foreach (int f in piece)
-                            flip[f] = !flip[f];
-                        count = piece.Count - count;
-                    }
-                    flipped += count;
                 }
-                if (flipped == 0)
-                    return 0;
-                for (int f = 0; f < faceCount; f++)
-                {
+                int count = 0;
+                foreach (int f in piece)
                     if (flip[f])
-                        mesh.Faces.SetFace(f, mesh.Faces[f].Flip());
+                        count++;
+                if (2 * count > piece.Count)
+                {
+                    foreach (int f in piece)
+                        flip[f] = !flip[f];
+                    count = piece.Count - count;
                 }
-                if (mesh.FaceNormals.Count > 0)
-                    mesh.FaceNormals.ComputeFaceNormals();
-                mesh.DestroyTopology();
-                return flipped;
+                flipped += count;
             }
-
-            /// <summary>
-            /// Edges with exactly one adjacent face, chained into polylines (closed loops around
-            /// holes, open chains where the boundary runs into a non-manifold spot). An empty array
-            /// for a mesh without naked edges.
-            /// </summary>
-            public Polyline[] GetNakedEdges()
+            if (flipped == 0)
+                return 0;
+            for (int f = 0; f < faceCount; f++)
             {
-                if (mesh == null)
-                    return null;
-                var cycles = MeshAlgorithms.FaceTopologyCycles(mesh);
-                var edges = MeshAlgorithms.EdgeMap(cycles);
-                var naked = new List<MeshAlgorithms.EdgeUse>();
-                foreach (var uses in edges.Values)
-                    if (uses.Count == 1)
-                        naked.Add(uses[0]);
-                if (naked.Count == 0)
-                    return new Polyline[0];
-                // Keep the order stable: by face, then by position in the face.
-                naked.Sort((x, y) => x.Face != y.Face ? x.Face.CompareTo(y.Face) : x.Corner.CompareTo(y.Corner));
+                if (flip[f])
+                    mesh.Faces.SetFace(f, mesh.Faces[f].Flip());
+            }
+            if (mesh.FaceNormals.Count > 0)
+                mesh.FaceNormals.ComputeFaceNormals();
+            mesh.DestroyTopology();
+            return flipped;
+        }
 
-                var atVertex = new Dictionary<int, List<int>>();
-                for (int i = 0; i < naked.Count; i++)
+        /// <summary>
+        /// Edges with exactly one adjacent face, chained into polylines (closed loops around
+        /// holes, open chains where the boundary runs into a non-manifold spot). An empty array
+        /// for a mesh without naked edges.
+        /// </summary>
+        public Polyline[] GetNakedEdges()
+        {
+            if (mesh == null)
+                return null;
+            var cycles = MeshAlgorithms.FaceTopologyCycles(mesh);
+            var edges = MeshAlgorithms.EdgeMap(cycles);
+            var naked = new List<MeshAlgorithms.EdgeUse>();
+            foreach (var uses in edges.Values)
+                if (uses.Count == 1)
+                    naked.Add(uses[0]);
+            if (naked.Count == 0)
+                return new Polyline[0];
+            // Keep the order stable: by face, then by position in the face.
+            naked.Sort((x, y) => x.Face != y.Face ? x.Face.CompareTo(y.Face) : x.Corner.CompareTo(y.Corner));
+
+            var atVertex = new Dictionary<int, List<int>>();
+            for (int i = 0; i < naked.Count; i++)
+            {
+                AddTo(atVertex, naked[i].From, i);
+                AddTo(atVertex, naked[i].To, i);
+            }
+            var used = new bool[naked.Count];
+            var topo = mesh.TopologyVertices;
+            var result = new List<Polyline>();
+            for (int e = 0; e < naked.Count; e++)
+            {
+                if (used[e])
+                    continue;
+                used[e] = true;
+                var chain = new List<int> { naked[e].From, naked[e].To };
+                // Walk forward from the edge's end, preferring edges that leave the vertex.
+                int current = naked[e].To;
+                while (current != chain[0])
                 {
-                    AddTo(atVertex, naked[i].From, i);
-                    AddTo(atVertex, naked[i].To, i);
+                    int next = NextEdge(naked, atVertex, used, current, true);
+                    if (next < 0)
+                        break;
+                    used[next] = true;
+                    current = naked[next].From == current ? naked[next].To : naked[next].From;
+                    chain.Add(current);
                 }
-                var used = new bool[naked.Count];
-                var topo = mesh.TopologyVertices;
-                var result = new List<Polyline>();
-                for (int e = 0; e < naked.Count; e++)
+                if (current != chain[0])
                 {
-                    if (used[e])
-                        continue;
-                    used[e] = true;
-                    var chain = new List<int> { naked[e].From, naked[e].To };
-                    // Walk forward from the edge's end, preferring edges that leave the vertex.
-                    int current = naked[e].To;
-                    while (current != chain[0])
+                    // Open chain: walk backward from the start as well.
+                    current = chain[0];
+                    while (true)
                     {
-                        int next = NextEdge(naked, atVertex, used, current, true);
+                        int next = NextEdge(naked, atVertex, used, current, false);
                         if (next < 0)
                             break;
                         used[next] = true;
-                        current = naked[next].From == current ? naked[next].To : naked[next].From;
-                        chain.Add(current);
+                        current = naked[next].To == current ? naked[next].From : naked[next].To;
+                        chain.Insert(0, current);
                     }
-                    if (current != chain[0])
-                    {
-                        // Open chain: walk backward from the start as well.
-                        current = chain[0];
-                        while (true)
-                        {
-                            int next = NextEdge(naked, atVertex, used, current, false);
-                            if (next < 0)
-                                break;
-                            used[next] = true;
-                            current = naked[next].To == current ? naked[next].From : naked[next].To;
-                            chain.Insert(0, current);
-                        }
-                    }
-                    var polyline = new Polyline(chain.Count);
-                    foreach (int tv in chain)
-                        polyline.Add(mesh.Vertices.Point3dAt(topo.MeshVertexIndices(tv)[0]));
-                    result.Add(polyline);
                 }
-                return result.ToArray();
+                var polyline = new Polyline(chain.Count);
+                foreach (int tv in chain)
+                    polyline.Add(mesh.Vertices.Point3dAt(topo.MeshVertexIndices(tv)[0]));
+                result.Add(polyline);
             }
-
-            /// <summary>
-            /// The pieces of the mesh (faces joined through shared edges) as separate meshes, in the
-            /// order of their lowest face index. Vertex normals, colours and texture coordinates
-            /// are carried over.
-            /// </summary>
-            public Mesh[] SplitDisjointPieces()
-            {
-                if (mesh == null)
-                    return null;
-                int count;
-                int[] piece = MeshAlgorithms.FaceComponents(mesh, out count);
-                if (count == 0)
-                    return new Mesh[0];
-                if (count == 1)
-                    return new[] { mesh.DuplicateMesh() };
-                var faces = new List<int>[count];
-                for (int i = 0; i < count; i++)
-                    faces[i] = new List<int>();
-                for (int f = 0; f < piece.Length; f++)
-                    faces[piece[f]].Add(f);
-                var result = new Mesh[count];
-                for (int i = 0; i < count; i++)
-                    result[i] = MeshAlgorithms.SubMesh(mesh, faces[i]);
-                return result;
-            }
+            return result.ToArray();
         }
 
-        private static void AddTo(Dictionary<int, List<int>> map, int key, int value)
+        /// <summary>
+        /// The pieces of the mesh (faces joined through shared edges) as separate meshes, in the
+        /// order of their lowest face index. Vertex normals, colours and texture coordinates
+        /// are carried over.
+        /// </summary>
+        public Mesh[] SplitDisjointPieces()
         {
-            List<int> list;
-            if (!map.TryGetValue(key, out list))
-            {
-                list = new List<int>();
-                map[key] = list;
-            }
-            list.Add(value);
-        }
-
-        private static int NextEdge(List<MeshAlgorithms.EdgeUse> naked, Dictionary<int, List<int>> atVertex, bool[] used, int vertex, bool forward)
-        {
-            int fallback = -1;
-            foreach (int i in atVertex[vertex])
-            {
-                if (used[i])
-                    continue;
-                bool preferred = forward ? naked[i].From == vertex : naked[i].To == vertex;
-                if (preferred)
-                    return i;
-                if (fallback < 0)
-                    fallback = i;
-            }
-            return fallback;
+            if (mesh == null)
+                return null;
+            int count;
+            int[] piece = MeshAlgorithms.FaceComponents(mesh, out count);
+            if (count == 0)
+                return new Mesh[0];
+            if (count == 1)
+                return new[] { mesh.DuplicateMesh() };
+            var faces = new List<int>[count];
+            for (int i = 0; i < count; i++)
+                faces[i] = new List<int>();
+            for (int f = 0; f < piece.Length; f++)
+                faces[piece[f]].Add(f);
+            var result = new Mesh[count];
+            for (int i = 0; i < count; i++)
+                result[i] = MeshAlgorithms.SubMesh(mesh, faces[i]);
+            return result;
         }
     }
 
+    private static void AddTo(Dictionary<int, List<int>> map, int key, int value)
+    {
+        List<int> list;
+        if (!map.TryGetValue(key, out list))
+        {
+            list = new List<int>();
+            map[key] = list;
+        }
+        list.Add(value);
+    }
+
+    private static int NextEdge(List<MeshAlgorithms.EdgeUse> naked, Dictionary<int, List<int>> atVertex, bool[] used, int vertex, bool forward)
+    {
+        int fallback = -1;
+        foreach (int i in atVertex[vertex])
+        {
+            if (used[i])
+                continue;
+            bool preferred = forward ? naked[i].From == vertex : naked[i].To == vertex;
+            if (preferred)
+                return i;
+            if (fallback < 0)
+                fallback = i;
+        }
+        return fallback;
+    }
+}
+
+namespace Rhino.Geometry
+{
     /// <summary>Shared plumbing for the mesh stand-ins: topology cycles, edge maps, pieces.</summary>
     internal static class MeshAlgorithms
     {

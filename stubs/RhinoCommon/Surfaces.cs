@@ -99,7 +99,7 @@ public static class SurfaceMembers
             return SurfaceWork.FromCorners(corner1, corner2, corner3, corner4);
         }
 
-        /// <summary>Surface through a network of two crossing curve families; error 0 ok, 1 sorting failed, 3 build failed.</summary>
+        /// <summary>Surface through a network of two crossing curve families; error 0 ok, 1 sorting failed, 3 build failed, 4 invalid result. continuity and angleTolerance are not used.</summary>
         public static NurbsSurface CreateNetworkSurface(IEnumerable<Curve> curves, int continuity, double edgeTolerance, double interiorTolerance, double angleTolerance, out int error)
         {
             return SurfaceWork.NetworkSurface(curves, edgeTolerance, interiorTolerance, out error);
@@ -115,7 +115,7 @@ public static class SurfaceMembers
 
 namespace Rhino.Geometry
 {
-    /// <summary>The numerical work behind SurfaceMembers (the Gauss rule is also used by the mass properties).</summary>
+    /// <summary>The numerical work behind SurfaceMembers (its Gauss rule and span lists are also used by the mass properties).</summary>
     internal static class SurfaceWork
     {
         const int MaxPointCount = 1000;
@@ -164,7 +164,7 @@ namespace Rhino.Geometry
         /// <summary>Break parameters of the spans in one direction (at least the domain ends).</summary>
         internal static double[] Spans(Surface s, int direction)
         {
-            double[] spans = null;
+            double[] spans;
             try
             {
                 spans = s.GetSpanVector(direction);
@@ -611,9 +611,8 @@ namespace Rhino.Geometry
                 for (int g = 0; g < GaussNodes.Length; g++)
                 {
                     double t = mid + half * GaussNodes[g];
-                    Point3d pt;
                     Vector3d[] d;
-                    bool ok = direction == 0 ? s.Evaluate(t, c, 1, out pt, out d) : s.Evaluate(c, t, 1, out pt, out d);
+                    bool ok = direction == 0 ? s.Evaluate(t, c, 1, out _, out d) : s.Evaluate(c, t, 1, out _, out d);
                     if (ok && d != null && d.Length >= 2)
                     {
                         length += GaussWeights[g] * half * d[direction].Length;
@@ -671,7 +670,7 @@ namespace Rhino.Geometry
         {
             Interval d = s.Domain(direction);
             Func<double, Point3d> at = t => direction == 0 ? s.PointAt(t, c) : s.PointAt(c, t);
-            Curve iso = null;
+            Curve iso;
             try
             {
                 iso = s.IsoCurve(direction, c);
@@ -901,7 +900,7 @@ namespace Rhino.Geometry
         }
 
         /// <summary>Tensor-product interpolation of a grid at the given parameters.</summary>
-        internal static NurbsSurface InterpolateGrid(Point3d[,] grid, double[] tu, double[] tv, int uDegree, int vDegree, double[,] weights)
+        internal static NurbsSurface InterpolateGrid(Point3d[,] grid, double[] tu, double[] tv, int uDegree, int vDegree)
         {
             int nu = grid.GetLength(0), nv = grid.GetLength(1);
             uDegree = Math.Min(uDegree, nu - 1);
@@ -942,7 +941,7 @@ namespace Rhino.Geometry
                     cvs[a, b] = cv[b];
                 }
             }
-            return MakeNurbs(bu, bv, cvs, weights);
+            return MakeNurbs(bu, bv, cvs, null);
         }
 
         internal static NurbsSurface ThroughPoints(IEnumerable<Point3d> points, int uCount, int vCount, int uDegree, int vDegree, bool uClosed, bool vClosed)
@@ -975,7 +974,7 @@ namespace Rhino.Geometry
                     grid[a, b] = list[(a % uCount) * vCount + (b % vCount)];
                 }
             }
-            return InterpolateGrid(grid, GridParameters(grid, 0), GridParameters(grid, 1), uDegree, vDegree, null);
+            return InterpolateGrid(grid, GridParameters(grid, 0), GridParameters(grid, 1), uDegree, vDegree);
         }
 
         /// <summary>Whether the first and last lines of the grid across direction coincide.</summary>
@@ -1158,7 +1157,7 @@ namespace Rhino.Geometry
                     grid[a, b] = new Point3d(x, y, z);
                 }
             }
-            NurbsSurface result = InterpolateGrid(grid, gs, gt, 3, 3, null);
+            NurbsSurface result = InterpolateGrid(grid, gs, gt, 3, 3);
             if (result == null)
             {
                 return null;
@@ -1223,8 +1222,8 @@ namespace Rhino.Geometry
         {
             foreach (Curve c in family)
             {
-                double s0, s1, t;
-                if (!Crossing(c, others[0], tol, out s0, out t) || !Crossing(c, others[others.Count - 1], tol, out s1, out t))
+                double s0, s1;
+                if (!Crossing(c, others[0], tol, out s0, out _) || !Crossing(c, others[others.Count - 1], tol, out s1, out _))
                 {
                     return false;
                 }
@@ -1356,7 +1355,7 @@ namespace Rhino.Geometry
             double turn = 0.0, last = 0.0;
             for (int k = 1; k <= dense; k++)
             {
-                double angle = AngleAbout(rail.PointAt(rd.ParameterAt((double)k / dense)), origin, a, x0, y0);
+                double angle = AngleAbout(rail.PointAt(rd.ParameterAt((double)k / dense)), origin, x0, y0);
                 turn += Math.Abs(Unwind(angle, last) - last);
                 last = Unwind(angle, last);
             }
@@ -1377,7 +1376,7 @@ namespace Rhino.Geometry
                 double h = (r - origin) * a;
                 Vector3d radial = r - origin - a * h;
                 double scale = radial.Length / radius0;
-                double angle = k == 0 ? 0.0 : Unwind(AngleAbout(r, origin, a, x0, y0), previous);
+                double angle = k == 0 ? 0.0 : Unwind(AngleAbout(r, origin, x0, y0), previous);
                 previous = angle;
                 Transform rotation = Transform.Rotation(angle, a, origin);
                 for (int i = 0; i < count; i++)
@@ -1425,7 +1424,7 @@ namespace Rhino.Geometry
             return MakeNurbs(bu, bv, cvs, nc.IsRational ? weights : null);
         }
 
-        static double AngleAbout(Point3d p, Point3d origin, Vector3d axis, Vector3d x0, Vector3d y0)
+        static double AngleAbout(Point3d p, Point3d origin, Vector3d x0, Vector3d y0)
         {
             Vector3d d = p - origin;
             return Math.Atan2(d * y0, d * x0);
@@ -1572,8 +1571,6 @@ namespace Rhino.Geometry
         bool fixEnds;
         double[,] lu;
         int[] pivot;
-
-        internal int Count => basis.Count;
 
         internal static SplineSolver Create(SplineBasis basis, double[] t, bool fixEnds)
         {
