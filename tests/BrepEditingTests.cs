@@ -68,6 +68,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void PointFitRectangleRefusesDuplicatePoints()
+        {
+            var component = Solve("PtFitRec", "P=1,1,1", "P=1,1,1");
+
+            Assert.Empty(component.Items<Rectangle3d>(0));
+            Assert.Contains("Rectangle fitting requires atleast two points that are not duplicate.", component.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        }
+
+        [Fact]
         public void AutomaticEdgeSurfaceSplitsAtTheKink()
         {
             var brep = Single(Solve("AutoEdgSrf", "E=@e"));

@@ -14,79 +14,84 @@
 // with a surface lying on the face's own shape), it gives the plainest honest result.
 using System;
 using System.Collections.Generic;
+using Rhino.Geometry;
 using Rhino.Geometry.Collections;
 
-namespace Rhino.Geometry
+/// <summary>
+/// The brep-editing members. The class is in the global namespace so that they are found also in
+/// files that name Rhino.Geometry in full or through an alias.
+/// </summary>
+public static class BrepEditing
 {
-    public static class BrepEditing
+    extension(Brep brep)
     {
-        extension(Brep brep)
+        /// <summary>
+        /// The parts of the brep behind the plane (opposite its normal); what lies in front is
+        /// cut away; none when the plane cuts nothing. The brep itself is not changed.
+        /// </summary>
+        public Brep[] Trim(Plane cutter, double intersectionTolerance)
         {
-            /// <summary>
-            /// The parts of the brep behind the plane (opposite its normal); what lies in front is
-            /// cut away; none when the plane cuts nothing. The brep itself is not changed.
-            /// </summary>
-            public Brep[] Trim(Plane cutter, double intersectionTolerance)
-            {
-                return BrepTrimming.TrimWithPlane(brep, cutter, intersectionTolerance);
-            }
-
-            /// <summary>Merges adjacent faces lying in one plane, in place; true when any were merged.</summary>
-            public bool MergeCoplanarFaces(double tolerance)
-            {
-                return BrepJoining.MergeCoplanar(brep, tolerance);
-            }
+            return BrepTrimming.TrimWithPlane(brep, cutter, intersectionTolerance);
         }
 
-        extension(Brep)
+        /// <summary>Merges adjacent faces lying in one plane, in place; true when any were merged.</summary>
+        public bool MergeCoplanarFaces(double tolerance)
         {
-            /// <summary>Joins the breps along edges that coincide within the tolerance.</summary>
-            public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
-            {
-                return BrepJoining.Join(brepsToJoin, tolerance);
-            }
-
-            /// <summary>
-            /// Hollows a closed brep: the listed faces are removed and the others offset inward by
-            /// distance, the opening closed by rim faces.
-            /// </summary>
-            public static Brep[] CreateShell(Brep brep, IEnumerable<int> facesToRemove, double distance, double tolerance)
-            {
-                return BrepOffsetting.Shell(brep, facesToRemove, distance, tolerance);
-            }
-
-            /// <summary>A brep with the shape of surfaceSource and the trim loops of trimSource.</summary>
-            public static Brep CopyTrimCurves(BrepFace trimSource, Surface surfaceSource, double tolerance)
-            {
-                return BrepOffsetting.CopyTrims(trimSource, surfaceSource, tolerance);
-            }
-
-            /// <summary>A brep with the shape of surfaceSource and the trim loops of trimSource.</summary>
-            public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource)
-            {
-                return BrepOffsetting.CopyTrims(trimSource, surfaceSource, 0.001);
-            }
-
-            /// <summary>
-            /// The face offset along its normal (honouring its orientation); bothSides offsets both
-            /// ways, createSolid closes the space between the two sheets with ruled side walls.
-            /// </summary>
-            public static Brep CreateFromOffsetFace(BrepFace face, double offsetDistance, double offsetTolerance, bool bothSides, bool createSolid)
-            {
-                return BrepOffsetting.OffsetFace(face, offsetDistance, offsetTolerance, bothSides, createSolid);
-            }
-        }
-
-        extension(BrepFaceList faces)
-        {
-            /// <summary>Splits faces at the creases of their surfaces (G1 breaks), in place.</summary>
-            public bool SplitKinkyFaces()
-            {
-                return BrepTrimming.SplitKinky(faces);
-            }
+            return BrepJoining.MergeCoplanar(brep, tolerance);
         }
     }
 
+    extension(Brep)
+    {
+        /// <summary>Joins the breps along edges that coincide within the tolerance.</summary>
+        public static Brep[] JoinBreps(IEnumerable<Brep> brepsToJoin, double tolerance)
+        {
+            return BrepJoining.Join(brepsToJoin, tolerance);
+        }
+
+        /// <summary>
+        /// Hollows a closed brep: the listed faces are removed and the others offset inward by
+        /// distance, the opening closed by rim faces.
+        /// </summary>
+        public static Brep[] CreateShell(Brep brep, IEnumerable<int> facesToRemove, double distance, double tolerance)
+        {
+            return BrepOffsetting.Shell(brep, facesToRemove, distance, tolerance);
+        }
+
+        /// <summary>A brep with the shape of surfaceSource and the trim loops of trimSource.</summary>
+        public static Brep CopyTrimCurves(BrepFace trimSource, Surface surfaceSource, double tolerance)
+        {
+            return BrepOffsetting.CopyTrims(trimSource, surfaceSource, tolerance);
+        }
+
+        /// <summary>A brep with the shape of surfaceSource and the trim loops of trimSource.</summary>
+        public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource)
+        {
+            return BrepOffsetting.CopyTrims(trimSource, surfaceSource, 0.001);
+        }
+
+        /// <summary>
+        /// The face offset along its normal (honouring its orientation); bothSides offsets both
+        /// ways, createSolid closes the space between the two sheets with ruled side walls.
+        /// </summary>
+        public static Brep CreateFromOffsetFace(BrepFace face, double offsetDistance, double offsetTolerance, bool bothSides, bool createSolid)
+        {
+            return BrepOffsetting.OffsetFace(face, offsetDistance, offsetTolerance, bothSides, createSolid);
+        }
+    }
+
+    extension(BrepFaceList faces)
+    {
+        /// <summary>Splits faces at the creases of their surfaces (G1 breaks), in place.</summary>
+        public bool SplitKinkyFaces()
+        {
+            return BrepTrimming.SplitKinky(faces);
+        }
+    }
+}
+
+namespace Rhino.Geometry
+{
     /// <summary>One trim of a loop: its curve in the face's parameter plane and its edge curve.</summary>
     internal sealed class BrepEditSeg
     {

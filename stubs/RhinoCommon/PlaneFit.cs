@@ -17,7 +17,8 @@ public static class PlaneFit
     {
         /// <summary>
         /// Least-squares plane through the points: Success, Inconclusive when the points are
-        /// collinear (a plane through their line), Failure when there are none or all coincide.
+        /// collinear (a plane through their line) or all coincide (a plane through the point),
+        /// Failure when there are none.
         /// </summary>
         public static PlaneFitResult FitPlaneToPoints(IEnumerable<Point3d> points, out Plane plane)
         {
@@ -60,7 +61,11 @@ public static class PlaneFit
             double spread = Math.Sqrt(Math.Max(values[0], 0.0));
             double scale = Math.Max(spread, 1.0) * 1e-12;
             if (spread <= scale)
-                return PlaneFitResult.Failure;
+            {
+                // Every point coincides: any plane through it fits; the world-aligned one is taken.
+                plane = new Plane(centre, Vector3d.XAxis, Vector3d.YAxis);
+                return PlaneFitResult.Inconclusive;
+            }
 
             Vector3d x = vectors[0];
             Vector3d z = vectors[2];
