@@ -421,5 +421,21 @@ namespace Braravel.Tests
             Assert.Equal("You cannot supply more thicknesses than number of recursive morphing steps.", many.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
             Assert.Empty(many.Items<Mesh>(0));
         }
+
+        [Fact]
+        public void MirrorCutMeshMirrorsTheKeptSideAcrossThePlane()
+        {
+            // Split faces without connection at x = 0.5: the kept side x 0.5..2 and its mirror -1..0.5
+            // join into one mesh; flipped, x 0..0.5 is kept, and unjoined the mirror follows it.
+            var cut = Solve("MirCutMsh", "M=@grid", "MP=0.5,0,0;0,1,0;0,0,1", "T=3");
+            Near(new BoundingBox(-1, 0, 0, 2, 2, 0), cut.Items<Mesh>(0).Single().GetBoundingBox(false));
+            Assert.Equal(new[] { true }, cut.Items<bool>(4));
+
+            var flipped = Solve("MirCutMsh", "M=@grid", "MP=0.5,0,0;0,1,0;0,0,1", "T=3", "F=true", "J=false");
+            var pieces = flipped.Items<Mesh>(0);
+            Near(new BoundingBox(0, 0, 0, 0.5, 2, 0), pieces[0].GetBoundingBox(false));
+            Near(new BoundingBox(0.5, 0, 0, 1, 2, 0), pieces[1].GetBoundingBox(false));
+            Assert.Equal(new[] { 1 }, flipped.Items<int>(1));
+        }
     }
 }
