@@ -1,6 +1,5 @@
 // Stand-in for the Grasshopper host's data tree path, written from the plug-in's calls.
 using System;
-using System.Linq;
 
 namespace Grasshopper.Kernel.Data
 {
@@ -17,20 +16,10 @@ namespace Grasshopper.Kernel.Data
             this.indices = indices == null ? new int[0] : (int[])indices.Clone();
         }
 
-        public GH_Path(GH_Path other)
-        {
-            indices = (int[])other.indices.Clone();
-        }
-
         /// <summary>A copy of the path's indices.</summary>
         public int[] Indices
         {
             get { return (int[])indices.Clone(); }
-        }
-
-        public int Length
-        {
-            get { return indices.Length; }
         }
 
         /// <summary>A new path: this one with one more index at its end.</summary>
@@ -58,22 +47,6 @@ namespace Grasshopper.Kernel.Data
                 }
             }
             return indices.Length.CompareTo(other.indices.Length);
-        }
-
-        public override bool Equals(object obj)
-        {
-            GH_Path other = obj as GH_Path;
-            return other != null && indices.SequenceEqual(other.indices);
-        }
-
-        public override int GetHashCode()
-        {
-            int hash = 17;
-            foreach (int i in indices)
-            {
-                hash = hash * 31 + i;
-            }
-            return hash;
         }
 
         public override string ToString()

@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Data
             get { return branches.Keys; }
         }
 
-        public IList<List<T>> Branches
-        {
-            get { return branches.Values; }
-        }
-
         public int PathCount
         {
             get { return branches.Count; }
@@ -34,15 +29,10 @@ namespace Grasshopper.Kernel.Data
         }
 
         /// <summary>The branch at the path, or null when there is none.</summary>
-        public List<T> get_Branch(GH_Path path)
+        IList IGH_Structure.get_Branch(GH_Path path)
         {
             List<T> branch;
             return branches.TryGetValue(path, out branch) ? branch : null;
-        }
-
-        IList IGH_Structure.get_Branch(GH_Path path)
-        {
-            return get_Branch(path);
         }
 
         /// <summary>The branch at the path, made empty when there was none.</summary>
@@ -52,35 +42,14 @@ namespace Grasshopper.Kernel.Data
             if (!branches.TryGetValue(path, out branch))
             {
                 branch = new List<T>();
-                branches.Add(new GH_Path(path), branch);
+                branches.Add(path, branch);
             }
             return branch;
-        }
-
-        public void Append(T data, GH_Path path)
-        {
-            EnsurePath(path).Add(data);
         }
 
         public void AppendRange(IEnumerable<T> data, GH_Path path)
         {
             EnsurePath(path).AddRange(data);
-        }
-
-        /// <summary>Every item, branch after branch.</summary>
-        public IEnumerable<T> AllData(bool skipNulls)
-        {
-            foreach (List<T> branch in branches.Values)
-            {
-                foreach (T item in branch)
-                {
-                    if (skipNulls && item == null)
-                    {
-                        continue;
-                    }
-                    yield return item;
-                }
-            }
         }
 
         public void Clear()

@@ -23,8 +23,6 @@ namespace Grasshopper.Kernel
         {
             Name = name;
             NickName = nickname;
-            Description = description;
-            Category = category;
             SubCategory = subCategory;
             Params = new GH_ComponentParamServer();
             RegisterInputParams(new GH_InputParamManager(this));
@@ -78,11 +76,6 @@ namespace Grasshopper.Kernel
             get { return messages.Count == 0 ? GH_RuntimeMessageLevel.Blank : messages.Max(m => m.Key); }
         }
 
-        public void ClearRuntimeMessages()
-        {
-            messages.Clear();
-        }
-
         /// <summary>
         /// Solves the component. Clears outputs and messages; takes each input's given data, else
         /// its defaults; a required input without data stops it with a warning. Then it walks the
@@ -97,7 +90,7 @@ namespace Grasshopper.Kernel
             {
                 output.ClearData();
             }
-            ClearRuntimeMessages();
+            messages.Clear();
 
             int n = Params.Input.Count;
             IGH_Structure[] data = new IGH_Structure[n];
@@ -129,7 +122,6 @@ namespace Grasshopper.Kernel
             }
             branchCount = Math.Max(1, branchCount);
 
-            int iteration = 0;
             for (int b = 0; b < branchCount; b++)
             {
                 GH_Path branchPath = lead >= 0 ? data[lead].Paths[b] : new GH_Path(0);
@@ -168,7 +160,7 @@ namespace Grasshopper.Kernel
                             indices[i] = Math.Min(k, branches[i].Count - 1);
                         }
                     }
-                    GH_SolveDataAccess access = new GH_SolveDataAccess(this, data, paths, indices, branchPath, k, iterations, iteration);
+                    GH_SolveDataAccess access = new GH_SolveDataAccess(this, data, paths, indices, branchPath, k, iterations);
                     try
                     {
                         SolveInstance(access);
@@ -177,7 +169,6 @@ namespace Grasshopper.Kernel
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
                     }
-                    iteration++;
                 }
             }
         }
@@ -186,7 +177,6 @@ namespace Grasshopper.Kernel
         {
             param.Name = name;
             param.NickName = nickname;
-            param.Description = description;
             param.Access = access;
             list.Add(param);
             return list.Count - 1;
@@ -219,9 +209,9 @@ namespace Grasshopper.Kernel
                 get { return List[index]; }
             }
 
+            /// <summary>Nothing is drawn here, so there is no preview to hide.</summary>
             public void HideParameter(int index)
             {
-                List[index].Hidden = true;
             }
 
             public int AddParameter(IGH_Param p, string name, string nickname, string description, GH_ParamAccess access)

@@ -13,10 +13,6 @@ namespace Grasshopper.Kernel
 
         public string NickName { get; set; }
 
-        public string Description { get; set; }
-
-        public string Category { get; set; }
-
         public string SubCategory { get; set; }
 
         public abstract Guid ComponentGuid { get; }
@@ -29,12 +25,6 @@ namespace Grasshopper.Kernel
         protected virtual Bitmap Icon
         {
             get { return null; }
-        }
-
-        /// <summary>The icon as the host reads it.</summary>
-        public Bitmap Icon_24x24
-        {
-            get { return Icon; }
         }
     }
 }

@@ -23,7 +23,6 @@ namespace Grasshopper.Kernel
         quinary = 32,
         senary = 64,
         septenary = 128,
-        octonary = 256,
         obscure = 65536
     }
 
@@ -43,8 +42,6 @@ namespace Grasshopper.Kernel
 
     public enum GH_Conversion
     {
-        Primary,
-        Secondary,
         Both
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Grasshopper host's data access of one solver iteration, written from the plug-in's calls.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using Grasshopper.Kernel.Data;
@@ -24,7 +23,7 @@ namespace Grasshopper.Kernel
         private readonly int branchIterations;
 
         internal GH_SolveDataAccess(GH_Component component, IGH_Structure[] data, GH_Path[] paths, int[] indices,
-            GH_Path branchPath, int branchIteration, int branchIterations, int iteration)
+            GH_Path branchPath, int branchIteration, int branchIterations)
         {
             this.component = component;
             this.data = data;
@@ -33,10 +32,7 @@ namespace Grasshopper.Kernel
             this.branchPath = branchPath;
             this.branchIteration = branchIteration;
             this.branchIterations = branchIterations;
-            Iteration = iteration;
         }
-
-        public int Iteration { get; }
 
         public GH_Path ParameterTargetPath(int index)
         {
@@ -120,12 +116,6 @@ namespace Grasshopper.Kernel
         {
             IGH_Param output = component.Params.Output[index];
             return Put(output, OutputPath(output), data);
-        }
-
-        public bool SetData(string name, object data)
-        {
-            int index = Find(component.Params.Output, name);
-            return index >= 0 && SetData(index, data);
         }
 
         public bool SetDataList(int index, IEnumerable data)
@@ -220,9 +210,8 @@ namespace Grasshopper.Kernel
         }
 
         /// <summary>
-        /// The goo itself when it is a T; else what its CastTo gives; else, when T is a goo type,
-        /// a new T that takes the goo (or its ScriptVariable) through CastFrom. Otherwise an error
-        /// message names both types.
+        /// The goo itself when it is a T (a goo type asked for is always its input's own); else what
+        /// its CastTo gives. Otherwise an error message names both types.
         /// </summary>
         private bool Cast<T>(IGH_Goo goo, out T value)
         {
@@ -235,21 +224,7 @@ namespace Grasshopper.Kernel
             {
                 return true;
             }
-            Type type = typeof(T);
-            bool gooType = typeof(IGH_Goo).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface
-                && type.GetConstructor(Type.EmptyTypes) != null;
-            if (gooType)
-            {
-                IGH_Goo target = (IGH_Goo)Activator.CreateInstance(type);
-                object inner = goo.ScriptVariable();
-                if (target.CastFrom(goo) || (inner != null && target.CastFrom(inner)))
-                {
-                    value = (T)(object)target;
-                    return true;
-                }
-            }
-            string targetName = gooType ? ((IGH_Goo)Activator.CreateInstance(type)).TypeName : type.Name;
-            component.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid cast: " + goo.TypeName + " » " + targetName);
+            component.AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Invalid cast: " + goo.TypeName + " » " + typeof(T).Name);
             value = default(T);
             return false;
         }

@@ -20,8 +20,6 @@ namespace Grasshopper.Kernel
 
         bool SetData(int index, object data);
 
-        bool SetData(string name, object data);
-
         bool SetDataList(int index, IEnumerable data);
 
         bool SetDataList(string name, IEnumerable data);
@@ -31,7 +29,5 @@ namespace Grasshopper.Kernel
         GH_Path ParameterTargetPath(int index);
 
         int ParameterTargetIndex(int index);
-
-        int Iteration { get; }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the Grasshopper host's parameter interface, written from the plug-in's calls.
-using System;
 using Grasshopper.Kernel.Data;
 
 namespace Grasshopper.Kernel
@@ -13,17 +12,11 @@ namespace Grasshopper.Kernel
 
         string NickName { get; set; }
 
-        string Description { get; set; }
-
         GH_ParamAccess Access { get; set; }
 
         bool Optional { get; set; }
 
-        bool Hidden { get; set; }
-
-        /// <summary>The goo type the parameter holds.</summary>
-        Type Type { get; }
-
+        /// <summary>The name of the goo type the parameter holds.</summary>
         string TypeName { get; }
 
         /// <summary>The data given to (inputs) or made by (outputs) the component.</summary>

@@ -18,35 +18,14 @@ namespace Grasshopper.Kernel.Parameters
 
         public string NickName { get; set; }
 
-        public string Description { get; set; }
-
         public GH_ParamAccess Access { get; set; }
 
         public bool Optional { get; set; }
 
-        public bool Hidden { get; set; }
-
-        public Type Type
-        {
-            get { return typeof(T); }
-        }
-
         /// <summary>The goo type's own name (e.g. Number, Curve).</summary>
         public virtual string TypeName
         {
-            get
-            {
-                if (typeof(T).IsAbstract || typeof(T).IsInterface || typeof(T).GetConstructor(Type.EmptyTypes) == null)
-                {
-                    return typeof(T).Name;
-                }
-                return ((IGH_Goo)Activator.CreateInstance(typeof(T))).TypeName;
-            }
-        }
-
-        public GH_Structure<T> VolatileData
-        {
-            get { return volatileData; }
+            get { return ((IGH_Goo)Activator.CreateInstance(typeof(T))).TypeName; }
         }
 
         public GH_Structure<T> PersistentData
@@ -65,43 +44,18 @@ namespace Grasshopper.Kernel.Parameters
         }
 
         /// <summary>
-        /// Casts data to T: a T is kept, else a new T takes it through CastFrom (a goo that it
-        /// does not take is tried again through its ScriptVariable). Null when it cannot.
+        /// Casts data (never null) to T: a T is kept, else a new T takes it through CastFrom.
+        /// Null when it cannot.
         /// </summary>
         protected virtual T Cast(object data)
         {
-            if (data == null)
-            {
-                return null;
-            }
             T goo = data as T;
             if (goo != null)
             {
                 return goo;
             }
-            if (typeof(T).IsAbstract || typeof(T).IsInterface)
-            {
-                return null;
-            }
             T target = (T)Activator.CreateInstance(typeof(T));
-            if (target.CastFrom(data))
-            {
-                return target;
-            }
-            IGH_Goo other = data as IGH_Goo;
-            if (other != null)
-            {
-                object inner = other.ScriptVariable();
-                if (inner != null && !ReferenceEquals(inner, data))
-                {
-                    target = (T)Activator.CreateInstance(typeof(T));
-                    if (target.CastFrom(inner))
-                    {
-                        return target;
-                    }
-                }
-            }
-            return null;
+            return target.CastFrom(data) ? target : null;
         }
 
         public bool AddVolatileData(GH_Path path, int index, object data)

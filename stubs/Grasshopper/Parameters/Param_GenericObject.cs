@@ -4,8 +4,8 @@ using Grasshopper.Kernel.Types;
 namespace Grasshopper.Kernel.Parameters
 {
     /// <summary>
-    /// Holds any goo: a goo is kept, text becomes a GH_String, anything else is wrapped by
-    /// GH_Convert.ToGoo.
+    /// Holds any goo: a goo is kept, text becomes a GH_String, geometry its geometric goo
+    /// (GH_Convert.ToGeometricGoo), anything else a GH_ObjectWrapper.
     /// </summary>
     public class Param_GenericObject : GH_PersistentParam<IGH_Goo>
     {
@@ -16,10 +16,6 @@ namespace Grasshopper.Kernel.Parameters
 
         protected override IGH_Goo Cast(object data)
         {
-            if (data == null)
-            {
-                return null;
-            }
             IGH_Goo goo = data as IGH_Goo;
             if (goo != null)
             {
@@ -30,7 +26,7 @@ namespace Grasshopper.Kernel.Parameters
             {
                 return new GH_String(text);
             }
-            return GH_Convert.ToGoo(data);
+            return GH_Convert.ToGeometricGoo(data) ?? (IGH_Goo)new GH_ObjectWrapper(data);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace Grasshopper.Kernel.Parameters
 {
     /// <summary>
     /// Holds any geometric goo: a geometric goo is kept, anything else goes through
-    /// GH_Convert.ToGeometricGoo (a goo it does not take is tried again through its ScriptVariable).
+    /// GH_Convert.ToGeometricGoo.
     /// </summary>
     public class Param_Geometry : GH_PersistentParam<IGH_GeometricGoo>
     {
@@ -16,22 +16,7 @@ namespace Grasshopper.Kernel.Parameters
 
         protected override IGH_GeometricGoo Cast(object data)
         {
-            if (data == null)
-            {
-                return null;
-            }
-            IGH_GeometricGoo goo = data as IGH_GeometricGoo;
-            if (goo != null)
-            {
-                return goo;
-            }
-            goo = GH_Convert.ToGeometricGoo(data);
-            IGH_Goo other = data as IGH_Goo;
-            if (goo == null && other != null && other.ScriptVariable() != null)
-            {
-                goo = GH_Convert.ToGeometricGoo(other.ScriptVariable());
-            }
-            return goo;
+            return data as IGH_GeometricGoo ?? GH_Convert.ToGeometricGoo(data);
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the twisted box goo of Grasshopper's morph library, written from the plug-in's calls.
 using System;
 using System.Collections.Generic;
-using Grasshopper;
 using Grasshopper.Kernel.Types;
 using Rhino;
 using Rhino.Geometry;
@@ -176,19 +175,9 @@ namespace SquishyXMorphs
             }
         }
 
-        public override string IsValidWhyNot
-        {
-            get { return IsValid ? string.Empty : "A twisted box needs eight valid corner points."; }
-        }
-
         public override string TypeName
         {
             get { return "Twisted Box"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A box with eight free corner points"; }
         }
 
         public override string ToString()
@@ -196,21 +185,11 @@ namespace SquishyXMorphs
             return "Twisted Box";
         }
 
+        /// <summary>From a Box (its corners) or a box-like Brep or extrusion.</summary>
         public override bool CastFrom(object source)
         {
             switch (source)
             {
-                case null:
-                    return false;
-                case GH_TwistedBox other:
-                    if (!other.IsValid)
-                    {
-                        return false;
-                    }
-                    m_value = (Point3d[])other.m_value.Clone();
-                    return true;
-                case GH_Box ghBox:
-                    return CastFrom(ghBox.Value);
                 case Box box:
                     if (!box.IsValid)
                     {
@@ -218,28 +197,10 @@ namespace SquishyXMorphs
                     }
                     m_value = box.GetCorners();
                     return true;
-                case BoundingBox bbox:
-                    if (!bbox.IsValid)
-                    {
-                        return false;
-                    }
-                    m_value = new Box(bbox).GetCorners();
-                    return true;
                 case Brep brep:
                     return FromBrep(brep);
                 case Extrusion extrusion:
                     return FromBrep(extrusion.ToBrep(true));
-                case IEnumerable<Point3d> points:
-                    var list = new List<Point3d>(points);
-                    if (list.Count != 8)
-                    {
-                        return false;
-                    }
-                    m_value = list.ToArray();
-                    return true;
-                case IGH_Goo goo:
-                    object inner = goo.ScriptVariable();
-                    return inner != null && !ReferenceEquals(inner, goo) && !(inner is IGH_Goo) && CastFrom(inner);
             }
             return false;
         }
@@ -383,86 +344,12 @@ namespace SquishyXMorphs
                 target = (Q)(object)brep;
                 return true;
             }
-            if (typeof(Q).IsAssignableFrom(typeof(GH_Brep)))
-            {
-                Brep brep = ToBRep();
-                if (brep == null)
-                {
-                    return false;
-                }
-                target = (Q)(object)new GH_Brep(brep);
-                return true;
-            }
-            if (typeof(Q) == typeof(Box) || typeof(Q).IsAssignableFrom(typeof(GH_Box)))
-            {
-                Box box;
-                if (!TryGetBox(out box))
-                {
-                    return false;
-                }
-                target = typeof(Q) == typeof(Box) ? (Q)(object)box : (Q)(object)new GH_Box(box);
-                return true;
-            }
             return false;
-        }
-
-        /// <summary>
-        /// The corners as a Box when they are one: corners 1, 3 and 4 on three perpendicular edges
-        /// from corner 0 and every corner where the box puts it, within the document tolerance.
-        /// </summary>
-        private bool TryGetBox(out Box box)
-        {
-            box = Box.Unset;
-            if (!IsValid)
-            {
-                return false;
-            }
-            Point3d[] c = m_value;
-            double tol = Instances.DocumentTolerance;
-            var plane = new Plane(c[0], c[1] - c[0], c[3] - c[0]);
-            if (!plane.IsValid)
-            {
-                return false;
-            }
-            double x = (c[1] - c[0]) * plane.XAxis;
-            double y = (c[3] - c[0]) * plane.YAxis;
-            double z = (c[4] - c[0]) * plane.ZAxis;
-            if (x <= tol || y <= tol || Math.Abs(z) <= tol)
-            {
-                return false;
-            }
-            for (int i = 0; i < 8; i++)
-            {
-                double u = (i == 1 || i == 2 || i == 5 || i == 6) ? 1 : 0;
-                double v = (i == 2 || i == 3 || i == 6 || i == 7) ? 1 : 0;
-                double w = i >= 4 ? 1 : 0;
-                Point3d expected = plane.PointAt(u * x, v * y, w * z);
-                if (expected.DistanceTo(c[i]) > tol)
-                {
-                    return false;
-                }
-            }
-            box = new Box(plane, new Interval(0, x), new Interval(0, y), z > 0 ? new Interval(0, z) : new Interval(z, 0));
-            return true;
         }
 
         public override BoundingBox Boundingbox
         {
             get { return IsValid ? new BoundingBox(m_value) : BoundingBox.Empty; }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            if (!IsValid)
-            {
-                return BoundingBox.Empty;
-            }
-            var points = (Point3d[])m_value.Clone();
-            for (int i = 0; i < points.Length; i++)
-            {
-                points[i].Transform(xform);
-            }
-            return new BoundingBox(points);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()
@@ -471,7 +358,7 @@ namespace SquishyXMorphs
         }
 
         /// <summary>
-        /// A new twisted box with the corners transformed.
+        /// Transforms the corners in place.
         /// </summary>
         public override IGH_GeometricGoo Transform(Transform xform)
         {

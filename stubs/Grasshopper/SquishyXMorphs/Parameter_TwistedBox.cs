@@ -5,11 +5,5 @@ namespace SquishyXMorphs
 {
     public class Parameter_TwistedBox : GH_PersistentParam<GH_TwistedBox>
     {
-        public Parameter_TwistedBox()
-        {
-            Name = "Twisted Box";
-            NickName = "TBox";
-            Description = "Contains a collection of twisted boxes";
-        }
     }
 }

@@ -4,22 +4,12 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// An Arc; casts from arcs, circles and arc-shaped curves. A transform that does not keep it
-    /// round, and a morph, give a curve goo.
+    /// An Arc. A transform that does not keep it round, and a morph, give a curve goo.
     /// </summary>
     public class GH_Arc : GH_GeometricGoo<Arc>
     {
-        public GH_Arc()
-        {
-        }
-
         public GH_Arc(Arc value)
             : base(value)
-        {
-        }
-
-        public GH_Arc(GH_Arc other)
-            : base(other)
         {
         }
 
@@ -33,35 +23,15 @@ namespace Grasshopper.Kernel.Types
             get { return "Arc"; }
         }
 
-        public override string TypeDescription
-        {
-            get { return "A circular arc"; }
-        }
-
         /// <summary>"Arc (R:r A:degrees)".</summary>
         public override string ToString()
         {
             return "Arc (R:" + GooCast.Format(m_value.Radius) + " A:" + GooCast.Format(m_value.AngleDegrees) + ")";
         }
 
-        public override bool CastFrom(object source)
-        {
-            if (!GooCast.TryArc(source, out Arc value))
-            {
-                return false;
-            }
-            m_value = value;
-            return true;
-        }
-
         public override BoundingBox Boundingbox
         {
             get { return m_value.BoundingBox(); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new ArcCurve(m_value).GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

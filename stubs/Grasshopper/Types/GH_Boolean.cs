@@ -1,7 +1,7 @@
 // Stand-in for the Grasshopper host's boolean goo, written from the plug-in's calls.
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>A bool; casts from true/false, yes/no, 1/0 text and from numbers (non-zero is true).</summary>
+    /// <summary>A bool; casts from true/false, 1/0 text and from numbers (non-zero is true).</summary>
     public class GH_Boolean : GH_Goo<bool>
     {
         public GH_Boolean()
@@ -13,11 +13,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Boolean(GH_Boolean other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return true; }
@@ -26,16 +21,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Boolean"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A boolean value (True or False)"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Boolean(m_value);
         }
 
         public override string ToString()

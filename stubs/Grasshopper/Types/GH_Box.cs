@@ -4,8 +4,8 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Box; casts from boxes, bounding boxes, and Breps (or extrusions) that are boxes. A
-    /// transform that does not keep right angles, and a morph, give a Brep goo.
+    /// A Box; casts from Breps (or extrusions) that are boxes. A transform that does not keep
+    /// right angles, and a morph, give a Brep goo.
     /// </summary>
     public class GH_Box : GH_GeometricGoo<Box>
     {
@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Box(GH_Box other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -31,11 +26,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Box"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A box oriented on a plane"; }
         }
 
         /// <summary>"Box (X x Y x Z)": its three sizes.</summary>
@@ -58,11 +48,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value.BoundingBox; }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new BoundingBox(m_value.GetCorners(), xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -4,7 +4,7 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Brep; casts from Breps, surfaces, extrusions, boxes. A morph rebuilds each face from its
+    /// A Brep; casts from Breps, surfaces, extrusions. A morph rebuilds each face from its
     /// morphed untrimmed surface, appended into one Brep (edges not rejoined, trims not kept).
     /// </summary>
     public class GH_Brep : GH_GeometricGoo<Brep>
@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Brep(GH_Brep other)
-            : base(other?.m_value?.DuplicateBrep())
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value != null && m_value.IsValid; }
@@ -31,11 +26,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Brep"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A boundary representation: faces joined by edges"; }
         }
 
         /// <summary>"Closed Brep" (a solid) or "Open Brep".</summary>
@@ -61,11 +51,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(true); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

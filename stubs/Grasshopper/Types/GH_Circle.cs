@@ -4,22 +4,12 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Circle; casts from circles, full arcs and circular curves. A transform that does not keep
-    /// it round, and a morph, give a curve goo.
+    /// A Circle. A transform that does not keep it round, and a morph, give a curve goo.
     /// </summary>
     public class GH_Circle : GH_GeometricGoo<Circle>
     {
-        public GH_Circle()
-        {
-        }
-
         public GH_Circle(Circle value)
             : base(value)
-        {
-        }
-
-        public GH_Circle(GH_Circle other)
-            : base(other)
         {
         }
 
@@ -33,35 +23,15 @@ namespace Grasshopper.Kernel.Types
             get { return "Circle"; }
         }
 
-        public override string TypeDescription
-        {
-            get { return "A circle on a plane"; }
-        }
-
         /// <summary>"Circle (R:r)".</summary>
         public override string ToString()
         {
             return "Circle (R:" + GooCast.Format(m_value.Radius) + ")";
         }
 
-        public override bool CastFrom(object source)
-        {
-            if (!GooCast.TryCircle(source, out Circle value))
-            {
-                return false;
-            }
-            m_value = value;
-            return true;
-        }
-
         public override BoundingBox Boundingbox
         {
             get { return m_value.BoundingBox; }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new ArcCurve(m_value).GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

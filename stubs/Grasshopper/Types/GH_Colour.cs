@@ -3,20 +3,10 @@ using System.Drawing;
 
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>A colour; casts from "R,G,B", "A,R,G,B" and colour names.</summary>
+    /// <summary>A colour; casts from "R,G,B" and "A,R,G,B".</summary>
     public class GH_Colour : GH_Goo<Color>
     {
         public GH_Colour()
-        {
-        }
-
-        public GH_Colour(Color value)
-            : base(value)
-        {
-        }
-
-        public GH_Colour(GH_Colour other)
-            : base(other)
         {
         }
 
@@ -28,16 +18,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Colour"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "An ARGB colour"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Colour(m_value);
         }
 
         /// <summary>"R,G,B" when opaque, else "A,R,G,B".</summary>

@@ -4,8 +4,8 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Curve; casts from curves (Brep edges are copied out), lines, polylines, circles, arcs,
-    /// rectangles and ellipses. A morph moves the control points of its NURBS form.
+    /// A Curve; casts from curves, lines, polylines, circles, arcs, rectangles and ellipses. A
+    /// morph moves the control points of its NURBS form.
     /// </summary>
     public class GH_Curve : GH_GeometricGoo<Curve>
     {
@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Curve(GH_Curve other)
-            : base(other?.m_value?.DuplicateCurve())
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value != null && m_value.IsValid; }
@@ -31,11 +26,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Curve"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A curve"; }
         }
 
         /// <summary>The curve's kind: "Line-like Curve", "Polyline Curve", "Circle-like Curve", "Arc-like Curve", "Polycurve" or "Nurbs Curve".</summary>
@@ -82,11 +72,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(true); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>Base of the goo that holds geometry; Duplicate is a deep copy.</summary>
+    /// <summary>Base of the goo that holds geometry; DuplicateGeometry is a deep copy.</summary>
     public abstract class GH_GeometricGoo<T> : GH_Goo<T>, IGH_GeometricGoo
     {
         public GH_GeometricGoo()
@@ -15,24 +15,12 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_GeometricGoo(GH_GeometricGoo<T> other)
-            : base(other)
-        {
-        }
-
         public abstract BoundingBox Boundingbox { get; }
-
-        public abstract BoundingBox GetBoundingBox(Transform xform);
 
         public abstract IGH_GeometricGoo DuplicateGeometry();
 
         public abstract IGH_GeometricGoo Transform(Transform xform);
 
         public abstract IGH_GeometricGoo Morph(SpaceMorph xmorph);
-
-        public override IGH_Goo Duplicate()
-        {
-            return DuplicateGeometry();
-        }
     }
 }

@@ -2,9 +2,8 @@
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// Base of every goo: holds a value of type T. CastTo gives the goo itself, its value, the
-    /// value's plain conversions (number to integer, point to vector, curve to line...), or another
-    /// goo that casts from this one.
+    /// Base of every goo: holds a value of type T. CastTo gives the goo itself, its value, or the
+    /// value's plain conversions (number to integer, point to vector, curve to line...).
     /// </summary>
     public abstract class GH_Goo<T> : IGH_Goo
     {
@@ -19,14 +18,6 @@ namespace Grasshopper.Kernel.Types
             m_value = value;
         }
 
-        public GH_Goo(GH_Goo<T> other)
-        {
-            if (other != null)
-            {
-                m_value = other.m_value;
-            }
-        }
-
         public virtual T Value
         {
             get { return m_value; }
@@ -35,16 +26,7 @@ namespace Grasshopper.Kernel.Types
 
         public abstract bool IsValid { get; }
 
-        public virtual string IsValidWhyNot
-        {
-            get { return IsValid ? string.Empty : "This " + TypeName + " is not valid"; }
-        }
-
         public abstract string TypeName { get; }
-
-        public abstract string TypeDescription { get; }
-
-        public abstract IGH_Goo Duplicate();
 
         public abstract override string ToString();
 

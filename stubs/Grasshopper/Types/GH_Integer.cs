@@ -15,11 +15,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Integer(GH_Integer other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return true; }
@@ -28,16 +23,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Integer"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A 32-bit signed integer"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Integer(m_value);
         }
 
         public override string ToString()

@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>An interval; casts from "a To b", "a,b" and a number n (0 To n).</summary>
+    /// <summary>An interval; casts from "a To b" or "a,b" text and from a number n (0 To n).</summary>
     public class GH_Interval : GH_Goo<Interval>
     {
         public GH_Interval()
@@ -15,11 +15,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Interval(GH_Interval other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -28,16 +23,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Domain"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A numeric domain between two values"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Interval(m_value);
         }
 
         public override string ToString()

@@ -1,20 +1,13 @@
 // Stand-in for the Grasshopper host's two-dimensional domain goo, written from the plug-in's calls.
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>A UVInterval; casts from "u0,u1,v0,v1" (also "u0 To u1, v0 To v1"), an interval, a surface's domains.</summary>
+    /// <summary>
+    /// A UVInterval; casts from "u0,u1,v0,v1" (also "u0 To u1, v0 To v1") text, an interval, a
+    /// number n (0 To n both ways), a surface's domains.
+    /// </summary>
     public class GH_Interval2D : GH_Goo<UVInterval>
     {
         public GH_Interval2D()
-        {
-        }
-
-        public GH_Interval2D(UVInterval value)
-            : base(value)
-        {
-        }
-
-        public GH_Interval2D(GH_Interval2D other)
-            : base(other)
         {
         }
 
@@ -26,16 +19,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Domain²"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A two-dimensional numeric domain"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Interval2D(m_value);
         }
 
         /// <summary>"U(u0 To u1) V(v0 To v1)".</summary>

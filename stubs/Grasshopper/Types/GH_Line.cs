@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>A Line; casts from lines, two-point polylines and linear curves.</summary>
+    /// <summary>A Line; casts from lines and linear curves.</summary>
     public class GH_Line : GH_GeometricGoo<Line>
     {
         public GH_Line()
@@ -15,11 +15,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Line(GH_Line other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -28,11 +23,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Line"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A line segment"; }
         }
 
         public override string ToString()
@@ -53,11 +43,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value.BoundingBox; }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new BoundingBox(new[] { m_value.From, m_value.To }, xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -15,11 +15,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Mesh(GH_Mesh other)
-            : base(other?.m_value?.DuplicateMesh())
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value != null && m_value.IsValid; }
@@ -28,11 +23,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Mesh"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A polygon mesh"; }
         }
 
         /// <summary>"Mesh (V:vertices F:faces)".</summary>
@@ -58,11 +48,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(true); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

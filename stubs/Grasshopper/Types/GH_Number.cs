@@ -13,11 +13,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Number(GH_Number other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return !double.IsNaN(m_value); }
@@ -26,16 +21,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Number"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A double precision number"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Number(m_value);
         }
 
         public override string ToString()

@@ -5,7 +5,7 @@ namespace Grasshopper.Kernel.Types
 {
     /// <summary>
     /// A Plane; casts from "x,y,z" (world XY at that origin), "ox,oy,oz;xx,xy,xz;yx,yy,yz",
-    /// points, and the planes of rectangles, circles, arcs, boxes and planar curves.
+    /// points, and the planes of rectangles, circles, arcs and planar curves.
     /// </summary>
     public class GH_Plane : GH_GeometricGoo<Plane>
     {
@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Plane(GH_Plane other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -31,11 +26,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Plane"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A 3D plane"; }
         }
 
         /// <summary>"O(x,y,z) Z(x,y,z)": origin and normal.</summary>
@@ -61,12 +51,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return new BoundingBox(m_value.Origin, m_value.Origin); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            Point3d p = xform * m_value.Origin;
-            return new BoundingBox(p, p);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

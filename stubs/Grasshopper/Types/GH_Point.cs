@@ -3,7 +3,7 @@ using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
 {
-    /// <summary>A Point3d; casts from "x,y,z" (also "{x, y, z}"), vectors, point objects, a plane's origin.</summary>
+    /// <summary>A Point3d; casts from "x,y,z", vectors, a plane's origin.</summary>
     public class GH_Point : GH_GeometricGoo<Point3d>
     {
         public GH_Point()
@@ -15,11 +15,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Point(GH_Point other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -28,11 +23,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Point"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A 3D point"; }
         }
 
         public override string ToString()
@@ -53,12 +43,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return new BoundingBox(m_value, m_value); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            Point3d p = xform * m_value;
-            return new BoundingBox(p, p);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

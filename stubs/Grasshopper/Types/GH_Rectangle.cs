@@ -5,8 +5,8 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Rectangle3d; casts from rectangles and from closed four-sided polylines or curves with
-    /// right angles. A transform that does not keep right angles, and a morph, give a curve goo.
+    /// A Rectangle3d; casts from rectangles and from closed four-sided curves with right angles.
+    /// A transform that does not keep right angles, and a morph, give a curve goo.
     /// </summary>
     public class GH_Rectangle : GH_GeometricGoo<Rectangle3d>
     {
@@ -19,11 +19,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Rectangle(GH_Rectangle other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -32,11 +27,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Rectangle"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A rectangle on a plane"; }
         }
 
         /// <summary>"Rectangle (W x H)".</summary>
@@ -63,11 +53,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value.BoundingBox; }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new BoundingBox(Corners(), xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -20,11 +20,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Surface(GH_Surface other)
-            : base(other?.m_value?.DuplicateBrep())
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value != null && m_value.IsValid && m_value.Faces.Count == 1; }
@@ -33,11 +28,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Surface"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A single-face surface"; }
         }
 
         /// <summary>"Untrimmed Surface" or "Trimmed Surface".</summary>
@@ -63,11 +53,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(true); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return m_value == null ? BoundingBox.Empty : m_value.GetBoundingBox(xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -27,24 +27,6 @@ namespace Grasshopper.Kernel.Types
             }
         }
 
-        public GH_Transform(Transform x)
-            : this()
-        {
-            compound.Add(new Generic(x));
-        }
-
-        public GH_Transform(GH_Transform other)
-            : this()
-        {
-            if (other != null)
-            {
-                foreach (ITransform x in other.compound)
-                {
-                    compound.Add(x.Duplicate());
-                }
-            }
-        }
-
         public List<ITransform> CompoundTransforms
         {
             get { return compound; }
@@ -89,16 +71,6 @@ namespace Grasshopper.Kernel.Types
             get { return "Transform"; }
         }
 
-        public override string TypeDescription
-        {
-            get { return "A transformation: a chain of transform steps"; }
-        }
-
-        public override IGH_Goo Duplicate()
-        {
-            return new GH_Transform(this);
-        }
-
         /// <summary>"Transform (kind)": the step's name, "Identity" or "Compound".</summary>
         public override string ToString()
         {
@@ -108,16 +80,6 @@ namespace Grasshopper.Kernel.Types
 
         public override bool CastFrom(object source)
         {
-            if (source is GH_Transform other)
-            {
-                compound.Clear();
-                foreach (ITransform x in other.compound)
-                {
-                    compound.Add(x.Duplicate());
-                }
-                m_value = Value;
-                return true;
-            }
             if (source is ITransform step)
             {
                 compound.Clear();

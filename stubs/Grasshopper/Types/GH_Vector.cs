@@ -4,8 +4,8 @@ using Rhino.Geometry;
 namespace Grasshopper.Kernel.Types
 {
     /// <summary>
-    /// A Vector3d; casts from "x,y,z" (also "{x, y, z}"), points, a line's direction, a plane's
-    /// normal. Transforms move it without translation; a morph leaves it as it is.
+    /// A Vector3d; casts from "x,y,z", points, a line's direction, a plane's normal. Transforms
+    /// move it without translation; a morph leaves it as it is.
     /// </summary>
     public class GH_Vector : GH_GeometricGoo<Vector3d>
     {
@@ -18,11 +18,6 @@ namespace Grasshopper.Kernel.Types
         {
         }
 
-        public GH_Vector(GH_Vector other)
-            : base(other)
-        {
-        }
-
         public override bool IsValid
         {
             get { return m_value.IsValid; }
@@ -31,11 +26,6 @@ namespace Grasshopper.Kernel.Types
         public override string TypeName
         {
             get { return "Vector"; }
-        }
-
-        public override string TypeDescription
-        {
-            get { return "A 3D vector"; }
         }
 
         public override string ToString()
@@ -57,11 +47,6 @@ namespace Grasshopper.Kernel.Types
         public override BoundingBox Boundingbox
         {
             get { return new BoundingBox(new[] { Point3d.Origin, new Point3d(m_value) }); }
-        }
-
-        public override BoundingBox GetBoundingBox(Transform xform)
-        {
-            return new BoundingBox(new[] { Point3d.Origin, new Point3d(m_value) }, xform);
         }
 
         public override IGH_GeometricGoo DuplicateGeometry()

@@ -10,7 +10,6 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Grasshopper.Kernel.Types.Transforms;
 using Rhino.Geometry;
 
 namespace Grasshopper.Kernel.Types
@@ -25,7 +24,7 @@ namespace Grasshopper.Kernel.Types
 
         /// <summary>
         /// The shared CastTo: the goo itself, its value (geometry copied, so the goo's own stays
-        /// untouched), a plain conversion of the value, or a goo of type Q that casts from this one.
+        /// untouched), or a plain conversion of the value.
         /// </summary>
         internal static bool CastTo<Q>(IGH_Goo self, object value, out Q target)
         {
@@ -44,21 +43,11 @@ namespace Grasshopper.Kernel.Types
                 target = q;
                 return true;
             }
-            Type t = typeof(Q);
-            if (typeof(IGH_Goo).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t.GetConstructor(Type.EmptyTypes) != null)
-            {
-                var goo = (IGH_Goo)Activator.CreateInstance(t);
-                if (goo.CastFrom(self))
-                {
-                    target = (Q)goo;
-                    return true;
-                }
-            }
             target = default(Q);
             return false;
         }
 
-        /// <summary>Converts a value (or goo, or text) to type t, when there is a plain conversion.</summary>
+        /// <summary>Converts a value (or text) to type t, when there is a plain conversion.</summary>
         internal static bool TryConvert(Type t, object source, out object result)
         {
             result = null;
@@ -83,28 +72,13 @@ namespace Grasshopper.Kernel.Types
             else if (typeof(Brep).IsAssignableFrom(t)) { ok = TryBrep(source, out Brep v); result = v; }
             else if (typeof(Surface).IsAssignableFrom(t)) { ok = TrySurface(source, out Surface v); result = v; }
             else if (typeof(Mesh).IsAssignableFrom(t)) { ok = TryMesh(source, out Mesh v); result = v; }
-            else if (t == typeof(GeometryBase)) { ok = TryGeometry(source, out GeometryBase v); result = v; }
             return ok && result != null && t.IsInstanceOfType(result);
         }
 
-        /// <summary>A goo's value (its ScriptVariable), else the object itself.</summary>
+        /// <summary>A goo's value (its ScriptVariable, when it has one), else the object itself.</summary>
         internal static object Unwrap(object source)
         {
-            for (int i = 0; i < 4; i++)
-            {
-                var goo = source as IGH_Goo;
-                if (goo == null)
-                {
-                    break;
-                }
-                object inner = goo.ScriptVariable();
-                if (inner == null || ReferenceEquals(inner, source))
-                {
-                    break;
-                }
-                source = inner;
-            }
-            return source;
+            return source is IGH_Goo goo ? goo.ScriptVariable() ?? source : source;
         }
 
         // ---------------------------------------------------------------- text
@@ -114,12 +88,11 @@ namespace Grasshopper.Kernel.Types
             return double.TryParse(text.Trim(), NumberStyles.Float, Inv, out value);
         }
 
-        /// <summary>Every number in text, separated by commas, semicolons or spaces; brackets ignored.</summary>
+        /// <summary>Every number in text, separated by commas, semicolons or spaces.</summary>
         internal static bool ParseNumbers(string text, out double[] values)
         {
             values = null;
-            string plain = Regex.Replace(text, @"[{}()\[\]<>]", " ");
-            string[] parts = Regex.Split(plain.Trim(), @"[,;\s]+").Where(p => p.Length > 0).ToArray();
+            string[] parts = Regex.Split(text.Trim(), @"[,;\s]+").Where(p => p.Length > 0).ToArray();
             if (parts.Length == 0)
             {
                 return false;
@@ -151,14 +124,8 @@ namespace Grasshopper.Kernel.Types
             switch (source)
             {
                 case double d: value = d; return true;
-                case float f: value = f; return true;
                 case int i: value = i; return true;
-                case long l: value = l; return true;
-                case short s: value = s; return true;
                 case byte b: value = b; return true;
-                case uint ui: value = ui; return true;
-                case ulong ul: value = ul; return true;
-                case decimal m: value = (double)m; return true;
                 case bool flag: value = flag ? 1 : 0; return true;
                 case string text: return ParseNumber(text, out value);
             }
@@ -177,10 +144,6 @@ namespace Grasshopper.Kernel.Types
             if (source is bool flag)
             {
                 value = flag ? 1 : 0;
-                return true;
-            }
-            if (source is string text && int.TryParse(text.Trim(), NumberStyles.Integer, Inv, out value))
-            {
                 return true;
             }
             if (!TryDouble(source, out double d))
@@ -220,12 +183,10 @@ namespace Grasshopper.Kernel.Types
                 switch (text.Trim().ToLowerInvariant())
                 {
                     case "true":
-                    case "yes":
                     case "1":
                         value = true;
                         return true;
                     case "false":
-                    case "no":
                     case "0":
                         value = false;
                         return true;
@@ -269,12 +230,6 @@ namespace Grasshopper.Kernel.Types
                     : Color.FromArgb(channels[0], channels[1], channels[2], channels[3]);
                 return true;
             }
-            Color named = Color.FromName(text.Trim());
-            if (named.IsKnownColor)
-            {
-                value = named;
-                return true;
-            }
             return false;
         }
 
@@ -285,15 +240,12 @@ namespace Grasshopper.Kernel.Types
             switch (source)
             {
                 case Point3d p: value = p; return true;
-                case Point3f pf: value = new Point3d(pf); return true;
                 case Vector3d v: value = new Point3d(v); return true;
-                case Vector3f vf: value = new Point3d(vf.X, vf.Y, vf.Z); return true;
-                case Rhino.Geometry.Point pt: value = pt.Location; return true;
                 case Plane pl: value = pl.Origin; return true;
                 case string text:
-                    if (ParseNumbers(text, out double[] n) && (n.Length == 2 || n.Length == 3))
+                    if (ParseNumbers(text, out double[] n) && n.Length == 3)
                     {
-                        value = new Point3d(n[0], n[1], n.Length == 3 ? n[2] : 0);
+                        value = new Point3d(n[0], n[1], n[2]);
                         return true;
                     }
                     return false;
@@ -308,16 +260,13 @@ namespace Grasshopper.Kernel.Types
             switch (source)
             {
                 case Vector3d v: value = v; return true;
-                case Vector3f vf: value = new Vector3d(vf); return true;
                 case Point3d p: value = new Vector3d(p); return true;
-                case Point3f pf: value = new Vector3d(pf.X, pf.Y, pf.Z); return true;
-                case Rhino.Geometry.Point pt: value = new Vector3d(pt.Location); return true;
                 case Line line: value = line.Direction; return true;
                 case Plane pl: value = pl.ZAxis; return true;
                 case string text:
-                    if (ParseNumbers(text, out double[] n) && (n.Length == 2 || n.Length == 3))
+                    if (ParseNumbers(text, out double[] n) && n.Length == 3)
                     {
-                        value = new Vector3d(n[0], n[1], n.Length == 3 ? n[2] : 0);
+                        value = new Vector3d(n[0], n[1], n[2]);
                         return true;
                     }
                     return false;
@@ -335,11 +284,8 @@ namespace Grasshopper.Kernel.Types
                 case Rectangle3d r: value = r.Plane; return true;
                 case Circle c: value = c.Plane; return true;
                 case Arc a: value = a.Plane; return true;
-                case Box b: value = b.Plane; return true;
                 case Curve curve: return curve.TryGetPlane(out value);
                 case Point3d pt: value = new Plane(pt, Vector3d.XAxis, Vector3d.YAxis); return true;
-                case Point3f pf: value = new Plane(new Point3d(pf), Vector3d.XAxis, Vector3d.YAxis); return true;
-                case Rhino.Geometry.Point point: value = new Plane(point.Location, Vector3d.XAxis, Vector3d.YAxis); return true;
                 case string text:
                     if (!ParseNumbers(text, out double[] n))
                     {
@@ -371,21 +317,12 @@ namespace Grasshopper.Kernel.Types
             }
             if (source is string text)
             {
-                if (!ParseDomainNumbers(text, out double[] n))
+                if (!ParseDomainNumbers(text, out double[] n) || n.Length != 2)
                 {
                     return false;
                 }
-                if (n.Length == 1)
-                {
-                    value = new Interval(0, n[0]);
-                    return true;
-                }
-                if (n.Length == 2)
-                {
-                    value = new Interval(n[0], n[1]);
-                    return true;
-                }
-                return false;
+                value = new Interval(n[0], n[1]);
+                return true;
             }
             if (!(source is bool) && TryDouble(source, out double d))
             {
@@ -410,26 +347,12 @@ namespace Grasshopper.Kernel.Types
                     value = new UVInterval(surface.Domain(0), surface.Domain(1));
                     return true;
                 case string text:
-                    if (!ParseDomainNumbers(text, out double[] n))
+                    if (!ParseDomainNumbers(text, out double[] n) || n.Length != 4)
                     {
                         return false;
                     }
-                    if (n.Length == 4)
-                    {
-                        value = new UVInterval(new Interval(n[0], n[1]), new Interval(n[2], n[3]));
-                        return true;
-                    }
-                    if (n.Length == 2)
-                    {
-                        value = new UVInterval(new Interval(n[0], n[1]), new Interval(n[0], n[1]));
-                        return true;
-                    }
-                    if (n.Length == 1)
-                    {
-                        value = new UVInterval(new Interval(0, n[0]), new Interval(0, n[0]));
-                        return true;
-                    }
-                    return false;
+                    value = new UVInterval(new Interval(n[0], n[1]), new Interval(n[2], n[3]));
+                    return true;
             }
             if (!(source is bool) && TryDouble(source, out double d))
             {
@@ -446,7 +369,6 @@ namespace Grasshopper.Kernel.Types
             switch (source)
             {
                 case Line line: value = line; return true;
-                case Polyline pl when pl.Count == 2: value = new Line(pl[0], pl[1]); return true;
                 case LineCurve lc: value = lc.Line; return true;
                 case Curve curve when curve.IsLinear():
                     value = new Line(curve.PointAtStart, curve.PointAtEnd);
@@ -461,7 +383,6 @@ namespace Grasshopper.Kernel.Types
             value = null;
             switch (source)
             {
-                case Polyline pl: value = new Polyline(pl); return true;
                 case Line line: value = new Polyline(new[] { line.From, line.To }); return true;
                 case Rectangle3d r: value = r.ToPolyline(); return true;
                 case Curve curve: return curve.TryGetPolyline(out value);
@@ -478,7 +399,7 @@ namespace Grasshopper.Kernel.Types
                 value = r;
                 return true;
             }
-            if (!(source is Polyline) && !(source is Curve))
+            if (!(source is Curve))
             {
                 return false;
             }
@@ -507,8 +428,6 @@ namespace Grasshopper.Kernel.Types
             value = Box.Unset;
             switch (source)
             {
-                case Box b: value = b; return true;
-                case BoundingBox bb when bb.IsValid: value = new Box(bb); return true;
                 case Extrusion ex: return BoxFromBrep(ex.ToBrep(), out value);
                 case Brep brep: return BoxFromBrep(brep, out value);
             }
@@ -568,7 +487,6 @@ namespace Grasshopper.Kernel.Types
             value = Circle.Unset;
             switch (source)
             {
-                case Circle c: value = c; return true;
                 case Arc a when a.IsCircle: value = new Circle(a); return true;
                 case Curve curve: return curve.TryGetCircle(out value);
             }
@@ -581,7 +499,6 @@ namespace Grasshopper.Kernel.Types
             value = Arc.Unset;
             switch (source)
             {
-                case Arc a: value = a; return true;
                 case Circle c: value = new Arc(c, 2 * Math.PI); return true;
                 case Curve curve: return curve.TryGetArc(out value);
             }
@@ -595,7 +512,6 @@ namespace Grasshopper.Kernel.Types
             switch (source)
             {
                 case Transform x: value = x; return true;
-                case ITransform it: value = it.ToMatrix(); return true;
                 case string text:
                     if (!ParseNumbers(text, out double[] n) || n.Length != 16)
                     {
@@ -623,9 +539,6 @@ namespace Grasshopper.Kernel.Types
             value = null;
             switch (source)
             {
-                case BrepEdge edge: value = edge.DuplicateCurve(); break;
-                case BrepTrim trim: value = trim.DuplicateCurve(); break;
-                case CurveProxy proxy: value = proxy.DuplicateCurve(); break;
                 case Curve curve: value = curve; break;
                 case Line line when line.IsValid: value = new LineCurve(line); break;
                 case Polyline pl when pl.Count >= 2: value = new PolylineCurve(pl); break;
@@ -646,27 +559,15 @@ namespace Grasshopper.Kernel.Types
             {
                 case Brep brep: value = brep; break;
                 case Extrusion ex: value = ex.ToBrep(); break;
-                case BrepFace face: value = face.DuplicateFace(false); break;
                 case Surface surface: value = Brep.CreateFromSurface(surface); break;
             }
             return value != null && value.Faces.Count == 1;
         }
 
-        /// <summary>A surface: the surface itself, or the untrimmed surface of a one-face Brep.</summary>
+        /// <summary>A surface: the untrimmed surface of a one-face Brep.</summary>
         internal static bool TrySurface(object source, out Surface value)
         {
-            source = Unwrap(source);
-            value = null;
-            switch (source)
-            {
-                case BrepFace face: value = face.DuplicateSurface(); break;
-                case Extrusion ex:
-                    Brep exBrep = ex.ToBrep();
-                    value = exBrep != null && exBrep.Faces.Count == 1 ? (Surface)ex : null;
-                    break;
-                case Surface surface: value = surface; break;
-                case Brep brep when brep.Faces.Count == 1: value = brep.Faces[0].DuplicateSurface(); break;
-            }
+            value = Unwrap(source) is Brep brep && brep.Faces.Count == 1 ? brep.Faces[0].DuplicateSurface() : null;
             return value != null;
         }
 
@@ -678,10 +579,7 @@ namespace Grasshopper.Kernel.Types
             {
                 case Brep brep: value = brep; break;
                 case Extrusion ex: value = ex.ToBrep(); break;
-                case BrepFace face: value = face.DuplicateFace(false); break;
                 case Surface surface: value = Brep.CreateFromSurface(surface); break;
-                case Box box when box.IsValid: value = box.ToBrep(); break;
-                case BoundingBox bb when bb.IsValid: value = Brep.CreateFromBox(bb); break;
             }
             return value != null;
         }
@@ -690,32 +588,6 @@ namespace Grasshopper.Kernel.Types
         {
             value = Unwrap(source) as Mesh;
             return value != null;
-        }
-
-        internal static bool TryGeometry(object source, out GeometryBase value)
-        {
-            source = Unwrap(source);
-            value = source as GeometryBase;
-            if (value != null)
-            {
-                return true;
-            }
-            if (source is Point3d p)
-            {
-                value = new Rhino.Geometry.Point(p);
-                return true;
-            }
-            if (TryCurve(source, out Curve curve))
-            {
-                value = curve;
-                return true;
-            }
-            if (TryBrep(source, out Brep brep))
-            {
-                value = brep;
-                return true;
-            }
-            return false;
         }
 
         // ---------------------------------------------------------------- text out

@@ -8,8 +8,6 @@ namespace Grasshopper.Kernel.Types
     {
         BoundingBox Boundingbox { get; }
 
-        BoundingBox GetBoundingBox(Transform xform);
-
         IGH_GeometricGoo DuplicateGeometry();
 
         IGH_GeometricGoo Transform(Transform xform);

@@ -6,13 +6,7 @@ namespace Grasshopper.Kernel.Types
     {
         bool IsValid { get; }
 
-        string IsValidWhyNot { get; }
-
         string TypeName { get; }
-
-        string TypeDescription { get; }
-
-        IGH_Goo Duplicate();
 
         string ToString();
 
