@@ -132,6 +132,17 @@ namespace Rhino.Geometry
             return tolerance > 1e-9 ? tolerance : 0.001;
         }
 
+        /// <summary>The root of i in a union-find forest of faces (halving the path on the way).</summary>
+        internal static int Find(int[] parent, int i)
+        {
+            while (parent[i] != i)
+            {
+                parent[i] = parent[parent[i]];
+                i = parent[i];
+            }
+            return i;
+        }
+
         internal static List<BrepEditFace> Decompose(Brep brep)
         {
             var faces = new List<BrepEditFace>();
@@ -332,21 +343,12 @@ namespace Rhino.Geometry
             var parent = new int[faces.Count];
             for (int i = 0; i < parent.Length; i++)
                 parent[i] = i;
-            int Find(int i)
-            {
-                while (parent[i] != i)
-                {
-                    parent[i] = parent[parent[i]];
-                    i = parent[i];
-                }
-                return i;
-            }
             if (splitComponents)
             {
                 foreach (var e in edges)
                     for (int k = 1; k < e.Uses.Count; k++)
                     {
-                        int a = Find(e.Uses[0].Face), b = Find(e.Uses[k].Face);
+                        int a = Find(parent, e.Uses[0].Face), b = Find(parent, e.Uses[k].Face);
                         if (a != b)
                             parent[Math.Max(a, b)] = Math.Min(a, b);
                     }
@@ -355,7 +357,7 @@ namespace Rhino.Geometry
             var groupOf = new Dictionary<int, int>();
             for (int fi = 0; fi < faces.Count; fi++)
             {
-                int r = splitComponents ? Find(fi) : 0;
+                int r = splitComponents ? Find(parent, fi) : 0;
                 int g;
                 if (!groupOf.TryGetValue(r, out g))
                 {
@@ -1114,16 +1116,17 @@ namespace Rhino.Geometry
                     target[i, j] = s.PointAt(u, v) + n * (d / Math.Max(c, 0.2));
                 }
             // interpolate along u for each v column, then along v
-            double[,] au = Basis(ku, pu, cu, gu), av = Basis(kv, pv, cv, gv);
+            var su = SplineSolver.Create(new SplineBasis(pu, CurveFitting.FullKnots(ku)), gu, false);
+            var sv = SplineSolver.Create(new SplineBasis(pv, CurveFitting.FullKnots(kv)), gv, false);
+            if (su == null || sv == null)
+                return null;
             var mid = new Point3d[cu, cv];
             for (int j = 0; j < cv; j++)
             {
                 var rhs = new Point3d[cu];
                 for (int i = 0; i < cu; i++)
                     rhs[i] = target[i, j];
-                var x = Solve(au, rhs);
-                if (x == null)
-                    return null;
+                var x = su.Solve(rhs);
                 for (int i = 0; i < cu; i++)
                     mid[i, j] = x[i];
             }
@@ -1137,9 +1140,7 @@ namespace Rhino.Geometry
                 var rhs = new Point3d[cv];
                 for (int j = 0; j < cv; j++)
                     rhs[j] = mid[i, j];
-                var y = Solve(av, rhs);
-                if (y == null)
-                    return null;
+                var y = sv.Solve(rhs);
                 for (int j = 0; j < cv; j++)
                     ns.Points.SetPoint(i, j, y[j]);
             }
@@ -1193,104 +1194,6 @@ namespace Rhino.Geometry
                 g[i] = sum / p;
             }
             return g;
-        }
-
-        /// <summary>Matrix of B-spline basis values: row = sample, column = control point.</summary>
-        static double[,] Basis(double[] k, int p, int count, double[] xs)
-        {
-            var full = new double[k.Length + 2];
-            full[0] = k[0];
-            Array.Copy(k, 0, full, 1, k.Length);
-            full[full.Length - 1] = k[k.Length - 1];
-            var m = new double[xs.Length, count];
-            for (int r = 0; r < xs.Length; r++)
-            {
-                double x = xs[r];
-                var nb = new double[full.Length - 1];
-                int span = -1;
-                for (int i = 0; i < full.Length - 1; i++)
-                    if (full[i] <= x && x < full[i + 1])
-                        span = i;
-                if (span < 0)
-                {
-                    for (int i = full.Length - 2; i >= 0; i--)
-                        if (full[i] < full[i + 1])
-                        {
-                            span = i;
-                            break;
-                        }
-                }
-                nb[span] = 1.0;
-                for (int q = 1; q <= p; q++)
-                {
-                    var next = new double[full.Length - 1 - q];
-                    for (int i = 0; i < next.Length; i++)
-                    {
-                        double a = 0, b = 0;
-                        double d1 = full[i + q] - full[i], d2 = full[i + q + 1] - full[i + 1];
-                        if (d1 > 0)
-                            a = (x - full[i]) / d1 * nb[i];
-                        if (d2 > 0)
-                            b = (full[i + q + 1] - x) / d2 * nb[i + 1];
-                        next[i] = a + b;
-                    }
-                    nb = next;
-                }
-                for (int i = 0; i < count && i < nb.Length; i++)
-                    m[r, i] = nb[i];
-            }
-            return m;
-        }
-
-        static Point3d[] Solve(double[,] a, Point3d[] rhs)
-        {
-            int n = rhs.Length;
-            var m = (double[,])a.Clone();
-            var x = new double[n, 3];
-            for (int i = 0; i < n; i++)
-            {
-                x[i, 0] = rhs[i].X;
-                x[i, 1] = rhs[i].Y;
-                x[i, 2] = rhs[i].Z;
-            }
-            for (int c = 0; c < n; c++)
-            {
-                int piv = c;
-                for (int r = c + 1; r < n; r++)
-                    if (Math.Abs(m[r, c]) > Math.Abs(m[piv, c]))
-                        piv = r;
-                if (Math.Abs(m[piv, c]) < 1e-14)
-                    return null;
-                if (piv != c)
-                {
-                    for (int k = 0; k < n; k++)
-                    {
-                        double t = m[c, k];
-                        m[c, k] = m[piv, k];
-                        m[piv, k] = t;
-                    }
-                    for (int k = 0; k < 3; k++)
-                    {
-                        double t = x[c, k];
-                        x[c, k] = x[piv, k];
-                        x[piv, k] = t;
-                    }
-                }
-                for (int r = 0; r < n; r++)
-                {
-                    if (r == c || m[r, c] == 0)
-                        continue;
-                    double f = m[r, c] / m[c, c];
-                    for (int k = c; k < n; k++)
-                        m[r, k] -= f * m[c, k];
-                    for (int k = 0; k < 3; k++)
-                        x[r, k] -= f * x[c, k];
-                }
-            }
-            var result = new Point3d[n];
-            for (int i = 0; i < n; i++)
-                result[i] = new Point3d(x[i, 0] / m[i, i], x[i, 1] / m[i, i], x[i, 2] / m[i, i]);
-            return result;
         }
 
         /// <summary>

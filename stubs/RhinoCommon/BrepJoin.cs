@@ -60,15 +60,6 @@ namespace Rhino.Geometry
             var parent = new int[n];
             for (int i = 0; i < n; i++)
                 parent[i] = i;
-            int Find(int i)
-            {
-                while (parent[i] != i)
-                {
-                    parent[i] = parent[parent[i]];
-                    i = parent[i];
-                }
-                return i;
-            }
             foreach (BrepEdge e in brep.Edges)
             {
                 int[] af = e.AdjacentFaces();
@@ -76,14 +67,14 @@ namespace Rhino.Geometry
                     continue;
                 if (!Coplanar(brep, af[0], af[1], planes, tol))
                     continue;
-                int a = Find(af[0]), b = Find(af[1]);
+                int a = BrepModel.Find(parent, af[0]), b = BrepModel.Find(parent, af[1]);
                 if (a != b)
                     parent[Math.Max(a, b)] = Math.Min(a, b);
             }
             var clusters = new Dictionary<int, List<int>>();
             for (int i = 0; i < n; i++)
             {
-                int r = Find(i);
+                int r = BrepModel.Find(parent, i);
                 List<int> l;
                 if (!clusters.TryGetValue(r, out l))
                 {
@@ -98,7 +89,7 @@ namespace Rhino.Geometry
             var result = new List<BrepEditFace>();
             for (int i = 0; i < n; i++)
             {
-                var cluster = clusters[Find(i)];
+                var cluster = clusters[BrepModel.Find(parent, i)];
                 if (cluster.Count == 1)
                 {
                     result.Add(decomposed[i]);

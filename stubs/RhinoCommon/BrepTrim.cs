@@ -672,22 +672,7 @@ namespace Rhino.Geometry
         /// <summary>Newton steps along the gradient onto the zero level of the exact field.</summary>
         Point2d OnExact(Point2d q)
         {
-            if (exact == null)
-                return q;
-            Point2d start = q;
-            for (int it = 0; it < 12; it++)
-            {
-                double fu, fv;
-                double f = exact(q.X, q.Y, out fu, out fv);
-                double g2 = fu * fu + fv * fv;
-                if (g2 <= 0)
-                    break;
-                double k = f / g2;
-                q = new Point2d(q.X - k * fu, q.Y - k * fv);
-                if (Math.Abs(k) * Math.Sqrt(g2) < 1e-15 * Math.Max(1.0, Math.Abs(q.X) + Math.Abs(q.Y)))
-                    break;
-            }
-            return Clamp(q);
+            return exact == null ? q : Clamp(Correct(exact, q));
         }
 
         static Point2d P2(Point3d p)
@@ -818,7 +803,7 @@ namespace Rhino.Geometry
                 Point2d q = p;
                 for (int tries = 0; tries < 20; tries++)
                 {
-                    q = Correct(new Point2d(p.X + dir.X * huv, p.Y + dir.Y * huv));
+                    q = Correct(field, new Point2d(p.X + dir.X * huv, p.Y + dir.Y * huv));
                     var moved = new Vector2d(q.X - p.X, q.Y - p.Y);
                     double ml = moved.Length;
                     double fu2, fv2;
@@ -836,7 +821,7 @@ namespace Rhino.Geometry
                         // the straight step in the parameter plane stays within a tenth of the
                         // tolerance of the contour on the surface
                         var chordMid = new Point2d(0.5 * (p.X + q.X), 0.5 * (p.Y + q.Y));
-                        Point2d onMid = Correct(chordMid);
+                        Point2d onMid = Correct(field, chordMid);
                         ok = srf.PointAt(chordMid.X, chordMid.Y).DistanceTo(srf.PointAt(onMid.X, onMid.Y)) <= 0.1 * tol;
                     }
                     if (ok || tries == 19)
@@ -893,13 +878,13 @@ namespace Rhino.Geometry
             return new Point2d(Math.Max(du.T0, Math.Min(du.T1, q.X)), Math.Max(dv.T0, Math.Min(dv.T1, q.Y)));
         }
 
-        /// <summary>Newton steps along the gradient onto the zero level.</summary>
-        Point2d Correct(Point2d q)
+        /// <summary>Newton steps along the gradient onto the zero level of the field given.</summary>
+        static Point2d Correct(BrepField level, Point2d q)
         {
             for (int it = 0; it < 12; it++)
             {
                 double fu, fv;
-                double f = field(q.X, q.Y, out fu, out fv);
+                double f = level(q.X, q.Y, out fu, out fv);
                 double g2 = fu * fu + fv * fv;
                 if (g2 <= 0)
                     break;
@@ -1031,7 +1016,7 @@ namespace Rhino.Geometry
             {
                 if (!BrepGeom.Inside(polys, s0))
                     continue;
-                Point2d s = Correct(s0);
+                Point2d s = Correct(field, s0);
                 if (!BrepGeom.Inside(polys, s) || NearTraced(s, 1.5 * Math.Max(hu, hv)))
                     continue;
                 Crossing dummy;

@@ -249,7 +249,7 @@ public static class CurveMeasuring
 
 namespace Rhino.Geometry
 {
-    /// <summary>The numerical work behind CurveMeasuring (also used by the curve/plane intersection).</summary>
+    /// <summary>The numerical work behind CurveMeasuring (also used by the curve/plane intersection; its Gauss rule by the surface and mass-property integrals).</summary>
     internal static class CurveMeasure
     {
         internal const double FractionSlack = 1e-9;
@@ -267,12 +267,12 @@ namespace Rhino.Geometry
         }
 
         // 8-point Gauss-Legendre nodes and weights on [-1, 1].
-        static readonly double[] GaussX =
+        internal static readonly double[] GaussX =
         {
             -0.9602898564975363, -0.7966664774136267, -0.5255324099163290, -0.1834346424956498,
             0.1834346424956498, 0.5255324099163290, 0.7966664774136267, 0.9602898564975363,
         };
-        static readonly double[] GaussW =
+        internal static readonly double[] GaussW =
         {
             0.1012285362903763, 0.2223810344533745, 0.3137066458778873, 0.3626837833783620,
             0.3626837833783620, 0.3137066458778873, 0.2223810344533745, 0.1012285362903763,

@@ -366,23 +366,12 @@ namespace Rhino.Geometry
             var a = new double[n, n];
             if (!closed)
             {
-                knots = new double[n + p + 1];
-                for (int i = 0; i <= p; i++)
-                {
-                    knots[i] = t[0];
-                    knots[n + i] = t[n - 1];
-                }
-                for (int j = 1; j < n - p; j++)
-                {
-                    double sum = 0.0;
-                    for (int i = j; i < j + p; i++)
-                        sum += t[i];
-                    knots[j + p] = sum / p;
-                }
+                knots = SplineBasis.AveragedKnots(t, p);
+                var basis = new SplineBasis(p, knots);
                 for (int k = 0; k < n; k++)
                 {
-                    int span = FindSpan(knots, p, n, t[k]);
-                    double[] nb = BasisFuns(knots, p, span, t[k]);
+                    int span = basis.FindSpan(t[k]);
+                    double[] nb = basis.BasisAt(span, t[k]);
                     for (int r = 0; r <= p; r++)
                         a[k, span - p + r] += nb[r];
                 }
@@ -390,12 +379,13 @@ namespace Rhino.Geometry
             else
             {
                 knots = PeriodicKnots(t, p, out double[] fundamental);
+                var basis = new SplineBasis(p, knots);
                 double period = t[n] - t[0];
                 for (int k = 0; k < n; k++)
                 {
                     double u = Wrap(t[k], fundamental[0], period);
-                    int span = FindSpan(knots, p, n + p, u);
-                    double[] nb = BasisFuns(knots, p, span, u);
+                    int span = basis.FindSpan(u);
+                    double[] nb = basis.BasisAt(span, u);
                     for (int r = 0; r <= p; r++)
                         a[k, (span - p + r) % n] += nb[r];
                 }
@@ -482,96 +472,20 @@ namespace Rhino.Geometry
             return start + x;
         }
 
-        /// <summary>Knot span index of u in a full knot vector with nCv control points.</summary>
-        internal static int FindSpan(double[] knots, int p, int nCv, double u)
-        {
-            if (u >= knots[nCv])
-                return nCv - 1;
-            if (u <= knots[p])
-                return p;
-            int low = p, high = nCv;
-            int mid = (low + high) / 2;
-            while (u < knots[mid] || u >= knots[mid + 1])
-            {
-                if (u < knots[mid])
-                    high = mid;
-                else
-                    low = mid;
-                mid = (low + high) / 2;
-            }
-            return mid;
-        }
-
-        /// <summary>The p+1 non-zero B-spline basis values at u in the given span.</summary>
-        internal static double[] BasisFuns(double[] knots, int p, int span, double u)
-        {
-            var nb = new double[p + 1];
-            var left = new double[p + 1];
-            var right = new double[p + 1];
-            nb[0] = 1.0;
-            for (int j = 1; j <= p; j++)
-            {
-                left[j] = u - knots[span + 1 - j];
-                right[j] = knots[span + j] - u;
-                double saved = 0.0;
-                for (int r = 0; r < j; r++)
-                {
-                    double den = right[r + 1] + left[j - r];
-                    double temp = den == 0.0 ? 0.0 : nb[r] / den;
-                    nb[r] = saved + right[r + 1] * temp;
-                    saved = left[j - r] * temp;
-                }
-                nb[j] = saved;
-            }
-            return nb;
-        }
-
-        /// <summary>Solves a x = b in place (b holds the solution), Gaussian elimination with partial pivoting.</summary>
+        /// <summary>Solves a x = b in place (b holds the solution), each column on one LU factorisation of a.</summary>
         static bool Solve(double[,] a, double[,] b)
         {
             int n = a.GetLength(0);
-            int m = b.GetLength(1);
-            for (int c = 0; c < n; c++)
+            if (!CurveFitting.Factor(a, n, 1e-14, out int[] pivot))
+                return false;
+            var column = new double[n];
+            for (int k = 0; k < b.GetLength(1); k++)
             {
-                int piv = c;
-                for (int r = c + 1; r < n; r++)
-                {
-                    if (Math.Abs(a[r, c]) > Math.Abs(a[piv, c]))
-                        piv = r;
-                }
-                if (Math.Abs(a[piv, c]) < 1e-14)
-                    return false;
-                if (piv != c)
-                {
-                    for (int k = 0; k < n; k++)
-                    {
-                        double x = a[c, k]; a[c, k] = a[piv, k]; a[piv, k] = x;
-                    }
-                    for (int k = 0; k < m; k++)
-                    {
-                        double x = b[c, k]; b[c, k] = b[piv, k]; b[piv, k] = x;
-                    }
-                }
-                for (int r = c + 1; r < n; r++)
-                {
-                    double f = a[r, c] / a[c, c];
-                    if (f == 0.0)
-                        continue;
-                    for (int k = c; k < n; k++)
-                        a[r, k] -= f * a[c, k];
-                    for (int k = 0; k < m; k++)
-                        b[r, k] -= f * b[c, k];
-                }
-            }
-            for (int r = n - 1; r >= 0; r--)
-            {
-                for (int k = 0; k < m; k++)
-                {
-                    double s = b[r, k];
-                    for (int c = r + 1; c < n; c++)
-                        s -= a[r, c] * b[c, k];
-                    b[r, k] = s / a[r, r];
-                }
+                for (int r = 0; r < n; r++)
+                    column[r] = b[r, k];
+                CurveFitting.Substitute(a, pivot, column);
+                for (int r = 0; r < n; r++)
+                    b[r, k] = column[r];
             }
             return true;
         }
@@ -847,13 +761,14 @@ namespace Rhino.Geometry
                 best = s;
 
                 double error = 0.0;
+                var basis = new SplineBasis(degree, knots);
                 for (int i = 0; i + 1 < stations.Count; i++)
                 {
                     double v = all[2 * i + 1] * length;
                     if (periodic)
                         v = Wrap(v, knots[degree], length);
-                    int span = FindSpan(knots, degree, across.Length, v);
-                    double[] nb = BasisFuns(knots, degree, span, v);
+                    int span = basis.FindSpan(v);
+                    double[] nb = basis.BasisAt(span, v);
                     Point4d[] exact = placed[2 * i + 1];
                     for (int c = 0; c < exact.Length; c++)
                     {

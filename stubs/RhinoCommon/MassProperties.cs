@@ -54,15 +54,15 @@ namespace Rhino.Geometry
                 {
                     double a = d.ParameterAt((double)q / pieces), b = d.ParameterAt((double)(q + 1) / pieces);
                     double half = 0.5 * (b - a), mid = 0.5 * (a + b);
-                    for (int g = 0; g < SurfaceWork.GaussNodes.Length; g++)
+                    for (int g = 0; g < CurveMeasure.GaussX.Length; g++)
                     {
-                        Vector3d[] dv = c.DerivativeAt(mid + half * SurfaceWork.GaussNodes[g], 1);
+                        Vector3d[] dv = c.DerivativeAt(mid + half * CurveMeasure.GaussX[g], 1);
                         if (dv == null || dv.Length < 2)
                         {
                             return null;
                         }
                         Vector3d p = new Vector3d(dv[0].X - origin.X, dv[0].Y - origin.Y, dv[0].Z - origin.Z);
-                        sum += Vector3d.CrossProduct(p, dv[1]) * (SurfaceWork.GaussWeights[g] * half);
+                        sum += Vector3d.CrossProduct(p, dv[1]) * (CurveMeasure.GaussW[g] * half);
                     }
                 }
             }
@@ -255,7 +255,7 @@ namespace Rhino.Geometry
         static double[] OverDomain(BrepFace face, int dim, Func<Point3d, Vector3d, double[]> g)
         {
             double[] su = SurfaceWork.Spans(face, 0), sv = SurfaceWork.Spans(face, 1);
-            double[] x = SurfaceWork.GaussNodes, w = SurfaceWork.GaussWeights;
+            double[] x = CurveMeasure.GaussX, w = CurveMeasure.GaussW;
             var sum = new double[dim];
             for (int i = 0; i + 1 < su.Length; i++)
             {
@@ -304,7 +304,7 @@ namespace Rhino.Geometry
         {
             double[] su = SurfaceWork.Spans(face, 0);
             double u0 = face.Domain(0).T0;
-            double[] x = SurfaceWork.GaussNodes, w = SurfaceWork.GaussWeights;
+            double[] x = CurveMeasure.GaussX, w = CurveMeasure.GaussW;
             var sum = new double[dim];
             double region = 0.0;
             foreach (BrepLoop loop in face.Loops)
@@ -362,7 +362,7 @@ namespace Rhino.Geometry
         static double[] Across(BrepFace face, double[] spans, double u0, double u, double v, int dim, Func<Point3d, Vector3d, double[]> g)
         {
             var sum = new double[dim];
-            double[] x = SurfaceWork.GaussNodes, w = SurfaceWork.GaussWeights;
+            double[] x = CurveMeasure.GaussX, w = CurveMeasure.GaussW;
             for (int i = 0; i + 1 < spans.Length; i++)
             {
                 double a = Math.Max(u0, spans[i]), b = Math.Min(u, spans[i + 1]);

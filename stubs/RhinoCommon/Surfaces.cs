@@ -115,46 +115,11 @@ public static class SurfaceMembers
 
 namespace Rhino.Geometry
 {
-    /// <summary>The numerical work behind SurfaceMembers (its Gauss rule and span lists are also used by the mass properties).</summary>
+    /// <summary>The numerical work behind SurfaceMembers (its span lists are also used by the mass properties).</summary>
     internal static class SurfaceWork
     {
         const int MaxPointCount = 1000;
         const int MaxFitPointCount = 200;
-
-        internal static readonly double[] GaussNodes;
-        internal static readonly double[] GaussWeights;
-
-        static SurfaceWork()
-        {
-            // 8-point Gauss-Legendre rule on [-1, 1], roots of P8 found by Newton steps.
-            const int n = 8;
-            GaussNodes = new double[n];
-            GaussWeights = new double[n];
-            for (int i = 0; i < n; i++)
-            {
-                double x = Math.Cos(Math.PI * (i + 0.75) / (n + 0.5));
-                double dp = 0.0;
-                for (int iter = 0; iter < 100; iter++)
-                {
-                    double p0 = 1.0, p1 = x;
-                    for (int k = 2; k <= n; k++)
-                    {
-                        double p2 = ((2 * k - 1) * x * p1 - (k - 1) * p0) / k;
-                        p0 = p1;
-                        p1 = p2;
-                    }
-                    dp = n * (x * p1 - p0) / (x * x - 1.0);
-                    double dx = p1 / dp;
-                    x -= dx;
-                    if (Math.Abs(dx) < 1e-16)
-                    {
-                        break;
-                    }
-                }
-                GaussNodes[i] = x;
-                GaussWeights[i] = 2.0 / ((1.0 - x * x) * dp * dp);
-            }
-        }
 
         internal static bool Usable(Surface s)
         {
@@ -608,14 +573,14 @@ namespace Rhino.Geometry
                     continue;
                 }
                 double half = 0.5 * (b - a), mid = 0.5 * (a + b);
-                for (int g = 0; g < GaussNodes.Length; g++)
+                for (int g = 0; g < CurveMeasure.GaussX.Length; g++)
                 {
-                    double t = mid + half * GaussNodes[g];
+                    double t = mid + half * CurveMeasure.GaussX[g];
                     Vector3d[] d;
                     bool ok = direction == 0 ? s.Evaluate(t, c, 1, out _, out d) : s.Evaluate(c, t, 1, out _, out d);
                     if (ok && d != null && d.Length >= 2)
                     {
-                        length += GaussWeights[g] * half * d[direction].Length;
+                        length += CurveMeasure.GaussW[g] * half * d[direction].Length;
                     }
                 }
             }
@@ -1445,7 +1410,7 @@ namespace Rhino.Geometry
         }
     }
 
-    /// <summary>B-spline basis on a full (clamped) knot vector of Count + Degree + 1 knots.</summary>
+    /// <summary>B-spline basis on a full knot vector of Count + Degree + 1 knots (clamped, or periodic as the lofts use).</summary>
     internal sealed class SplineBasis
     {
         internal readonly int Degree;
@@ -1506,53 +1471,17 @@ namespace Rhino.Geometry
 
         internal int FindSpan(double t)
         {
-            int n = Count - 1;
-            if (t >= Knots[n + 1])
-            {
-                return n;
-            }
-            if (t <= Knots[Degree])
-            {
-                return Degree;
-            }
-            int low = Degree, high = n + 1;
-            int mid = (low + high) / 2;
-            while (t < Knots[mid] || t >= Knots[mid + 1])
-            {
-                if (t < Knots[mid])
-                {
-                    high = mid;
-                }
-                else
-                {
-                    low = mid;
-                }
-                mid = (low + high) / 2;
-            }
-            return mid;
+            return CurveFitting.FindSpan(Knots, Degree, Count, t);
         }
 
         /// <summary>The Degree + 1 nonzero basis values at t for functions span - Degree .. span.</summary>
         internal double[] BasisAt(int span, double t)
         {
-            int p = Degree;
-            var values = new double[p + 1];
-            var left = new double[p + 1];
-            var right = new double[p + 1];
-            values[0] = 1.0;
-            for (int j = 1; j <= p; j++)
+            double[,] d = CurveFitting.Basis(Knots, Degree, span, t, 0);
+            var values = new double[Degree + 1];
+            for (int r = 0; r <= Degree; r++)
             {
-                left[j] = t - Knots[span + 1 - j];
-                right[j] = Knots[span + j] - t;
-                double saved = 0.0;
-                for (int r = 0; r < j; r++)
-                {
-                    double denominator = right[r + 1] + left[j - r];
-                    double temp = denominator == 0.0 ? 0.0 : values[r] / denominator;
-                    values[r] = saved + right[r + 1] * temp;
-                    saved = left[j - r] * temp;
-                }
-                values[j] = saved;
+                values[r] = d[0, r];
             }
             return values;
         }
@@ -1627,96 +1556,12 @@ namespace Rhino.Geometry
                     }
                 }
             }
-            if (size > 0 && !Factor(matrix, size, out solver.pivot))
+            if (size > 0 && !CurveFitting.Factor(matrix, size, 1e-14, out solver.pivot))
             {
                 return null;
             }
             solver.lu = matrix;
             return solver;
-        }
-
-        static bool Factor(double[,] a, int n, out int[] pivot)
-        {
-            pivot = new int[n];
-            double scale = 0.0;
-            for (int i = 0; i < n; i++)
-            {
-                for (int j = 0; j < n; j++)
-                {
-                    scale = Math.Max(scale, Math.Abs(a[i, j]));
-                }
-            }
-            for (int k = 0; k < n; k++)
-            {
-                int p = k;
-                for (int i = k + 1; i < n; i++)
-                {
-                    if (Math.Abs(a[i, k]) > Math.Abs(a[p, k]))
-                    {
-                        p = i;
-                    }
-                }
-                if (Math.Abs(a[p, k]) <= 1e-14 * scale)
-                {
-                    return false;
-                }
-                pivot[k] = p;
-                if (p != k)
-                {
-                    for (int j = 0; j < n; j++)
-                    {
-                        double tmp = a[k, j];
-                        a[k, j] = a[p, j];
-                        a[p, j] = tmp;
-                    }
-                }
-                for (int i = k + 1; i < n; i++)
-                {
-                    double f = a[i, k] / a[k, k];
-                    a[i, k] = f;
-                    if (f == 0.0)
-                    {
-                        continue;
-                    }
-                    for (int j = k + 1; j < n; j++)
-                    {
-                        a[i, j] -= f * a[k, j];
-                    }
-                }
-            }
-            return true;
-        }
-
-        void Substitute(double[] b)
-        {
-            int n = b.Length;
-            // The row swaps (made on whole rows, multipliers included) first, then L and U.
-            for (int k = 0; k < n; k++)
-            {
-                int p = pivot[k];
-                if (p != k)
-                {
-                    double tmp = b[k];
-                    b[k] = b[p];
-                    b[p] = tmp;
-                }
-            }
-            for (int k = 0; k < n; k++)
-            {
-                for (int i = k + 1; i < n; i++)
-                {
-                    b[i] -= lu[i, k] * b[k];
-                }
-            }
-            for (int i = n - 1; i >= 0; i--)
-            {
-                double sum = b[i];
-                for (int j = i + 1; j < n; j++)
-                {
-                    sum -= lu[i, j] * b[j];
-                }
-                b[i] = sum / lu[i, i];
-            }
         }
 
         /// <summary>Control points for the data (one point per parameter).</summary>
@@ -1733,7 +1578,7 @@ namespace Rhino.Geometry
                     {
                         b[a] = data[a][c];
                     }
-                    Substitute(b);
+                    CurveFitting.Substitute(lu, pivot, b);
                     for (int i = 0; i < n; i++)
                     {
                         result[i][c] = b[i];
@@ -1781,7 +1626,7 @@ namespace Rhino.Geometry
                 }
                 if (size > 0)
                 {
-                    Substitute(b);
+                    CurveFitting.Substitute(lu, pivot, b);
                 }
                 for (int i = 0; i < size; i++)
                 {
