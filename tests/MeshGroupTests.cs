@@ -180,7 +180,7 @@ namespace Braravel.Tests
         {
             // (0,0) (4,0) (4,3) closed back to the start: one triangle of area 6, facing +z.
             Mesh mesh = Solve("PLine2Msh", "Pl=@L").Items<Mesh>(0).Single();
-            Assert.Equal(1, mesh.Faces.Count);
+            Assert.Single(mesh.Faces);
             Assert.Equal(3, mesh.Vertices.Count);
             MeshFace f = mesh.Faces[0];
             Vector3d n = Vector3d.CrossProduct(mesh.Vertices[f.B] - mesh.Vertices[f.A], mesh.Vertices[f.C] - mesh.Vertices[f.A]);
@@ -233,7 +233,7 @@ namespace Braravel.Tests
         {
             // Remove faces: only the top has no vertex below z = 1.
             Mesh top = Solve("PlnTrimMsh", "M=@box", "Pl=0,0,1", "T=1").Items<Mesh>(0).Single();
-            Assert.Equal(1, top.Faces.Count);
+            Assert.Single(top.Faces);
             Near(new BoundingBox(0, 0, 4, 2, 3, 4), top.GetBoundingBox(false));
 
             var miss = Solve("PlnTrimMsh", "M=@box", "Pl=0,0,10");
