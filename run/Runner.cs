@@ -22,7 +22,7 @@ namespace Braravel.Run
     public static class Runner
     {
         private const string Usage =
-            "usage: Braravel.Run.exe [COMPONENT [--doc IN.3dm] [--bake OUT.3dm] [INPUT=VALUE | INPUT{0;1}=VALUE | INPUT=@NAME | #INDEX=VALUE ...]]";
+            "usage: Braravel.Run.exe [COMPONENT [--doc IN.3dm] [--bake OUT.3dm] [INPUT=VALUE | INPUT{0;1}=VALUE | INPUT=@NAME | INPUT=vector:X,Y,Z | #INDEX=VALUE ...]]";
 
         private static readonly Lazy<IList<GH_Component>> components =
             new Lazy<IList<GH_Component>>(() => Instances.ComponentServer.LoadAssembly(Assembly.Load("Braravel")));
@@ -122,10 +122,13 @@ namespace Braravel.Run
         }
 
         /// <summary>
-        /// @NAME: the geometry of every object of the document so named, in file order; else the text.
+        /// @NAME: the geometry of every object of the document so named, in file order; vector:X,Y,Z:
+        /// that vector, as a wired Vector parameter hands it on; else the text.
         /// </summary>
         private static IEnumerable<object> Values(string value, File3dm doc)
         {
+            var vector = new GH_Vector();
+            if (value.StartsWith("vector:")) return vector.CastFrom(value.Substring(7)) ? new object[] { vector } : throw new ArgumentException("expected vector:X,Y,Z: " + value);
             if (!value.StartsWith("@")) return new object[] { value };
             if (doc == null) throw new ArgumentException(value + " needs --doc IN.3dm");
             var named = doc.Objects.Where(o => o.Attributes.Name == value.Substring(1))

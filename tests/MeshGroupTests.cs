@@ -393,6 +393,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void ParameterExtrudeMeshAlongAVector()
+        {
+            // The square moved along (1,0,3) in 4 strips: a slanted tube from z = 0 to z = 3.
+            Mesh walls = Solve("ParamExtrMsh", "P=@sq", "D=vector:1,0,3").Items<Mesh>(0).Single();
+            Assert.Equal(40, walls.Faces.Count);
+            Near(new BoundingBox(0, 0, 0, 3, 2, 3), walls.GetBoundingBox(false));
+        }
+
+        [Fact]
         public void ParameterExtrudeMeshToAPointAndItsChecks()
         {
             // Rows at v = 0, 0.25, 0.5, 0.75 (30 quads), then a fan of 10 triangles to the apex.
