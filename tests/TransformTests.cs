@@ -213,6 +213,18 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void MorphToTwistedBoxKeepsABoxBrepClosed()
+        {
+            // One top corner of a 2 x 2 x 2 box raised by 1: volume 8 + 1.
+            var box = new Box(Plane.WorldXY, new Interval(0, 10), new Interval(0, 10), new Interval(0, 10)).ToBrep();
+            var doc = Solved.Doc(("b", box), ("t", Brep.CreateFromBox(new[] { new Point3d(0, 0, 0), new Point3d(2, 0, 0),
+                new Point3d(2, 2, 0), new Point3d(0, 2, 0), new Point3d(0, 0, 2), new Point3d(2, 0, 2), new Point3d(2, 2, 3), new Point3d(0, 2, 2) })));
+            var brep = Runner.Solve("Morph2Tbox", doc, "G=@b", "R=@b", "TB=@t").Items<Brep>(0).Single();
+            Assert.True(brep.IsSolid);
+            Assert.Equal(9, VolumeMassProperties.Compute(brep).Volume, 6);
+        }
+
+        [Fact]
         public void TransformTwistedBoxMovesEveryCorner()
         {
             var doc = Solved.Doc(("t", new Box(Plane.WorldXY, new Interval(10, 20), new Interval(0, 10), new Interval(0, 10)).ToBrep()));

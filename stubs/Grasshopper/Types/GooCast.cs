@@ -2,8 +2,9 @@
 // every goo shares (text, plain values, other goo, geometry), the panel's number format, and the
 // morphing of geometry through SpaceMorph.MorphPoint (the only morph member Rhino3dm has).
 // A morphed Brep is rebuilt face by face from each face's morphed untrimmed NURBS surface; the faces
-// are appended into one Brep and their edges are not rejoined (trims are not kept): the plainest
-// honest result without the host's morph engine.
+// are joined (Brep.JoinBreps, at the document tolerance) along the edges that still coincide, so a
+// closed brep stays closed (trims are not kept): the plainest honest result without the host's
+// morph engine.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -697,8 +698,8 @@ namespace Grasshopper.Kernel.Types
         }
 
         /// <summary>
-        /// Each face's untrimmed surface morphed into a Brep of its own, the faces appended into one
-        /// Brep (edges are not rejoined, trims not kept).
+        /// Each face's untrimmed surface morphed into a Brep of its own, the faces joined at the
+        /// document tolerance into one Brep (trims not kept).
         /// </summary>
         internal static Brep MorphBrep(Brep brep, SpaceMorph xmorph)
         {
@@ -706,7 +707,7 @@ namespace Grasshopper.Kernel.Types
             {
                 return null;
             }
-            var result = new Brep();
+            var pieces = new List<Brep>();
             foreach (BrepFace face in brep.Faces)
             {
                 NurbsSurface ns = MorphSurface(face.UnderlyingSurface(), xmorph);
@@ -719,7 +720,12 @@ namespace Grasshopper.Kernel.Types
                 {
                     piece.Flip();
                 }
-                result.Append(piece);
+                pieces.Add(piece);
+            }
+            var result = new Brep();
+            foreach (Brep joined in Brep.JoinBreps(pieces, Instances.DocumentTolerance))
+            {
+                result.Append(joined);
             }
             return result;
         }
