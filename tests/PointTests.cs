@@ -165,6 +165,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void ReparameterizePointsIn2DFlattensOnlyZ()
+        {
+            var component = Runner.Solve("ReparamPts", "P=2,10,1", "P=4,20,1", "P=7,15,3", "D=true");
+
+            Near(new[] { P(0, 0, 0), P(0.4, 1, 0), P(1, 0.5, 0) }, component.Items<Point3d>(0));
+        }
+
+        [Fact]
         public void ArePointsCollinearTestsTheSortedPoints()
         {
             Assert.Equal(new[] { true }, Runner.Solve("PtsCoLinr", "P=0,0,0", "P=2,2,2", "P=1,1,1").Items<bool>(0));

@@ -108,8 +108,8 @@ namespace Braravel.Components.Components_Point._4_Point
                 if (repX) // Get Xs
                 {    
                     // A flat coordinate (all values equal) would divide by zero, so it becomes 0.
-                    // In 2D mode every chosen coordinate is forced to 0.
-                    if (minX == maxX || dim)
+                    // In 2D mode only Z is forced to 0.
+                    if (minX == maxX)
                     {
                         xs[i] = 0.0;
                     }
@@ -123,7 +123,7 @@ namespace Braravel.Components.Components_Point._4_Point
 
                 if (repY) // Get Ys
                 {
-                    if (minY == maxY || dim)
+                    if (minY == maxY)
                     {
                         ys[i] = 0.0;
                     }
