@@ -330,9 +330,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     double k1 = tweenCrvs[i].Knots[kn];
                     pushedKnots.Add(k1);
                 }
-                // Degree 3 is fixed here no matter what degree the tween has. The knot copy below
-                // assumes the tween's knot count fits this curve.
-                NurbsCurve pushedCrv = NurbsCurve.Create(false, 3, pushedPoints);
+                // The tween's own degree is used, so the knot copy below fits this curve.
+                NurbsCurve pushedCrv = NurbsCurve.Create(false, tweenCrvs[i].Degree, pushedPoints);
                 for (int n = 0; n < pushedCrv.Points.Count; n++) { pushedCrv.Points[n] = new ControlPoint(pushedPoints[n], pushedWeights[n]); }
                 for (int n = 0; n < pushedCrv.Knots.Count; n++) { pushedCrv.Knots[n] = pushedKnots[n]; }
                 pushCrvs.Add(pushedCrv);

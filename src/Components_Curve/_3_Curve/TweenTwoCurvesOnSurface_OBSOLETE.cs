@@ -236,9 +236,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 double k1 = tweenNurbs.Knots[kn];
                 pushedKnots.Add(k1);
             }
-            // The curve is created as degree 3 whatever the tween's degree. Copying the knots
-            // assumes the counts line up with this curve.
-            NurbsCurve pushed = NurbsCurve.Create(false, 3, pushedPoints);
+            // The curve is created with the tween's degree, so the copied knots line up with it.
+            NurbsCurve pushed = NurbsCurve.Create(false, tweenNurbs.Degree, pushedPoints);
             for (int n = 0; n < pushed.Points.Count; n++) { pushed.Points[n] = new ControlPoint(pushedPoints[n], pushedWeights[n]); }
             for (int n = 0; n < pushed.Knots.Count; n++) { pushed.Knots[n] = pushedKnots[n]; }
 

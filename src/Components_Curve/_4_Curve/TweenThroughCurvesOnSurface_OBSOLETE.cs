@@ -383,9 +383,9 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         knotsofCurrentC.Add(knot);
                     }
 
-                    // A degree of 3 is assumed here. The points and knots are then copied over, so
-                    // they must match the count and degree that Create produced.
-                    NurbsCurve uvC = NurbsCurve.Create(false, 3, pointsofCurrentC);
+                    // The curve's own degree is used, so the points and knots copied over match
+                    // the count and degree that Create produced.
+                    NurbsCurve uvC = NurbsCurve.Create(false, curves[c].Degree, pointsofCurrentC);
                     for (int p = 0; p < uvC.Points.Count; p++)
                     {
                         uvC.Points[p] = new ControlPoint(pointsofCurrentC[p], weightsofCurrentC[p]);
