@@ -141,6 +141,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutivePlanesWeightedStartsEachPairFromTheGivenFactor()
+        {
+            // The second pair mirrors the first: it does not start from the first pair's remapped factor.
+            var component = Solve("TwnConPlns", "Pl=0,0,0", "Pl=10,0,0;0,1,0;-1,0,0", "Pl=10,10,0;-1,0,0;0,-1,0", "F=0.5", "I=1", "W=true");
+            Near(Pt(10.9375, 4.0625), component.Items<Plane>(0)[1].Origin);
+        }
+
+        [Fact]
         public void TweenThroughPlanesPassesTheMiddlePlane()
         {
             var component = Solve("TwnThruPlns", "Pl=0,0,0", "Pl=2,0,0", "Pl=4,0,0;0,1,0;-1,0,0", "F=0.5", "F=1", "I=1");

@@ -48,6 +48,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
 
             List<double> factors = new List<double>();
             DA.GetDataList<double>(1, factors);
+            List<double> givenFactors = new List<double>(factors);
 
             bool weighted = false;
             DA.GetData(2, ref weighted);
@@ -170,6 +171,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
 
                 for (int i = 0; i < planes.Count - 1; i++)
                 {
+                    factors = new List<double>(givenFactors);
                     for (int j = 0; j < factors.Count; j++)
                     {
                         // This condition must stay in step with the warning above. Only curved
@@ -195,14 +197,13 @@ namespace Braravel.Components.Components_Plane._2_Plane
                                 double outMSplitLength = 0;
                                 double outMLength = 1;
                                 double remapParam = outMSplitLength + (splitLength - inMSplitLength) * (outMLength - outMSplitLength) / (inMLength - inMSplitLength);
-                                // This writes back into the shared factor list, so later pairs see
-                                // the remapped value rather than the user's input.
+                                // This writes back into this pair's copy of the factor list.
                                 factors[j] = remapParam;
                             }
                             else
                             {
                                 // Normalized-length evaluation needs 0..1, so factors are clamped
-                                // in place. This clamp also carries into later pairs.
+                                // in place, in this pair's copy.
                                 if (factors[j] < 0)
                                 {
                                     factors[j] = 0;

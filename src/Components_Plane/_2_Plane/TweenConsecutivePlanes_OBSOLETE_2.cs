@@ -57,6 +57,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
 
             List<double> inTs = new List<double>();
             DA.GetDataList(1, inTs);
+            List<double> givenTs = new List<double>(inTs);
 
             bool weighted = false;
             DA.GetData(2, ref weighted);
@@ -166,6 +167,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
 
                 for (int i = 0; i < inPlanes.Count - 1; i++)
                 {
+                    inTs = new List<double>(givenTs);
                     for (int j = 0; j < inTs.Count; j++)
                     {
                         Point3d origin = new Point3d();
@@ -204,8 +206,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
                                 // of the segment length; the rotation below then uses this
                                 // remapped value.
                                 double knewT = valueMin + (length1 - length0) * (valueMax - valueMin) / (lengthMax - length0);
-                                // This overwrites the shared factor list, so later pairs start
-                                // from the already remapped value.
+                                // This overwrites this pair's copy of the factor list.
                                 inTs[j] = knewT;
 
 
@@ -217,8 +218,7 @@ namespace Braravel.Components.Components_Plane._2_Plane
                             else
                             {
                                 // Clamping keeps PointAtNormalizedLength on the segment; this also
-                                // changes the shared factor used by later pairs and by the
-                                // rotation.
+                                // changes the factor used by the rotation.
                                 if (inTs[j] < 0)
                                 {
                                     inTs[j] = 0; //clamps to 0

@@ -89,6 +89,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
             // Get tween factor
             List<double> factors = new List<double>();
             DA.GetDataList(2, factors);
+            List<double> givenFactors = new List<double>(factors);
             bool weighted = false;
             DA.GetData(3, ref weighted);
             // Get quaternion
@@ -130,6 +131,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                 // never across the whole list.
                 for (int i = 0; i < planes.Count - 1; i++)
                 {
+                    factors = new List<double>(givenFactors);
                     // Loop through factors
                     for (int j = 0; j < factors.Count; j++)
                     {
@@ -194,9 +196,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                             // gives 0.25.
                             double valueRemap = LenNormIntLower + (tempCrvLenLower - LenNormIntLower) * (LenNormIntUpper - LenNormIntLower) / (tempCrvLengthFull - LenNormIntLower);
                             factorLengthWeighted = valueRemap;
-                            // The remapped value is written back into the shared factors list, so
-                            // the next plane pair starts from the already remapped factor, not the
-                            // user's input.
+                            // The remapped value is written back into this pair's copy of the factors.
                             factors[j] = factorLengthWeighted;
                         }
                         else
@@ -204,8 +204,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                             // If the tween parameters are negative, restrict them to the domain between 0.0 and 1.0
                             if (factors[j] < 0.0)
                             {
-                                // The clamp is also written back into factors, so every later pair
-                                // sees the clamped value.
+                                // The clamp is also written back into this pair's copy of the factors.
                                 factors[j] = 0.0;
                             }
                             else if (factors[j] > 1.0)
