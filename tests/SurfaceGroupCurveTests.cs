@@ -319,6 +319,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveCurvesClosedLoftStartsAtTheFirstCurve()
+        {
+            // Loopback closes the quadratic loft through the three lines; factor 0 of each pair is its first line.
+            Ends(Solve("TwnConCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0", "I=1", "L=true"),
+                Pt(0, 0), Pt(10, 0), Pt(0, 4), Pt(10, 4), Pt(0, 8, 2), Pt(10, 8, 2));
+        }
+
+        [Fact]
         public void TwoGuidesStretchTheTweenBetweenThem()
         {
             // Between the guides A spans all of the gap (2), B one and a half gaps (3): halfway 1.25 gaps.

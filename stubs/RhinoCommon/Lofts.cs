@@ -404,6 +404,20 @@ namespace Rhino.Geometry
             }
             if (!Solve(a, b))
                 return false;
+            if (closed && p % 2 == 0)
+            {
+                // Even degree: a knot inserted at t[0] (the same curve) puts the seam on section 0.
+                var c = new double[n + 1, 4 * m];
+                for (int j = 0; j <= n; j++)
+                {
+                    double alpha = j < p ? (t[0] - knots[j]) / (knots[j + p] - knots[j]) : 0.0;
+                    for (int i = 0; i < 4 * m; i++)
+                        c[j, i] = alpha * b[j % n, i] + (1.0 - alpha) * b[(j + n - 1) % n, i];
+                }
+                knots = PeriodicKnots(t, p, out _, true);
+                b = c;
+                n++;
+            }
             int count = closed ? n + p : n;
             cvs = new Point4d[count][];
             for (int j = 0; j < count; j++)
@@ -445,15 +459,19 @@ namespace Rhino.Geometry
 
         /// <summary>
         /// Full knot vector of a periodic B-spline with n distinct control points: knots at the
-        /// parameters (odd degree) or halfway between them (even degree), repeated by the period.
+        /// parameters (odd degree) or halfway between them (even degree), repeated by the period;
+        /// seam adds a knot at t[0] first (n + 1 distinct control points).
         /// </summary>
-        static double[] PeriodicKnots(double[] t, int p, out double[] fundamental)
+        static double[] PeriodicKnots(double[] t, int p, out double[] fundamental, bool seam = false)
         {
             int n = t.Length - 1;
             double period = t[n] - t[0];
-            fundamental = new double[n];
+            int s = seam ? 1 : 0;
+            fundamental = new double[n + s];
+            fundamental[0] = t[0];
             for (int i = 0; i < n; i++)
-                fundamental[i] = p % 2 == 1 ? t[i] : 0.5 * (t[i] + t[i + 1]);
+                fundamental[i + s] = p % 2 == 1 ? t[i] : 0.5 * (t[i] + t[i + 1]);
+            n += s;
             var knots = new double[n + 2 * p + 1];
             for (int j = 0; j < knots.Length; j++)
             {
