@@ -27,8 +27,17 @@ namespace Braravel.Tests
             return mesh;
         }
 
+        private static Brep ArcDisc()
+        {
+            // the disc with its trim an arc, as a file may hold it
+            var disc = Brep.CreateTrimmedPlane(Plane.WorldXY, new ArcCurve(new Circle(P(5, 5, 0), 2)));
+            disc.Trims[0].SetTrimCurve(disc.AddTrimCurve(new ArcCurve(new Circle(P(5, 5, 0), 2))));
+            return disc;
+        }
+
         // sq: 0..10 square; kink: an L (0,0)-(10,0)-(10,10) raised 5; disc: radius 2 about (5,5);
-        // half: its half x >= 5; box: 0..10 cube; r1, r2: rails 2 apart.
+        // half: its half x >= 5; box: 0..10 cube; r1, r2: rails 2 apart; tdisc: the disc trimmed
+        // by an arc; dom: a 10 x 20 domain.
         private static readonly File3dm Doc = Solved.Doc(
             ("sq", new PlaneSurface(Plane.WorldXY, new Interval(0, 10), new Interval(0, 10))),
             ("kink", Surface.CreateExtrusion(new PolylineCurve(new[] { P(0, 0, 0), P(10, 0, 0), P(10, 10, 0) }), new Vector3d(0, 0, 5))),
@@ -37,7 +46,8 @@ namespace Braravel.Tests
             ("box", Brep.CreateFromBox(new BoundingBox(0, 0, 0, 10, 10, 10))),
             ("e", new LineCurve(P(0, 0, 0), P(10, 0, 0))), ("e", new PolylineCurve(new[] { P(0, 10, 0), P(5, 10, 3), P(10, 10, 0) })),
             ("grid", Grid()),
-            ("r1", new LineCurve(P(0, 0, 0), P(10, 0, 0))), ("r2", new LineCurve(P(0, 2, 0), P(10, 2, 0))));
+            ("r1", new LineCurve(P(0, 0, 0), P(10, 0, 0))), ("r2", new LineCurve(P(0, 2, 0), P(10, 2, 0))),
+            ("tdisc", ArcDisc()), ("dom", new PlaneSurface(Plane.WorldXY, new Interval(0, 10), new Interval(0, 20))));
 
         private static GH_Component Solve(string name, params string[] inputs) => Runner.Solve(name, Doc, inputs);
 
@@ -179,6 +189,16 @@ namespace Braravel.Tests
             Assert.Equal(new Interval(20, 30), brep.Faces[0].Domain(1));
             Assert.Equal(new Interval(5, 7), component.Items<UVInterval>(1).Single().U);
             Near(Math.PI * 2, Area(brep));
+        }
+
+        [Fact]
+        public void RemapSurfaceDomainOntoAnUnevenGuideKeepsTheDisc()
+        {
+            // The disc's 4 x 4 domain stretched to the guide's 10 x 20: its circular trim stays a circle.
+            var brep = Single(Solve("ReSrfDom²", "S=@tdisc", "G=@dom"));
+
+            Assert.Equal(new Interval(0, 20), brep.Faces[0].Domain(1));
+            Near(Math.PI * 4, Area(brep));
         }
 
         [Fact]

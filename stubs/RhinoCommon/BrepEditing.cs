@@ -837,7 +837,7 @@ namespace Rhino.Geometry
             Transform map;
             if (IsAffine(s, out map))
             {
-                Curve c = c2.DuplicateCurve();
+                Curve c = map.SimilarityType == TransformSimilarityType.NotSimilarity ? c2.ToNurbsCurve() : c2.DuplicateCurve();
                 if (c.Dimension != 3)
                     c.ChangeDimension(3);
                 c.Transform(map);
@@ -1261,7 +1261,7 @@ namespace Rhino.Geometry
                 var nl = new BrepEditLoop { Outer = loop.Outer };
                 foreach (var seg in loop.Segs)
                 {
-                    Curve c2 = seg.C2.DuplicateCurve();
+                    Curve c2 = !same && xf.SimilarityType == TransformSimilarityType.NotSimilarity ? seg.C2.ToNurbsCurve() : seg.C2.DuplicateCurve();
                     if (!same)
                         c2.Transform(xf);
                     if (mirrored)
