@@ -41,6 +41,18 @@ namespace Braravel.Tests
             return s;
         }
 
+        /// <summary>Degree 2 over 0..10 x 0..10 with its middle control point raised to z = 4.</summary>
+        private static NurbsSurface Bump()
+        {
+            var s = NurbsSurface.Create(3, false, 3, 3, 3, 3);
+            for (int i = 0; i < 3; i++)
+                for (int j = 0; j < 3; j++)
+                    s.Points.SetPoint(i, j, Pt(5 * i, 5 * j, i == 1 && j == 1 ? 4 : 0));
+            for (int k = 0; k < 4; k++)
+                s.KnotsU[k] = s.KnotsV[k] = k < 2 ? 0 : 1;
+            return s;
+        }
+
         /// <summary>The plane 0..10 x 0..10 trimmed by hand to the circle of radius 2 about (5, 5).</summary>
         private static Brep Disc()
         {
@@ -61,7 +73,7 @@ namespace Braravel.Tests
             ("two", Flat(0)), ("two", Flat(8)),
             ("three", Flat(0)), ("three", Flat(4)), ("three", Flat(8)),
             ("arch", Flat(0)), ("arch", Flat(4, 4)), ("arch", Flat(0, 8)),
-            ("spans", TwoByTwoSpans()), ("disc", Disc()),
+            ("spans", TwoByTwoSpans()), ("disc", Disc()), ("bump", Bump()),
             ("l0", Ln(Pt(0, 0), Pt(10, 0))), ("l8", Ln(Pt(0, 0, 8), Pt(10, 0, 8))),
             ("lines", Ln(Pt(0, 0), Pt(10, 0))), ("lines", Ln(Pt(0, 0, 4), Pt(10, 0, 4))), ("lines", Ln(Pt(0, 0, 8), Pt(10, 0, 8))),
             ("zline", Ln(Pt(0, 0), Pt(0, 0, 8))), ("apex", new Point(Pt(5, 5, 6))),
@@ -233,6 +245,15 @@ namespace Braravel.Tests
             var component = Solve("TBoxSrf", "S=@p0", "T=2", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
             Assert.Equal(2, component.Items<Point3d[]>(0).Count);
             Near(BoxCorners(0, 5, 0, 10, 0, 2), Box(component, 0));
+        }
+
+        [Fact]
+        public void TwistedBoxSurfaceRefitToDegreeOneKeepsTheThickness()
+        {
+            // R = 1 refits the bump to a creased degree-1 surface; each top corner stands T = 2 off its bottom one.
+            var component = Solve("TBoxSrf", "S=@bump", "R=1", "u=0", "u=0.5", "u=1", "v=0", "v=0.5", "v=1", "w=0", "w=1");
+            Assert.Equal(4, component.Items<Point3d[]>(0).Count);
+            Assert.All(component.Items<Point3d[]>(0), b => Assert.All(Enumerable.Range(0, 4), k => Assert.Equal(2, b[k].DistanceTo(b[k + 4]), 6)));
         }
 
         [Fact]

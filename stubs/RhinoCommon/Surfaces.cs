@@ -3,12 +3,14 @@
 // NurbsSurface constructors through a point grid, from corners, from a curve network and by rail
 // revolve), written from the plug-in's calls. Closest points are found by sampling a grid and then
 // Newton steps clamped to the domain; rebuild, fit and offset are tensor-product least squares over
-// a sample grid (fit and offset add control points until the tolerance is met); surfaces through
-// points are tensor-product global interpolation; network surfaces blend the two curve families
-// Gordon-style; rail revolves place affine copies of the profile around the axis and interpolate
-// them. Where a result cannot match Rhino exactly (the knots and control points a fit chooses, the
-// parameterisation and domains of made surfaces, closed directions made with a seam rather than
-// periodic, which of two equally close points is returned), it gives the plainest honest result.
+// a sample grid (fit and offset add control points until the tolerance is met; a degree-1 surface,
+// whose offset parts at its creases, is offset by moving its control points, which lie on it, along
+// the normal, so it is exact only there); surfaces through points are tensor-product global
+// interpolation; network surfaces blend the two curve families Gordon-style; rail revolves place
+// affine copies of the profile around the axis and interpolate them. Where a result cannot match
+// Rhino exactly (the knots and control points a fit chooses, the parameterisation and domains of
+// made surfaces, closed directions made with a seam rather than periodic, which of two equally
+// close points is returned), it gives the plainest honest result.
 using System;
 using System.Collections.Generic;
 using Rhino;
@@ -358,6 +360,21 @@ namespace Rhino.Geometry
                     return null;
                 }
                 nurbs.Translate(n * distance);
+                return nurbs;
+            }
+            if (s.Degree(0) == 1 && s.Degree(1) == 1 && s.SpanCount(0) * s.SpanCount(1) > 1)
+            {
+                // Degree 1 creases at its inner knots, where the normal jumps and the offset parts, so no
+                // fit keeps within tolerance: its control points, which lie on it, move along the normal.
+                for (int i = 0; i < nurbs.Points.CountU; i++)
+                {
+                    for (int j = 0; j < nurbs.Points.CountV; j++)
+                    {
+                        Point2d g = nurbs.Points.GetGrevillePoint(i, j);
+                        ControlPoint cp = nurbs.Points.GetControlPoint(i, j);
+                        nurbs.Points.SetControlPoint(i, j, new ControlPoint(cp.Location + Normal(s, g.X, g.Y, du, dv) * distance, cp.Weight));
+                    }
+                }
                 return nurbs;
             }
             Func<double, double, Point3d> offset = (a, b) => s.PointAt(a, b) + Normal(s, a, b, du, dv) * distance;
