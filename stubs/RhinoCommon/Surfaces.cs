@@ -43,7 +43,7 @@ public static class SurfaceMembers
             return SurfaceWork.Fit(surface, uDegree, vDegree, fitTolerance);
         }
 
-        /// <summary>Surface moved distance along its normals, fitted within tolerance.</summary>
+        /// <summary>Surface moved distance along its normals, fitted within tolerance (a creased degree-1 surface moves its control points).</summary>
         public Surface Offset(double distance, double tolerance)
         {
             return SurfaceWork.Offset(surface, distance, tolerance);
