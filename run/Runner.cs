@@ -127,8 +127,12 @@ namespace Braravel.Run
         /// </summary>
         private static IEnumerable<object> Values(string value, File3dm doc)
         {
-            var vector = new GH_Vector();
-            if (value.StartsWith("vector:")) return vector.CastFrom(value.Substring(7)) ? new object[] { vector } : throw new ArgumentException("expected vector:X,Y,Z: " + value);
+            if (value.StartsWith("vector:"))
+            {
+                var vector = new GH_Vector();
+                if (!vector.CastFrom(value.Substring(7))) throw new ArgumentException("expected vector:X,Y,Z: " + value);
+                return new object[] { vector };
+            }
             if (!value.StartsWith("@")) return new object[] { value };
             if (doc == null) throw new ArgumentException(value + " needs --doc IN.3dm");
             var named = doc.Objects.Where(o => o.Attributes.Name == value.Substring(1))

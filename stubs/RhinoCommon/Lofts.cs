@@ -468,7 +468,7 @@ namespace Rhino.Geometry
             double period = t[n] - t[0];
             int s = seam ? 1 : 0;
             fundamental = new double[n + s];
-            fundamental[0] = t[0];
+            if (seam) fundamental[0] = t[0];
             for (int i = 0; i < n; i++)
                 fundamental[i + s] = p % 2 == 1 ? t[i] : 0.5 * (t[i] + t[i + 1]);
             n += s;
