@@ -81,6 +81,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
             // the same input.
             DA.GetData(1, ref ContracInputSrf);
             DA.GetDataList(2, ContracInputTweenFactors);
+            List<double> ContracGivenTweenFactors = new List<double>(ContracInputTweenFactors);
             bool ContracInputWeighted = false;
             DA.GetData(3, ref ContracInputWeighted);
             int ContracInputCurveDegree = 0;
@@ -216,6 +217,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
                 //----------------
                 for (int i = 0; i < ContracInputPlanes.Count - 1; i++)
                 {
+                    ContracInputTweenFactors = new List<double>(ContracGivenTweenFactors);
                     for (int j = 0; j < ContracInputTweenFactors.Count; j++)
                     {
                         //Evaluate preliminary parameter on tweening curve
@@ -247,14 +249,14 @@ namespace Braravel.Components.Components_Plane._4_Plane
                                 double ContracCurved = 0;
                                 double ContracWeighted = 1;
                                 // The factor becomes arc length from 0 to the factor divided by
-                                // total segment length; later pairs then use this rewritten value,
-                                // because the list itself is changed.
+                                // total segment length; the rotation below uses this rewritten value,
+                                // and each pair starts again from the factors as given.
                                 ContracInputTweenFactors[j] = ContracCurved + ((ContracUnweightedNormLength - ContracFlat) * (ContracWeighted - ContracCurved)) / (ContracUnweightedTotalLength - ContracFlat);
                             }
                             else
                             {
                                 // Clamping keeps the normalized-length lookup in 0..1; the clamped
-                                // value stays in the list for later pairs and for the rotation.
+                                // value is also used for the rotation.
                                 if (ContracInputTweenFactors[j] < 0.0)
                                     ContracInputTweenFactors[j] = 0.0;
                                 else if (ContracInputTweenFactors[j] > 1.0)
