@@ -139,5 +139,14 @@ namespace Braravel.Tests
             Assert.Equal(new[] { "Mirror index is outside of the color set range, color set cannot be further mirror cut." },
                 outside.RuntimeMessages(GH_RuntimeMessageLevel.Remark));
         }
+
+        [Fact]
+        public void TweenConsecutiveColorsWeightedStartsEachPairFromTheGivenFactor()
+        {
+            // The second pair mirrors the first: it does not start from the first pair's remapped factor.
+            var component = Runner.Solve("TwnConCols", "Cl=0,0,0", "Cl=100,200,0", "Cl=200,0,0", "F=0.5", "I=1", "W=true");
+
+            Assert.Equal(Argb(C(255, 50, 138, 0), C(255, 150, 138, 0)), Argb(component, 0));
+        }
     }
 }

@@ -114,6 +114,7 @@ namespace Braravel.Components.Components_Color._1_Color
                         factors[i] = 1.0;
                     }
                 }
+                List<double> givenFactors = new List<double>(factors);
 
                 Point3d tweenPoint = new Point3d();
                 Color tweenColor = new Color();
@@ -234,6 +235,7 @@ namespace Braravel.Components.Components_Color._1_Color
                     //get argb values
                     for (int j = 0; j < Clrs.Count - 1; j++)                  
                     {
+                        factors = new List<double>(givenFactors);
                         for (int i = 0; i < factors.Count; i++)
                         {
                             // The segment's domain is reset to 0..1 so a factor can be used
@@ -253,7 +255,8 @@ namespace Braravel.Components.Components_Color._1_Color
                                 double y = 1.0;                                                     //max
                                 // This is the length from the segment's start to the point,
                                 // divided by the full segment length. Example: 3 out of 12 gives
-                                // 0.25. The result replaces the factor and drives the alpha blend.
+                                // 0.25. The result replaces the factor and drives the alpha blend;
+                                // each pair starts again from the factors as given.
                                 double r = x + (A - B) * (y - x) / (C - B);                 //and name it r for range (a pair of x,y) 
                                 factors[i] = r;
                             }
