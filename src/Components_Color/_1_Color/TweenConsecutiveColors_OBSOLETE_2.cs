@@ -115,6 +115,7 @@ namespace Braravel.Components.Components_Color._1_Color
                         tweenFactors[i] = 1;
                     }
                 }
+                List<double> givenTweenFactors = new List<double>(tweenFactors);
 
                 Point3d weightedCurvePoint = new Point3d();
                 Color tween = new Color();
@@ -210,6 +211,7 @@ namespace Braravel.Components.Components_Color._1_Color
 
                     for (int i = 0; i < colorSet.Count - 1; i++)
                     {
+                        tweenFactors = new List<double>(givenTweenFactors);
                         for (int j = 0; j < tweenFactors.Count; j++)
                         {
                             // Each segment is reparameterised to 0..1 so a factor maps straight to
@@ -233,8 +235,8 @@ namespace Braravel.Components.Components_Color._1_Color
                                 double remappedLength =
                                       remapMin + ((dimLength - dimMin) * (remapMax - remapMin) / (dimMax - dimMin));
 
-                                // This overwrites the shared factor, so later segments start from
-                                // the remapped value instead of the user's input.
+                                // This overwrites the factor for this segment's alpha tween; each
+                                // segment starts again from the factors as given.
                                 tweenFactors[j] = remappedLength;
                             }
 
