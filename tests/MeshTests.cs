@@ -127,6 +127,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void BlendConsecutiveMeshesWeightedColoursStartEachPairFromTheGivenFactor()
+        {
+            // The colour path (0,0,0), (100,200,0), (200,0,0) is symmetric, so the second pair mirrors the first.
+            var doc = Solved.Doc(("c", Grid(0, 1, Color.FromArgb(0, 0, 0, 0))), ("c", Grid(1, 1, Color.FromArgb(100, 100, 200, 0))), ("c", Grid(2, 1, Color.FromArgb(200, 200, 0, 0))));
+            var second = Runner.Solve("BlndConMshs", doc, "M=@c", "F=0.5", "W=true", "I=1", "C=2").Items<Mesh>(0)[1];
+            Assert.Equal(new[] { Color.FromArgb(136, 150, 138, 0).ToArgb() }, Argb(second));
+        }
+
+        [Fact]
         public void TweenTwoMeshesMovesEveryVertexByTheFactor()
         {
             var component = Runner.Solve("Twn2Mshs", Doc(), "A=@a", "B=@b", "F=0.25", "F=1.5", "C=true");

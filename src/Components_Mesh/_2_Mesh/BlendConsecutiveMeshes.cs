@@ -426,6 +426,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     for (int j = 0; j < colors.Count - 1; j++)
                     {
+                        factorsCleaned[i] = factors[i];
                         splitCurves[j].Domain = domain;
                         Point3d pointColor;
 
@@ -442,7 +443,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                 // 0..1. For example, a segment of length 10 whose part from 0 to
                                 // the factor measures 4 gives 0.4. The value stored in
                                 // factorsCleaned[i] is replaced, and alpha below uses the replaced
-                                // value.
+                                // value; each pair starts again from the factor as given.
                                 double weightedFactor = minValue + (tempLength - maxInLength) * (maxValue - minValue) / (maxOutLength - maxInLength);
                                 factorsCleaned[i] = weightedFactor;
                         }
