@@ -431,6 +431,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     for (int i = 0; i < tmpVrtClrs.Count - 1; i++)
                     {
+                        tmpPrms = new List<double>(factors);
                         for (int j = 0; j < tmpPrms.Count; j++)
                         {
                             spltCrvs[i].Domain = dmn;
@@ -449,8 +450,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                 // alpha follows the same spot along the path as RGB: length 3 of
                                 // 12 gives 0.25.
                                 double prmPsn = yMin + ((unWtdLen - xMin) * (yMax - yMin) / (xMax - xMin));
-                                // The rescaled value replaces the factor for this vertex only,
-                                // since tmpPrms is a fresh copy per vertex.
+                                // The rescaled value replaces the factor for this vertex and
+                                // pair only, since tmpPrms is a fresh copy per pair.
                                 tmpPrms[j] = prmPsn;
                             }
                             else
