@@ -5,7 +5,7 @@ namespace Grasshopper.Kernel.Types
 {
     /// <summary>
     /// A Brep; casts from Breps, surfaces, extrusions. A morph rebuilds each face from its
-    /// morphed untrimmed surface, appended into one Brep (edges not rejoined, trims not kept).
+    /// morphed untrimmed surface and joins the faces into one Brep (trims not kept).
     /// </summary>
     public class GH_Brep : GH_GeometricGoo<Brep>
     {
