@@ -53,6 +53,20 @@ namespace Braravel.Tests
             return s;
         }
 
+        /// <summary>A straight loft over 0..10 x 0..10: degree 3 along x, degree 1 along y with its middle section raised 3.</summary>
+        private static NurbsSurface Crease()
+        {
+            var s = NurbsSurface.Create(3, false, 4, 2, 4, 3);
+            for (int i = 0; i < 4; i++)
+                for (int j = 0; j < 3; j++)
+                    s.Points.SetPoint(i, j, Pt(i * 10 / 3.0, 5 * j, (j == 1 ? 3 : 0) + (i == 1 ? 2 : 0)));
+            for (int k = 0; k < 6; k++)
+                s.KnotsU[k] = k < 3 ? 0 : 1;
+            for (int k = 0; k < 3; k++)
+                s.KnotsV[k] = k;
+            return s;
+        }
+
         /// <summary>The plane 0..10 x 0..10 trimmed by hand to the circle of radius 2 about (5, 5).</summary>
         private static Brep Disc()
         {
@@ -73,7 +87,7 @@ namespace Braravel.Tests
             ("two", Flat(0)), ("two", Flat(8)),
             ("three", Flat(0)), ("three", Flat(4)), ("three", Flat(8)),
             ("arch", Flat(0)), ("arch", Flat(4, 4)), ("arch", Flat(0, 8)),
-            ("spans", TwoByTwoSpans()), ("disc", Disc()), ("bump", Bump()),
+            ("spans", TwoByTwoSpans()), ("disc", Disc()), ("bump", Bump()), ("crease", Crease()),
             ("l0", Ln(Pt(0, 0), Pt(10, 0))), ("l8", Ln(Pt(0, 0, 8), Pt(10, 0, 8))),
             ("lines", Ln(Pt(0, 0), Pt(10, 0))), ("lines", Ln(Pt(0, 0, 4), Pt(10, 0, 4))), ("lines", Ln(Pt(0, 0, 8), Pt(10, 0, 8))),
             ("zline", Ln(Pt(0, 0), Pt(0, 0, 8))), ("apex", new Point(Pt(5, 5, 6))),
@@ -254,6 +268,17 @@ namespace Braravel.Tests
             var component = Solve("TBoxSrf", "S=@bump", "R=1", "u=0", "u=0.5", "u=1", "v=0", "v=0.5", "v=1", "w=0", "w=1");
             Assert.Equal(4, component.Items<Point3d[]>(0).Count);
             Assert.All(component.Items<Point3d[]>(0), b => Assert.All(Enumerable.Range(0, 4), k => Assert.Equal(2, b[k].DistanceTo(b[k + 4]), 6)));
+        }
+
+        [Fact]
+        public void TwistedBoxSurfaceOffsetsASurfaceCreasedInOneDirection()
+        {
+            // Degree 1 along the loft only: the top corners stand T = 2 along the normal at each corner.
+            var component = Solve("TBoxSrf", "S=@crease", "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");
+            Vector3d[] su = { new Vector3d(10 / 3.0, 0, 2), new Vector3d(10 / 3.0, 0, 0) }, sv = { new Vector3d(0, 5, 3), new Vector3d(0, 5, -3) };
+            Vector3d[] normals = { Vector3d.CrossProduct(su[0], sv[0]), Vector3d.CrossProduct(su[1], sv[0]), Vector3d.CrossProduct(su[1], sv[1]), Vector3d.CrossProduct(su[0], sv[1]) };
+            Point3d[] bottom = BoxCorners(0, 10, 0, 10, 0, 0).Take(4).ToArray();
+            Near(bottom.Concat(bottom.Select((p, k) => p + 2 * normals[k] / normals[k].Length)).ToArray(), Box(component, 0));
         }
 
         [Fact]

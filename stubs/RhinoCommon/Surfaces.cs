@@ -3,9 +3,10 @@
 // NurbsSurface constructors through a point grid, from corners, from a curve network and by rail
 // revolve), written from the plug-in's calls. Closest points are found by sampling a grid and then
 // Newton steps clamped to the domain; rebuild, fit and offset are tensor-product least squares over
-// a sample grid (fit and offset add control points until the tolerance is met; a degree-1 surface,
-// whose offset parts at its creases, is offset by moving its control points, which lie on it, along
-// the normal, so it is exact only there); surfaces through points are tensor-product global
+// a sample grid (fit and offset add control points until the tolerance is met; a surface that is
+// degree 1 and creased in either direction, whose offset parts at its creases, is offset by moving its
+// control points along the normal at their Greville points, so it is exact only where they lie on it,
+// as at its corners); surfaces through points are tensor-product global
 // interpolation; network surfaces blend the two curve families Gordon-style; rail revolves place
 // affine copies of the profile around the axis and interpolate them. Where a result cannot match
 // Rhino exactly (the knots and control points a fit chooses, the parameterisation and domains of
@@ -43,7 +44,7 @@ public static class SurfaceMembers
             return SurfaceWork.Fit(surface, uDegree, vDegree, fitTolerance);
         }
 
-        /// <summary>Surface moved distance along its normals, fitted within tolerance (a creased degree-1 surface moves its control points).</summary>
+        /// <summary>Surface moved distance along its normals, fitted within tolerance (a surface degree 1 and creased in either direction moves its control points).</summary>
         public Surface Offset(double distance, double tolerance)
         {
             return SurfaceWork.Offset(surface, distance, tolerance);
@@ -362,10 +363,10 @@ namespace Rhino.Geometry
                 nurbs.Translate(n * distance);
                 return nurbs;
             }
-            if (s.Degree(0) == 1 && s.Degree(1) == 1 && s.SpanCount(0) * s.SpanCount(1) > 1)
+            if ((s.Degree(0) == 1 && s.SpanCount(0) > 1) || (s.Degree(1) == 1 && s.SpanCount(1) > 1))
             {
                 // Degree 1 creases at its inner knots, where the normal jumps and the offset parts, so no
-                // fit keeps within tolerance: its control points, which lie on it, move along the normal.
+                // fit keeps within tolerance: its control points move along the normal at their Greville points.
                 for (int i = 0; i < nurbs.Points.CountU; i++)
                 {
                     for (int j = 0; j < nurbs.Points.CountV; j++)
