@@ -148,5 +148,14 @@ namespace Braravel.Tests
 
             Assert.Equal(Argb(C(255, 50, 138, 0), C(255, 150, 138, 0)), Argb(component, 0));
         }
+
+        [Fact]
+        public void TweenConsecutiveColorsKeepsARepeatedColor()
+        {
+            var component = Runner.Solve("TweenConsecutiveColors_OBSOLETE", "C=255,0,0", "C=255,0,0", "C=0,255,0", "C=0,0,255", "F=0.5", "I=1");
+
+            Assert.Equal(3, component.Items<Color>(0).Count);
+            Assert.Equal(C(255, 255, 0, 0).ToArgb(), Argb(component, 0)[0]);
+        }
     }
 }

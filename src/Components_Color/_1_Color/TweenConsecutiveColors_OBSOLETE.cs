@@ -153,33 +153,51 @@ namespace Braravel.Components.Components_Color._1_Color
                 Curve interpolatedCurve = Curve.CreateInterpolatedCurve(points, 3, curveKnotStyle[interpolationType - 1]);
 
                 /// Get existing color points on the curve and find their parameters on the curve 
-                List<double> existingColorParameters = new List<double>();
+                List<double> existingColorParameters = new List<double>() { interpolatedCurve.Domain.T0 };
 
-                // Splitting only at inner colors gives exactly Count-1 pieces, one for each pair
-                // index c.
+                // Splitting only at inner colors that differ from the previous color gives one
+                // piece for each pair of differing colors. Each color is looked for after the
+                // previous split, so a color that repeats an earlier one is not found there. The
+                // start parameter cuts a closed curve (last color equal to the first) at its seam.
+                double previousT = interpolatedCurve.Domain.T0;
                 for (int c = 1; c < colors.Count - 1; c++)
                 {
+                    if (points[c] == points[c - 1])
+                    {
+                        continue;
+                    }
                     double t = 0;
-                    interpolatedCurve.ClosestPoint(points[c], out t);
+                    interpolatedCurve.Trim(previousT, interpolatedCurve.Domain.T1).ClosestPoint(points[c], out t);
                     existingColorParameters.Add(t);
+                    previousT = t;
                 }
 
                 /// Split curve at the parameters of existing color points
                 Curve[] moarCurves = interpolatedCurve.Split(existingColorParameters);
+                if (moarCurves == null || moarCurves.Length == 0)
+                {
+                    moarCurves = new Curve[] { interpolatedCurve };
+                }
 
+                int piece = 0;
                 for (int c = 0; c < colors.Count - 1; c++)
                 {
+                    bool samePoint = points[c] == points[c + 1];
                     for (int f = 0; f < factors.Count; f++)
                     {
                         /// Evaluation is from the range of 0 to 1 and it's not weighted
                         Interval interval = new Interval(0.0, 1.0);
 
-                        // The domain is reset on every factor even though c does not change within
-                        // the inner loop.
-                        moarCurves[c].Domain = interval;
+                        Point3d tweenColor_Brep = points[c];
+                        if (!samePoint)
+                        {
+                            // The domain is reset on every factor even though the piece does not
+                            // change within the inner loop.
+                            moarCurves[piece].Domain = interval;
 
-                        /// Evaluation is normalized 
-                        Point3d tweenColor_Brep = moarCurves[c].PointAtNormalizedLength(factors[f]);
+                            /// Evaluation is normalized 
+                            tweenColor_Brep = moarCurves[piece].PointAtNormalizedLength(factors[f]);
+                        }
 
                         int a = 255;
                         if (tweenAlpha)
@@ -204,6 +222,10 @@ namespace Braravel.Components.Components_Color._1_Color
 
                         Color tween = Color.FromArgb(a, r2, g2, b2);
                         tweenColors.Add(tween);
+                    }
+                    if (!samePoint)
+                    {
+                        piece++;
                     }
                 }
             }
