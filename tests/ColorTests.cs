@@ -31,6 +31,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughColorsEqualizesTwoColorsAtDegreeOne()
+        {
+            var component = Runner.Solve("TwnThruCols", "Cl=255,0,0", "Cl=0,0,255", "F=0.25", "E=true", "D=1");
+
+            Assert.Equal(Argb(C(255, 191, 0, 64)), Argb(component, 0));
+        }
+
+        [Fact]
         public void InvertColorTakesEachChannelFrom255()
         {
             var component = Runner.Solve("InvCol", "Cl=200,0,100,255");

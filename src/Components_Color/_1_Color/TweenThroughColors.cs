@@ -155,8 +155,9 @@ namespace Braravel.Components.Components_Color._1_Color
             List<Point3d> colorPoints = new List<Point3d>();
 
             // The path is needed by the curved branch and by the Equalized branch. It is only
-            // skipped for linear interpolation with fewer than three colours at degree 1.
-            if (!(interpolationType == 0 && colorList.Count < 3) || !(degree == 1))
+            // skipped for linear interpolation with fewer than three colours at degree 1 when
+            // Equalized is off.
+            if (!(interpolationType == 0 && colorList.Count < 3) || !(degree == 1) || eqFactor)
             {
                 //curve knot style for when there are duplicate points such as in a loopback
                 List<CurveKnotStyle> knots = new List<CurveKnotStyle>();
