@@ -66,9 +66,9 @@ namespace Braravel.Components.Components_Color._1_Color
 
             List<Color?> tweenColors = new List<Color?>();
 
-            // An empty colors list skips this branch too, so both one color and no colors end
+            // An empty colors list takes this branch too, so both one color and no colors end
             // without setting the output.
-            if (colors.Count == 1)
+            if (colors.Count < 2)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Tween Through Colors requires atleast two colors. Tweens will be null in lists containing only one color.");
             }
