@@ -36,6 +36,7 @@ namespace Braravel.Tests
             var component = Runner.Solve("TwnThruCols", "Cl=255,0,0", "Cl=0,0,255", "F=0.25", "E=true", "D=1");
 
             Assert.Equal(Argb(C(255, 191, 0, 64)), Argb(component, 0));
+            Assert.Equal(Argb(C(255, 191, 0, 64)), Argb(Runner.Solve("TweenThroughColors_OBSOLETE_4", "Cl=255,0,0", "Cl=0,0,255", "F=0.25", "E=true", "D=1"), 0));
         }
 
         [Fact]

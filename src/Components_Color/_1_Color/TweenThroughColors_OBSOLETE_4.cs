@@ -115,7 +115,7 @@ namespace Braravel.Components.Components_Color._1_Color
                 
                 // Without equalizing, the simple path below never reads this curve; the equalized
                 // branch always reads it.
-                if (!(interpolationType == 0 && colors.Count < 3) || degree != 1)
+                if (equalized || !(interpolationType == 0 && colors.Count < 3) || degree != 1)
                 {
                     List<CurveKnotStyle> curveKnotStyle = new List<CurveKnotStyle>();
                     CurveKnotStyle chord = CurveKnotStyle.Chord;
