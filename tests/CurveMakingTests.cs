@@ -271,6 +271,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void AverageCurveKeepsACurveThatOnePointCannotRebuild()
+        {
+            Near(new[] { Pt(0, 2), Pt(10, 2) }, Cvs(Crv(Solve("AvrCrv", "C=@lines", "P=1"))));
+        }
+
+        [Fact]
         public void WeightedAverageCurveWeighsEachCurve()
         {
             // (0 * 1 + 4 * 3) / 4 = 3.

@@ -87,7 +87,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     {
                         // Rebuild runs before Fit, so when both options are on, the resampled
                         // curve is the one that gets refit.
-                        curveCollection[i] = curveCollection[i].Rebuild(sampleOrNot, curveCollection[i].Degree, false);
+                        curveCollection[i] = curveCollection[i].Rebuild(sampleOrNot, curveCollection[i].Degree, false) ?? curveCollection[i];
                     }
 
                     //if refit is greater than zero
