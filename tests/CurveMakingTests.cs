@@ -285,6 +285,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void WeightedAverageCurveKeepsACurveThatOnePointCannotRebuild()
+        {
+            Near(new[] { Pt(0, 3), Pt(10, 3) }, Cvs(Crv(Solve("WavCrv", "C=@lines", "W=1", "W=3", "P=1"))));
+        }
+
+        [Fact]
         public void OffsetCurveMovesToTheRightOfTheCurve()
         {
             var line = Solve("OffCrv", "C=@l0", "T=0");

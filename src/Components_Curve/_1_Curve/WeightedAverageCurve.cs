@@ -116,7 +116,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     {
                         //Match function boolean for curve read
 
-                        crvIn[i] = crvIn[i].Rebuild(sampleSizeIn, crvIn[i].Degree, false);
+                        crvIn[i] = crvIn[i].Rebuild(sampleSizeIn, crvIn[i].Degree, false) ?? crvIn[i];
                     }
 
                     // Degree-1 curves are never refit, so polylines keep their corners.
@@ -410,10 +410,10 @@ namespace Braravel.Components.Components_Curve._1_Curve
                         }
                     }
 
-                    // This sums the curve indices listed in cDegreeList, not their degrees. The
-                    // cubic interpolation is chosen only when that sum equals three times the
-                    // curve count.
-                    if (cDegreeList.Sum() == crvIn.Count * 3)
+                    // This sums the degrees of the curves listed in cDegreeList. The cubic
+                    // interpolation is chosen only when that sum equals three times the curve
+                    // count.
+                    if (cDegreeList.Sum(idx => nurbsCrvs[idx].Degree) == crvIn.Count * 3)
                     {
                         Curve interpCrv = Curve.CreateInterpolatedCurve(averagePts, 3);
                         averageCrv = interpCrv.ToNurbsCurve();
