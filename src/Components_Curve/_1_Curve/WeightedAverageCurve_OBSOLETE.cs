@@ -346,9 +346,8 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     }
                 }
 
-                // This compares a sum of indices against three times the curve count. It does not
-                // test the curves' degrees.
-                if (indexInfo1.Sum() == curveCollection.Count * 3)
+                // Smooth interpolation is used only when no input curve is of degree 1.
+                if (indexInfo1.Count == curveCollection.Count)
                 {
                     Curve curveFromInterpolatedCurve = Curve.CreateInterpolatedCurve(avgCtrlPtList, 3);
                     pufAvrCrv = curveFromInterpolatedCurve.ToNurbsCurve();
