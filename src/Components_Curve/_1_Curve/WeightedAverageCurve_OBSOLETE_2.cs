@@ -375,7 +375,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
             }
           }
 
-          if (degreeChecker.Sum() == curves.Count * 3)
+          if (degreeChecker.Count == curves.Count && degreeChecker.All(k => adjCrv[k].Degree == 3))
           {
             Curve avc = Curve.CreateInterpolatedCurve(avrPts, 3);
             avrCrv = avc.ToNurbsCurve();
