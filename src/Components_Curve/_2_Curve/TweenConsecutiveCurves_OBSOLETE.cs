@@ -101,7 +101,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 {
                     // Sampling runs before the degree-2 replacement and before refitting, so those
                     // steps work on the rebuilt curve.
-                    curves[c] = curves[c].Rebuild(ctrlPts, curves[c].Degree, false);
+                    curves[c] = curves[c].Rebuild(ctrlPts, curves[c].Degree, false) ?? curves[c];
                 }
                 // replace open deg 2 polylined curves start/end so loft doesnt fail
                 Curve format;
