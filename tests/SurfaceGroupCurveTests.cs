@@ -92,6 +92,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesClampsFactorsPastTheEndsOfACurvedTween()
+        {
+            Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=-0.5", "F=2.5", "N=false", "I=1"),
+                Pt(0, 0), Pt(10, 0), Pt(0, 8, 2), Pt(10, 8, 2));
+        }
+
+        [Fact]
         public void SlideCurveAlongCurveTurnsTheCurveWithTheGuide()
         {
             var component = Solve("SlideCrvCrv", "C=@ra", "G¹=@g1", "F=0.5");

@@ -412,7 +412,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                         double newMin = curveParams[whichCurve[i]];
                         double newMax = curveParams[whichCurve[i] + 1];
 
-                        factor[i] = newMin + (factor[i] - oldMin) * (newMax - newMin) / (oldMax - oldMin);
+                        factor[i] = newMin + (whichCurve[i] + whatWeight[i] - oldMin) * (newMax - newMin) / (oldMax - oldMin);
 
                         double iso1 = facetSurface.Domain(0).ParameterAt(factor[i]);
                         Curve isoCrv = facetSurface.IsoCurve(1, iso1);
