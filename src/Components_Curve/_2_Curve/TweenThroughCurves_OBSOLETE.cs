@@ -361,10 +361,9 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     double b = curveAIndex[i] + 1;
                     double x = curveAFactorNormal[curveAIndex[i]];
                     double y = curveAFactorNormal[curveAIndex[i] + 1];
-                    // The range b - a is always 1, so this is x + (t - a)(y - x). Factors outside
-                    // the clamped range are not pinned here and can map outside that pair's u
-                    // span.
-                    t[i] = x + ((t[i] - a) * (y - x)) / (b - a);
+                    // The range b - a is always 1, so this is x + f(y - x), where f is the pair
+                    // factor clamped to 0 to 1, so the result stays within that pair's u span.
+                    t[i] = x + (curveAFactor[i] * (y - x)) / (b - a);
 
                     // The factor is overwritten with its surface position, and that position is
                     // taken as a normalised u value.
