@@ -289,8 +289,9 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     double domainMax = ivals[factorIndex[v] + 1];
                     // The factor is mapped linearly from [index, index + 1] to [ivals[index],
                     // ivals[index + 1]]. For example, with ivals 0, 0.4, 1, a factor of 0.5 gives
-                    // 0.2 and a factor of 1.5 gives 0.7. The factor itself is not clamped here, so
-                    // values outside 0 to Count - 1 give parameters outside 0-1.
+                    // 0.2 and a factor of 1.5 gives 0.7. The factor is first clamped to 0 to
+                    // Count - 1, so parameters stay inside 0-1.
+                    factors[v] = Math.Max(0.0, Math.Min(factors[v], tweenReadyCurves.Count - 1));
                     factors[v] = domainMin + (factors[v] - indexMin) * (domainMax - domainMin) / (indexMax - indexMin);
                     double srfVDomain = srf.Domain(0).ParameterAt(factors[v]);
                     Curve srfVDomainIso = srf.IsoCurve(1, srfVDomain);
