@@ -319,7 +319,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                         double mapFrom_1 = (indexList[i] + 1);
                         double mapTo_0 = (clsTs[indexList[i]]);
                         double mapTo_1 = (clsTs[indexList[i] + 1]);
-                        factor[i] = ((mapTo_0 + ((factor[i] - mapFrom_0) * (mapTo_1 - mapTo_0) / (mapFrom_1 - mapFrom_0))));
+                        factor[i] = ((mapTo_0 + ((tsectionarray[i]) * (mapTo_1 - mapTo_0) / (mapFrom_1 - mapFrom_0))));
 
                         // The factor is already in 0..1 because of the domain set earlier, so
                         // ParameterAt returns the same value.
