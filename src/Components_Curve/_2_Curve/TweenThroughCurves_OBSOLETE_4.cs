@@ -162,7 +162,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     // Set degree
                     if (pointsInt > 0)
                     {
-                        curves[col] = curves[col].Rebuild(pointsInt, curves[col].Degree, false);
+                        curves[col] = curves[col].Rebuild(pointsInt, curves[col].Degree, false) ?? curves[col];
                     }
 
                     // Fit curve
@@ -363,7 +363,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                         // Converts the index factor into a u value on the full loft by
                         // interpolating between the u values of its segment's two curves. For
                         // example, 1.5 with curves 1 and 2 at u 0.3 and 0.7 gives 0.5.
-                        factors[uvTween] = startValue + (factors[uvTween] - startUV) * (endValue - startValue) / (endUV - startUV);
+                        factors[uvTween] = startValue + (correspondingIndexList[uvTween] + correspondingIndexFactors[uvTween] - startUV) * (endValue - startValue) / (endUV - startUV);
 
                         double factorAtT = extractedSrf.Domain(0).ParameterAt(factors[uvTween]);
 
