@@ -126,7 +126,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     {
                         // Rebuild runs before Fit, so when both are set, the refit acts on the
                         // resampled curve.
-                        curves[col] = curves[col].Rebuild(pointsInt, curves[col].Degree, false);
+                        curves[col] = curves[col].Rebuild(pointsInt, curves[col].Degree, false) ?? curves[col];
                     }
 
                     // Fit curve
@@ -419,9 +419,9 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                             // Interpolates linearly between the u values of the segment's two
                             // curves. If curve 2 sits at u=0.4 and curve 3 at u=0.6, a factor of
-                            // 2.5 gives u=0.5. Clamped factors are not rewritten, so one outside
-                            // 0..N-1 extrapolates past the pinned ends.
-                            factors[uvTween] = startValue + (factors[uvTween] - startUV) * (endValue - startValue) / (endUV - startUV);
+                            // 2.5 gives u=0.5. Clamped factors use their clamped fraction, so one
+                            // outside 0..N-1 stays at the pinned ends.
+                            factors[uvTween] = startValue + correspondingIndexListB2[uvTween] * (endValue - startValue) / (endUV - startUV);
 
                             // The surface domain was set to 0..1 above, so ParameterAt leaves a
                             // value in that range unchanged.
