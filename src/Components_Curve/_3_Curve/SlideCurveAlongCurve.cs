@@ -80,7 +80,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
             }
 
             List<double> factor = new List<double>();
-            DA.GetDataList(3, factor);
+            double factor_value = 0.5;
+            if (DA.GetData(3, ref factor_value))
+                factor.Add(factor_value);
 
             bool align = false;
             DA.GetData(4, ref align);
