@@ -97,7 +97,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			{
 				// The input value is passed as the rebuild point count, and the current degree is
 				// kept.
-				crvA = crvA.Rebuild(refit, crvA.Degree, false);
+				Curve rebuiltA = crvA.Rebuild(refit, crvA.Degree, false);
+				if (rebuiltA == null)
+				{
+					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point Sample must be greater than the curve degree.");
+					return;
+				}
+				crvA = rebuiltA;
 			}
 			if (subSample > 0)
 			{
