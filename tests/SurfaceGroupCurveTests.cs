@@ -119,6 +119,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveCurvesAlongCurveKeepsCurvesTooShortToSample()
+        {
+            Ends(Solve("TwnConCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=0.5", "P=1"),
+                Polar(10, 22.5), Polar(12, 22.5), Polar(10, 67.5), Polar(12, 67.5));
+        }
+
+        [Fact]
         public void TweenThroughCurvesAlongCurveSpreadsFactorsOverTheGuide()
         {
             Ends(Solve("TwnThruCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=0.25", "F=0.75", "N=true"),

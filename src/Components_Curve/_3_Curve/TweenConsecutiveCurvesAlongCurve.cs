@@ -111,7 +111,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // Point sampling runs before refit, so when both are set the refit works on
                     // the resampled curve.
                     if (pointsample > 0)
-                        curvesList[i] = (Rhino.Geometry.Curve)curvesList[i].Rebuild(pointsample, curvesList[i].Degree, false);
+                    {
+                        Rhino.Geometry.Curve rebuilt = curvesList[i].Rebuild(pointsample, curvesList[i].Degree, false);
+                        if (rebuilt != null)
+                            curvesList[i] = rebuilt;
+                        else
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Point Sample could not rebuild a curve; the curve was used as is.");
+                    }
                     if (refit > 0)
                         curvesList[i] = curvesList[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
                     Rhino.Geometry.Curve c;
@@ -224,6 +230,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // Only the first face of the first returned brep is used as the tween surface,
                     // so the sweep must yield at least one brep.
                     Brep[] tweenLine = Brep.CreateFromSweep(guideNurbs, guideNurbs2, crvs, false, DocumentTolerance());
+                    if (tweenLine == null || tweenLine.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep along the two guide curves failed.");
+                        return;
+                    }
                     tweenSrf = tweenLine[0].Surfaces[0];
                 }
                 else
@@ -232,6 +243,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     Rhino.Geometry.Curve[] segments = guide.DuplicateSegments();
                     if (segments.Length > 1) guideNurbs = PrudeCurve(guideNurbs, 0.01);
                     Brep[] tweenLine = Brep.CreateFromSweep(guideNurbs, crvs, false, DocumentTolerance());
+                    if (tweenLine == null || tweenLine.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep along the guide curve failed.");
+                        return;
+                    }
                     tweenSrf = tweenLine[0].Surfaces[0];
                 }
 
