@@ -72,7 +72,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
             }
 
             List<double> factor = new List<double>();
-            DA.GetDataList(3, factor);
+            double factor_item = 0;
+            if (DA.GetData(3, ref factor_item)) factor.Add(factor_item);
 
             bool refit = false;
             DA.GetData(4, ref refit);
