@@ -92,11 +92,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 {
                     if (pointSample > 0)
                     {
-                        C[i] = C[i].Rebuild(pointSample, C[i].Degree, false);
+                        C[i] = C[i].Rebuild(pointSample, C[i].Degree, false) ?? C[i];
                     }
                     if (nonZeroDegree > 0)
                     {
-                        C[i] = C[i].Fit(nonZeroDegree, DocumentTolerance(), DocumentAngleTolerance());
+                        C[i] = C[i].Fit(nonZeroDegree, DocumentTolerance(), DocumentAngleTolerance()) ?? C[i];
                     }
                 }
                 double guideparam1;
@@ -176,6 +176,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
                     
                     o = Brep.CreateFromSweep(guide1, guide2, Extended, true, DocumentTolerance());
+                    if (o == null || o.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSurface = o[0].Surfaces[0];
                 }
                 else
