@@ -103,10 +103,20 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     if (sampleFactor > 0)
                     {
                         curves[i] = curves[i].Rebuild(sampleFactor, curves[i].Degree, false);
+                        if (curves[i] == null)
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point Sample could not rebuild a curve. Use more sample points than the curve degree.");
+                            return;
+                        }
                     }
                     if (repitchFactor > 0)
                     {
                         curves[i] = curves[i].Fit(repitchFactor, DocumentTolerance(), DocumentAngleTolerance());
+                        if (curves[i] == null)
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Refit could not fit a curve with the given degree.");
+                            return;
+                        }
                     }
                     Curve outCrv;
                     var xx = curves[i].DuplicateSegments();
@@ -217,6 +227,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // Only the first face of the first brep is used. The profiles and tweens all
                     // come from this one surface.
                     var brep = Brep.CreateFromSweep(train1, train2, gGeo, true, DocumentTolerance());
+                    if (brep == null || brep.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The sweep through the curves and guides failed.");
+                        return;
+                    }
                     sweep = brep[0].Surfaces[0];
                 }
                 else
@@ -228,6 +243,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         train1 = PrudeCurve(train1, 0.01);
                     }
                     var brep = Brep.CreateFromSweep(train1, gGeo, true, DocumentTolerance());
+                    if (brep == null || brep.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The sweep through the curves and guide failed.");
+                        return;
+                    }
                     sweep = brep[0].Surfaces[0];
                    
                 }
