@@ -133,6 +133,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesAlongCurveClampsFactorsToTheEndCurves()
+        {
+            Ends(Solve("TwnThruCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=1.5", "F=-0.5", "N=true"),
+                Polar(10, 90), Polar(12, 90), Polar(10, 0), Polar(12, 0));
+        }
+
+        [Fact]
         public void TweenTwoCurvesOnSurfaceTweensInTheSurfaceParameters()
         {
             Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5"), Polar(5, 45), Polar(5, 45, 10));

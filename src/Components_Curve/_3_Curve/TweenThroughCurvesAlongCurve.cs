@@ -537,7 +537,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         double eVi = equalVs[iFloor[i]];
                         double eVinext = equalVs[iFloor[i] + 1];
 
-                        tw[i] = eVi + (tw[i] - eI) * (eVinext - eVi) / (eInext - eI);
+                        tw[i] = eVi + scaleFactors[i] * (eVinext - eVi) / (eInext - eI);
 
                         // create a tween curve out of the tween factor
 
