@@ -120,8 +120,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     else
                     {
                         index = (int)Math.Floor(Factor[i]);
-                        // The delta is stored but never read; the tween section recomputes the
-                        // offset from Factor minus the index.
+                        // The delta is the blend within the pair; the tween section reads it
+                        // as the offset from the index.
                         delta = Factor[i] % 1;
                     }
                     highestCrvIndex.Add(index);
@@ -312,7 +312,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // Remaps within the chosen pair. Example: factor 2.5 with lerpTransVal[2]=0.6
                     // and lerpTransVal[3]=0.8 gives 0.6 + 0.5*0.2 = 0.7. Factor is overwritten in
                     // place.
-                    Factor[i] = newMin + ((Factor[i] - oldMin) * (newMax - newMin) / (oldMax - oldMin));
+                    Factor[i] = newMin + (highestCrvDelta[i] * (newMax - newMin) / (oldMax - oldMin));
                     double u = tweenSrf.Domain(0).ParameterAt(Factor[i]);
                     Rhino.Geometry.Curve isoCrv = tweenSrf.IsoCurve(1, u);
                     tweens.Add(isoCrv);
