@@ -315,7 +315,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
                     double ptOne = cutPts[ceilIds[j]];
                     double ptTwo = cutPts[ceilIds[j] + 1];
 
-                    f[j] = ptOne + (f[j] - vecOne) * (ptTwo - ptOne) / (vecTwo - vecOne);
+                    f[j] = ptOne + decPts[j] * (ptTwo - ptOne) / (vecTwo - vecOne);
 
                     double uDec = slideSrf.Domain(0).ParameterAt(f[j]);
                     // The isocurve at fixed u runs across the surface in v, which is the profile
