@@ -129,7 +129,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     {
                         // As in the surface component, input 6 (Point Sample) drives Rebuild and
                         // input 5 (Refit) drives Fit.
-                        curves[i] = curves[i].Rebuild(rebuildCurves, curves[i].Degree, false);
+                        Curve rebuiltCurve = curves[i].Rebuild(rebuildCurves, curves[i].Degree, false);
+                        if (rebuiltCurve != null) { curves[i] = rebuiltCurve; }
+                        else { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Point Sample count is too low to rebuild a curve; the original curve is used."); }
                     }
                     //(Experimental) Fits input curves if the val is higher than 0.
                     if (refitCurves > 0)
@@ -227,15 +229,25 @@ namespace Braravel.Components.Components_Curve._3_Curve
                             };
                         }
                     }
-                    // Only the first surface of the first Brep is used. The indexing assumes the
-                    // sweep succeeded.
+                    // Only the first surface of the first Brep is used. The indexing happens after
+                    // the sweep result is checked.
                     Brep[] loft = Brep.CreateFromSweep(guideOne, guideTwo, holderCurves, true, DocumentTolerance());
+                    if (loft == null || loft.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The sweep along the guide curves could not be created.");
+                        return;
+                    }
                     cachedSurface = loft[0].Surfaces[0];
                 }
                 //With one guide, sweep the set of input curves along that single rail.
                 else if (guideTwo == null)
                 {
                     Brep[] loft = Brep.CreateFromSweep(guideOne, holderCurves, true, DocumentTolerance());
+                    if (loft == null || loft.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The sweep along the guide curve could not be created.");
+                        return;
+                    }
                     cachedSurface = loft[0].Surfaces[0];
                 }
                 //Give the surface a simple 0-1 domain on U and V, to make things intuitive.
