@@ -261,6 +261,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 }
                 // Only the first face of the first resulting Brep is used as the tween surface.
                 var rail2 = Brep.CreateFromSweep(guide1Nurb, guide2Nurb, refitPointCrvs, true, DocumentTolerance());
+                if (rail2 == null || rail2.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Sweep through the curves along the guides failed.");
+                    return;
+                }
                 rail = rail2[0].Surfaces[0];
             }
             else
@@ -274,6 +279,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     guide1Nurb = PrudeCurve(guide1Nurb, 0.01);
                 }
                 var rail3 = Brep.CreateFromSweep(guide1Nurb, refitPointCrvs, true, DocumentTolerance());
+                if (rail3 == null || rail3.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Sweep through the curves along the guide failed.");
+                    return;
+                }
                 rail = rail3[0].Surfaces[0];
             }
 
@@ -358,7 +368,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 double oldMax = segmentNum[y] + 1;
                 double newMin = curvePS[segmentNum[y]];
                 double newMax = curvePS[segmentNum[y] + 1];
-                tweens[y] = newMin + (tweens[y] - oldMin) * (newMax - newMin) / (oldMax - oldMin);
+                tweens[y] = newMin + segmentTw[y] * (newMax - newMin) / (oldMax - oldMin);
 
                 //Create isocurveline in U direction where v is the new tween factor
                 //Old tween factor hypothetically: line is tween factor percentage of distance between first index and second index
