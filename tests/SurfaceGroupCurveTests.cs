@@ -112,6 +112,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenTwoCurvesAlongCurveReportsTooFewSamplePoints()
+        {
+            var component = Solve("Twn2CrvsCrv", "A=@ra", "B=@rb", "G¹=@g1", "F=0.5", "P=1");
+            Assert.Equal(new[] { "Point Sample count is too low for the curve degree." }, Messages(component));
+        }
+
+        [Fact]
         public void TweenConsecutiveCurvesAlongCurveTweensEachPairOnTheGuide()
         {
             Ends(Solve("TwnConCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=0.5"),

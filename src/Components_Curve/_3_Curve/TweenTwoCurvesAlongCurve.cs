@@ -96,7 +96,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // Rebuild keeps the curve's current degree, so only the control point count
                     // changes, to numPts. With both settings on, point sampling runs first and the
                     // refit then works on the sampled curve.
-                    crvLs[i] = (Curve)crvLs[i].Rebuild(numPts, crvLs[i].Degree, false);
+                    NurbsCurve rebuilt = crvLs[i].Rebuild(numPts, crvLs[i].Degree, false);
+                    if (rebuilt == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point Sample count is too low for the curve degree."); return; }
+                    crvLs[i] = rebuilt;
                 }
 
                 //refit curve
@@ -218,6 +220,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
                 //sweep at guides
                 Brep[] guideBreps = Brep.CreateFromSweep(g1CurveSm, g2CurveSm, crvLsMch, true, DocumentTolerance());
+                if (guideBreps == null || guideBreps.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                 // Only the first surface of the first brep is used as the tween surface, so the
                 // sweep is expected to return at least one brep.
                 surf = guideBreps[0].Surfaces[0];
@@ -233,6 +236,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
                 //else do sweep1
                 Brep[] guideBreps = Brep.CreateFromSweep(g1CurveSm, crvLsMch, true, DocumentTolerance());
+                if (guideBreps == null || guideBreps.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                 surf = guideBreps[0].Surfaces[0];
             }
 
