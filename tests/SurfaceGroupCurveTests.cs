@@ -183,6 +183,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void NetOnSurfaceWarnsWhenCountUIsBelowTwo()
+        {
+            var component = Solve("NetSrf", "S=@srf", "U=1", "V=2");
+            Assert.Equal("Count U must be at least 2.", component.RuntimeMessages(GH_RuntimeMessageLevel.Warning).Single());
+            Assert.Empty(component.Items<Curve>(0));
+        }
+
+        [Fact]
         public void ConstrainedAreaEllipseScalesTheRadiiToTheArea()
         {
             // Radii 1 : 2 and area 8: s² · 2π = 8.

@@ -85,6 +85,11 @@ namespace Braravel.Components.Components_Curve._4_Curve
             // Clears the low bit so the row count is even, e.g. 7 becomes 6. The curve loops step
             // through rows in pairs (cu/2).
             cu &= ~1; //round on even int
+            if (cu < 2)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Count U must be at least 2.");
+                return;
+            }
 
             Interval unit = new Interval(0.0, 1.0);
             srf.SetDomain(0, unit);
