@@ -306,6 +306,18 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void OffsetCurveReportsACurveThatCannotBeOffset()
+        {
+            // A line along z has no offset in the XY plane.
+            foreach (var cap in new[] { "T=0", "T=1" })
+            {
+                var component = Solve("OffCrv", "C=@zline", cap);
+                Assert.Equal("The curve could not be offset.", component.RuntimeMessages(GH_RuntimeMessageLevel.Error).Single());
+                Assert.Empty(component.Items<Curve>(0));
+            }
+        }
+
+        [Fact]
         public void OffsetCurveFromSurfaceRisesAlongTheNormal()
         {
             var component = Solve("OffCrvFromSrf", "C=@onsrf", "S=@srf", "D=2", "T=0");

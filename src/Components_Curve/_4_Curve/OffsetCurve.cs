@@ -113,11 +113,21 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 if (DistB == 0 && CapType == 0)
                 {
                     Curve[] offset = Curve.Offset(Plane,DistA, DocumentTolerance(), cornerStyles[Kinks]);
+                    if (offset == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
                     Curves.AddRange(offset);
                 }
                 else if (DistB == 0 && CapType > 0)
                 {
                     Curve[] offset = Curve.Offset(Plane, DistA, DocumentTolerance(), cornerStyles[Kinks]);
+                    if (offset == null || offset.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
                     // Reverse works on offset[0] in place, so the first offset piece that is
                     // joined below is also reversed.
                     Curve offsetReverse = offset[0];
