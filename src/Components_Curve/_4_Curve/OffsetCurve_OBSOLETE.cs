@@ -168,6 +168,10 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 else if (!bsds && cap > 0) {
 
                     Rhino.Geometry.Curve[] ofdCurAr = cur.Offset(pln, dst, DocumentTolerance(), knkTps[knk]);
+                    if (ofdCurAr == null || ofdCurAr.Length == 0) {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
 
                     // Remove negative direction of start-end endpoints so we get smooth cap blends.
                     Rhino.Geometry.Curve revCrv = ofdCurAr[0];
