@@ -96,21 +96,24 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 {
                     // Offset may return several pieces; all of them are output as they are.
                     Curve[] off = crv.Offset(pln, distance, DocumentTolerance(), styles[kinks]);
-                    curves.AddRange(off);
+                    if (off != null) { curves.AddRange(off); }
                 }
                 else if (!bothSides && capType > 0)
                 {
                     Curve[] offset = crv.Offset(pln, distance, DocumentTolerance(), styles[kinks]);
-                    // The caps assume offset[0] is the piece at the start of the base curve and
-                    // the last piece is at its end.
+                    if (offset == null || offset.Length == 0) { return; }
+                    // The caps assume the pieces come ordered from the start of the base curve
+                    // to its end.
+                    Array.Reverse(offset);
+                    for (int i = 1; i < offset.Length; i++) { offset[i].Reverse(); }
                     Curve cap1 = offset[0];
-                    // Reversing the start piece makes the blend run from the base curve's start to
-                    // the offset's start; this changes offset[0] itself, which is also joined
+                    // Reversing the pieces and their order makes the blend run from the base curve's
+                    // end to the offset's end; this changes offset[0] itself, which is also joined
                     // below.
                     cap1.Reverse();
                     Curve blend1 = Curve.CreateBlendCurve(crv, cap1, continuities[capType]);
                     // The second cap runs from the end of the last offset piece back to the base
-                    // curve's end, closing the loop.
+                    // curve's start, closing the loop.
                     Curve blend2 = Curve.CreateBlendCurve(offset[offset.Length - 1], crv, continuities[capType]);
                     List<Curve> toJoin = new List<Curve>();
                     toJoin.Add(crv);
@@ -135,6 +138,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 {
                     Curve[] offset1 = crv.Offset(pln, distance, DocumentTolerance(), styles[kinks]);
                     Curve[] offset2 = crv.Offset(pln, -distance, DocumentTolerance(), styles[kinks]);
+                    if (offset1 == null || offset1.Length == 0 || offset2 == null || offset2.Length == 0) { return; }
                     // Only the first piece of each side is used for the caps, so for multi-piece
                     // offsets the outline relies on the joiner to link the pieces.
                     Curve cap1 = offset1[0];
