@@ -167,6 +167,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesOnSurfaceClampsFactorsToTheEndCurves()
+        {
+            Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=-0.5", "F=1.5", "I=1"),
+                Polar(5, 0), Polar(5, 0, 10), Polar(5, 180), Polar(5, 180, 10));
+        }
+
+        [Fact]
         public void NetOnSurfaceWeavesCurvesAcrossTheSurface()
         {
             // U=4: two curves around u = 0.25 and two around u = 0.75, each from v just above 0 to

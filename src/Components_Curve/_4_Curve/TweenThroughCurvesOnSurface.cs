@@ -423,7 +423,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                             // Maps the index factor linearly between the loft parameters of its
                             // two bounding curves. For example, a factor of 1.25 lies a quarter of
                             // the way from curve 1's u to curve 2's u.
-                            tFactor_inp[i] = Tfactors[0] + (tFactor_inp[i] - segment_t0) * (Tfactors[1] - Tfactors[0]) / (segment_t1 - segment_t0);
+                            tFactor_inp[i] = Tfactors[0] + t_inps_to_segment[i] * (Tfactors[1] - Tfactors[0]) / (segment_t1 - segment_t0);
 
                             double tinpuT = srftemp2.Domain(0).ParameterAt(tFactor_inp[i]);
                             Curve c3 = srftemp2.IsoCurve(1, tinpuT);
