@@ -181,14 +181,14 @@ namespace Braravel.Components.Components_Curve._4_Curve
               if (refit > 0)
               {
                   // refit input curve
-                  tempcurves[i] = tempcurves[i].Rebuild(refit, tempcurves[i].Degree, false);
+                  tempcurves[i] = tempcurves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
               }
 
               // if sample point input is greater than zero
               if (pointsample > 0)
               {
                   // sample curve at input count
-                  tempcurves[i] = tempcurves[i].Fit(pointsample, DocumentTolerance(), DocumentAngleTolerance());
+                  tempcurves[i] = tempcurves[i].Rebuild(pointsample, tempcurves[i].Degree, false);
               }
 
               // create new curve to store cleaned one thats outdupl
