@@ -373,7 +373,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         // The factor is remapped linearly from the section span [area, area + 1]
                         // onto that pair's loft span. Factor 1.5 with sections at 0, 0.3 and 1
                         // gives 0.65.
-                        tweenJump[i] = surfacestart + ((tweenJump[i] - sectionstart) * (surfaceend - surfacestart) / (sectionend - sectionstart));
+                        tweenJump[i] = surfacestart + ((tweenValueArea[i] + tweenValueAmount[i] - sectionstart) * (surfaceend - surfacestart) / (sectionend - sectionstart));
                         double u = loftSurface.Domain(0).ParameterAt(tweenJump[i]);
                         // The isocurve at constant u is the tween in UV space.
                         Curve ctrlPts = loftSurface.IsoCurve(1, u);
