@@ -427,7 +427,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         double endMrmlz = crvPos[indcs[i] + 1];
 
                         // Normalize factors to cnt crv domain.
-                        fctrs[i] = strtMrmlz + (fctrs[i] - strtNrmlz) * (endMrmlz - strtMrmlz) / (endNrmlz - strtNrmlz);
+                        fctrs[i] = strtMrmlz + fctds[i] * (endMrmlz - strtMrmlz) / (endNrmlz - strtNrmlz);
 
                         // Set uv parameter on surface by converting factors to proper param.
                         double prmU = cntrSrf.Domain(0).ParameterAt(fctrs[i]);
