@@ -185,13 +185,13 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 if (nextParam < endParam || curve.IsClosed)
                 {
 
-                    // Adding endParam before the modulo wraps a sample before the domain start
-                    // around to the end, so a seam corner on a closed curve is tested against the
-                    // tangent at its other side; this wrap holds only for a domain that begins at
-                    // zero.
-                    Vector3d v1 = curve.TangentAt((nextParam - testT + endParam) % endParam);
+                    // Adding the domain length before the modulo wraps a sample before the domain
+                    // start around to the end, so a seam corner on a closed curve is tested against
+                    // the tangent at its other side; samples are taken relative to the domain
+                    // start so the wrap holds for any domain.
+                    Vector3d v1 = curve.TangentAt(curve.Domain.Min + (nextParam - testT - curve.Domain.Min + curve.Domain.Length) % curve.Domain.Length);
 
-                    Vector3d v2 = curve.TangentAt((nextParam + testT) % endParam);
+                    Vector3d v2 = curve.TangentAt(curve.Domain.Min + (nextParam + testT - curve.Domain.Min) % curve.Domain.Length);
 
                     double ang = Vector3d.VectorAngle(v1, v2);
                     if (ang > 0 && v1.IsParallelTo(v2) == 0)
