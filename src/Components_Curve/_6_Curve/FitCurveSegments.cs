@@ -103,8 +103,16 @@ namespace Braravel.Components.Components_Curve._6_Curve
                                 // degree, so deg changes per segment inside the loop.
                                 deg = segCrvs[i].Degree;
                             }
-                            segCrvs[i] = segCrvs[i].Fit(deg, dev, DocumentAngleTolerance());
-                            bools[i] = true;
+                            Curve fitSeg = segCrvs[i].Fit(deg, dev, DocumentAngleTolerance());
+                            if (fitSeg != null)
+                            {
+                                segCrvs[i] = fitSeg;
+                                bools[i] = true;
+                            }
+                            else
+                            {
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "A curve segment could not be fit and was kept unchanged.");
+                            }
                             // Break after the first match so that repeated search values do not
                             // fit the same segment twice.
                             break;
