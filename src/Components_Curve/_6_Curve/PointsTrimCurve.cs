@@ -114,7 +114,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
                     inputPointsParam.Add(inputPointsParamOne);
                 }
 
-                trimmedCurves = C.Split(inputPointsParam);
+                trimmedCurves = C.Split(inputPointsParam) ?? new Curve[0];
             }
 
             //Flipping trim end
