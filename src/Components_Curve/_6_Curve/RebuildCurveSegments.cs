@@ -112,7 +112,13 @@ namespace Braravel.Components.Components_Curve._6_Curve
                                 point = segCrvs[i].ToNurbsCurve().Points.Count;
                             }
                             // Rebuild is given the point count first and the degree second.
-                            segCrvs[i] = segCrvs[i].Rebuild(point, deg, endTangs);
+                            Curve rebuiltSeg = segCrvs[i].Rebuild(point, deg, endTangs);
+                            if (rebuiltSeg == null)
+                            {
+                                AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "A segment could not be rebuilt with the given degree and control point count and was kept unchanged.");
+                                break;
+                            }
+                            segCrvs[i] = rebuiltSeg;
                             bools[i] = true;
                             // Break on the first match so a repeated search degree does not
                             // rebuild the same segment again.
