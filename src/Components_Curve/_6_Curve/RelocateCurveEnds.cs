@@ -69,7 +69,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Curve start could not be relocated.");
                     // On failure the result falls back to the original curve, which also discards
                     // an earlier successful start relocation.
-                    reLocatedCurve = curve;
+                    reLocatedCurve = curve.DuplicateCurve();
                 }
             }
 
