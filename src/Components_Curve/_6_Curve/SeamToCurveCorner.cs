@@ -131,8 +131,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
             List<Point3d> corners = new List<Point3d>();
 
             // Corners are searched on a copy so the input curve is not reversed. A domain that
-            // starts below zero is reversed, because the modulo wrap below expects parameters that
-            // are not negative.
+            // starts below zero is reversed.
             Curve duplicateCrv = curve.DuplicateCurve();
             if (duplicateCrv.Domain.T0 < 0.0)
             {
@@ -162,12 +161,12 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 if (nextParam < endParam || duplicateCrv.IsClosed)
                 {
 
-                    // Adding endParam before the modulo wraps a sample before the domain start
-                    // around to the end, so the seam corner of a closed curve is compared with the
-                    // tangent on its other side.
-                    Vector3d v1 = duplicateCrv.TangentAt((nextParam - testT + endParam) % endParam);
+                    // Wrapping the offset from the domain start by the domain length maps a sample
+                    // past either end back into the domain, so the seam corner of a closed curve is
+                    // compared with the tangent on its other side.
+                    Vector3d v1 = duplicateCrv.TangentAt(duplicateCrv.Domain.T0 + (nextParam - testT - duplicateCrv.Domain.T0 + duplicateCrv.Domain.Length) % duplicateCrv.Domain.Length);
 
-                    Vector3d v2 = duplicateCrv.TangentAt((nextParam + testT) % endParam);
+                    Vector3d v2 = duplicateCrv.TangentAt(duplicateCrv.Domain.T0 + (nextParam + testT - duplicateCrv.Domain.T0) % duplicateCrv.Domain.Length);
 
                     double ang = Vector3d.VectorAngle(v1, v2);
                     if (ang > 0 && v1.IsParallelTo(v2) == 0)
