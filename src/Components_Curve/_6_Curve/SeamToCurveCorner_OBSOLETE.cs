@@ -139,10 +139,10 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 t0 = t_i;
                 if (t_i < t1 || curve.IsClosed)
                 {
-                    // Tangents a tolerance each side of t_i; the modulo by t1 wraps the samples
+                    // Tangents a tolerance each side of t_i; the modulo by the domain length wraps the samples
                     // around a closed curve's seam.
-                    Vector3d t_i_tangentBefore = curve.TangentAt((t_i - tol + t1) % t1);
-                    Vector3d t_i_tangentAfter = curve.TangentAt((t_i + tol) % t1);
+                    Vector3d t_i_tangentBefore = curve.TangentAt(curve.Domain.Min + (t_i - tol - curve.Domain.Min + curve.Domain.Length) % curve.Domain.Length);
+                    Vector3d t_i_tangentAfter = curve.TangentAt(curve.Domain.Min + (t_i + tol - curve.Domain.Min) % curve.Domain.Length);
 
                     // Counted as a corner only when the tangents differ in angle and are not
                     // parallel or antiparallel.
