@@ -106,6 +106,13 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 superCrv = tarCrv.Rebuild(ptCount, degree, preserveEndTan);
             }
 
+            if (superCrv == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error,
+                    "The curve could not be rebuilt with the given control point count and degree.");
+                return;
+            }
+
             // The domain is always set, from the reference or from the target, so a rebuild never
             // leaves a changed parameter range.
             if (copyDomain)
