@@ -201,6 +201,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void CurveStatisticsCountsTheSegmentsOfAPolycurve()
+        {
+            // pc's line and half circle join smoothly: two segments, no kink.
+            var component = Solve("CrvStats", "C=@pc");
+
+            Assert.Equal(0, component.Items<int>(2)[0]);
+            Assert.Equal(2, component.Items<int>(3)[0]);
+        }
+
+        [Fact]
         public void IsCurveKinkyGivesTheLengthToEachKink()
         {
             var component = Solve("CrvKinky", "C=@pl");

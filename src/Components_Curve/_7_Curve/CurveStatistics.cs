@@ -74,8 +74,8 @@ namespace Braravel.Components.Components_Curve._7_Curve
             iGhC.CastTo(out iCrv);
             DA.GetData(0, ref iCrv);
             
-			// All counts below are read from the NURBS form, so they describe that representation
-			// rather than the original curve type.
+			// Point, span, knot and kink counts below are read from the NURBS form, so they describe
+			// that representation; the segment count is read from the original curve.
 			NurbsCurve nCrv = iCrv.ToNurbsCurve();
             
             // do work
@@ -108,7 +108,7 @@ namespace Braravel.Components.Components_Curve._7_Curve
             // always equals the control point count.
             DA.SetData(1, editPts.Count);
 			DA.SetData(2, kinkCount);
-            DA.SetData(3, crvSegs.Length);
+            DA.SetData(3, iCrv.DuplicateSegments().Length);
             DA.SetData(4, nCrv.SpanCount);
             DA.SetData(5, nCrv.Knots.Count);
         }
