@@ -221,6 +221,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void IsCurveKinkyPassesOverATangentJoin()
+        {
+            // pc's half circle leaves the line along x, so the join at 10 is smooth.
+            var component = Solve("CrvKinky", "C=@pc");
+
+            Assert.False(component.Items<bool>(0)[0]);
+            Assert.Equal(new[] { 0 }, component.Items<int>(1));
+        }
+
+        [Fact]
         public void IsCurveSegmentedMeasuresEachSegment()
         {
             var component = Solve("CrvSegs", "C=@pc");

@@ -67,7 +67,16 @@ namespace Braravel.Components.Components_Curve._7_Curve
             DA.GetData(0, ref iCrv);
 
             // do work
-			Curve[] crvSplit = iCrv.DuplicateSegments();
+			List<double> kinkParams = new List<double>();
+			kinkParams.Add(iCrv.Domain.Min);
+			double tKink;
+			while (iCrv.GetNextDiscontinuity(Continuity.G1_continuous, kinkParams[kinkParams.Count - 1], iCrv.Domain.Max, out tKink))
+				kinkParams.Add(tKink);
+			kinkParams.Add(iCrv.Domain.Max);
+			// Pieces are cut at the seam too, so a closed curve's pieces start at its start point.
+			Curve[] crvSplit = new Curve[kinkParams.Count - 1];
+			for (int i = 0; i < crvSplit.Length; i++)
+				crvSplit[i] = iCrv.Trim(kinkParams[i], kinkParams[i + 1]);
 			bool kinkFound = false;
 			int kinkCount = 0;
 			List<double?> kinkLength = new List<double?>();
