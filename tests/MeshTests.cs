@@ -107,6 +107,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void WeightedAverageMeshLimitsColoursOfNegativeWeights()
+        {
+            // 2 * red - blue gives red 510 and blue -255, limited to 255 and 0.
+            var mesh = Single(Runner.Solve("WavMsh", Doc(), "M=@a", "M=@b", "W=2", "W=-1", "C=true"));
+
+            Assert.Equal(P(0, 0, -10), (Point3d)mesh.Vertices[8]);
+            Assert.Equal(new[] { Red.ToArgb() }, Argb(mesh));
+        }
+
+        [Fact]
         public void BlendTwoMeshesGivesEachVertexItsFactor()
         {
             // Factors 0, 1, then 0.5 repeated for the other seven vertices.

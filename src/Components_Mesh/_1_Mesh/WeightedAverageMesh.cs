@@ -73,9 +73,10 @@ namespace Braravel.Components.Components_Mesh._1_Mesh
                     "Weighted Average Mesh requires atleast two meshes, the output mesh will be the same as the input mesh.");
 
                 // With a single mesh and colours off, its colours are cleared so the output
-                // matches the colours-off case; this clears them on the input mesh object itself.
+                // matches the colours-off case; this clears them on a copy of the input mesh.
                 if (!coloredMesh)
                 {
+                    meshes[0] = meshes[0].DuplicateMesh();
                     meshes[0].VertexColors.Clear();
                 }
 
@@ -239,12 +240,11 @@ namespace Braravel.Components.Components_Mesh._1_Mesh
                     tempB += temp[j].B * (weights[j] / wSum);
                 }
 
-                // FromArgb accepts 0..255 per channel, so weights that are negative or push a
-                // channel above 255 make it throw.
-                var tempC = Color.FromArgb(Convert.ToInt32(tempA),
-                    Convert.ToInt32(tempR),
-                    Convert.ToInt32(tempG),
-                    Convert.ToInt32(tempB));
+                // FromArgb accepts 0..255 per channel, so each channel is limited to that range.
+                var tempC = Color.FromArgb(Convert.ToInt32(Math.Max(0, Math.Min(255, tempA))),
+                    Convert.ToInt32(Math.Max(0, Math.Min(255, tempR))),
+                    Convert.ToInt32(Math.Max(0, Math.Min(255, tempG))),
+                    Convert.ToInt32(Math.Max(0, Math.Min(255, tempB))));
                 averageVertexColors.Add(tempC);
             }
 
