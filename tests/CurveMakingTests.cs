@@ -193,6 +193,29 @@ namespace Braravel.Tests
             Assert.Equal(new double[] { 2, 4, 0, 0, 0, 0, 0, 0, 0 }, z);
         }
 
+        [Fact]
+        public void BlendThroughMeshesTakesARepeatedOrStillMeshAndEqualizesTwo()
+        {
+            var repeated = Runner.Solve("BlndThruMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "F=0.75", "I=1");
+            var still = Runner.Solve("BlndThruMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(0))), "M=@m", "F=0.75", "I=1");
+            var equalized = Solve("BlndThruMshs", "M=@m2", "F=0.25", "E=true", "I=0", "D=1");
+            Assert.All(repeated.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(1, v.Z, 9));
+            Assert.All(still.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(0, v.Z, 9));
+            Assert.All(equalized.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(0.5, v.Z, 9));
+        }
+
+        [Fact]
+        public void BlendThroughMeshesKeepsOneColourSharedByAllMeshes()
+        {
+            static Mesh Red(double z) { var mesh = Grid(z); mesh.VertexColors.CreateMonotoneMesh(Color.FromArgb(255, 0, 0)); return mesh; }
+            var doc = Solved.Doc(("c", Red(0)), ("c", Red(1)), ("c", Red(3)));
+            foreach (var equalized in new[] { "E=false", "E=true" })
+            {
+                var mesh = Runner.Solve("BlndThruMshs", doc, "M=@c", "F=0.25", "I=1", "C=2", equalized).Items<Mesh>(0).Single();
+                Assert.Equal(new[] { Color.FromArgb(255, 0, 0).ToArgb() }, mesh.VertexColors.Select(c => c.ToArgb()).Distinct());
+            }
+        }
+
         private static Point3d[] Corners(GH_Component component, int item) => component.Items<Point3d[]>(0)[item];
 
         [Fact]

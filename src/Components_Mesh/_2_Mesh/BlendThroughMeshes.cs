@@ -152,7 +152,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             // This test differs from the linear test used below, so curves are built in most
             // cases, including some the linear branch never reads. Curves are built per vertex
             // index, and the Equalized branch relies on them.
-            if (!(interpolation == 0 && meshes.Count < 3) || degree != 1)
+            if (equalized || !(interpolation == 0 && meshes.Count < 3) || degree != 1)
             {
                 List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
                 if (!loopback)
@@ -193,7 +193,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         // Interpolation 1..3 maps to knotStyles[0..2], so the 0 = Linear slot is
                         // not in the list and must be skipped by the offset.
                         Curve crv = Curve.CreateInterpolatedCurve(controlPoints, degree, knotStyles[interpolation - 1]);
-                        curve = crv.ToNurbsCurve();
+                        curve = crv != null ? crv.ToNurbsCurve() : new Polyline(controlPoints).ToNurbsCurve();
                     }
                     // Reparameterizing to 0..1 lets PointAt and the normalized factors below share
                     // one range whatever the path length.
@@ -287,6 +287,10 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             splits.Add(closestPointOnCrv);
                         }
                         Curve[] splitCurve = curves[i].Split(splits);
+                        if (splitCurve == null || splitCurve.Length != meshes.Count - 1)
+                        {
+                            splitCurve = SplitBySegments(curves[i], splits, meshes.Count - 1);
+                        }
                         splitCurves.AddRange(splitCurve);
                     }
                     blendVertices = new Point3d[meshes[0].Vertices.Count];
@@ -295,6 +299,13 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         // The pieces of all vertices are stored in one flat list, meshes.Count - 1
                         // per vertex. Vertex 2 at segment 1 with four meshes is index 2*3+1 = 7,
                         // so the layout depends on Split returning exactly that many pieces.
+                        if (splitCurves[i * (meshes.Count - 1) + lowIndices[i]] == null)
+                        {
+                            Point3d a = meshes[lowIndices[i]].Vertices[i];
+                            Point3d b = meshes[lowIndices[i] + 1].Vertices[i];
+                            blendVertices[i] = a + (b - a) * incrementRemainders[i];
+                            continue;
+                        }
                         splitCurves[i * (meshes.Count - 1) + lowIndices[i]].Domain = domain;
                         if (weighted)
                         {
@@ -421,6 +432,18 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             DA.SetData(0, Blend);
         }
 
+        private static Curve[] SplitBySegments(Curve crv, List<double> splits, int count)
+        {
+            Curve[] pieces = new Curve[count];
+            for (int k = 0; k < count; k++)
+            {
+                double t0 = splits[k];
+                double t1 = k + 1 < splits.Count ? splits[k + 1] : crv.Domain.Max;
+                pieces[k] = t1 > t0 ? crv.Trim(t0, t1) : null;
+            }
+            return pieces;
+        }
+
         //Color Tweening Method Fast
         #region Fifth
         private List<Color> TweenThroughMeshColorsFast(List<Mesh> meshes, List<double> factors, bool equalized)
@@ -512,7 +535,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 // Colors are treated as points in RGB space, with R, G and B as x, y and z, so the
                 // same path logic used for vertices drives color. Alpha is not in the point and is
                 // blended separately.
-                if (!(interpolation == 0 && colors.Count < 3) || degree != 1)
+                if (equalized || !(interpolation == 0 && colors.Count < 3) || degree != 1)
                 {
                     List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
                     if (!loopback)
@@ -549,7 +572,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     else
                     {
                         Curve crv = Curve.CreateInterpolatedCurve(controlPoints, degree, knotStyles[interpolation - 1]);
-                        curve = crv.ToNurbsCurve();
+                        curve = crv != null ? crv.ToNurbsCurve() : new Polyline(controlPoints).ToNurbsCurve();
                     }
                     curve.Domain = domain;
                 }
@@ -601,11 +624,19 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             splits.Add(closestPointOnCrv);
                         }
                         Curve[] splitCurve = curve.Split(splits);
-                        // Split returns one piece per segment here, so lowIndex selects the piece
-                        // between colors lowIndex and lowIndex + 1.
-                        splitCurve[lowIndex].Domain = domain;
-                        if (weighted)
+                        if (splitCurve == null || splitCurve.Length != colors.Count - 1)
                         {
+                            splitCurve = SplitBySegments(curve, splits, colors.Count - 1);
+                        }
+                        // With one piece per segment, lowIndex selects the piece between colors
+                        // lowIndex and lowIndex + 1; a missing or empty piece joins equal colors.
+                        if (splitCurve[lowIndex] == null || splitCurve[lowIndex].GetLength() <= 0.0)
+                        {
+                            blendPoint = controlPoints[lowIndex];
+                        }
+                        else if (weighted)
+                        {
+                            splitCurve[lowIndex].Domain = domain;
                             blendPoint = splitCurve[lowIndex].PointAt(incrementRemainder);
                             // This re-expresses the parameter as the fraction of the piece's
                             // length so that alpha follows the same progress as RGB. For example,
@@ -622,6 +653,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         }
                         else
                         {
+                            splitCurve[lowIndex].Domain = domain;
                             blendPoint = splitCurve[lowIndex].PointAtNormalizedLength(incrementRemainder);
                         }
                         int aLow = colors[lowIndex].A;
@@ -716,7 +748,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     // against rounding.
                     incrementAlt = nMin +
                         (increments[i] - normalizedParameterLowIndex)*(nMax - nMin)/(normalizedParameterHighIndex - normalizedParameterLowIndex);
-                    if (incrementAlt <= 0)
+                    if (!(incrementAlt > 0))
                     {
                         incrementAlt = 0;
                     }
