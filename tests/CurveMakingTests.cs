@@ -170,6 +170,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveMeshesTakesARepeatedOrStillMesh()
+        {
+            // Interpolated paths through a repeated mesh, and through meshes that do not move.
+            var repeated = Runner.Solve("TwnConMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "F=0.5", "I=1");
+            var still = Runner.Solve("TwnConMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(0))), "M=@m", "F=0.5", "I=1");
+            Assert.Equal(new double[] { 0, 1 }, repeated.Items<Mesh>(0).Select(m => (double)m.Vertices[8].Z));
+            Assert.Equal(new double[] { 0, 0 }, still.Items<Mesh>(0).Select(m => (double)m.Vertices[8].Z));
+        }
+
+        [Fact]
         public void TweenThroughMeshesSpansAllMeshes()
         {
             var mesh = Solve("TwnThruMshs", "M=@m3", "F=0.75").Items<Mesh>(0).Single();

@@ -206,6 +206,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             else
                             {
                                 Curve splineCurve = Curve.CreateInterpolatedCurve(pts, degree, knots[interpolation-1]);
+                                if (splineCurve == null)
+                                {
+                                    tweenedPts[k] = pts[i] + (pts[i + 1] - pts[i]) * factors[j];
+                                    continue;
+                                }
                                 curve = splineCurve.ToNurbsCurve();
                             }
                             // Reparameterising to 0..1 makes the ClosestPoint parameters and the
@@ -226,6 +231,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                             //Split curve 
                             Curve[] splittedCurve = curve.Split(curveParams);
+                            if (splittedCurve == null || splittedCurve.Length != pts.Count - 1)
+                            {
+                                tweenedPts[k] = pts[i] + (pts[i + 1] - pts[i]) * factors[j];
+                                continue;
+                            }
                             // Setting the piece's domain to 0..1 lets the factor be used directly
                             // as a parameter, so the parameter spacing, not the arc length, shapes
                             // the distribution.
@@ -470,13 +480,19 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     else
                     {
                         Curve splineCurve = Curve.CreateInterpolatedCurve(pts, degree, knots[interpolation - 1]);
-                        curve = splineCurve.ToNurbsCurve();
+                        curve = splineCurve?.ToNurbsCurve();
                     }
-                    curve.Domain = domain;
+                    if (curve != null)
+                    {
+                        curve.Domain = domain;
+                    }
+                    // Equal consecutive colours leave fewer path pieces than colour pairs, so such
+                    // a vertex tweens straight.
+                    for (int j = 1; j < pts.Count; j++) { if (pts[j] == pts[j - 1]) { curve = null; } }
                 }
 
                 //Tween pure mesh color values if tween path is one degree linear curve
-                if(interpolation == 0 || colorSwatch.Count < 3)
+                if(interpolation == 0 || colorSwatch.Count < 3 || curve == null)
                 {
                     //Tween along pure color values
                     for (int j = 0; j < colorSwatch.Count - 1; j++)
