@@ -47,8 +47,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             var interType = 0;
             DA.GetData(2, ref interType);
 
-            // Accumulated as double so the average below keeps its fraction; counts 4, 4, 5
-            // average 4.33, which does not match 4 and so fails.
+            // Total vertex count across all meshes.
             var vertexCountTotal = 0.0;
             for (int i = 0; i < meshes.Count; i++)
             {
@@ -56,7 +55,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             }
             // Only vertex counts are compared, against the first mesh; face lists are not
             // compared.
-            if ((vertexCountTotal / meshes.Count) != meshes[0].Vertices.Count)
+            if (meshes.Any(m => m.Vertices.Count != meshes[0].Vertices.Count))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Consecutive Meshes requires meshes to have the same topology.");
                 return;
