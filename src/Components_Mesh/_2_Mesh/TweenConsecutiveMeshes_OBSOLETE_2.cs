@@ -171,7 +171,12 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                     else
                                     {
                                         Rhino.Geometry.Curve tweenCurve = Rhino.Geometry.Curve.CreateInterpolatedCurve(vertices, degree, interpolation[type - 1]);
-                                        tweenPath = tweenCurve.ToNurbsCurve();
+                                        tweenPath = tweenCurve == null ? null : tweenCurve.ToNurbsCurve();
+                                    }
+                                    if (tweenPath == null)
+                                    {
+                                        tweenArray[i] = vertices[m] + (vertices[m + 1] - vertices[m]) * factors[k];
+                                        continue;
                                     }
                                     // Resetting the domain to 0..1 makes the closest-point
                                     // parameters below comparable across vertices.
@@ -192,6 +197,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                                     Rhino.Geometry.Curve[] segments = tweenPath.Split(splitParameters);
 
+                                    if (segments == null || segments.Length != vertices.Count - 1)
+                                    {
+                                        tweenArray[i] = vertices[m] + (vertices[m + 1] - vertices[m]) * factors[k];
+                                        continue;
+                                    }
                                     segments[m].Domain = domain;
                                     // Weighted samples by curve parameter, so spacing follows the
                                     // knot distribution; otherwise the factor is a fraction of the
