@@ -58,11 +58,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             double vrts = 0;
             for (int i = 0; i < Msh.Count; i++)
             {
-                vrts = vrts + Msh[i].Vertices.Count;
+                vrts = vrts + Math.Abs(Msh[i].Vertices.Count - Msh[0].Vertices.Count);
             }
-            // The average count matches the first mesh's count whenever the counts differ in a way
-            // that cancels out, such as 4, 6 and 5 vertices.
-            if ((vrts / Msh.Count) != Msh[0].Vertices.Count)
+            // The summed difference from the first mesh's count is zero only when every mesh has
+            // the same vertex count.
+            if (vrts != 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Consecutive Meshes requires meshes to have the same topology.");
                 return;
@@ -158,6 +158,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             else
                             {
                                 Curve iCrv = Rhino.Geometry.Curve.CreateInterpolatedCurve(pnts, ceg, knotStyl[itp - 1]);
+                                if (iCrv == null)
+                                {
+                                    bldVrts[k] = pnts[i] + (pnts[i + 1] - pnts[i]) * fctrs[j];
+                                    continue;
+                                }
                                 crv = iCrv.ToNurbsCurve();
                             }
                             crv.Domain = dmn;
@@ -173,6 +178,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             }
 
                             Curve[] spltCrvs = crv.Split(prms);
+                            if (spltCrvs == null || spltCrvs.Length != pnts.Count - 1)
+                            {
+                                bldVrts[k] = pnts[i] + (pnts[i + 1] - pnts[i]) * fctrs[j];
+                                continue;
+                            }
                             // With span i's domain reset to 0..1, the weighted branch reads the
                             // factor as a curve parameter, so point spacing follows the curve's
                             // parametrisation.
@@ -384,14 +394,21 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     else
                     {
                         Curve iCrv = Rhino.Geometry.Curve.CreateInterpolatedCurve(tmpPnt3dLst, degree, knotStyl[interpolation - 1]);
-                        crv = iCrv.ToNurbsCurve();
+                        if (iCrv != null)
+                            crv = iCrv.ToNurbsCurve();
                     }
-                    crv.Domain = dmn;
+                    if (crv != null)
+                        crv.Domain = dmn;
+                    // Equal consecutive colours leave fewer path pieces than colour pairs, so such
+                    // a vertex blends straight.
+                    for (int i = 1; i < tmpPnt3dLst.Count; i++)
+                        if (tmpPnt3dLst[i] == tmpPnt3dLst[i - 1])
+                            crv = null;
                 }
 
                 // Straight channel blends are used for linear interpolation or two meshes,
                 // matching the case where no path span is available.
-                if (((interpolation == 0) || tmpVrtClrs.Count < 3))
+                if (((interpolation == 0) || tmpVrtClrs.Count < 3 || crv == null))
                 {
                     for (int i = 0; i < tmpVrtClrs.Count - 1; i++)
                     {
