@@ -187,6 +187,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughMeshesEqualizedColoursAreTheSameForEveryVertex()
+        {
+            static Mesh Coloured(double z, Color colour) { var mesh = Grid(z); mesh.VertexColors.CreateMonotoneMesh(colour); return mesh; }
+            var doc = Solved.Doc(("c", Coloured(0, Color.FromArgb(255, 0, 0))), ("c", Coloured(1, Color.FromArgb(0, 255, 0))), ("c", Coloured(3, Color.FromArgb(0, 0, 255))));
+            var mesh = Runner.Solve("TwnThruMshs", doc, "M=@c", "F=0.3", "E=true", "I=1", "C=2").Items<Mesh>(0).Single();
+            Assert.Single(mesh.VertexColors.Select(c => c.ToArgb()).Distinct());
+        }
+
+        [Fact]
         public void BlendConsecutiveMeshesTakesOneFactorPerVertex()
         {
             // Two factors for nine vertices: the last repeats, so only vertex 0 stays at z 0.

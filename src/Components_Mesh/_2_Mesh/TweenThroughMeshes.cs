@@ -452,6 +452,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             // Loop through the list
             for (int j = 0; j < meshes[0].VertexColors.Count; j++)
             {
+                // Restore the factors for this vertex, as the equalized branch rewrites them
+                tempFactors = new List<double>(factors);
                 // Create a list to hold the current set of vertex color values over the swquence of meshes
                 List<Color> currentVertexColorSequence = new List<Color>();
                 // Create point variable to hold vertex point values
