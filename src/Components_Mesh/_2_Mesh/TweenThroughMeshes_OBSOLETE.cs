@@ -125,6 +125,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     //Create tween path curve
                     Curve curve = Curve.CreateInterpolatedCurve(pts, 3, knots[interpolation - 1]);
+                    if (curve == null)
+                    {
+                        tweenpts[i] = pts[meshIndex] + (pts[meshIndex + 1] - pts[meshIndex]) * remainingFactor;
+                        continue;
+                    }
                     // With no leading 0, the interior points alone split the curve into one piece
                     // per pair, so meshIndex selects the matching piece.
                     List<double> curveParams = new List<double>();
@@ -137,6 +142,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     //Split curve at points
                     Curve[] splittedCurve = curve.Split(curveParams);
+                    if (splittedCurve == null || splittedCurve.Length != pts.Count - 1)
+                    {
+                        tweenpts[i] = pts[meshIndex] + (pts[meshIndex + 1] - pts[meshIndex]) * remainingFactor;
+                        continue;
+                    }
                     Interval interval = new Interval(0, 1);
                     splittedCurve[meshIndex].Domain = interval;
 
