@@ -166,6 +166,14 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 var resultCurves = new List<Curve>();
                 for (int q = 0; q < meshes[0].Vertices.Count; q++)
                 {
+                    if (tweenList[q] == null)
+                    {
+                        for (int l = 0; l < meshes.Count - 1; l++)
+                        {
+                            resultCurves.Add(null);
+                        }
+                        continue;
+                    }
                     var pts = new List<double>();
                     // Cutting at the interior meshes gives count - 1 spans per vertex, and span j
                     // joins mesh j to mesh j + 1.
@@ -176,6 +184,10 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         pts.Add(t);
                     }
                     Curve[] crvs = tweenList[q].Split(pts);
+                    if (crvs == null || crvs.Length != meshes.Count - 1)
+                    {
+                        crvs = new Curve[meshes.Count - 1];
+                    }
                     resultCurves.AddRange(crvs);
                 }
 
@@ -185,6 +197,13 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     Point3d[] tweenVerts = new Point3d[meshes[0].Vertices.Count];
                     for (int k = 0; k < meshes[0].Vertices.Count; k++)
                     {
+                        if (resultCurves[k * (meshes.Count - 1) + factorFloorList[q]] == null)
+                        {
+                            Point3d a = meshes[factorFloorList[q]].Vertices[k];
+                            Point3d b = meshes[factorFloorList[q] + 1].Vertices[k];
+                            tweenVerts[k] = a + (b - a) * factorRemainderList[q];
+                            continue;
+                        }
                         var iVal = new Interval(0.0, 1.0);
                         // The index is vertex * (count - 1) + pair; with 3 meshes, vertex 4 and
                         // pair 1 give 9.
