@@ -181,6 +181,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 var resultCurves = new List<Curve>();
                 for (int q = 0; q < meshes[0].Vertices.Count; q++)
                 {
+                    if (tweenList[q] == null)
+                    {
+                        resultCurves.AddRange(new Curve[meshes.Count - 1]);
+                        continue;
+                    }
                     var pts = new List<double>();
                     // Splitting at every interior mesh yields count - 1 spans per vertex, appended
                     // in vertex order.
@@ -191,6 +196,10 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         pts.Add(t);
                     }
                     Curve[] crvs = tweenList[q].Split(pts);
+                    if (crvs == null || crvs.Length != meshes.Count - 1)
+                    {
+                        crvs = new Curve[meshes.Count - 1];
+                    }
                     resultCurves.AddRange(crvs);
                 }
 
@@ -201,6 +210,12 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     for (int k = 0; k < meshes[0].Vertices.Count; k++)
                     {
                         var iVal = new Interval(0.0, 1.0);
+                        if (resultCurves[k * (meshes.Count - 1) + factorFloorList[q]] == null)
+                        {
+                            Point3d a = meshes[factorFloorList[q]].Vertices[k];
+                            tweenVerts[k] = a + (meshes[factorFloorList[q] + 1].Vertices[k] - a) * factorRemainderList[q];
+                            continue;
+                        }
                         // Spans are stored flat with count - 1 per vertex; with 4 meshes, vertex 2
                         // and pair 1 read index 2 * 3 + 1 = 7.
                         resultCurves[k * (meshes.Count - 1) + factorFloorList[q]].Domain = iVal;
