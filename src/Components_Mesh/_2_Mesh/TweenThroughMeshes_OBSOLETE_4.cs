@@ -124,7 +124,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     // Paths are built for every vertex up front and reused for all factors; the
                     // lookup below uses type - 1 as its index, so the list order must match the
                     // input numbering.
-                    if (!(type == 0 && meshes.Count < 3 && degree == 1))
+                    if (equalized || !(type == 0 && meshes.Count < 3 && degree == 1))
                     {     
                         interpolation.Add(chord);
                         interpolation.Add(sqrRt);
@@ -149,6 +149,10 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             else
                             {
                                 Rhino.Geometry.Curve tweenCurve = Rhino.Geometry.Curve.CreateInterpolatedCurve(vertices, degree, interpolation[type - 1]);
+                                if (tweenCurve == null)
+                                {
+                                    tweenCurve = new Polyline(vertices).ToNurbsCurve();
+                                }
                                 tweenPath = tweenCurve.ToNurbsCurve();
                             }
                             tweenPath.Domain = domain;
@@ -265,6 +269,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             for (int i = 0; i < meshes[0].Vertices.Count; i++)
                             {
                                 List<double> splitParameters = new List<double>();
+                                splitParameters.Add(pointPaths[i].Domain.Min);
                                 for (int j = 1; j < meshes.Count-1; j++)
                                 {
                                     double temp = 0.0;
@@ -273,8 +278,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                     splitParameters.Add(temp);
                                 }
 
-                                Rhino.Geometry.Curve[] segments = pointPaths[i].Split(splitParameters);
-                                segmentPath.AddRange(segments);
+                                splitParameters.Add(pointPaths[i].Domain.Max);
+                                for (int j = 0; j < meshes.Count - 1; j++)
+                                {
+                                    segmentPath.Add(pointPaths[i].Trim(splitParameters[j], splitParameters[j + 1]));
+                                }
                             }
 
                             for (int i = 0; i < factors.Count; i++)
@@ -285,6 +293,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                                 for (int j = 0; j < meshes[0].Vertices.Count; j++)
                                 {
+                                    if (segmentPath[((meshes.Count - 1) * j) + segmentNumber[i]] == null || segmentPath[((meshes.Count - 1) * j) + segmentNumber[i]].GetLength() <= 0.0)
+                                    {
+                                        tweenArray[j] = (Point3d)meshes[segmentNumber[i]].Vertices[j];
+                                        continue;
+                                    }
                                     segmentPath[((meshes.Count-1)*j)+segmentNumber[i]].Domain = domain;
                                     if (weighted)
                                     {
