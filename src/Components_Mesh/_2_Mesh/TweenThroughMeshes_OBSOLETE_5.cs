@@ -82,9 +82,9 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 vertexSum += meshes[i].Vertices.Count;
             }
 
-            // Compares the average vertex count with the first mesh's count, so a set whose counts
+            // Compares every mesh's vertex count with the first mesh's count, so a set whose counts
             // differ from the first mesh's is rejected before any per-vertex indexing.
-            if (vertexSum / meshes.Count != meshes[0].Vertices.Count)
+            if (meshes.Any(m => m.Vertices.Count != meshes[0].Vertices.Count))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Meshes requires meshes to have the same topology.");
                 return;
@@ -137,8 +137,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
 
             // One vertex path is built per vertex in every case except a degree 1, linear path
-            // through fewer than three meshes.
-            if (!(interpolation == 0 && meshes.Count < 3) || !(degree == 1))
+            // through fewer than three meshes that is not equalized.
+            if (!(interpolation == 0 && meshes.Count < 3) || !(degree == 1) || equalized)
             {
                 List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
                 knotStyles.Add(CurveKnotStyle.Chord);
@@ -558,7 +558,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                 // The colour curve is built under the same condition as the vertex paths, so the
                 // curved branches below have a curve to read.
-                if (!(interpolation == 0 && cPoints.Count < 3) || !(degree == 1))
+                if (!(interpolation == 0 && cPoints.Count < 3) || !(degree == 1) || equalized)
                 {
                     List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
                     knotStyles.Add(CurveKnotStyle.Chord);
