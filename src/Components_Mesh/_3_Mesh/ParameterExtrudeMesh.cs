@@ -340,7 +340,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                 // is filled as a closed polyline. If one fails, the loop stops and any caps
                 // already added stay.
                 var outlines = extr.GetNakedEdges();
-                for (int i = 0; i < outlines.Length; i++)
+                for (int i = 0; outlines != null && i < outlines.Length; i++)
                 {
                     var result = Mesh.CreateFromClosedPolyline(outlines[i]);
                     if (result == null)
