@@ -96,8 +96,9 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
             }
 
             // Reparameterising both directions to 0 to 1 makes the inputs fractions of the
-            // surface; changing the domain alters the surface object read from the input.
+            // surface; the domain is changed on a copy so the surface read from the input is kept.
             Interval dom = new Interval(0,1);
+            s = (Surface)s.Duplicate();
             s.SetDomain(0, dom);
             s.SetDomain(1, dom);
 
