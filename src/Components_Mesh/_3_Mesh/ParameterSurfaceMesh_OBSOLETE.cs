@@ -66,6 +66,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
 
             // The domain is reset to 0 to 1 so that the input parameters act as fractions of each
             // direction.
+            convertSrf = (Rhino.Geometry.Surface)convertSrf.Duplicate();
             convertSrf.SetDomain(0, iv);
             convertSrf.SetDomain(1, iv);
 
