@@ -61,8 +61,8 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
 
             if (trimType == 0)
             {
-                // Only the first piece Split returns is output, so the result depends on the order
-                // in which the split pieces come back.
+                // Only the split pieces whose vertex average lies on the positive side of the
+                // plane are output.
                 Rhino.Geometry.Mesh[] tempMesh = meshInput.Split(trimPlane);
                 // A null or empty split result is treated as no intersection, and the untrimmed
                 // input is passed through with R set to false.
@@ -75,7 +75,14 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                 else
                 {
                     boolMeshTrimmed = true;
-                    meshTrimmed.Add(tempMesh[0]);
+                    foreach (Rhino.Geometry.Mesh piece in tempMesh)
+                    {
+                        Point3d[] piecePoints = piece.Vertices.ToPoint3dArray();
+                        if (piecePoints.Length > 0 && trimPlane.DistanceTo(new Point3d(piecePoints.Average(p => p.X), piecePoints.Average(p => p.Y), piecePoints.Average(p => p.Z))) >= 0)
+                        {
+                            meshTrimmed.Add(piece);
+                        }
+                    }
                 }
             }
             else
