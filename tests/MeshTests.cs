@@ -217,6 +217,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void DisplaceMeshComputesMissingNormals()
+        {
+            var mesh = Single(Runner.Solve("DisMsh", Doc(), "M=@tri", "D=1"));
+            Assert.Equal(new[] { P(0, 0, 1), P(1, 0, 1), P(0, 1, 1) }, mesh.Vertices.Select(v => (Point3d)v));
+        }
+
+        [Fact]
         public void IsMeshClosedTestsTheMesh()
         {
             Assert.Equal(new[] { true, false }, Runner.Solve("MshClsd", Solved.Doc(("m", Cube()), ("m", Grid(0, 1))), "M=@m").Items<bool>(0));

@@ -61,6 +61,11 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             }
 
             // Displace vertices
+            if (mesh.Normals.Count != mesh.Vertices.Count)
+            {
+                mesh = mesh.DuplicateMesh();
+                mesh.Normals.ComputeNormals();
+            }
             Vector3d[] vectors = new Vector3d[mesh.Normals.Count];
             // Normals are read by vertex index, so the mesh must carry one normal per vertex.
             for (int i = 0; i < pts.Length; i++)
