@@ -110,6 +110,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                     {
                         // get all points near a point in rhino tree within some range
                         var idxs = tree.IndicesInRange(tree.Points[i], weldVertices);
+                        idxs.RemoveAll(idx => visited[idx]);
                         // average their location and mark them visited
                         var avg = new Point3d(0, 0, 0);
                         foreach (var idx in idxs)
@@ -507,6 +508,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                             {
                                 // get all points near a point in rhino tree within some range
                                 var idxs = tree.IndicesInRange(tree.Points[i], weldVertices);
+                                idxs.RemoveAll(idx => visited[idx]);
                                 // average their location and mark them visited
                                 var avg = new Point3d(0, 0, 0);
                                 foreach (var idx in idxs)
