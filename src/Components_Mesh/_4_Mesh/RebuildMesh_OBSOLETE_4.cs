@@ -161,6 +161,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 // The welded mesh replaces the input. It carries only vertices and faces, so
                 // normals are recomputed from scratch.
                 mesh = processed;
+                mesh.Faces.CullDegenerateFaces();
                 mesh.Normals.ComputeNormals();
                 mesh.FaceNormals.ComputeFaceNormals();
                 mesh.Compact();
