@@ -116,6 +116,7 @@ namespace Braravel.Components.Components_Mesh._5_Curve
 
             Polyline pl = new Polyline();
             List<int> neis = new List<int>(msh.Vertices.GetConnectedVertices(fI));
+            clean(ref neis, fI);
             Boolean status = false;
             int counter = 0;
             int pre = fI;
