@@ -50,7 +50,8 @@ namespace Braravel.Components.Components_Mesh._5_Curve
             else
             {
                 Polyline[] nPLA = mesh.GetNakedEdges();
-                nakedPLs = nPLA.ToList();
+                if (nPLA != null)
+                    nakedPLs = nPLA.ToList();
                 result = true;
             }
 
