@@ -110,6 +110,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void RoundToDecimalPlaceNearestTakesPlacesOutsideZeroToFifteen()
+        {
+            var hidden = Runner.Solve("RoundToDecimalPlace_OBSOLETE", "x=1234.567", "d=-2");
+            Assert.Equal(1200.0, hidden.Items<double>(0).Single(), 9);
+        }
+
+        [Fact]
         public void RoundToFactorGivesMultipleAndMultipliers()
         {
             var component = Runner.Solve("RoundF", "x=17", "f=5");

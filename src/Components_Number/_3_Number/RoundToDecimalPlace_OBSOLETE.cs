@@ -49,7 +49,9 @@ namespace Braravel.Components.Components_Number._3_Number
             if (iT == 0)
             {
                 // Midpoints round away from zero, so 2.5 at d = 0 gives 3, and -2.5 gives -3.
-                newX = Math.Round(newX, iD, MidpointRounding.AwayFromZero);
+                newX = (iD >= 0 && iD <= 15)
+                    ? Math.Round(newX, iD, MidpointRounding.AwayFromZero)
+                    : Math.Round(newX * Math.Pow(10.0, iD), MidpointRounding.AwayFromZero) / Math.Pow(10.0, iD);
             }
             if (iT == 1)
             {
