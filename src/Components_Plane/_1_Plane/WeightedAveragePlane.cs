@@ -56,9 +56,9 @@ namespace Braravel.Components.Components_Plane._1_Plane
             {
                 #region Error Checking
                 
-                // A count mismatch is only reported when both lists hold items; an empty weight
-                // list falls through to the loop, which then indexes weight[i] past its end.
-                if (planes.Count != weight.Count && planes.Count != 0 && weight.Count != 0)
+                // A count mismatch is reported whenever planes are supplied, including when the
+                // weight list is empty.
+                if (planes.Count != weight.Count && planes.Count != 0)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "You must supply equal amounts of weights and planes.");
                     return;
