@@ -159,6 +159,13 @@ namespace Braravel.Tests
             Near(Pt(0, 1), new Point3d(planes[1].XAxis));
         }
 
+        [Fact]
+        public void TweenThroughPlanesEqualizesTwoPlanesOnAStraightPath()
+        {
+            var planes = Solve("TwnThruPlns", "Pl=0,0,0", "Pl=10,0,0", "E=true", "D=1", "I=0", "F=0.25").Items<Plane>(0);
+            Assert.Equal(2.5, planes.Single().OriginX, 9);
+        }
+
         // Meshes and twisted boxes
 
         [Fact]

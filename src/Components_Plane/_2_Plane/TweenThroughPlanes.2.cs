@@ -126,8 +126,8 @@ namespace Braravel.Components.Components_Plane._2_Plane
                 }
                 NurbsCurve c = null;
                 // Same fall-through as the consecutive component: with degree 1, linear
-                // interpolation and two points, c stays null. Equalized mode then dereferences it.
-                if ((interpolationType != 0 || _points.Count >= 3) || degree > 1)
+                // interpolation and two points, c stays null unless equalized mode needs it.
+                if ((interpolationType != 0 || _points.Count >= 3) || degree > 1 || equalized)
                 {
                     // Set knot styles.
                     List<CurveKnotStyle> cks = new List<CurveKnotStyle>();
