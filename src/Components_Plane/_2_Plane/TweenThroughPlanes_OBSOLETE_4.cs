@@ -138,8 +138,8 @@ namespace Braravel.Components.Components_Plane._2_Plane
                 NurbsCurve WorldCurve = null;
 
                 // The curve is left null only for a linear type with fewer than three points and
-                // degree 1. Equalized mode later reads WorldCurve without a null check.
-                if (((InterpolationType == 0) && (WorldPoints.Count < 3)) && Degree == 1)
+                // degree 1 when not equalized. Equalized mode later reads WorldCurve without a null check.
+                if (((InterpolationType == 0) && (WorldPoints.Count < 3)) && Degree == 1 && !EqualizedBool)
                 {
                     //skip this section if linear and less than 3 points
                 }
