@@ -138,7 +138,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
 
                         // Get the tween factor between the two planes
                         // Since we are using normalized tweening we use the Tween factor directly.
-                        Point3d tweenPointEval = tempCrv.PointAtNormalizedLength(factors[j]);
+                        Point3d tweenPointEval = tempCrv != null ? tempCrv.PointAtNormalizedLength(factors[j]) : crv.PointAt(tweenPlaneParameterA);
 
                         // Check if tweening should be along the curve rotation or with quaternion rotation
                         if (quaternion)
