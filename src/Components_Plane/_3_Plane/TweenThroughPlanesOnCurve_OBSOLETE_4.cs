@@ -220,6 +220,7 @@ public class TweenThroughPlanesOnCurve_OBSOLETE_4 : GH_Component
                 // The curve is cropped to the span between the extreme plane projections, so
                 // factor 0 and 1 land on the outermost planes whatever the order of the list.
                 Curve cropped = C.Trim(normalParams.Min(), normalParams.Max());
+                if (normalParams[0] > normalParams[Pl.Count - 1]) { cropped.Reverse(); }
                 cropped.Domain = pInterval;
                 for (int i = 0; i < F.Count; i++)
                 {
