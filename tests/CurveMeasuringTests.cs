@@ -288,6 +288,14 @@ namespace Braravel.Tests
             Near(new Vector3d(Math.Sqrt(0.5), Math.Sqrt(0.5), 0), plane.XAxis);
         }
 
+        [Fact]
+        public void TweenTwoPlanesOnCurveWarnsWhenBothPlanesMeetTheCurveAtOnePoint()
+        {
+            var component = Solve("Twn2PlnsCrv", "C=@pl", "A=5,1,0", "B=5,-1,0;0,1,0;-1,0,0", "F=0.5");
+            Assert.Single(component.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+            Assert.Empty(component.Items<Plane>(0));
+        }
+
         // ----- Point -----
 
         [Fact]

@@ -82,6 +82,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
             double parHBB;
             o_curve.ClosestPoint(ptB, out parHBB);
             Curve trimH = o_curve.Trim(parHAA, parHBB);
+            if (trimH == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Plane origins must project to different points on the curve."); return; }
             trimH.Domain = domaiN;
             if (o_weight)
             {
