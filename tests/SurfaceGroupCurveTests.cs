@@ -283,6 +283,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughPlanesOnSurfaceEqualizesTwoPlanesOnAStraightPath()
+        {
+            var planes = Solve("TwnThruPlnsSrf", "Pl=2,2,0", "Pl=6,6,0", "S=@srf", "E=true", "D=1", "I=0", "F=0.25").Items<Plane>(0);
+            Assert.Equal(3, planes.Single().OriginX, 6);
+        }
+
+        [Fact]
         public void TweenTwoPlanesOnSurfaceBlendsTheSurfaceParametersAndTheRotation()
         {
             var plane = Solve("Twn2PlnsSrf", "A=5,0,0", "B=0,5,10;0,1,0;-1,0,0", "S=@cyl", "F=0.5").Items<Plane>(0).Single();

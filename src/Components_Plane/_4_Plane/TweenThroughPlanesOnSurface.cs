@@ -107,9 +107,10 @@ namespace Braravel.Components.Components_Plane._4_Plane
                 }
                 NurbsCurve interpolation_Nurbs_curve = null;
                 List<Point3d> uvPoints = new List<Point3d>();
-                // The UV curve is built unless the path is linear, has fewer than 3 points and is
-                // degree 1 all at once. When it is skipped, the curve stays null.
-                if (!(interpolation_value == 0 && points.Count < 3 && degree == 1))
+                // The UV curve is always built when equalized; otherwise it is built unless the path
+                // is linear, has fewer than 3 points and is degree 1 all at once. When it is skipped,
+                // the curve stays null.
+                if (equalized || !(interpolation_value == 0 && points.Count < 3 && degree == 1))
                 {
                     for (int index = 0; index < points.Count; index++)
                     {
