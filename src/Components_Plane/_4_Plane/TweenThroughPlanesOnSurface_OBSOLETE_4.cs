@@ -157,10 +157,9 @@ namespace Braravel.Components.Components_Plane._4_Plane
                     ContracPointOnSrf2.Add(ContracUV);
                 }
                 NurbsCurve ContracTweenPath = null;
-                // Built whenever interpolation is not linear or degree is not 1; the equalized
-                // branch always uses this path, so with two planes, linear type and degree 1 it
-                // has none.
-                if (!(ContracInputInterpolationType == 0 && ContracInputPlanes.Count < 3) || !(ContracInputCurveDegree == 1))
+                // Built whenever interpolation is not linear or degree is not 1, and always when
+                // Equalized is on, because the equalized branch always uses this path.
+                if (!(ContracInputInterpolationType == 0 && ContracInputPlanes.Count < 3) || !(ContracInputCurveDegree == 1) || ContracInputEqualized)
                 {
                     List<CurveKnotStyle> ContracCurveTypes = new List<CurveKnotStyle>();
                     CurveKnotStyle ContracCurveKnotChord = CurveKnotStyle.Chord;
