@@ -99,6 +99,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughTwoPointsEqualizedOnALinearPath()
+        {
+            // Two points, linear, degree 1: the path is the line itself.
+            var component = Solve("TwnThruPts", "P=0,0,0", "P=4,0,0", "F=0", "F=0.25", "E=true", "D=1");
+            Near(new[] { Pt(0, 0), Pt(1, 0) }, component.Items<Point3d>(0).ToArray());
+        }
+
+        [Fact]
         public void TweenConsecutiveVectorsBlendsTheTips()
         {
             var component = Solve("TwnConVecs", "V=1,0,0", "V=0,1,0", "V=0,0,2", "F=0.5");

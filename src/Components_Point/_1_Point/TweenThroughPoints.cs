@@ -130,7 +130,7 @@ namespace Braravel.Components.Components_Point._1_Point
 
                 //if we dont want linear interpolation or we have three or more points or are using a non linear tween path, initiate nurbs curve, this is where the tween path is created as a curve
                 NurbsCurve TweenPathCurve = null;
-                if (!(Interpolation == 0 && PointsInput.Count < 3) || !(Degree == 1))
+                if (Equalized || !(Interpolation == 0 && PointsInput.Count < 3) || !(Degree == 1))
                 {
 
                     //create list of knot parameters, function depends wether the user wants to loopback or not
@@ -289,7 +289,7 @@ namespace Braravel.Components.Components_Point._1_Point
                         for (int i = 0; i < FactorInput.Count; i++)
                         {
                             // With exactly two points and Normalized false this divides by 1; the
-                            // curve exists whenever Degree is not 1 or points exceed two.
+                            // curve is always built when Equalized is true.
                             FactorInput[i] = oldMinTemp + (FactorInput[i] - newMinTemp) * (oldMaxTemp - oldMinTemp) / (newMaxTemp - newMinTemp);
                         }
                     }
