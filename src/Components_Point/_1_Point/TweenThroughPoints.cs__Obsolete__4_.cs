@@ -127,7 +127,7 @@ namespace Braravel.Components.Components_Point._1_Point
 
         NurbsCurve tweenPath = null;
 
-        if (interpolationType != 0 || points.Count >= 3 || degree != 1)
+        if (interpolationType != 0 || points.Count >= 3 || degree != 1 || equalized)
         {
           List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
           CurveKnotStyle style1 = CurveKnotStyle.Chord;
