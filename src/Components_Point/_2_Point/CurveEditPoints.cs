@@ -53,6 +53,11 @@ If False, all edit points are extracted which equals the same amount as the curv
                 NurbsCurve nc = crv.ToNurbsCurve();
                 ptList = nc.GrevillePoints();
                 double[] paramList = nc.GrevilleParameters();
+                for (int i = 0; i < paramList.Length; i++)
+                {
+                    double t;
+                    if (crv.GetCurveParameterFromNurbsFormParameter(paramList[i], out t)) { paramList[i] = t; }
+                }
                 parameterList.AddRange(paramList.ToList());
             }
             else
