@@ -62,6 +62,7 @@ namespace Braravel.Components.Components_Point._2_Point
                 // Greville points are read from the NURBS form, so non-NURBS curves are converted
                 // first.
                 NurbsCurve nCrv = Crv.ToNurbsCurve();
+                Crv = nCrv;
                 pts = nCrv.GrevillePoints();
                 double[] convT = nCrv.GrevilleParameters();
                 ts.AddRange(convT.ToList());
@@ -98,7 +99,7 @@ namespace Braravel.Components.Components_Point._2_Point
             List<Vector3d> tans = new List<Vector3d>();
             for (int i = 0; i < ts.Count; i++)
             {
-                // Tangents are evaluated on the input curve at the same parameters that produced
+                // Tangents are evaluated on the curve the points came from at the same parameters that produced
                 // the points, so all three outputs share an index.
                 tans.Add(Crv.TangentAt(ts[i]));
             }
