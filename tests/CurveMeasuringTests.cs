@@ -568,6 +568,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void PointDivideCurveTargetLengthCeilingIsNeverShorterThanTheTarget()
+        {
+            // Target 6 of 10: half would be shorter, so ceiling takes the whole curve.
+            Near(new[] { 10.0 }, Numbers(Solve("PtDivCrvTarg", "C=@l", "T=6", "D=2"), 3));
+        }
+
+        [Fact]
         public void TweenThroughPointsOnCurveEqualizedAndIndexFactors()
         {
             string[] points = { "C=@pl", "P=0,0,0", "P=2,0,0", "P=10,10,0" };

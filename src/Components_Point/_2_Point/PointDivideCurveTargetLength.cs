@@ -137,8 +137,9 @@ namespace Braravel.Components.Components_Point._2_Point
                 else
                 {
                     // Else you can set the target length to half the curve length (but not less than)
-                    // to guarentee division count is equal to or more than 1
-                    targetLength = crvLength * 0.5;
+                    // to guarentee division count is equal to or more than 1. Type 2 needs a length
+                    // not below the target, so it uses the full curve length for one division.
+                    targetLength = (divType == 2) ? crvLength : crvLength * 0.5;
                 }
 
             }
