@@ -359,6 +359,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutivePointsOnCurveOfPointsAtOneSpot()
+        {
+            // (4,0) and (4,1) both meet l at (4,0), so their tween is that point.
+            var component = Solve("TwnConPtsCrv", "C=@l", "P=0,0,0", "P=4,0,0", "P=4,1,0", "P=8,0,0", "F=0.5");
+
+            Near(new[] { P(2, 0), P(4, 0), P(6, 0) }, Points(component));
+        }
+
+        [Fact]
         public void TweenThroughPointsOnCurveSpreadsNormalizedFactorsOverThePairs()
         {
             // 0.25 of the two pairs is halfway along the first, (0,0) to (2,0).
