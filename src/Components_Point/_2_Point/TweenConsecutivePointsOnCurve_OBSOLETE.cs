@@ -67,6 +67,11 @@ namespace Braravel.Components.Components_Point._2_Point
                     crv.ClosestPoint(pointsCurve[i], out double sParam);
                     crv.ClosestPoint(pointsCurve[i + 1], out double eParam);
                     Curve testSegment = crv.Trim(sParam, eParam);
+                    if (testSegment == null)
+                    {
+                        tweensList.Add(crv.PointAt(sParam));
+                        continue;
+                    }
 
                     // The factor is a share of the trimmed arc length, so 0.5 always gives the
                     // midpoint of the length between the two points.
