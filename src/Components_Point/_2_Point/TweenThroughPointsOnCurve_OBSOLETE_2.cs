@@ -49,6 +49,7 @@ A tween factor of 2.5 will result in a tween point halfway between the point at 
 
             // One point gives no pair, so the node outputs nothing; an empty list of points also
             // gives an empty result.
+            if (pointsCurve.Count == 0) { return; }
             if (pointsCurve.Count == 1)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Tween Through Points requires atleast two points. Tweens will be null in lists containing only one point.");
