@@ -386,6 +386,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenTwoPointsOnCurveOfPointsAtOneSpot()
+        {
+            var component = Solve("Twn2PtsCrv", "C=@l", "A=4,0,0", "B=4,1,0", "F=0.5");
+
+            Near(new[] { P(4, 0) }, Points(component));
+        }
+
+        [Fact]
         public void PinchNSpreadPullsThePointsInsideTheRadius()
         {
             // (2,0,0): 2 of 4 from the location, falloff 1 - 2/4, half strength: moved 0.25 of the way.

@@ -105,6 +105,12 @@ namespace Braravel.Components.Components_Point._2_Point
             baseCurve.ClosestPoint(pointB, out segPointB);
 
             Curve trimCurve = baseCurve.Trim(segPointA, segPointB);
+            if (trimCurve == null)
+            {
+                // Both points sit at the same curve parameter, so the tween is that point.
+                DA.SetData(0, baseCurve.PointAt(segPointA));
+                return;
+            }
 
             // Reparameterized the trim curve range
             Interval crvDom = new Interval(0, 1);
