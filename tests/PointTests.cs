@@ -97,6 +97,17 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void SurfaceEditPointsOfAPlaneKeepTheCorners()
+        {
+            // Two control points each way: both are span ends.
+            var knots = Runner.Solve("SrfEditPts", Flat(), "S=@srf");
+
+            Near(new[] { P(0, 0, 0), P(0, 20, 0), P(10, 0, 0), P(10, 20, 0) }, knots.Items<Point3d>(0));
+            Assert.Equal(new[] { 2 }, knots.Items<int>(2));
+            Assert.Equal(new[] { 2 }, knots.Items<int>(3));
+        }
+
+        [Fact]
         public void MirrorCutPointsCutsAtTheReachAndOffsets()
         {
             var component = Runner.Solve("MirCutPts", "P=0,0,-1", "P=0,0,1", "P=0,0,3", "MP=0,0,0", "R=1.5", "O=0.5");

@@ -82,15 +82,16 @@ namespace Braravel.Components.Components_Point._3_Point
                 for (int indexU = 0; indexU < nU; indexU++)
                 {
                     // Index 1 and index nU-2 are dropped so that only the points at span ends
-                    // remain. With nU = 6, the kept u indices are 0, 2, 3, 5.
-                    if (indexU == 1 || indexU == nU - 2)
+                    // remain. With nU = 6, the kept u indices are 0, 2, 3, 5. The first and last
+                    // are always kept.
+                    if ((indexU == 1 || indexU == nU - 2) && indexU > 0 && indexU < nU - 1)
                     {
                         continue;
                     }
 
                     for (int indexV = 0; indexV < nV; indexV++)
                     {
-                        if (indexV == 1 || indexV == nV - 2)
+                        if ((indexV == 1 || indexV == nV - 2) && indexV > 0 && indexV < nV - 1)
                         {
                             continue;
                         }
@@ -102,10 +103,9 @@ namespace Braravel.Components.Components_Point._3_Point
                 }
                 // The counts are reduced by two to match the skipped indices. With 6 by 5 control
                 // points this reports a 4 by 3 grid. If there are fewer than four control points
-                // in a direction, the skipped indices overlap or fall out of range and this count
-                // no longer matches the number of points produced.
-                nU = nU - 2;
-                nV = nV - 2;
+                // in a direction, only the first and last are kept and counted.
+                nU = Math.Max(2, nU - 2);
+                nV = Math.Max(2, nV - 2);
             }
 
 
