@@ -73,15 +73,15 @@ namespace Braravel.Components.Components_Point._3_Point
                 for (int n = 0; n < U; n++)
                 {
                     // Drops the second and second-to-last Greville rows and columns, keeping the
-                    // rest as knot points. A 6x6 grid keeps rows 0, 2, 3 and 5, giving 4x4. Grids
-                    // with fewer than four rows or columns do not follow this rule.
-                    if (n == 1 || n == U - 2)
+                    // rest as knot points. A 6x6 grid keeps rows 0, 2, 3 and 5, giving 4x4. The
+                    // first and last rows and columns are always kept.
+                    if ((n == 1 || n == U - 2) && n > 0 && n < U - 1)
                     {
                         continue;
                     }
                     for (int i = 0; i < V; i++)
                     {
-                        if (i == 1 || i == V - 2)
+                        if ((i == 1 || i == V - 2) && i > 0 && i < V - 1)
                         {
                             continue;
                         }
@@ -90,10 +90,9 @@ namespace Braravel.Components.Components_Point._3_Point
                         points1.Add(Point);
                     }
                 }
-                // Matches the two rows and two columns skipped per direction when the counts are
-                // at least four.
-                U = U - 2;
-                V = V - 2;
+                // Matches the rows and columns skipped per direction; at least two always remain.
+                U = Math.Max(2, U - 2);
+                V = Math.Max(2, V - 2);
             }
             for (int i = 0; i < points1.Count; i++)
             {
