@@ -105,7 +105,7 @@ namespace Braravel.Components.Components_Point._3_Point
             List<Point3d> CurvePoints = new List<Point3d>();
             // The path is built from the points' closest (u,v) parameters stored as X and Y with Z
             // = 0, so it lies in parameter space rather than model space.
-            if (!(Interpolation == 0 && Points.Count < 3) || !(Degree == 1))
+            if (Points.Count >= 2 && (!(Interpolation == 0 && Points.Count < 3) || !(Degree == 1)))
             {
                 for (int i = 0; i < Points.Count; i++)
                 {
