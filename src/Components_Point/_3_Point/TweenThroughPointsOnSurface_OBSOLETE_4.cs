@@ -72,7 +72,12 @@ namespace Braravel.Components.Components_Point._3_Point
             int Interpolation = 0;
             DA.GetData(7, ref Interpolation);
             var Tweens = new List<Point3d?>();
-            // A single point returns before any output is set. An empty list continues on.
+            // A single point returns before any output is set. An empty list returns an empty output.
+            if (Points.Count == 0)
+            {
+                DA.SetDataList(0, Tweens);
+                return;
+            }
             if (Points.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Points requires atleast two points. Tweens will be null in lists containing only one point.");
@@ -110,7 +115,7 @@ namespace Braravel.Components.Components_Point._3_Point
             List<Point3d> CurvePoints = new List<Point3d>();
             // Unlike the consecutive component, the linear polyline here is built from the (u,v)
             // CurvePoints, so the equalized branch can evaluate it as a parameter-space path.
-            if (!(Interpolation == 0 && Points.Count < 3) || !(Degree == 1))
+            if (Equalized || !(Interpolation == 0 && Points.Count < 3) || !(Degree == 1))
             {
                 for (int i = 0; i < Points.Count; i++)
                 {
