@@ -198,6 +198,7 @@ namespace Braravel.Components.Components_Point._4_Point
                     if (pinched[i])
                     {
                         int index = pts.ClosestIndex(_Points[i]);
+                        normStrength[i] = Math.Abs(_SortedStrengths[index]);
 
                         if (_SortedStrengths[index] >= 0)
                         {
