@@ -59,11 +59,11 @@ namespace Braravel.Components.Components_Point._5_Point
                 #region create a control point curve with all the pts
 
                 //sort pnts from lowest x, y, z to highest x, y, z
-                _Points.Sort();
+                Array.Sort(_Point3d_CulledDuplicatePts);
 
                 // A degree 1 curve passes through every point, so its planarity matches that of
                 // the point set.
-                Curve PtsCrv = Curve.CreateControlPointCurve(_Points, 1);
+                Curve PtsCrv = Curve.CreateControlPointCurve(_Point3d_CulledDuplicatePts, 1);
 
                 #endregion
 
