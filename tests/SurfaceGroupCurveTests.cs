@@ -321,6 +321,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void PointSurfaceEdgeFindsTheSeamOfACylinder()
+        {
+            // The cylinder's Brep has three edges; the point is nearest the seam side.
+            var component = Solve("PtSrfEdge", "P=6,0,5", "S=@cyl");
+            Ends(component, Pt(5, 0), Pt(5, 0, 10));
+        }
+
+        [Fact]
         public void PointSurfaceSideMeasuresAlongTheNormal()
         {
             var component = Solve("PtSrfSide", "P=3,3,2", "S=@srf");

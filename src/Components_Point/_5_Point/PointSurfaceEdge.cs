@@ -73,7 +73,7 @@ namespace Braravel.Components.Components_Point._5_Point
             // surface.
             IsoStatus isoStatus = surface.ClosestSide(u, v);
             string isoName = isoStatus.ToString();
-            // Maps each side name to a position in the Brep's edge array: South 0, East 1, North
+            // Maps each side name to an edge index: South 0, East 1, North
             // 2, West 3. Any other status keeps 0.
             int isoEdge = 0;
             if (isoName == "North")
@@ -93,10 +93,11 @@ namespace Braravel.Components.Components_Point._5_Point
                 isoEdge = 3;
             }
             Brep brep = surface.ToBrep();
-            // The edge array index is chosen by isoEdge, so this relies on the converted Brep
-            // listing its edges in South, East, North, West order.
-            Curve[] outlineCurves = brep.DuplicateEdgeCurves();
-            Curve result = outlineCurves[isoEdge];
+            // The edge is taken from the trim lying on the closest side, so a seam edge shared
+            // by two sides of a closed surface is still found.
+            BrepTrim trim = brep.Trims.FirstOrDefault(t => t.IsoStatus == isoStatus && t.Edge != null);
+            if (trim == null) return;
+            Curve result = trim.Edge.DuplicateCurve();
             DA.SetData(0, result);
             DA.SetData(1, isoEdge);
         }
