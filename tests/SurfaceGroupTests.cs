@@ -150,6 +150,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void AverageSurfaceKeepsASurfaceThatCannotBeResampled()
+        {
+            // One sample point cannot rebuild a degree 1 plane, so the planes are averaged as they are.
+            FlatAt(4, Srf(Solve("AvrSrf", "S=@two", "P=1")));
+        }
+
+        [Fact]
         public void WeightedAverageSurfaceWeighsByShareOfTotal()
         {
             // Weights 1 and 3 act as 0.25 and 0.75: z = 0.75 * 8.

@@ -69,7 +69,12 @@ namespace Braravel.Components.Components_Surface._1_Surface
                     // degrees are kept.
                     for (int i = 0; i < allSurfaces.Count; i++)
                     {
-                        allSurfaces[i] = allSurfaces[i].Rebuild(allSurfaces[i].Degree(0), allSurfaces[i].Degree(1), pointSampleInput, pointSampleInput);
+                        NurbsSurface rebuiltSurface = allSurfaces[i].Rebuild(allSurfaces[i].Degree(0), allSurfaces[i].Degree(1), pointSampleInput, pointSampleInput);
+
+                        if (rebuiltSurface != null)
+                        {
+                            allSurfaces[i] = rebuiltSurface;
+                        }
                     }
                 }
 
