@@ -164,6 +164,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void WeightedAverageSurfaceKeepsASurfaceThatCannotBeResampled()
+        {
+            FlatAt(6, Srf(Solve("WavSrf", "S=@two", "W=1", "W=3", "P=1")));
+        }
+
+        [Fact]
         public void TweenConsecutiveSurfacesTweensEachPair()
         {
             var component = Solve("TwnConSrfs", "S=@three", "F=0.25");

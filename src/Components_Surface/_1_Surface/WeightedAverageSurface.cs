@@ -65,13 +65,15 @@ namespace Braravel.Components.Components_Surface._1_Surface
                 else
                 {
                     // Point sampling rebuilds each surface with samplesInt control points in both
-                    // directions and keeps its original degrees, so all inputs start from the same
-                    // point count.
+                    // directions and keeps its original degrees. A surface that cannot be rebuilt
+                    // is kept as it was.
                     if (samplesInt > 0)
                     {
                         for (int i = 0; i < surfaces.Count; i++)
                         {
-                            surfaces[i] = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), samplesInt, samplesInt);
+                            Surface rebuiltSurface = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), samplesInt, samplesInt);
+                            if (rebuiltSurface != null)
+                                surfaces[i] = rebuiltSurface;
                         }
                     }
 
