@@ -179,6 +179,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveSurfacesKeepsASurfaceThatCannotBeResampled()
+        {
+            var component = Solve("TwnConSrfs", "S=@three", "F=0.25", "P=1");
+            FlatAt(1, Srf(component, 0));
+            FlatAt(5, Srf(component, 1));
+        }
+
+        [Fact]
         public void TweenTwoSurfacesAlongCurveFollowsTheGuide()
         {
             FlatAt(2, Srf(Solve("Twn2SrfsCrv", "A=@p0", "B=@p8", "G¹=@zline", "F=0.25")));

@@ -118,7 +118,12 @@ namespace Braravel.Components.Components_Surface._2_Surface
       {
         for (int i = 0; i < surfList.Count; i++)
         {
-          surfList[i] = surfList[i].Rebuild(surfList[i].Degree(0), surfList[i].Degree(1), sample, sample);
+          Surface sampledSrf = surfList[i].Rebuild(surfList[i].Degree(0), surfList[i].Degree(1), sample, sample);
+
+          if (sampledSrf != null)
+          {
+            surfList[i] = sampledSrf;
+          }
         }
       }
 
