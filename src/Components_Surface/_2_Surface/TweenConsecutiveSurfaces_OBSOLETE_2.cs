@@ -105,7 +105,11 @@ namespace Braravel.Components.Components_Surface._2_Surface
                         // Point sampling keeps each surface's degrees and rebuilds it with
                         // sampleCount control points in both directions. It runs before refit, so
                         // a refit sees the resampled surface when both are on.
-                        srfs[i] = srfs[i].Rebuild(srfs[i].Degree(0), srfs[i].Degree(1), sampleCount, sampleCount);
+                        NurbsSurface sampledSrf = srfs[i].Rebuild(srfs[i].Degree(0), srfs[i].Degree(1), sampleCount, sampleCount);
+                        if (sampledSrf != null)
+                        {
+                            srfs[i] = sampledSrf;
+                        }
                     }
                 }
 
