@@ -129,7 +129,10 @@ namespace Braravel.Components.Components_Surface._2_Surface
             {
                 for (int s = 0; s < sets.Count; s++)
                 {
-                    sets[s] = sets[s].Rebuild(sets[s].Degree(0), sets[s].Degree(1), sample, sample);
+                    // A failed rebuild returns null and the surface is kept as it was.
+                    NurbsSurface sS = sets[s].Rebuild(sets[s].Degree(0), sets[s].Degree(1), sample, sample);
+                    if (sS != null)
+                        sets[s] = sS;
                 }
             }
 
