@@ -151,7 +151,11 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 {
                     // Point sampling keeps the existing degrees and sets P control points in both
                     // directions. This step runs before any refit.
-                    S[a] = S[a].Rebuild(S[a].Degree(0), S[a].Degree(1), P, P);
+                    NurbsSurface sampled = S[a].Rebuild(S[a].Degree(0), S[a].Degree(1), P, P);
+                    if (sampled != null)
+                    {
+                        S[a] = sampled;
+                    }
                 }
             }
 
