@@ -194,11 +194,11 @@ namespace Braravel.Components.Components_Surface._2_Surface
                     // Exact fractions of 0 and 1 return the processed input surface, not a loft.
                     if (interDecimal == 0.0)
                     {
-                        refTween = surfaces[earlySrf];
+                        refTween = surfaces[earlySrf].Transpose();
                     }
                     else if (interDecimal == 1.0)
                     {
-                        refTween = surfaces[earlySrf + 1];
+                        refTween = surfaces[earlySrf + 1].Transpose();
                     }
                     else if (earlySrfNurb.IsClosed(0) && laterSrfNurb.IsClosed(0))
                     {
