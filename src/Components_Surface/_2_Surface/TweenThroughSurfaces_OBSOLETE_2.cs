@@ -100,7 +100,11 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 {
                     for (int i = 0; i < inputSrfList.Count; i++)
                     {
-                        inputSrfList[i] = inputSrfList[i].Rebuild(inputSrfList[i].Degree(0), inputSrfList[i].Degree(1), pointSample, pointSample);
+                        var rebuiltSrf = inputSrfList[i].Rebuild(inputSrfList[i].Degree(0), inputSrfList[i].Degree(1), pointSample, pointSample);
+                        if (rebuiltSrf != null)
+                        {
+                            inputSrfList[i] = rebuiltSrf;
+                        }
                     }
                 }
 
@@ -261,7 +265,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             outputSrfs.Add(surface);
                         }
 
-                        else if (nurbsList[factorIndexList[i]].IsClosed(0) && inputFactorList[i] < 0.001)
+                        else if (nurbsList[factorIndexList[i]].IsClosed(0) && factorTList[i] < 0.001)
                         {
                             tweenCrvList.RemoveAt(tweenCrvList.Count - 1);
                             var brep = Brep.CreateFromLoft(tweenCrvList, Point3d.Unset, Point3d.Unset, LoftType.Loose, true);
@@ -270,7 +274,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             outputSrfs.Add(surface);
                         }
 
-                        else if (nurbsList[factorIndexList[i] + 1].IsClosed(0) && inputFactorList[i] > 0.999)
+                        else if (nurbsList[factorIndexList[i] + 1].IsClosed(0) && factorTList[i] > 0.999)
                         {
                             tweenCrvList.RemoveAt(tweenCrvList.Count - 1);
                             var brep = Brep.CreateFromLoft(tweenCrvList, Point3d.Unset, Point3d.Unset, LoftType.Loose, true);
