@@ -137,7 +137,11 @@ namespace Braravel.Components.Components_Surface._2_Surface
                     {
                         // Point Sample rebuilds each surface with sampleMatch points in both
                         // directions and keeps its existing degrees.
-                        listOfSurfaces[i] = listOfSurfaces[i].Rebuild(listOfSurfaces[i].Degree(0), listOfSurfaces[i].Degree(1), sampleMatch, sampleMatch);
+                        var rebuilt = listOfSurfaces[i].Rebuild(listOfSurfaces[i].Degree(0), listOfSurfaces[i].Degree(1), sampleMatch, sampleMatch);
+                        if (rebuilt != null)
+                        {
+                            listOfSurfaces[i] = rebuilt;
+                        }
                     }
                 }
 
@@ -287,7 +291,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                         }
                         else if (normTweenParameters[i] == Math.Round(normTweenParameters[i], MidpointRounding.AwayFromZero))
                         {
-                            var newSurface = listOfSurfaces[(int)Math.Round(normTweenParameters[i], MidpointRounding.AwayFromZero)];
+                            var newSurface = listOfSurfaces[(int)Math.Max(0.0, Math.Min(listOfSurfaces.Count - 1, Math.Round(normTweenParameters[i], MidpointRounding.AwayFromZero)))];
                             newSurface = newSurface.Transpose();
                             listOfTweens.Add(newSurface);
                         }
