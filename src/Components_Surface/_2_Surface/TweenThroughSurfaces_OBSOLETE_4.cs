@@ -216,9 +216,9 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 int iMaxDegreeU = 0;
                 int iMaxDegreeV = 0;
 
-                // The grid sizes and degrees are computed only when a curved or multi-span path
-                // may be needed. The other branches compute their own counts.
-                if (!(inInterp == 0 && inSrfs.Count < 3 && inDegree == 1))
+                // The grid sizes and degrees are computed when the equalized path, or a curved or
+                // multi-span path, may be needed. The other branches compute their own counts.
+                if (inEqualized || !(inInterp == 0 && inSrfs.Count < 3 && inDegree == 1))
                 {
                     CurveKnotStyle uniformKnot = CurveKnotStyle.Uniform;
                     CurveKnotStyle chordKnot = CurveKnotStyle.Chord;
@@ -386,7 +386,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             }
                             else if (inFactor[i] == Math.Round(inFactor[i],MidpointRounding.AwayFromZero))
                             {
-                                tmpSrf = inSrfs[(int)Math.Round(inFactor[i], MidpointRounding.AwayFromZero)];
+                                tmpSrf = inSrfs[Math.Max(0, Math.Min(inSrfs.Count - 1, (int)Math.Round(inFactor[i], MidpointRounding.AwayFromZero)))];
                                 tmpSrf = tmpSrf.Transpose();
 
                                 outSrfs.Add(tmpSrf);
@@ -413,7 +413,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                                 outSrfs.Add(tmpSrf);
                             }
-                            else if (nSrfs[sIndex[i]].IsClosed(0) && inFactor[i] < 0.001)
+                            else if (nSrfs[sIndex[i]].IsClosed(0) && tIncr[i] < 0.001)
                             {
                                 evaList.RemoveAt(evaList.Count - 1);
 
@@ -424,7 +424,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                                 outSrfs.Add(tmpSrf);
                             }
-                            else if (nSrfs[sIndex[i] + 1].IsClosed(0) && inFactor[i] > 0.999)
+                            else if (nSrfs[sIndex[i] + 1].IsClosed(0) && tIncr[i] > 0.999)
                             {
                                 evaList.RemoveAt(evaList.Count - 1);
 
