@@ -106,7 +106,10 @@ namespace Braravel.Components.Components_Surface._2_Surface
                         // Point sampling rebuilds each surface with sample-by-sample control
                         // points and keeps its own degrees. This runs before refit, so both
                         // options can apply one after the other.
-                        sceneSurfaces[i] = sceneSurfaces[i].Rebuild(sceneSurfaces[i].Degree(0), sceneSurfaces[i].Degree(1), sample, sample);
+                        Surface sampleSurface = sceneSurfaces[i].Rebuild(sceneSurfaces[i].Degree(0), sceneSurfaces[i].Degree(1), sample, sample);
+                        if (sampleSurface != null) {
+                            sceneSurfaces[i] = sampleSurface;
+                        }
                     }
                 }
                 if (refit > 0) {
@@ -160,7 +163,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 int maxDegreeV = 0;
 
                 //knot styles, control point counts and degrees for the tween paths
-                if (!(interpolation == 0 && sceneSurfaces.Count < 3) || !(degree == 1)) {
+                if (equalized || !(interpolation == 0 && sceneSurfaces.Count < 3) || !(degree == 1)) {
                     itList.Add(CurveKnotStyle.Chord);
                     itList.Add(CurveKnotStyle.ChordSquareRoot);
                     itList.Add(CurveKnotStyle.Uniform);
@@ -307,13 +310,13 @@ namespace Braravel.Components.Components_Surface._2_Surface
                                 Surface surf = loft[0].Surfaces[0];
                                 surf = surf.Transpose();
                                 tweens.Add(surf);
-                            } else if ((sceneSurfacesSet[tweenCount[i]].IsClosed(0) == true) && (unNormalizedFactors[i] < 0.001)) {
+                            } else if ((sceneSurfacesSet[tweenCount[i]].IsClosed(0) == true) && (timeFactor[i] < 0.001)) {
                                 finalCurveList.RemoveAt(finalCurveList.Count - 1);
                                 Brep[] loft = Brep.CreateFromLoft(finalCurveList, Point3d.Unset, Point3d.Unset, LoftType.Tight, true);
                                 Surface surf = loft[0].Surfaces[0];
                                 surf = surf.Transpose();
                                 tweens.Add(surf);
-                            } else if ((sceneSurfacesSet[tweenCount[i] + 1].IsClosed(0) == true) && (unNormalizedFactors[i] > 0.999)) {
+                            } else if ((sceneSurfacesSet[tweenCount[i] + 1].IsClosed(0) == true) && (timeFactor[i] > 0.999)) {
                                 finalCurveList.RemoveAt(finalCurveList.Count - 1);
                                 Brep[] loft = Brep.CreateFromLoft(finalCurveList, Point3d.Unset, Point3d.Unset, LoftType.Tight, true);
                                 Surface surf = loft[0].Surfaces[0];
