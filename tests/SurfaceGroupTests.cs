@@ -193,6 +193,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenTwoSurfacesAlongCurveKeepsASurfaceThatCannotBeResampled()
+        {
+            FlatAt(2, Srf(Solve("Twn2SrfsCrv", "A=@p0", "B=@p8", "G¹=@zline", "F=0.25", "P=1")));
+        }
+
+        [Fact]
         public void AutomaticNetworkSurfacePassesThroughTheCrossings()
         {
             // Three curves each way; the two arcs cross at (5, 5, 2), the middle of the network.

@@ -69,9 +69,10 @@ namespace Braravel.Components.Components_Surface._2_Surface
         if (pointCount > 0)
         {
           // Resampling keeps each surface's degree and sets the same point count in both
-          // directions, so A and B end up with matching control grids.
-          surfaceA = surfaceA.Rebuild(surfaceA.Degree(0), surfaceA.Degree(1), pointCount, pointCount);
-          surfaceB = surfaceB.Rebuild(surfaceB.Degree(0), surfaceB.Degree(1), pointCount, pointCount);
+          // directions, so A and B end up with matching control grids. A surface whose degree is
+          // too high for the point count keeps its current form.
+          surfaceA = surfaceA.Rebuild(surfaceA.Degree(0), surfaceA.Degree(1), pointCount, pointCount) ?? surfaceA;
+          surfaceB = surfaceB.Rebuild(surfaceB.Degree(0), surfaceB.Degree(1), pointCount, pointCount) ?? surfaceB;
         }
 
         if (refit > 0)
