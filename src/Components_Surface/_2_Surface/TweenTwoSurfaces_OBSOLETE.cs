@@ -77,8 +77,8 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
       if (samplePt > 0)
       {
-        srf_a = srf_a.Rebuild(srf_a.Degree(0), srf_a.Degree(1), samplePt, samplePt);
-        srf_b = srf_b.Rebuild(srf_b.Degree(0), srf_b.Degree(1), samplePt, samplePt);
+        srf_a = srf_a.Rebuild(srf_a.Degree(0), srf_a.Degree(1), samplePt, samplePt) ?? srf_a;
+        srf_b = srf_b.Rebuild(srf_b.Degree(0), srf_b.Degree(1), samplePt, samplePt) ?? srf_b;
       }
       if (refit == true)
       {
