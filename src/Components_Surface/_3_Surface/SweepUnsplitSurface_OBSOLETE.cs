@@ -96,14 +96,14 @@ namespace Braravel.Components.Components_Surface._3_Surface
                 }
 
                 Brep[] unsplitSwept = Brep.CreateFromSweep(rail1, rail2, sections, true, DocumentTolerance());
-                // Indexing without a null or length check: an empty or null sweep result throws
-                // here instead of reaching the error message below.
-                sweptSurface = unsplitSwept[0].Surfaces[0];
+                // Only a non-empty sweep result is indexed; otherwise the error message below is
+                // reported.
+                if (unsplitSwept != null && unsplitSwept.Length > 0) { sweptSurface = unsplitSwept[0].Surfaces[0]; }
             }
             else
             {
                 Brep[] unsplitSwept = Brep.CreateFromSweep(rail1, sections, true, DocumentTolerance());
-                sweptSurface = unsplitSwept[0].Surfaces[0];
+                if (unsplitSwept != null && unsplitSwept.Length > 0) { sweptSurface = unsplitSwept[0].Surfaces[0]; }
             }
 
             if (sweptSurface == null)
