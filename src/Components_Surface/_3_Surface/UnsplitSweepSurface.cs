@@ -145,7 +145,7 @@ namespace Braravel.Components.Components_Surface._3_Surface
 
                 var brep2 = Brep.CreateFromSweep(railNurbsCurve1, railNurbsCurve2, sections, true, GH_Component.DocumentTolerance());
                 // Only the first face of the first swept Brep is output.
-                unsplitSurface = brep2[0].Surfaces[0];
+                if (brep2 != null && brep2.Length > 0 && brep2[0].Surfaces.Count > 0) { unsplitSurface = brep2[0].Surfaces[0]; }
             }
             else
             {
@@ -158,7 +158,7 @@ namespace Braravel.Components.Components_Surface._3_Surface
 
                 // The one-rail sweep uses the same corner smoothing and keeps only the first face.
                 var brep1 = Brep.CreateFromSweep(railNurbsCurve, sections, true, GH_Component.DocumentTolerance());
-                unsplitSurface = brep1[0].Surfaces[0];
+                if (brep1 != null && brep1.Length > 0 && brep1[0].Surfaces.Count > 0) { unsplitSurface = brep1[0].Surfaces[0]; }
             }
 
             if (unsplitSurface == null)
