@@ -48,6 +48,8 @@ namespace Braravel.Components.Components_Surface._4_Surface
         for (int i = 0; i < comp_count; i++)
         {
           Brep offset = Brep.CreateFromOffsetFace(in_brep.Faces[i], in_dist, DocumentTolerance(), in_both, in_create_solid);
+          if (offset == null)
+            continue;
           // On this path one input face can add several entries to the output list, one per face
           // of its offset.
           if (in_both && !in_create_solid)
