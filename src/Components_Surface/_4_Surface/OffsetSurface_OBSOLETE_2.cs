@@ -82,6 +82,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                 // B offsets both sides and C asks for a solid. The document tolerance governs the
                 // offset's accuracy.
                 Brep offset = Brep.CreateFromOffsetFace(BS.Faces[i], D, DocumentTolerance(), B, C); //create an offset of the face
+                if (offset == null) continue; //skip faces whose offset could not be created
                 offset.Faces.SplitKinkyFaces(); //deal with kinks
 
                 // With both sides but no solid, each face of the offset brep is duplicated out as
