@@ -113,6 +113,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
             // Rebuild is given degrees before point counts; each point count has to be larger than
             // its degree for the rebuild to succeed.
             NurbsSurface rebuiltSrf = ((Surface)(sourceSrf)).Rebuild(inputDegreeU, inputDegreeV, inputU, inputV);
+            if (rebuiltSrf == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surface could not be rebuilt; each point count has to be larger than its degree.");
+                return;
+            }
 
             // A zero-length domain, such as 2 to 2, cannot be a surface domain, so the source
             // domain is kept instead.
