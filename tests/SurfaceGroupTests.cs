@@ -267,6 +267,17 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void ShrinkTrimmedSurfaceFlagsEveryShrunkenFace()
+        {
+            var discs = Disc();
+            var upper = Disc();
+            upper.Translate(0, 0, 5);
+            discs.Append(upper);
+            var component = Runner.Solve("ShrinkTrimSrf", Solved.Doc(("discs", discs)), "S=@discs");
+            Assert.Equal(new[] { true, true }, component.Items<bool>(2));
+        }
+
+        [Fact]
         public void SurfaceSpansListsEachSpanWithItsSize()
         {
             var component = Solve("Srfpans", "S=@spans");

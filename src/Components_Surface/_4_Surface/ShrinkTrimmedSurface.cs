@@ -53,15 +53,24 @@ namespace Braravel.Components.Components_Surface._4_Surface
 
             // The size of each surface is sampled before and after shrinking, and the change flag
             // is the comparison of the two.
+            double[] initialUs = new double[faceCount];
+            double[] initialVs = new double[faceCount];
+            for (int j = 0; j < faceCount; j++)
+            {
+                sourceBrep.Surfaces[j].GetSurfaceSize(out initialUs[j], out initialVs[j]);
+            }
+
             for (int i = 0; i < faceCount; i++)
             {
-                double initialU = 0.0;
-                double initialV = 0.0;
-                sourceBrep.Surfaces[i].GetSurfaceSize(out initialU, out initialV);
+                double initialU = initialUs[i];
+                double initialV = initialVs[i];
 
-                // ShrinkFaces acts on all faces at once, so from the second pass on the faces have
-                // already been shrunk and the sizes read before and after match.
-                sourceBrep.Faces.ShrinkFaces();
+                // ShrinkFaces acts on all faces at once, so it runs on the first pass only; the
+                // sizes before shrinking were all read above.
+                if (i == 0)
+                {
+                    sourceBrep.Faces.ShrinkFaces();
+                }
                 Surface resultSrf = sourceBrep.Surfaces[i];
 
                 resultSrfs.Add(resultSrf);
