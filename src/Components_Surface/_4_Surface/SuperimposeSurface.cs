@@ -125,6 +125,12 @@ namespace Braravel.Components.Components_Surface._4_Surface
             }
             else { rebuildSrf = targetSrf.Rebuild(uDegree, vDegree, uPoints, vPoints); }
 
+            if (rebuildSrf == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Rebuild failed: each control point count must be at least the degree plus one.");
+                return;
+            }
+
             // The domain is applied after the rebuild. Rebuild can return a surface with a
             // different parameter range, so the target's own domain is set back even when the
             // toggle is off.
