@@ -126,6 +126,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
                 // degree 3×3, target 10×10 at degree 2×2, and only Points U set; this rebuilds to
                 // degree 2×2 with 6×10 points.
                 rebuilt = tgtSurfaceV.Rebuild(valU, valV, pointU, pointV);
+                if (rebuilt == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Surface could not be rebuilt: each point count must be greater than its degree.");
+                    return;
+                }
             }
 
             // A domain is set on every path after the rebuild, so the result always carries either
