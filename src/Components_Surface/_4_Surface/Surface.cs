@@ -506,16 +506,25 @@ namespace Braravel.Components.Components_Surface._4_Surface
             int brepFaceCount = inputBrep.Faces.Count;
             List<Surface> surfaceList = new List<Surface>();
             List<bool> resultBooleanList = new List<bool>();
+            List<double> uSizes = new List<double>();
+            List<double> vSizes = new List<double>();
             for (int i = 0; i < brepFaceCount; i++)
             {
-                double uSize = 0.0;
-                double vSize = 0.0;
+                double uBefore = 0.0;
+                double vBefore = 0.0;
+                inputBrep.Surfaces[i].GetSurfaceSize(out uBefore, out vBefore);
+                uSizes.Add(uBefore);
+                vSizes.Add(vBefore);
+            }
+            // ShrinkFaces works on all faces of the brep in place, so the brep sent to the
+            // output is the modified input.
+            inputBrep.Faces.ShrinkFaces();
+            for (int i = 0; i < brepFaceCount; i++)
+            {
                 // The size is read before ShrinkFaces and again after it, and the comparison
                 // decides the per-face result.
-                inputBrep.Surfaces[i].GetSurfaceSize(out uSize, out vSize);
-                // ShrinkFaces works on all faces of the brep in place, so the brep sent to the
-                // output is the modified input.
-                inputBrep.Faces.ShrinkFaces();
+                double uSize = uSizes[i];
+                double vSize = vSizes[i];
                 Surface bShrunkenSrf = inputBrep.Surfaces[i];
                 surfaceList.Add(bShrunkenSrf);
 
@@ -578,16 +587,16 @@ namespace Braravel.Components.Components_Surface._4_Surface
             bool swap = false;
             DA.GetData(3, ref swap);
 
-            // Each operation is applied to the input surface, and a later one replaces the result
-            // of an earlier one. With all three inputs false, the input surface is returned as it
+            // Each operation is applied to the result of the earlier ones, in the order U, V,
+            // swap. With all three inputs false, the input surface is returned as it
             // is.
             Surface reversedUSrf = null;
             if (reU)
                 reversedUSrf = inputSrf.Reverse(0);
             if (reV)
-                reversedUSrf = inputSrf.Reverse(1);
+                reversedUSrf = (reversedUSrf ?? inputSrf).Reverse(1);
             if (swap)
-                reversedUSrf = inputSrf.Transpose();
+                reversedUSrf = (reversedUSrf ?? inputSrf).Transpose();
             if (!reU && !reV && !swap)
                 reversedUSrf = inputSrf;
 
