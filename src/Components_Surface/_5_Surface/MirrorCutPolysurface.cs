@@ -298,6 +298,8 @@ namespace Braravel.Components.Components_Surface._5_Surface
 
                     if (j == false)
                     {
+                        offSideTrimmed.Clear();
+                        mirOffSideTrimmed.Clear();
                         for (int i = 0; i < offConBreps.Count; i++)
                         {
                             List<Brep> splitOff_Base = new List<Brep>();
@@ -313,8 +315,8 @@ namespace Braravel.Components.Components_Surface._5_Surface
                             splitMirOff_Base.AddRange(mosb_moCt_Parts_RP);
                             Brep[] offOutCon = Brep.JoinBreps(splitOff_Base, GH_Component.DocumentTolerance());
                             Brep[] offMirOutCon = Brep.JoinBreps(splitMirOff_Base, GH_Component.DocumentTolerance());
-                            offSideTrimmed[i] = offOutCon[0];
-                            mirOffSideTrimmed[i] = offMirOutCon[0];
+                            offSideTrimmed.Add(offOutCon[0]);
+                            mirOffSideTrimmed.Add(offMirOutCon[0]);
                         }
                         mirCut.AddRange(offSideTrimmed);
                         mirCut.AddRange(mirOffSideTrimmed);
