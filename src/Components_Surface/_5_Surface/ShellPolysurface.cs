@@ -71,6 +71,12 @@ namespace Braravel.Components.Components_Surface._5_Surface
             // be removed, as the input description states.
             Brep[] shell = Brep.CreateShell(ps, rind, t, GH_Component.DocumentTolerance());
 
+            if (shell == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Shell could not be created from the given inputs.");
+                return;
+            }
+
             if (fm == true)
             {
                 // Merging is applied to each shell piece in place, which can be slow when many
