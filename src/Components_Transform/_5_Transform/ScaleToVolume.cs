@@ -204,7 +204,7 @@ namespace Braravel.Components.Components_Transform._5_Transform
             tOUT1.ClearCaches();
 
             // gVolGeo stays null whenever the gated block above did not run.
-            if (gVolGeo.IsValid == false)
+            if (gVolGeo == null || gVolGeo.IsValid == false)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Volume cannot be calculated for this type of geometry");
                 return;
