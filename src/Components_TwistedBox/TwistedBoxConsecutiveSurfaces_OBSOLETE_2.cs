@@ -147,7 +147,10 @@ namespace Braravel.Components.Components_TwistedBox
         {
           for (int i = 0; i < surfaces.Count; i++)
           {
-            surfaces[i] = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), pointSampling, pointSampling);
+            // If Rebuild returns null, the input surface is kept.
+            NurbsSurface sampled = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), pointSampling, pointSampling);
+            if (sampled != null)
+              surfaces[i] = sampled;
           }
         }
 
