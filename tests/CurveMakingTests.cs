@@ -271,6 +271,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughTwistedBoxesEqualizesAStraightPair()
+        {
+            // Two boxes, linear, degree 1: the equalized path is the straight line between them.
+            var doc = Solved.Doc(("two", BoxBrep(0, 0, 0, 2)), ("two", BoxBrep(4, 0, 0, 2)));
+            var component = Runner.Solve("TwnThruTBoxs", doc, "TB=@two", "F=0.25", "E=true", "D=1");
+            Near(Pt(1, 0), Corners(component, 0)[0]);
+        }
+
+        [Fact]
         public void TwistedBoxConsecutiveMeshesFillsEachFaceLayer()
         {
             // Default w {0, 0.5, 1}: two layers of four unit boxes; box 7 is face 3 from z 1 to 2.

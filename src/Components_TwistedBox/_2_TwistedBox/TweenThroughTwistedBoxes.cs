@@ -124,9 +124,9 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                 List<CurveKnotStyle> styles = new List<CurveKnotStyle>();
                 
                 // Corner curves are skipped only when the path is linear with fewer than three
-                // boxes and the degree is 1. Both the Equalized branch and the split branch below
-                // index into these curves.
-                if (!(interp == 0 && tBoxes.Count < 3) || !(degree == 1))
+                // boxes and the degree is 1, unless Equalized is on. Both the Equalized branch
+                // and the split branch below index into these curves.
+                if (isEqualized || !(interp == 0 && tBoxes.Count < 3) || !(degree == 1))
                 {
                     // Periodic knot styles are used when looping, so the closed path joins
                     // smoothly at the repeated first box.
