@@ -129,7 +129,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
 
                 // Paths are needed here even for the straight blend when equalized is on, since
                 // equalized mode reads tweenCurves directly.
-                if (interpolateInput != 0 || twistedBoxInput.Count >= 3 || degreeInput != 1)
+                if (interpolateInput != 0 || twistedBoxInput.Count >= 3 || degreeInput != 1 || equalizedInput == true)
                 {
                     CurveKnotStyle chord = CurveKnotStyle.Chord;
                     CurveKnotStyle sqrt = CurveKnotStyle.ChordSquareRoot;
