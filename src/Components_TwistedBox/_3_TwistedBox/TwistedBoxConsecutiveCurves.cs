@@ -142,7 +142,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     // resampled curve.
                     if (sampleMethod > 0)
                     {
-                        curves[i] = curves[i].Rebuild(sampleMethod, curves[i].Degree, false);
+                        curves[i] = curves[i].Rebuild(sampleMethod, curves[i].Degree, false) ?? curves[i];
                     }
                     if (refitMethod > 0)
                     {
@@ -236,6 +236,11 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     // The appended copy of the first curve is left out, and the loft is built
                     // closed, so the surface wraps from the last curve back to the first.
                     surfaceBrep = Brep.CreateFromLoft(preLoopCurves, Point3d.Unset, Point3d.Unset, loftTypes[loftType], true);
+                }
+                if (surfaceBrep == null || surfaceBrep.Length == 0)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The loft between the curves could not be created.");
+                    return;
                 }
                 // Only the first face of the first loft result is used.
                 var surface = surfaceBrep[0].Surfaces[0];
