@@ -290,6 +290,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxConsecutiveMeshesStaysOnARepeatedMesh()
+        {
+            // Chord paths through z 0, 0, 2: the first span stays at z 0, the second rises straight.
+            var component = Runner.Solve("TBoxConMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "I=1");
+            Assert.Equal(16, component.Items<Point3d[]>(0).Count);
+            Assert.All(Corners(component, 7), p => Assert.Equal(0, p.Z, 9));
+            Near(Pt(2, 2, 2), Corners(component, 15)[6]);
+        }
+
+        [Fact]
         public void TwistedBoxThroughMeshesLayersOverAllMeshes()
         {
             // w 0.5 of three meshes is the middle mesh at z 2, so each layer is two units high.

@@ -182,6 +182,13 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                                     else
                                     {
                                         Curve crv = Curve.CreateInterpolatedCurve(vertices, Degree, curveStyles[Interpolation - 1]);
+                                        // Repeated points can leave no path; this vertex is then
+                                        // blended straight from mesh i to mesh i + 1.
+                                        if (crv == null)
+                                        {
+                                            intermediatePoints[k] = vertices[i] + (vertices[i + 1] - vertices[i]) * W[j];
+                                            continue;
+                                        }
                                         nurbsCrv = crv.ToNurbsCurve();
                                     }
                                     nurbsCrv.Domain = Domain;
@@ -198,6 +205,11 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                                     }
 
                                     Curve[] splitCrv = nurbsCrv.Split(parameters);
+                                    if (splitCrv == null || splitCrv.Length != vertices.Count - 1)
+                                    {
+                                        intermediatePoints[k] = vertices[i] + (vertices[i + 1] - vertices[i]) * W[j];
+                                        continue;
+                                    }
                                     // Reparameterising the piece to 0 to 1 makes w read as a
                                     // fraction of the parameter, which bunches with curvature;
                                     // that is the weighted mode.
