@@ -336,6 +336,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxConsecutiveSurfacesKeepSurfacesTooCoarseToSample()
+        {
+            var component = Solve("TBoxConSrfs", "S=@three", "P=1", "u=0", "u=1", "v=0", "v=1", "w=0", "w=0.5", "w=1");
+            Near(BoxCorners(0, 10, 0, 10, 6, 8), Box(component, 3));
+        }
+
+        [Fact]
         public void TwistedBoxThroughSurfacesDividesTheWholePath()
         {
             // w runs over the whole path 0..8: w = 0.25 is height 2.

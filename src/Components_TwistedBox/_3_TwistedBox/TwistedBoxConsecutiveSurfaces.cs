@@ -167,7 +167,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 {
                     for (int i = 0; i < Surfaces.Count; i++)
                     {
-                        Surfaces[i] = Surfaces[i].Rebuild(Surfaces[i].Degree(0), Surfaces[i].Degree(1), points, points);
+                        var rebuiltsrf = Surfaces[i].Rebuild(Surfaces[i].Degree(0), Surfaces[i].Degree(1), points, points);
+                        if (rebuiltsrf != null)
+                        { Surfaces[i] = rebuiltsrf; }
                     }
                 }
                 if (refit > 0)
