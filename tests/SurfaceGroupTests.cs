@@ -300,6 +300,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxSurfaceKeepsASurfaceTooCoarseToSample()
+        {
+            // One point cannot be sampled on the degree-1 plane, which is then used as it is.
+            var component = Solve("TBoxSrf", "S=@p0", "T=2", "P=1", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
+            Near(BoxCorners(0, 5, 0, 10, 0, 2), Box(component, 0));
+        }
+
+        [Fact]
         public void TwistedBoxSurfaceRefitToDegreeOneKeepsTheThickness()
         {
             // R = 1 refits the bump to a creased degree-1 surface; each top corner stands T = 2 off its bottom one.

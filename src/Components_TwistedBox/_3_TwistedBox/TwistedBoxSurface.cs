@@ -115,7 +115,14 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             // already rebuilt surface.
             if (matchSample > 0)
             {
-                srf = srf.Rebuild(srf.Degree(0), srf.Degree(1), matchSample, matchSample);
+                Surface sampledSrf = srf.Rebuild(srf.Degree(0), srf.Degree(1), matchSample, matchSample);
+
+                // A failed rebuild returns null, and the surface is then used as it stood before the
+                // point sampling.
+                if (sampledSrf != null)
+                {
+                    srf = sampledSrf;
+                }
             }
 
             if (matchFit > 0)
