@@ -110,7 +110,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             for (int v = 0; v < inptCrv.Count; v++)
             {
                 // Through curve counts
-                if (ptMatch > 0) { inptCrv[v] = inptCrv[v].Rebuild(ptMatch, inptCrv[v].Degree, false); }
+                if (ptMatch > 0) { Curve smpCrv = inptCrv[v].Rebuild(ptMatch, Math.Min(inptCrv[v].Degree, ptMatch - 1), false); if (smpCrv != null) { inptCrv[v] = smpCrv; } }
                 if (reFit > 0) { inptCrv[v] = inptCrv[v].Fit(reFit, DocumentTolerance(), DocumentAngleTolerance()); }
                 
                 // Join-able and closeable segments fixing
