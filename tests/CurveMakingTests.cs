@@ -310,6 +310,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxThroughMeshesEqualizesTwoMeshesAtDegreeOne()
+        {
+            var component = Solve("TBoxThruMshs", "M=@m2", "E=true", "D=1", "w=0", "w=0.5", "w=1");
+            Assert.Equal(8, component.Items<Point3d[]>(0).Count);
+            Near(Pt(2, 2, 2), Corners(component, 7)[6]);
+        }
+
+        [Fact]
         public void TwistedBoxExtrudeStepsAlongTheDirectionCurve()
         {
             var component = Solve("TBoxExtr", "P=@sect", "D=@zline", "t=0", "t=0.5", "t=1");

@@ -145,9 +145,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 					List<Rhino.Geometry.CurveKnotStyle> interpolation =
 						new List<Rhino.Geometry.CurveKnotStyle>();
 
-					// With these settings, no vertex curves are built. The linear branch below is
-					// always taken in this case, and it does not read nurbs.
-					if (interpolationtype == 0 && Meshes.Count < 3 && Degree == 1)
+					// With these settings and Equalized off, no vertex curves are built. The linear
+					// branch below is always taken in this case, and it does not read nurbs.
+					if (interpolationtype == 0 && Meshes.Count < 3 && Degree == 1 && Equalized == false)
 					{
 
 					}
