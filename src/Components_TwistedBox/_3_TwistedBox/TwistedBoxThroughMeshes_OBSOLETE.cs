@@ -146,6 +146,12 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
                             Curve c = Curve.CreateInterpolatedCurve(vert, 3, testo[iT - 1]);
 
+                            if (c == null)
+                            {
+                                pts[ii] = vert[insertion] + (vert[insertion + 1] - vert[insertion]) * w;
+                                continue;
+                            }
+
                             List<double> para = new List<double>(); //--> For Split method
 
                             for (int k = 1; k < (vert.Count - 1); k++)
@@ -158,6 +164,12 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             }
 
                             Curve[] split = c.Split(para);
+
+                            if (split == null || split.Length != vert.Count - 1)
+                            {
+                                pts[ii] = vert[insertion] + (vert[insertion + 1] - vert[insertion]) * w;
+                                continue;
+                            }
 
                             Interval unit = new Interval(0.0, 1.0);
                             // The segment for this pair is given a 0 to 1 domain before it is
