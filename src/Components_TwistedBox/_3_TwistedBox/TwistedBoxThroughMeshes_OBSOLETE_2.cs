@@ -178,6 +178,11 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             // interior meshes, so segment index runs from mesh index to index + 1,
                             // and the point is taken at fraction val of that segment's length.
                             Curve interpCurve = Curve.CreateInterpolatedCurve(interpPlaneList, 3, knotList[interpType - 1]);
+                            if (interpCurve == null)
+                            {
+                                ptsW[j] = interpPlaneList[index] + (interpPlaneList[index + 1] - interpPlaneList[index]) * val;
+                                continue;
+                            }
                             List<Double> interpParaList = new List<Double>();
                             for (int k = 1; k < interpPlaneList.Count - 1; k++)
                             {
@@ -187,6 +192,11 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             }
 
                             Curve[] interpSplit = interpCurve.Split(interpParaList);
+                            if (interpSplit == null || interpSplit.Length != interpPlaneList.Count - 1)
+                            {
+                                ptsW[j] = interpPlaneList[index] + (interpPlaneList[index + 1] - interpPlaneList[index]) * val;
+                                continue;
+                            }
                             Interval dom = new Interval(0, 1);
                             interpSplit[index].Domain = dom;
                             ptsW[j] = interpSplit[index].PointAtNormalizedLength(val);
