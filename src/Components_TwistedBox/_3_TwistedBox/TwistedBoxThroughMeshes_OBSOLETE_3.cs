@@ -105,10 +105,10 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             NurbsCurve path = null;
             List<NurbsCurve> paths = new List<NurbsCurve>();
             List<CurveKnotStyle> knots = new List<CurveKnotStyle>();
-            // Per-vertex paths are skipped only for linear interpolation through two meshes at
-            // degree 1. Both the curved branch and the equalized branch read paths[j], and both
-            // are reached only when paths were built here.
-            if (!(interpolation == 0 && meshes.Count < 3 && degree == 1))
+            // Per-vertex paths are skipped only for non-equalized linear interpolation through two
+            // meshes at degree 1. Both the curved branch and the equalized branch read paths[j],
+            // and both are reached only when paths were built here.
+            if (!(interpolation == 0 && meshes.Count < 3 && degree == 1) || equalized)
             {
                 knots.Add(CurveKnotStyle.Chord);
                 knots.Add(CurveKnotStyle.ChordSquareRoot);
