@@ -125,9 +125,10 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             {
                 for (int i = 0; i < crvs.Count; i++)
                 {
-                    // The point count and the original degree are kept. Sampling runs before
+                    // The point count and the original degree are kept; a failed rebuild keeps the
+                    // curve as it was. Sampling runs before
                     // refit, so with both options on, the sampled curve is what gets refit.
-                    crvs[i] = crvs[i].Rebuild(sample, crvs[i].Degree, false);
+                    crvs[i] = crvs[i].Rebuild(sample, crvs[i].Degree, false) ?? crvs[i];
                 }
             }
 
