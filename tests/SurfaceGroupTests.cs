@@ -336,6 +336,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxTwoSurfacesKeepSurfacesTooCoarseToSample()
+        {
+            var component = Solve("TBox2Srfs", "A=@p0", "B=@p8", "P=1", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=0.5", "w=1");
+            Near(BoxCorners(5, 10, 0, 10, 4, 8), Box(component, 3));
+        }
+
+        [Fact]
         public void TwistedBoxConsecutiveSurfacesLayersEachPair()
         {
             var component = Solve("TBoxConSrfs", "S=@three", "u=0", "u=1", "v=0", "v=1", "w=0", "w=0.5", "w=1");

@@ -137,9 +137,18 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             {
                 // Both surfaces keep their own degrees but get the same control point count per
                 // direction. This makes their parameter spacing more alike, so matching u,v points
-                // line up better.
-                srfA = srfA.Rebuild(srfA.Degree(0), srfA.Degree(1), perimeter, perimeter);
-                srfB = srfB.Rebuild(srfB.Degree(0), srfB.Degree(1), perimeter, perimeter);
+                // line up better. Rebuild can return null, for example when the count is too
+                // small for the degree. In that case the previous surface is kept.
+                var rebuiltA = srfA.Rebuild(srfA.Degree(0), srfA.Degree(1), perimeter, perimeter);
+                if (rebuiltA != null)
+                {
+                    srfA = rebuiltA;
+                }
+                var rebuiltB = srfB.Rebuild(srfB.Degree(0), srfB.Degree(1), perimeter, perimeter);
+                if (rebuiltB != null)
+                {
+                    srfB = rebuiltB;
+                }
             }
 
             //match surface degree
