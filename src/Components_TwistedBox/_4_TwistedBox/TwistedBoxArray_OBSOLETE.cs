@@ -81,9 +81,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             boxBrepUComp.SetDomain(0, domainSOne);
             boxBrepUComp.SetDomain(1, domainSOne);
             // The base face is copied upward by the full box height to make the top surface. The
-            // height is the sum of the absolute Z interval ends: Z [0, 10] gives 10, and Z [-5, 5]
+            // height is the length of the Z interval: Z [0, 10] gives 10, and Z [5, 15]
             // also gives 10.
-            Surface boxBrepVComp = boxBrepUComp.Offset(Math.Abs(inputBox.Z[0]) + Math.Abs(inputBox.Z[1]), DocumentTolerance());
+            Surface boxBrepVComp = boxBrepUComp.Offset(inputBox.Z.Length, DocumentTolerance());
 
             // Create 1st point list
             List<Point3d> initialPoints = new List<Point3d>();
