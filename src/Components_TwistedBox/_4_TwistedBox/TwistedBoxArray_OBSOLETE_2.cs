@@ -69,9 +69,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // fractions of the face.
             surface.SetDomain(0, interval);
             surface.SetDomain(1, interval);
-            // The offset distance is the sum of the absolute z interval ends. For a box whose z
+            // The offset distance is the box height, the length of the z interval. For a box whose z
             // runs from 0 to 10, that is 10.
-            var surfaceOffset = surface.Offset((Math.Abs(b.Z[0]) + Math.Abs(b.Z[1])), DocumentTolerance());
+            var surfaceOffset = surface.Offset(Math.Abs(b.Z.Length), DocumentTolerance());
 
             var pointsList1 = new List<Point3d>();
             var pointsList2 = new List<Point3d>();
