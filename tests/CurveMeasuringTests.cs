@@ -426,6 +426,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void OlderTwistedBoxCurveVariableTakesASingleParameter()
+        {
+            var component = Solve("TwistedBoxCurveVariable_OBSOLETE", "C=@a", "t=0.5", "X=2", "Y=1", "R=0");
+            Assert.Single(component.Items<Point3d[]>(0));
+        }
+
+        [Fact]
         public void TwistedBoxPipeRunsAlongTheInsideOfThePipe()
         {
             // Flipped, u runs up the pipe; v quarters go round it.

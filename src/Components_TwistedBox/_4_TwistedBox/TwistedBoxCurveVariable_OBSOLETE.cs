@@ -94,7 +94,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             else
             {
                 // Inserting 0 if user's list starts with one number
-                if (tList_input.Count == 1) { tList_input.Insert(0, 0.0); }
+                if (tList_input.Count == 1) { tList_input.Insert(0, 0.0); sizeX.Insert(0, sizeX[0]); sizeY.Insert(0, sizeY[0]); rotations.Insert(0, rotations[0]); }
 
                 List<GH_TwistedBox> TwistedBoxCrvList = new List<GH_TwistedBox>();
 
