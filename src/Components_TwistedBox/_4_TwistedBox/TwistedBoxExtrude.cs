@@ -173,7 +173,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // A single parameter is paired with 0.0, so one value t gives one box from the start
             // to t.
             if (parameterTs.Count == 1) { parameterTs.Insert(0, 0.0); }
-            // All rails are reparameterised to 0..1, so unweighted {t} values read as fractions of
+            // All rails are reparameterised to 0..1, so weighted {t} values read as fractions of
             // each rail's parameter domain.
             Interval interval = new Interval(0.0, 1.0);
             vectors[0].Domain = interval;
@@ -183,9 +183,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // N parameters give N-1 boxes; an empty list gives no boxes.
             for (int i = 0; i < parameterTs.Count - 1; i++)
             {
-                // Weighted mode samples by arc length rather than by parameter, so the spacing of
+                // Unweighted mode samples by arc length rather than by parameter, so the spacing of
                 // boxes follows the real length of a curved rail.
-                if (weighted)
+                if (!weighted)
                 {
                     GH_TwistedBox twistedBox = new GH_TwistedBox();
                     // Corners 0-3 come from rails 3 and 2, and corners 4-7 from rails 0 and 1,
