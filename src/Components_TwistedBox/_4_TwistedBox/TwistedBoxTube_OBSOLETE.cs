@@ -288,13 +288,16 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // NurbsSurfaces.
             NurbsSurface capNurbs1 = capSurf1.ToNurbsSurface();
             NurbsSurface capNurbs2 = capSurf2.ToNurbsSurface();
-            // Sets both surface domains to 0..1 so the raw u and v values can be used directly
-            // with PointAt. Note that u here is the loft direction, not arc length along the
-            // curve.
+            // Sets both surface domains to 0..1 so the raw v values can be used directly with
+            // PointAt, while u values are mapped to the evenly spaced loft sections. Note that u
+            // here is the loft direction, not arc length along the curve.
             capNurbs1.SetDomain(0, uDomain);
             capNurbs1.SetDomain(1, uDomain);
             capNurbs2.SetDomain(0, uDomain);
             capNurbs2.SetDomain(1, uDomain);
+            // A uniform loft places section i at i / (count - 1) of its domain.
+            for (int us = 0; us < uParam.Count; us++)
+                uParam[us] = (double)us / (uParam.Count - 1);
 
             // A0.
             List<Point3d> A0Outer = new List<Point3d>();
