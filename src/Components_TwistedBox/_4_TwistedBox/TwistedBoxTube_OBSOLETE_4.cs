@@ -266,8 +266,13 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
 
                 NurbsSurface ns = loft1.ToNurbsSurface();
                 NurbsSurface ns2 = loft2.ToNurbsSurface();
-                // The u domain is set to the min and max of the u list, and v to 0..1. This lets
-                // the raw u and v values be evaluated directly on the lofted surfaces.
+                // The uniform loft places its sections at evenly spaced parameters, so each u value
+                // is replaced by its section index before the u domain is set to the min and max
+                // of the u list, and v to 0..1. The raw v values are evaluated directly.
+                for (int i = 0; i < u_parameters.Count; i++)
+                {
+                    u_parameters[i] = i;
+                }
                 ns.SetDomain(0, new Interval(u_parameters.Min(), u_parameters.Max()));
                 ns.SetDomain(1, interval_new);
                 ns2.SetDomain(0, new Interval(u_parameters.Min(), u_parameters.Max()));
