@@ -174,6 +174,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                     if (trimmed_twisted_boxes == null || trimmed_twisted_boxes.Count == 0 || trimmed_twisted_boxes.Count == squishy_twisted_boxes.Count)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Meshes do not intersect or fully enclose the twisted box set, no trimming occured.");
+                        trimmed_twisted_boxes.Clear();
                         trimmed_twisted_boxes.AddRange(squishy_twisted_boxes);
                         intersected = false;
                     }
