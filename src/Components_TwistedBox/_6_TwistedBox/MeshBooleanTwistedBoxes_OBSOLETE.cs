@@ -199,8 +199,8 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             List<int> KeptIndices = new List<int>();
             bool WasTrimmed = true;
 
-            // A single box gives a warning and is added to the output, but the tests below still
-            // run on it and may add it again.
+            // A single box gives a warning and is added to the output; the output is cleared
+            // before the keep tests below, so it is not added twice.
             if (TBoxTestInclusionParallelAll.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -227,6 +227,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                 // Each box writes only its own keep field, so the loop shares only the read-only
                 // mesh, mode flags and tolerance between threads.
                 Parallel.ForEach(TBoxTestInclusionParallelAll, tb => tb.Calculate(M_trimmer, TrimType, KeepType, Tol));
+                TBoxesOutput.Clear();
 
                 // Results are read back in input order, so KeptIndices lines up with the input
                 // list.
