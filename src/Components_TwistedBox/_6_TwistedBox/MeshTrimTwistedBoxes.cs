@@ -196,7 +196,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             bool Intersected = true;
 
             // With a single box, a warning is raised and the box is output before the normal test
-            // runs. If that box is also kept, it is added twice.
+            // runs. The whole-set output below then replaces the list, so it appears once.
             if (GH_TBoxListInclusion.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -243,9 +243,10 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             // If every box or no box is kept, the whole input set is output and Intersected is
             // false. Indices are empty when nothing was kept, but list every box when all were
             // kept.
-            if (TBoxListTrim == null || TBoxListTrim.Count == 0 || TBoxListTrim.Count == TBoxes.Count)
+            if (TBoxListTrim == null || TBoxListTrim.Count == 0 || TBoxListTrim.Count >= TBoxes.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mesh does not intersect the twisted box set, no trimming occured.");
+                TBoxListTrim.Clear();
                 TBoxListTrim.AddRange(TBoxes);
                 Intersected = false;
             }
