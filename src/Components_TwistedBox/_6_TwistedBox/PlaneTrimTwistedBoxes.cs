@@ -70,8 +70,8 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             indicies = new List<int>();
             boolToReturn = true;
 
-            // With exactly one box its result is added here, but the test still runs below, so a
-            // kept single box can appear twice in the output.
+            // With exactly one box its result is added here; the test still runs below, and the
+            // no-trimming case then replaces the output with the input set.
             if (TBoxTestInclusionList.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -106,9 +106,10 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
 
             // Keeping none or all of the boxes counts as no trimming: the full input set is output
             // instead, with the index list as built.
-            if (trimmedSet == null || trimmedSet.Count == 0 || trimmedSet.Count == boxes.Count)
+            if (trimmedSet == null || indicies.Count == 0 || indicies.Count == boxes.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Plane does not intersect the twisted box set, no trimming occured.");
+                trimmedSet.Clear();
                 trimmedSet.AddRange(boxes);
                 boolToReturn = false;
             }
