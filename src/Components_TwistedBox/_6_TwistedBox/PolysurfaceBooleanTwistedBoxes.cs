@@ -82,8 +82,8 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                 if (meshes[i].IsClosed) { closedMeshes.Add(meshes[i]); }
             }
 
-            // With exactly one box its result is added here, but trimming still runs below, so a
-            // kept single box can appear twice.
+            // With exactly one box its result is added here; trimming still runs below and
+            // rebuilds the output set.
             if (boxes.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -152,6 +152,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                     }
                 }
                 //Split up the twisted boxes into which ones you keep and which ones you don't 
+                trimmedSet.Clear();
                 for (int i = 0; i < tboxes.Length; i++)
                 {
                     if (insouts[i])
@@ -166,6 +167,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                 if (trimmedSet == null || trimmedSet.Count == 0 || trimmedSet.Count == boxes.Count)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "polysurfaces(Breps) do not intersect or fully enclose the twisted box set, no trimming occured.");
+                    trimmedSet.Clear();
                     trimmedSet.AddRange(boxes);
                     boolToReturn = false;
                 }
