@@ -217,7 +217,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             bool Intersected = true;
 
             // With a single box, a warning is raised and the box is added to the output before the
-            // normal test runs. If that box is also kept, it can appear twice.
+            // normal test runs. The list is reset before the test results are collected.
             if (GH_TBoxListInclusion.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -258,6 +258,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
 
                 // Results are collected in input order after the parallel pass, so each entry in
                 // indicies is the box's original position.
+                TBoxListTrim.Clear();
                 for (int j = 0; j < GH_TBoxListInclusion.Count; j++)
                 {
                     if (GH_TBoxListInclusion[j].keep)
@@ -273,6 +274,7 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
                 if (TBoxListTrim == null || TBoxListTrim.Count == 0 || TBoxListTrim.Count == TBoxes.Count)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Polysurface (Brep) does not intersect or it fully encloses the twisted box set, no trimming occured.");
+                    TBoxListTrim.Clear();
                     TBoxListTrim.AddRange(TBoxes);
                     Intersected = false;
                 }
