@@ -77,8 +77,8 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             indicies = new List<int>();
             boolToReturn = true;
 
-            // With exactly one box its result is added here, but the test still runs below, so a
-            // kept single box can appear twice in the output.
+            // With exactly one box its result is added here, and the test still runs below; the
+            // no-trimming check afterwards replaces the set with the input so it appears once.
             if (TBoxTestInclusionList.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot trim one twisted box.");
@@ -113,9 +113,10 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
 
             // Keeping none or all of the boxes counts as no trimming: the whole input set is
             // output instead, while the index list stays as it was built.
-            if (trimmedSet == null || trimmedSet.Count == 0 || trimmedSet.Count == boxes.Count)
+            if (trimmedSet == null || trimmedSet.Count == 0 || trimmedSet.Count >= boxes.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Surface does not intersect the twisted box set, no trimming occured.");
+                trimmedSet.Clear();
                 trimmedSet.AddRange(boxes);
                 boolToReturn = false;
             }
