@@ -114,6 +114,7 @@ namespace Braravel.Tests
         {
             var hidden = Runner.Solve("RoundToDecimalPlace_OBSOLETE", "x=1234.567", "d=-2");
             Assert.Equal(1200.0, hidden.Items<double>(0).Single(), 9);
+            Assert.Equal(1200.0, Runner.Solve("RoundD", "x=1234.567", "d=-2").Items<double>(0).Single(), 9);
         }
 
         [Fact]

@@ -86,8 +86,11 @@ namespace Braravel.Components.Components_Number._3_Number
       if (RoundType == 0)
       {
         // Midpoints round away from zero, so 2.345 to two places is meant to give 2.35 rather than
-        // the banker's 2.34; Math.Round throws if the decimal place is below 0 or above 15.
-        RoundedNumber = Math.Round(RoundedNumber, DecimalPlace, MidpointRounding.AwayFromZero);
+        // the banker's 2.34; a place below 0 or above 15, which Math.Round refuses, is scaled by
+        // a power of ten as in the floor branch.
+        RoundedNumber = (DecimalPlace >= 0 && DecimalPlace <= 15)
+          ? Math.Round(RoundedNumber, DecimalPlace, MidpointRounding.AwayFromZero)
+          : Math.Round(RoundedNumber * Math.Pow(10, DecimalPlace), MidpointRounding.AwayFromZero) / Math.Pow(10, DecimalPlace);
       }
       if (RoundType == 1)
       {
