@@ -90,7 +90,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                         // Resampling runs before refitting, so when both are on the refit acts on
                         // the resampled curve.
                         dupInput[i] = (Curve) dupInput[i]
-                            .Rebuild(fitByPoints, dupInput[i].Degree, false);
+                            .Rebuild(fitByPoints, dupInput[i].Degree, false) ?? dupInput[i];
                     }
 
                     if (fitByRefitCurve > 0)
