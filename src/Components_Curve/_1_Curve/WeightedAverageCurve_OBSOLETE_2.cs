@@ -115,7 +115,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
             // rebuild curve if sample input
             if (sample > 0)
             {
-              curves[i] = curves[i].Rebuild(sample, curves[i].Degree, false);
+              curves[i] = curves[i].Rebuild(sample, curves[i].Degree, false) ?? curves[i];
             }
 
             // refit curve if refit input
