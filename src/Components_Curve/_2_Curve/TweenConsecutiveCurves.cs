@@ -133,7 +133,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 {
                     // Resampling runs before refitting, so when both are set the fit works on the
                     // resampled curve.
-                    curves[i] = (Curve)curves[i].Rebuild(pointSample, curves[i].Degree, false);
+                    curves[i] = (Curve)curves[i].Rebuild(pointSample, curves[i].Degree, false) ?? curves[i];
                 }
 
                 if (refit > 0)
