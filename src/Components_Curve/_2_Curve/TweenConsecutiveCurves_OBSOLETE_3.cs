@@ -90,7 +90,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 if (sampleSizeIn > 0)
                 {
                     //Match function boolean for curve read
-                    crvIn[i] = crvIn[i].Rebuild(sampleSizeIn, crvIn[i].Degree, false);
+                    crvIn[i] = crvIn[i].Rebuild(sampleSizeIn, crvIn[i].Degree, false) ?? crvIn[i];
                 }
 
                 // Unlike the averaging component, this refits curves of any degree, including
