@@ -149,7 +149,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
             {
                 if (pointSample > 0)
                 {
-                    curves[i] = (Curve)curves[i].Rebuild(pointSample, curves[i].Degree, false);
+                    curves[i] = (Curve)curves[i].Rebuild(pointSample, curves[i].Degree, false) ?? curves[i];
                 }
 
                 if (refit > 0)
