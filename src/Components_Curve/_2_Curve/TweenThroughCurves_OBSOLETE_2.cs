@@ -134,7 +134,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 {
                     // Sampling runs before refit, so when both inputs are positive the refit works
                     // on the rebuilt curve.
-                    curves[c] = curves[c].Rebuild(ctrlPts, curves[c].Degree, false);
+                    curves[c] = curves[c].Rebuild(ctrlPts, curves[c].Degree, false) ?? curves[c];
                 }
                 if (refit > 0)
                 {
