@@ -132,7 +132,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     // what gets refit.
                     if (pointsInt > 0)
                     {
-                        curvesList[i] = curvesList[i].Rebuild(pointsInt, curvesList[i].Degree, false);
+                        curvesList[i] = curvesList[i].Rebuild(pointsInt, curvesList[i].Degree, false) ?? curvesList[i];
                     }
 
                     if (refitInt > 0)
