@@ -90,7 +90,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 // the rebuilt curve.
                 if (sample > 0)
                 {
-                    crvs[i] = crvs[i].Rebuild(sample, crvs[i].Degree, false);
+                    crvs[i] = crvs[i].Rebuild(sample, crvs[i].Degree, false) ?? crvs[i];
                 }
 
                 if (refit > 0)
