@@ -142,7 +142,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 {
                     // Rebuild previous curve
                     //http://developer.rhino3d.com/api/RhinoCommon/html/Overload_Rhino_Geometry_Curve_Rebuild.htm
-                    crvs[i] = crvs[i].Rebuild(pnts, crvs[i].Degree, false);
+                    crvs[i] = crvs[i].Rebuild(pnts, crvs[i].Degree, false) ?? crvs[i];
                 }
 
                 // Create processed curvec
