@@ -165,6 +165,7 @@ namespace Braravel.Tests
 
             Assert.Equal(3, component.Items<Color>(0).Count);
             Assert.Equal(C(255, 255, 0, 0).ToArgb(), Argb(component, 0)[0]);
+            Assert.Equal(6, Runner.Solve("TwnConCols", "Cl=255,0,0", "Cl=255,0,0", "Cl=0,255,0", "Cl=0,0,255", "F=0.3", "F=0.8", "I=1").Items<Color>(0).Count);
         }
     }
 }

@@ -222,35 +222,54 @@ namespace Braravel.Components.Components_Color._1_Color
                 {
                     //split curve at colors3d to ensure evenness of tweens regardless of interpolation
                     List<Double> splitPts = new List<double>() { 0.0 };                   
-                    // Each interior color's closest parameter on the spine becomes a split point,
-                    // giving one segment per neighbouring pair.
+                    // Each interior color's closest parameter on the spine, looked for after the
+                    // previous split, becomes a split point, giving one segment per neighbouring
+                    // pair of differing colors; a repeated color adds no split.
                     for (int i = 1; i < Clrs.Count - 1; i++)
                     {
+                        if (colors3d[i] == colors3d[i - 1])
+                        {
+                            continue;
+                        }
                         double splitPt = 0.0;
-                        spine.ClosestPoint(colors3d[i], out splitPt);
+                        spine.Trim(splitPts[splitPts.Count - 1], 1.0).ClosestPoint(colors3d[i], out splitPt);
                         splitPts.Add(splitPt);
                     }
                     Curve[] curveSeg = spine.Split(splitPts);
+                    if (curveSeg == null || curveSeg.Length == 0)
+                    {
+                        curveSeg = new Curve[] { spine };
+                    }
+                    int seg = -1;
 
                     //get argb values
                     for (int j = 0; j < Clrs.Count - 1; j++)                  
                     {
-                        factors = new List<double>(givenFactors);
-                        for (int i = 0; i < factors.Count; i++)
+                        bool samePoint = colors3d[j] == colors3d[j + 1];
+                        if (!samePoint)
                         {
                             // The segment's domain is reset to 0..1 so a factor can be used
                             // directly as a parameter.
-                            curveSeg[j].Domain = unitDomain;
-                            if (weightedDistribution)
+                            seg++;
+                            curveSeg[seg].Domain = unitDomain;
+                        }
+                        factors = new List<double>(givenFactors);
+                        for (int i = 0; i < factors.Count; i++)
+                        {
+                            if (samePoint)
+                            {
+                                tweenPoint = colors3d[j];
+                            }
+                            else if (weightedDistribution)
                             {
                                 // Weighted: the factor is used as a raw curve parameter, so
                                 // spacing follows the curve's parameterisation instead of its
                                 // length.
-                                tweenPoint = curveSeg[j].PointAt(factors[i]);
+                                tweenPoint = curveSeg[seg].PointAt(factors[i]);
                                 Interval tempDomain = new Interval(0.0, factors[i]);
-                                double A = curveSeg[j].GetLength(tempDomain);           //length from 0 to temp
+                                double A = curveSeg[seg].GetLength(tempDomain);           //length from 0 to temp
                                 double B = 0.0;                                                      //min
-                                double C = curveSeg[j].GetLength();                            //length from 0 to 1
+                                double C = curveSeg[seg].GetLength();                            //length from 0 to 1
                                 double x = 0.0;                                                      //min
                                 double y = 1.0;                                                     //max
                                 // This is the length from the segment's start to the point,
@@ -264,7 +283,7 @@ namespace Braravel.Components.Components_Color._1_Color
                             {
                                 // Unweighted: the factor is a fraction of arc length, so equal
                                 // steps give equal distances in RGB space.
-                                tweenPoint = curveSeg[j].PointAtNormalizedLength(factors[i]);
+                                tweenPoint = curveSeg[seg].PointAtNormalizedLength(factors[i]);
                             }
 
                             //tween alpha value
