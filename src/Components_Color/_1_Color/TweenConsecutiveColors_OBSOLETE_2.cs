@@ -197,37 +197,57 @@ namespace Braravel.Components.Components_Color._1_Color
 
                 else
                 {
-                    List<double> curveParams = new List<double>();
+                    List<double> curveParams = new List<double>() { curve.Domain.T0 };
 
-                    // Closest-point parameters of the inner colors split the curve into colors - 1
-                    // segments, one for each consecutive pair.
+                    // Closest-point parameters of the inner colors, each looked for after the
+                    // previous one, split the curve into one segment for each consecutive pair of
+                    // differing colors; a repeated color adds no split, and the start parameter
+                    // cuts a closed curve at its seam.
                     for (int i = 1; i < colorSet.Count - 1; i++)
                     {
+                        if (interpolationPts[i] == interpolationPts[i - 1])
+                        {
+                            continue;
+                        }
                         double t = 0.0;
-                        curve.ClosestPoint(interpolationPts[i], out t);
+                        curve.Trim(curveParams[curveParams.Count - 1], curve.Domain.T1).ClosestPoint(interpolationPts[i], out t);
                         curveParams.Add(t);
                     }
                     Curve[] curves = curve.Split(curveParams);
+                    if (curves == null || curves.Length == 0)
+                    {
+                        curves = new Curve[] { curve };
+                    }
+                    int seg = -1;
 
                     for (int i = 0; i < colorSet.Count - 1; i++)
                     {
-                        tweenFactors = new List<double>(givenTweenFactors);
-                        for (int j = 0; j < tweenFactors.Count; j++)
+                        bool samePoint = interpolationPts[i] == interpolationPts[i + 1];
+                        if (!samePoint)
                         {
                             // Each segment is reparameterised to 0..1 so a factor maps straight to
                             // a parameter on it.
-                            curves[i].Domain = weightedCurveDomain;
-                            if (weighted)
+                            seg++;
+                            curves[seg].Domain = weightedCurveDomain;
+                        }
+                        tweenFactors = new List<double>(givenTweenFactors);
+                        for (int j = 0; j < tweenFactors.Count; j++)
+                        {
+                            if (samePoint)
                             {
-                                weightedCurvePoint = curves[i].PointAt(tweenFactors[j]);
+                                weightedCurvePoint = interpolationPts[i];
+                            }
+                            else if (weighted)
+                            {
+                                weightedCurvePoint = curves[seg].PointAt(tweenFactors[j]);
                                 // The weighted mode takes the point at parameter t, then turns the
                                 // arc length up to t into a fraction of the segment length; this
                                 // new factor drives the alpha tween.
                                 Interval length = new Interval(0, tweenFactors[j]);
 
-                                double dimLength = curves[i].GetLength(length);
+                                double dimLength = curves[seg].GetLength(length);
                                 double dimMin = 0.0;
-                                double dimMax = curves[i].GetLength();
+                                double dimMax = curves[seg].GetLength();
 
                                 double remapMin = 0.0;
                                 double remapMax = 1.0;
@@ -244,7 +264,7 @@ namespace Braravel.Components.Components_Color._1_Color
                             {
                                 // The unweighted mode moves an even fraction of arc length, so the
                                 // tweens are spaced evenly along the path.
-                                weightedCurvePoint = curves[i].PointAtNormalizedLength(tweenFactors[j]);
+                                weightedCurvePoint = curves[seg].PointAtNormalizedLength(tweenFactors[j]);
                             }
 
                             int a = 255;
