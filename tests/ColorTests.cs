@@ -40,6 +40,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughColorsKeepsARepeatedColor()
+        {
+            var component = Runner.Solve("TwnThruCols", "Cl=255,0,0", "Cl=255,0,0", "Cl=0,255,0", "Cl=0,0,255", "F=0.5", "F=2.5", "N=false", "I=1");
+
+            Assert.Equal(2, component.Items<Color>(0).Count);
+            Assert.Equal(C(255, 255, 0, 0).ToArgb(), Argb(component, 0)[0]);
+        }
+
+        [Fact]
         public void InvertColorTakesEachChannelFrom255()
         {
             var component = Runner.Solve("InvCol", "Cl=200,0,100,255");

@@ -303,40 +303,59 @@ namespace Braravel.Components.Components_Color._1_Color
                 }
                 else //if tweening over a curve
                 {
-                    // The path is cut at the parameter closest to each interior colour point. This
-                    // gives Count-1 pieces, so piece i runs from colour i to colour i+1.
+                    // The path is cut at the parameter closest to each interior colour point, looked
+                    // for after the previous cut. This gives one piece for each pair of differing
+                    // colours; a repeated colour adds no cut and its pair has no piece.
                     List<double> splitParams = new List<double>() { 0 };
                     for (int por = 1; por < colorList.Count - 1; por ++)
                     {
+                        if (colorPoints[por] == colorPoints[por - 1])
+                        {
+                            continue;
+                        }
                         double splitParam = 0;
-                        tweenPath.ClosestPoint(colorPoints[por], out splitParam);
+                        tweenPath.Trim(splitParams[splitParams.Count - 1], 1.0).ClosestPoint(colorPoints[por], out splitParam);
                         splitParams.Add(splitParam);
                     }
 
                     //split our tween path in between each color
                     Curve[] tweenPrts = tweenPath.Split(splitParams);
+                    if (tweenPrts == null || tweenPrts.Length == 0)
+                    {
+                        tweenPrts = new Curve[] { tweenPath };
+                    }
                     for (int tpb = 0; tpb < tweenFactor.Count; tpb ++)
                     {
-                        //set the curve part parameters to be normal again
-                        tweenPrts[colorIndex[tpb]].Domain = domain;
+                        int piece = colorIndex[tpb] - Enumerable.Range(1, colorIndex[tpb]).Count(k => colorPoints[k] == colorPoints[k - 1]);
+                        bool samePoint = colorPoints[colorIndex[tpb]] == colorPoints[colorIndex[tpb] + 1];
 
-                        if (!weighted) //if unweighted
+                        //set the curve part parameters to be normal again
+                        if (!samePoint)
+                        {
+                            tweenPrts[piece].Domain = domain;
+                        }
+
+                        if (samePoint)
+                        {
+                            resultPt = colorPoints[colorIndex[tpb]];
+                        }
+                        else if (!weighted) //if unweighted
                         {
                             // Unweighted sampling goes by arc length, giving even spacing along
                             // the piece regardless of how its parameterisation is stretched.
-                            resultPt = tweenPrts[colorIndex[tpb]].PointAtNormalizedLength(curveFactor[tpb]);
+                            resultPt = tweenPrts[piece].PointAtNormalizedLength(curveFactor[tpb]);
                         }
                         else //if weighted
                         {
                             // Weighted sampling evaluates by raw parameter. The factor is then
                             // replaced by the arc-length fraction up to that parameter, so alpha
                             // follows the same position as RGB.
-                            resultPt = tweenPrts[colorIndex[tpb]].PointAt(curveFactor[tpb]);
+                            resultPt = tweenPrts[piece].PointAt(curveFactor[tpb]);
 
                             Interval factorDomain = new Interval(0, curveFactor[tpb]);
-                            double splitLength = tweenPrts[colorIndex[tpb]].GetLength(factorDomain);
+                            double splitLength = tweenPrts[piece].GetLength(factorDomain);
                             double oldMin = 0;
-                            double oldMax = tweenPrts[colorIndex[tpb]].GetLength();
+                            double oldMax = tweenPrts[piece].GetLength();
                             double newMin = 0;
                             double newMax = 1;
                             double unitLength = newMin + (splitLength - oldMin) * (newMax - newMin) / (oldMax - oldMin);
