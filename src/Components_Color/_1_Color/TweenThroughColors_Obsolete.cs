@@ -147,21 +147,34 @@ namespace Braravel.Components.Components_Color._1_Color
                     Curve tweenCurve = Curve.CreateInterpolatedCurve(colors3d, 3, curveKnotStyles[rgb_interpolation-1]);
 
                     //split curve at colors3d to ensure evenness of tweens regardless of interpolation
-                    List<Double> splitPts = new List<double>();
-                    //adjacent colors will always split at 0.0 so we don't need to store that in splitPts as well
+                    List<Double> splitPts = new List<double>() { tweenCurve.Domain.T0 };
+                    //the start parameter cuts a closed curve at its seam; each color is looked for after the previous split, and a repeated color adds no split
                     for (int i = 1; i < Clrs.Count-1; i++)
                     {
+                        if (colors3d[i] == colors3d[i - 1])
+                        {
+                            continue;
+                        }
                         double splitPt = 0.0;
-                        tweenCurve.ClosestPoint(colors3d[i], out splitPt);
+                        tweenCurve.Trim(splitPts[splitPts.Count - 1], tweenCurve.Domain.T1).ClosestPoint(colors3d[i], out splitPt);
                         splitPts.Add(splitPt);
                     }
                     Curve[] curveSeg = tweenCurve.Split(splitPts);
+                    if (curveSeg == null || curveSeg.Length == 0)
+                    {
+                        curveSeg = new Curve[] { tweenCurve };
+                    }
 
                     //get tween color on tween path segment
                     Interval unitDomain = new Interval(0.0, 1.0);
-                    curveSeg[floor].Domain = unitDomain;
-                    // Arc-length sampling on a segment whose domain has been reset to 0..1.
-                    Point3d curvePoint = curveSeg[floor].PointAtNormalizedLength(remainder);
+                    int seg = floor - Enumerable.Range(1, floor).Count(k => colors3d[k] == colors3d[k - 1]);
+                    Point3d curvePoint = colors3d[floor];
+                    if (colors3d[floor] != colors3d[floor + 1])
+                    {
+                        curveSeg[seg].Domain = unitDomain;
+                        // Arc-length sampling on a segment whose domain has been reset to 0..1.
+                        curvePoint = curveSeg[seg].PointAtNormalizedLength(remainder);
+                    }
 
                     //tween alpha value
                     int tweenColor_a = 255;
