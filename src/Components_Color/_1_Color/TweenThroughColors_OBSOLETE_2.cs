@@ -164,26 +164,39 @@ namespace Braravel.Components.Components_Color._1_Color
                     Curve tweenCurve = Curve.CreateInterpolatedCurve(colors3d, 3, curveKnotStyles[rgb_interpolation - 1]);
 
                     //split curve at colors3d to ensure evenness of tweens regardless of interpolation
-                    List<Double> splitPts = new List<double>();
-                    //adjacent colors will always split at 0.0 so we don't need to store that in splitPts as well
+                    List<Double> splitPts = new List<double>() { tweenCurve.Domain.T0 };
+                    //the start parameter cuts a closed curve at its seam; each color is looked for after the previous split, and a repeated color adds no split
                     for (int i = 1; i < Clrs.Count - 1; i++)
                     {
+                        if (colors3d[i] == colors3d[i - 1])
+                        {
+                            continue;
+                        }
                         double splitPt = 0.0;
-                        tweenCurve.ClosestPoint(colors3d[i], out splitPt);
+                        tweenCurve.Trim(splitPts[splitPts.Count - 1], tweenCurve.Domain.T1).ClosestPoint(colors3d[i], out splitPt);
                         splitPts.Add(splitPt);
                     }
                     Curve[] curveSeg = tweenCurve.Split(splitPts);
+                    if (curveSeg == null || curveSeg.Length == 0)
+                    {
+                        curveSeg = new Curve[] { tweenCurve };
+                    }
 
                     //get argb values
                     for (int i = 0; i < factors.Count; i++)
                     {
                         //get tween color on tween path segment
                         Interval unitDomain = new Interval(0.0, 1.0);
-                        // The segment's domain is reset to 0..1 before sampling.
-                        curveSeg[floor[i]].Domain = unitDomain;
-                        // The position is measured by arc length, so a remainder of 0.5 lands
-                        // halfway along the segment's length rather than at its mid-parameter.
-                        Point3d curvePoint = curveSeg[floor[i]].PointAtNormalizedLength(remainder[i]);
+                        int seg = floor[i] - Enumerable.Range(1, floor[i]).Count(k => colors3d[k] == colors3d[k - 1]);
+                        Point3d curvePoint = colors3d[floor[i]];
+                        if (colors3d[floor[i]] != colors3d[floor[i] + 1])
+                        {
+                            // The segment's domain is reset to 0..1 before sampling.
+                            curveSeg[seg].Domain = unitDomain;
+                            // The position is measured by arc length, so a remainder of 0.5 lands
+                            // halfway along the segment's length rather than at its mid-parameter.
+                            curvePoint = curveSeg[seg].PointAtNormalizedLength(remainder[i]);
+                        }
 
                         //tween alpha value
                         int tweenColor_a = 255;
