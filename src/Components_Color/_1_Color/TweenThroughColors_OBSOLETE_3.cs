@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -204,27 +205,42 @@ namespace Braravel.Components.Components_Color._1_Color
                     Curve interpolatedCurve = Curve.CreateInterpolatedCurve(points, 3, curveKnotStyle[interpolationType - 1]);
                     
                     /// Get existing color points on the curve and find their parameters on the curve 
-                    List<double> existingColorParameters = new List<double>();
+                    List<double> existingColorParameters = new List<double>() { interpolatedCurve.Domain.T0 };
 
-                    // Only the inner colors become split points, so the split pieces line up
-                    // one-to-one with the color pairs and can be indexed by start index.
+                    // Only the inner colors that differ from the previous color become split
+                    // points, each looked for after the previous split, so the split pieces line
+                    // up with the pairs of differing colors; the start parameter cuts a closed
+                    // curve at its seam.
                     for (int c = 1; c < colors.Count - 1; c++)
                     {
+                        if (points[c] == points[c - 1])
+                        {
+                            continue;
+                        }
                         double t = 0;
-                        interpolatedCurve.ClosestPoint(points[c], out t);
+                        interpolatedCurve.Trim(existingColorParameters[existingColorParameters.Count - 1], interpolatedCurve.Domain.T1).ClosestPoint(points[c], out t);
                         existingColorParameters.Add(t);
                     }
 
                     /// Split curve at the parameters of existing color points
                     Curve[] moarCurves = interpolatedCurve.Split(existingColorParameters);
+                    if (moarCurves == null || moarCurves.Length == 0)
+                    {
+                        moarCurves = new Curve[] { interpolatedCurve };
+                    }
 
                     for (int f = 0; f < factors.Count; f++)
                     {
                         Interval interval = new Interval(0.0, 1.0);
-                        // Each piece is reparameterised to 0..1 before it is evaluated.
-                        moarCurves[startIndices[f]].Domain = interval;
-                        // The point is placed by fraction of arc length, not by curve parameter.
-                        Point3d tweenColor_Brep = moarCurves[startIndices[f]].PointAtNormalizedLength(tFactors[f]);
+                        int piece = startIndices[f] - Enumerable.Range(1, startIndices[f]).Count(k => points[k] == points[k - 1]);
+                        Point3d tweenColor_Brep = points[startIndices[f]];
+                        if (points[startIndices[f]] != points[startIndices[f] + 1])
+                        {
+                            // Each piece is reparameterised to 0..1 before it is evaluated.
+                            moarCurves[piece].Domain = interval;
+                            // The point is placed by fraction of arc length, not by curve parameter.
+                            tweenColor_Brep = moarCurves[piece].PointAtNormalizedLength(tFactors[f]);
+                        }
 
                         int a = 255;
                         if (tweenAlpha)
