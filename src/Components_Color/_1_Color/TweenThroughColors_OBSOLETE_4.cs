@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using Grasshopper.Kernel;
 using Rhino.Geometry;
@@ -241,34 +242,53 @@ namespace Braravel.Components.Components_Color._1_Color
                     /// Advanced tween algorithm
                     else
                     {
-                        List<double> existingColorParameters = new List<double>();
+                        List<double> existingColorParameters = new List<double>() { nurbsCurve.Domain.T0 };
 
-                        // The curve is split at the inner colors, so each split piece is indexed
-                        // by the start index of its pair.
+                        // The curve is split at the inner colors that differ from the previous
+                        // color, each looked for after the previous split, so each split piece
+                        // belongs to a pair of differing colors; the start parameter cuts a closed
+                        // curve at its seam.
                         for (int i = 1; i < colors.Count - 1; i++)
                         {
+                            if (points[i] == points[i - 1])
+                            {
+                                continue;
+                            }
                             double t = 0;
-                            nurbsCurve.ClosestPoint(points[i], out t);
+                            nurbsCurve.Trim(existingColorParameters[existingColorParameters.Count - 1], nurbsCurve.Domain.T1).ClosestPoint(points[i], out t);
                             existingColorParameters.Add(t);
                         }
 
                         /// Split curve at the existing color point parameters
                         Curve[] moarCurves = nurbsCurve.Split(existingColorParameters);
+                        if (moarCurves == null || moarCurves.Length == 0)
+                        {
+                            moarCurves = new Curve[] { nurbsCurve };
+                        }
 
                         for (int i = 0; i < factors.Count; i++)
                         {
-                            moarCurves[startIndices[i]].Domain = interval;
+                            int piece = startIndices[i] - Enumerable.Range(1, startIndices[i]).Count(k => points[k] == points[k - 1]);
+                            bool samePoint = points[startIndices[i]] == points[startIndices[i] + 1];
+                            if (!samePoint)
+                            {
+                                moarCurves[piece].Domain = interval;
+                            }
 
-                            if (weighted)
+                            if (samePoint)
+                            {
+                                tweenColor_Brep = points[startIndices[i]];
+                            }
+                            else if (weighted)
                             {
                                 /// Evaluation is weighted by the input color set and distances between the color points in it 
-                                tweenColor_Brep = moarCurves[startIndices[i]].PointAt(tFactors[i]);
+                                tweenColor_Brep = moarCurves[piece].PointAt(tFactors[i]);
 
                                 /// Get lengths of the parameters individually, and their ratio to each other
                                 Interval interval_part = new Interval(0.0, tFactors[i]);
-                                double par1 = moarCurves[startIndices[i]].GetLength(interval_part);
+                                double par1 = moarCurves[piece].GetLength(interval_part);
                                 double par2 = 0;
-                                double par123 = moarCurves[startIndices[i]].GetLength();
+                                double par123 = moarCurves[piece].GetLength();
                                 double par123_1 = 0;
                                 double par123_2 = 1;
 
@@ -279,7 +299,7 @@ namespace Braravel.Components.Components_Color._1_Color
                             else
                             {
                                 // Without Weighting, the fraction is taken along arc length.
-                                tweenColor_Brep = moarCurves[startIndices[i]].PointAtNormalizedLength(tFactors[i]);
+                                tweenColor_Brep = moarCurves[piece].PointAtNormalizedLength(tFactors[i]);
                             }
 
                             int a = 255;
