@@ -113,6 +113,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void SlideCurveAlongCurveReportsTooFewSamplePoints()
+        {
+            var component = Solve("SlideCrvCrv", "C=@ra", "G¹=@g1", "F=0.5", "P=1");
+            Assert.Equal(new[] { "Point Sample must be greater than the curve degree." }, Messages(component));
+        }
+
+        [Fact]
         public void TweenTwoCurvesAlongCurveFollowsTheGuide()
         {
             Ends(Solve("Twn2CrvsCrv", "A=@ra", "B=@rb", "G¹=@g1", "F=0.5"), Polar(10, 45), Polar(12, 45));

@@ -106,6 +106,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 // Point Sample runs before Refit, so when both are positive the refit works on the
                 // already rebuilt curve.
                 input_crv = input_crv.Rebuild(pointsample, input_crv.Degree, false);
+                if (input_crv == null)
+                {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point Sample must be greater than the curve degree.");
+                    return;
+                }
             }
             if (refit > 0)
             {
