@@ -74,7 +74,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             // Sample Point.
             if (pointSample > 0) {
                 // Resampling keeps the original degree; only the control point count changes.
-                c = c.Rebuild(pointSample, c.Degree, false);
+                c = c.Rebuild(pointSample, c.Degree, false) ?? c;
             }
 
             // Simplify the Curve.
