@@ -78,7 +78,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             if (pointSampleCount > 0) {
                 // Sampling comes before the degree refit, so both options combine on the resampled
                 // curve.
-                c = c.Rebuild(pointSampleCount, c.Degree, false);
+                c = c.Rebuild(pointSampleCount, c.Degree, false) ?? c;
             }
             if (refitDegree > 0) {
                 c = c.Fit(refitDegree, DocumentTolerance(), DocumentAngleTolerance());
