@@ -98,7 +98,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // segments to degree 4, then an optional Fit at the curve's own degree.
                     if (samplepoint > 0)
                     {
-                        curves[c] = curves[c].Rebuild(samplepoint, curves[c].Degree, false);
+                        curves[c] = curves[c].Rebuild(samplepoint, curves[c].Degree, false) ?? curves[c];
                     }
 
                     Curve c_segcrv;
