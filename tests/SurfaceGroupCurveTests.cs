@@ -161,6 +161,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesAlongCurveKeepsCurvesTooShortToSample()
+        {
+            Ends(Solve("TwnThruCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=0.25", "F=0.75", "N=true", "P=1"),
+                Polar(10, 22.5), Polar(12, 22.5), Polar(10, 67.5), Polar(12, 67.5));
+        }
+
+        [Fact]
         public void TweenTwoCurvesOnSurfaceTweensInTheSurfaceParameters()
         {
             Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5"), Polar(5, 45), Polar(5, 45, 10));

@@ -208,7 +208,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // the rebuilt curve.
                     if (sample > 0)
                     {
-                        crvContainer[i] = crvContainer[i].Rebuild(sample, crvContainer[i].Degree, false);
+                        Curve rebuilt = crvContainer[i].Rebuild(sample, crvContainer[i].Degree, false);
+                        if (rebuilt != null)
+                            crvContainer[i] = rebuilt;
+                        else
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Point Sample could not rebuild a curve; the curve was used as is.");
                     }
                     if (refit > 0)
                     {
