@@ -133,7 +133,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 for (int i = 0; i < curvesList.Count; i++)
                 {
                     if (pointsample > 0)
-                        curvesList[i] = (Rhino.Geometry.Curve)curvesList[i].Rebuild(pointsample, curvesList[i].Degree, false);
+                        curvesList[i] = (Rhino.Geometry.Curve)curvesList[i].Rebuild(pointsample, curvesList[i].Degree, false) ?? curvesList[i];
                     Rhino.Geometry.Curve c;
 
                     Rhino.Geometry.Curve[] segments = curvesList[i].DuplicateSegments();
