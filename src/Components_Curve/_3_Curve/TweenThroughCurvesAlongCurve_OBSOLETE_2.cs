@@ -107,7 +107,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
                 for (int i = 0; i < c.Count; i++) {
                     // Refit & Point Sample.
                     if (pointSampleCount > 0) {
-                        c[i] = (Curve)c[i].Rebuild(pointSampleCount, c[i].Degree, false);
+                        c[i] = (Curve)c[i].Rebuild(pointSampleCount, c[i].Degree, false) ?? c[i];
                     }
                     if (refitTol > 0) {
                         c[i] = c[i].Fit(refitTol,
