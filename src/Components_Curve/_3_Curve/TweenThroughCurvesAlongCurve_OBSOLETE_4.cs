@@ -144,7 +144,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 {
                     if (pointSample > 0)
                     {
-                        C[i] = C[i].Rebuild(pointSample, C[i].Degree, false);
+                        C[i] = C[i].Rebuild(pointSample, C[i].Degree, false) ?? C[i];
                     }
                     if (nonZeroDegree > 0)
                     {
