@@ -145,7 +145,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 {
                     // Point sampling runs before refit, so when both are set the refit acts on the
                     // resampled curve.
-                    curves[i] = curves[i].Rebuild(pointGiver, curves[i].Degree, false);
+                    curves[i] = curves[i].Rebuild(pointGiver, curves[i].Degree, false) ?? curves[i];
                 }
                 //Refit
                 if (refitGiver > 0)
