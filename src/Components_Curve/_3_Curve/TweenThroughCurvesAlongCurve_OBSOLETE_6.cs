@@ -134,7 +134,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // the resampled curve.
                     if (pointSample> 0)
                     {
-                        curves[m] = curves[m].Rebuild(pointSample, curves[m].Degree, false);
+                        curves[m] = curves[m].Rebuild(pointSample, curves[m].Degree, false) ?? curves[m];
                     }
 
                     if (refit > 0)
