@@ -173,7 +173,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 // current degree.
                 if (sample > 0)
                 {
-                    crvContainer[i] = crvContainer[i].Rebuild(sample, crvContainer[i].Degree, false);
+                    crvContainer[i] = crvContainer[i].Rebuild(sample, crvContainer[i].Degree, false) ?? crvContainer[i];
                 }
 
                 Curve newCrv;
