@@ -104,7 +104,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 				{
 					// The input value is passed as the rebuild point count, and the current degree
 					// is kept.
-					cvs[i] = (Curve)cvs[i].Rebuild(refit, cvs[i].Degree, false);
+					cvs[i] = (Curve)cvs[i].Rebuild(refit, cvs[i].Degree, false) ?? cvs[i];
 				}
 				if (subSample > 0)
 				{
