@@ -82,6 +82,11 @@ namespace Braravel.Components.Components_Curve._5_Curve
 
             //Rebuild curve
             NurbsCurve rebCurve = preCurve.Rebuild(pCount, dCount, endTang);
+            if (rebCurve == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Curve could not be rebuilt; control point count must be greater than degree.");
+                return;
+            }
 
             //Default domain
             if (domain.IsSingleton)
