@@ -111,8 +111,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     //If the value ha a fraction after the digit, cache the integer part of it, so it can be used to define the seats of the tween.
                     else
                     {
-                        // For example, 2.3 gives whole 2 and fraction 0.3. The fractions list is
-                        // filled but only wholes and marker are used later.
+                        // For example, 2.3 gives whole 2 and fraction 0.3; both are used to tween
+                        // within the pair later.
                         counter = (int)Math.Floor(marker[i]);
                         //Only take what is to the right of the comma result, which outputs 0.???, which can be manually used against the initial input factor, to later map between the index and the next index in the input list.
                         computed = marker[i] % 1.0;
@@ -328,7 +328,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     double newMin = curveCloseness[wholes[m]];
                     double newMax = curveCloseness[wholes[m] + 1];
                     double remapMarker = marker[m];
-                    remapMarker = newMin + (marker[m] - oldMin) * (newMax - newMin) / (oldMax - oldMin);
+                    remapMarker = newMin + fractions[m] * (newMax - newMin) / (oldMax - oldMin);
                     //After the value is mapped (tweened) it can just be mapped to the surface's actual u value, to extract the 'middle' isocurve.
                     double surfaceParameter = cachedSurface.Domain(0).ParameterAt(remapMarker);
                     Curve isoCurve = cachedSurface.IsoCurve(1, surfaceParameter);
