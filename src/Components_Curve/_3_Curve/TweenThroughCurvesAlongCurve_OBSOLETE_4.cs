@@ -295,7 +295,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     double B = factorIndex[i] + 1;
                     double C_1 = edgeParams[factorIndex[i]];
                     double D = edgeParams[factorIndex[i] + 1];
-                    factors[i] = C_1 + ((factors[i] - A) * (D - C_1)) / (B - A);
+                    factors[i] = C_1 + (factorRange[i] * (D - C_1)) / (B - A);
                     double surfaceParam = sweepSurface.Domain(0).ParameterAt(factors[i]);
                     Curve Tween = sweepSurface.IsoCurve(1, surfaceParam);
 
