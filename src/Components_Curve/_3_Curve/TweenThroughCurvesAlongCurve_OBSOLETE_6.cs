@@ -434,7 +434,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
                         // Maps the factor linearly within its pair. With intervalPrep [0, 0.3, 1],
                         // factor 0.5 (pair 0) gives 0 + 0.5 * 0.3 = 0.15.
-                        factors[i] = surInterval01 + (factors[i] - curFactorIndexMin) * (surInterval02 - surInterval01) / (curFactorIndexMax - curFactorIndexMin);
+                        factors[i] = surInterval01 + factorsPrepCurveDist[i] * (surInterval02 - surInterval01) / (curFactorIndexMax - curFactorIndexMin);
 
                         // The domain was set to 0..1, so ParameterAt returns the factor unchanged.
                         double surFactor = tweenThruCurves.Domain(0).ParameterAt(factors[i]);
