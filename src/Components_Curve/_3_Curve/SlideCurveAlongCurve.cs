@@ -226,8 +226,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 }
 
                 // Only the first Brep and its first face are used; a sweep that returns no Brep
-                // throws here.
-                Brep SLD = Brep.CreateFromSweep(guide_1_C, guide_2_C, slide_crv, true, DocumentTolerance())[0];
+                // ends the solve with an error.
+                Brep[] sweep = Brep.CreateFromSweep(guide_1_C, guide_2_C, slide_crv, true, DocumentTolerance());
+                if (sweep == null || sweep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
+                Brep SLD = sweep[0];
 
                 NS = SLD.Surfaces[0].ToNurbsSurface();
             }
@@ -250,7 +252,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         guide_1_C = PrudeCurve(guide_1_C, 0.01);
                     }
 
-                    Brep SLD = Brep.CreateFromSweep(guide_1_C, slide_crv, true, DocumentTolerance())[0];
+                    Brep[] sweep = Brep.CreateFromSweep(guide_1_C, slide_crv, true, DocumentTolerance());
+                    if (sweep == null || sweep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
+                    Brep SLD = sweep[0];
 
                     NS = SLD.Surfaces[0].ToNurbsSurface();
                 }
