@@ -204,6 +204,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 				// With two rails, crvA is the single shape swept between them, and Align is
 				// ignored.
 				Brep[] slidebrep = Brep.CreateFromSweep(crvB, crv3C, crvA, true, DocumentTolerance());
+				if (slidebrep == null || slidebrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
 				slideSurf = slidebrep[0].Surfaces[0].ToNurbsSurface();
 			}
@@ -217,6 +218,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			else
 			{
 				Brep[] slidebrep = Brep.CreateFromSweep(crvB, crvA, true, DocumentTolerance());
+				if (slidebrep == null || slidebrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
 				// Only the first face is used, and it is converted to NURBS so every branch yields
 				// the same surface type.
