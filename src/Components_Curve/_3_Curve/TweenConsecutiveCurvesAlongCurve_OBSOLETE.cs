@@ -185,11 +185,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
 
                     Brep[] c_SLD = Brep.CreateFromSweep(added_guide_curve, second_guide_crv, curvesresult, true, DocumentTolerance());
+                    if (c_SLD == null || c_SLD.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     SLD = c_SLD[0].Surfaces[0];
                 }
                 else
                 {
                     Brep[] c_SLD = Brep.CreateFromSweep(added_guide_curve, curvesresult, true, DocumentTolerance());
+                    if (c_SLD == null || c_SLD.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     SLD = c_SLD[0].Surfaces[0];
                 }
 
