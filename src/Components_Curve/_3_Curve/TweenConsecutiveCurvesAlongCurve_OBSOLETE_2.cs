@@ -182,6 +182,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 else
                 {
                     Brep[] o = Brep.CreateFromSweep(guide1, Extended, true, DocumentTolerance());
+                    if (o == null || o.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSurface = o[0].Surfaces[0];
                 }
 
