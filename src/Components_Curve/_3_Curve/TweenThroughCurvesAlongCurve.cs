@@ -338,8 +338,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
 
                     // Only the first surface of the first sweep brep is used; a sweep that returns
-                    // nothing would fail at this index.
+                    // nothing ends the solve with an error.
                     Brep[] sweep2 = Brep.CreateFromSweep(nCrv1, nCrv2, crvList, false, DocumentTolerance());
+                    if (sweep2 == null || sweep2.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSrf = sweep2[0].Surfaces[0];
                 }
                 else
@@ -354,6 +355,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
 
                     Brep[] sweep2 = Brep.CreateFromSweep(nCrv, crvList, false, DocumentTolerance());
+                    if (sweep2 == null || sweep2.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSrf = sweep2[0].Surfaces[0];
                 }
 
