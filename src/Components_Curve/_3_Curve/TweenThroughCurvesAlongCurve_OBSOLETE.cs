@@ -221,11 +221,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // The sweep here uses the guides as given, without kink blending, and passes
                     // true for the fourth argument, unlike the consecutive component.
                     Brep[] tweenLine = Brep.CreateFromSweep(guide, guide2, crvs, true, DocumentTolerance());
+                    if (tweenLine == null || tweenLine.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     tweenSrf = tweenLine[0].Surfaces[0];
                 }
                 else
                 {
                     Brep[] tweenLine = Brep.CreateFromSweep(guide, crvs, true, DocumentTolerance());
+                    if (tweenLine == null || tweenLine.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     tweenSrf = tweenLine[0].Surfaces[0];
                 }
 
