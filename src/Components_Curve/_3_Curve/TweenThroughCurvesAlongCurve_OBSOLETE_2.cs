@@ -233,12 +233,14 @@ namespace Braravel.Components.Components_Curve._3_Curve {
 
                     // Sweep the brep.
                     Brep[] slideBrep = Brep.CreateFromSweep(g1, g2, cS, true, DocumentTolerance());
+                    if (slideBrep == null || slideBrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
                     // Extract the surface from the brep.
                     slideSrf = slideBrep[0].Surfaces[0];
                 } else {
                     // Sweep the brep.
                     Brep[] slideBrep = Brep.CreateFromSweep(g1, cS, true, DocumentTolerance());
+                    if (slideBrep == null || slideBrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
                     // Extract the surface from the brep.
                     slideSrf = slideBrep[0].Surfaces[0];
