@@ -223,11 +223,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
                     
                     o = Brep.CreateFromSweep(guide1, guide2, Extended, true, DocumentTolerance());
+                    if (o == null || o.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSurface = o[0].Surfaces[0];
                 }
                 else
                 {
                     Brep[] o = Brep.CreateFromSweep(guide1, Extended, true, DocumentTolerance());
+                    if (o == null || o.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     sweepSurface = o[0].Surfaces[0];
                 }
 
