@@ -257,6 +257,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
                     // Only the first face of the sweep result is used as the tween surface.
                     Brep[] loftThroughGuides = Brep.CreateFromSweep(guide1Prep, guide2Prep, curvesReMatch, true, DocumentTolerance());
+                    if (loftThroughGuides == null || loftThroughGuides.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     tweenThruCurves = loftThroughGuides[0].Surfaces[0];
                 }
                 else
@@ -269,6 +270,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
 
                     Brep[] sweepOnGuide = Brep.CreateFromSweep(guide1Prep, curvesReMatch, true, DocumentTolerance());
+                    if (sweepOnGuide == null || sweepOnGuide.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                     tweenThruCurves = sweepOnGuide[0].Surfaces[0];
                 }
 
