@@ -271,11 +271,13 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 // This sweep is called with true for the fourth argument, while the newer
                 // component passes false.
                 Brep[] sweep = Brep.CreateFromSweep(crvG, crvG2, crvContainer, true, DocumentTolerance());
+                if (sweep == null || sweep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                 sweepSrf = sweep[0].Surfaces[0];
             }
             else
             {
                 Brep[] sweep = Brep.CreateFromSweep(crvG, crvContainer, true, DocumentTolerance());
+                if (sweep == null || sweep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
                 sweepSrf = sweep[0].Surfaces[0];
             }
 
