@@ -216,9 +216,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
 				// The two sections act as shapes between the two rails. The true argument is
 				// passed as the sweep's closed flag.
 				Brep[] tweenbrep = Brep.CreateFromSweep(crv, crv2, cvsfit, true, DocumentTolerance());
+				if (tweenbrep == null || tweenbrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
-				// Only the first face of the first brep is used. An empty sweep result throws
-				// here.
+				// Only the first face of the first brep is used. An empty sweep result ends the
+				// solve above.
 				tweenSurface = tweenbrep[0].Surfaces[0];
 			}
 			// tween between two curves along a single guide
@@ -226,6 +227,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			else
 			{
 				Brep[] tweenbrep = Brep.CreateFromSweep(crv, cvsfit, true, DocumentTolerance());
+				if (tweenbrep == null || tweenbrep.Length == 0) { AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Sweep failed."); return; }
 
 				tweenSurface = tweenbrep[0].Surfaces[0];
 			}
