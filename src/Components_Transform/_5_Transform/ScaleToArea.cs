@@ -235,7 +235,7 @@ namespace Braravel.Components.Components_Transform._5_Transform
             tOUT1.ClearCaches();
 
             // gAreaGeo stays null whenever the gated block above did not run.
-            if (gAreaGeo.IsValid == false)
+            if (gAreaGeo == null || gAreaGeo.IsValid == false)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Area cannot be calculated for this type of geometry");
                 return;
