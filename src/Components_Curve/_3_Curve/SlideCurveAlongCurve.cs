@@ -114,7 +114,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
             }
             if (refit > 0)
             {
-                input_crv = input_crv.Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                input_crv = input_crv.Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? input_crv;
             }
 
             Curve slide_crv;
