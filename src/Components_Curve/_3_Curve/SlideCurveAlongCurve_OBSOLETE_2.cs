@@ -81,7 +81,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
                 c = c.Rebuild(pointSampleCount, c.Degree, false) ?? c;
             }
             if (refitDegree > 0) {
-                c = c.Fit(refitDegree, DocumentTolerance(), DocumentAngleTolerance());
+                c = c.Fit(refitDegree, DocumentTolerance(), DocumentAngleTolerance()) ?? c;
             }
 
             // Simplify the Curve.
