@@ -108,7 +108,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			if (subSample > 0)
 			{
 				// The input value is passed to Fit as the target degree.
-				crvA = crvA.Fit(subSample, DocumentTolerance(), DocumentAngleTolerance());
+				crvA = crvA.Fit(subSample, DocumentTolerance(), DocumentAngleTolerance()) ?? crvA;
 			}
 
 			Curve cvAfit;
