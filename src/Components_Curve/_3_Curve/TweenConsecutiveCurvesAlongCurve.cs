@@ -119,7 +119,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Point Sample could not rebuild a curve; the curve was used as is.");
                     }
                     if (refit > 0)
-                        curvesList[i] = curvesList[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                        curvesList[i] = curvesList[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? curvesList[i];
                     Rhino.Geometry.Curve c;
 
                     Rhino.Geometry.Curve[] segments = curvesList[i].DuplicateSegments();
