@@ -216,7 +216,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
                     if (refit > 0)
                     {
-                        crvContainer[i] = crvContainer[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                        crvContainer[i] = crvContainer[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? crvContainer[i];
                     }
 
                     Curve newCrv;
