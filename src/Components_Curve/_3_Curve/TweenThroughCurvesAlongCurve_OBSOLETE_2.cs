@@ -112,7 +112,7 @@ namespace Braravel.Components.Components_Curve._3_Curve {
                     if (refitTol > 0) {
                         c[i] = c[i].Fit(refitTol,
                             DocumentTolerance(),
-                            DocumentAngleTolerance());
+                            DocumentAngleTolerance()) ?? c[i];
                     }
 
                     // Simplify.
