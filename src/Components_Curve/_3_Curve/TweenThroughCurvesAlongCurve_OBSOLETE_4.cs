@@ -148,7 +148,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
                     if (nonZeroDegree > 0)
                     {
-                        C[i] = C[i].Fit(nonZeroDegree, DocumentTolerance(), DocumentAngleTolerance());
+                        C[i] = C[i].Fit(nonZeroDegree, DocumentTolerance(), DocumentAngleTolerance()) ?? C[i];
                     }
                     Curve adjusted;
                     Curve[] segments = C[i].DuplicateSegments();
