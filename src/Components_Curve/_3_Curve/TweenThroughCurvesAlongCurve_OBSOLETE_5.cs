@@ -150,7 +150,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 //Refit
                 if (refitGiver > 0)
                 {
-                    curves[i] = curves[i].Fit(refitGiver, DocumentTolerance(), DocumentAngleTolerance());
+                    curves[i] = curves[i].Fit(refitGiver, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[i];
                 }
 
                 //Weird issue where is degree 1 and has duplicate segments, create new curve "Re-set chord" fixes issue
