@@ -139,7 +139,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
                     if (refit > 0)
                     {
-                        curves[m] = curves[m].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                        curves[m] = curves[m].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[m];
                     }
 
                     Curve curveMatch;
