@@ -106,7 +106,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 {
                     // Refit is given the document tolerances, so how far the refit may move from
                     // the original shape depends on the model units.
-                    crvLs[i] = crvLs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                    crvLs[i] = crvLs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? crvLs[i];
                 }
 
                 //make smooth
