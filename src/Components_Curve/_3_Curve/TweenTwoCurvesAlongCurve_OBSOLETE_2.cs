@@ -109,7 +109,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
 				if (subSample > 0)
 				{
 					// The input value is passed to Fit as the target degree.
-					cvs[i] = cvs[i].Fit(subSample, DocumentTolerance(), DocumentAngleTolerance());
+					cvs[i] = cvs[i].Fit(subSample, DocumentTolerance(), DocumentAngleTolerance()) ?? cvs[i];
 				}
 			}
 
