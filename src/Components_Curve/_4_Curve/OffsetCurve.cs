@@ -150,6 +150,11 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 {
                     Curve[] offsetA = Curve.Offset(Plane,DistA, DocumentTolerance(), cornerStyles[Kinks]);
                     Curve[] offsetB = Curve.Offset(Plane,DistB, DocumentTolerance(), cornerStyles[Kinks]);
+                    if (offsetA == null || offsetB == null)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
                     Curves.AddRange(offsetA);
                     Curves.AddRange(offsetB);
                 }
@@ -159,6 +164,11 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     // offsets, and the original curve is left out of the result.
                     Curve[] offsetA = Curve.Offset(Plane,DistA, DocumentTolerance(), cornerStyles[Kinks]);
                     Curve[] offsetB = Curve.Offset(Plane,DistB, DocumentTolerance(), cornerStyles[Kinks]);
+                    if (offsetA == null || offsetA.Length == 0 || offsetB == null || offsetB.Length == 0)
+                    {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
                     // Only the first piece of each offset is used for the caps, so offsets that
                     // split into several pieces may not join into one loop.
                     Curve offsetAReverse = offsetA[0];
