@@ -162,6 +162,10 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 if (!bsds && cap == 0) {
 
                     Rhino.Geometry.Curve[] ofdCurAr = cur.Offset(pln, dst, DocumentTolerance(), knkTps[knk]);
+                    if (ofdCurAr == null) {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
                     ofdCur.AddRange(ofdCurAr);
 
                 }
@@ -200,6 +204,10 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
                     Rhino.Geometry.Curve[] ofdPosAr = cur.Offset(pln, dst, DocumentTolerance(), knkTps[knk]);
                     Rhino.Geometry.Curve[] ofdNegAr = cur.Offset(pln, -dst, DocumentTolerance(), knkTps[knk]);
+                    if (ofdPosAr == null || ofdNegAr == null) {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
 
                     ofdCur.AddRange(ofdPosAr);
                     ofdCur.AddRange(ofdNegAr);
@@ -208,6 +216,10 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
                     Rhino.Geometry.Curve[] ofdPosAr = cur.Offset(pln, dst, DocumentTolerance(), knkTps[knk]);
                     Rhino.Geometry.Curve[] ofdNegAr = cur.Offset(pln, -dst, DocumentTolerance(), knkTps[knk]);
+                    if (ofdPosAr == null || ofdPosAr.Length == 0 || ofdNegAr == null || ofdNegAr.Length == 0) {
+                        AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
+                        return;
+                    }
 
                     // Remove negative direction of start-end endpoints so we get smooth cap blends.
                     Rhino.Geometry.Curve revCrv = ofdPosAr[0];
