@@ -131,8 +131,8 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     // curve in the plane.
                     Curve[] off1 = crv.Offset(pln, distance, DocumentTolerance(), styles[kinks]);
                     Curve[] off2 = crv.Offset(pln, -distance, DocumentTolerance(), styles[kinks]);
-                    curves.AddRange(off1);
-                    curves.AddRange(off2);
+                    if (off1 != null) { curves.AddRange(off1); }
+                    if (off2 != null) { curves.AddRange(off2); }
                 }
                 else if (bothSides && capType > 0)
                 {
