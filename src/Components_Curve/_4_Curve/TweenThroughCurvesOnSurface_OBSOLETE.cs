@@ -316,7 +316,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         
                         // Linear remap from curve index to loft parameter. For example, a factor
                         // of 1.5 with c = 0.3 and d = 0.7 gives 0.5.
-                        Factors[i] = c + (Factors[i] - a) * (d - c) / (b - a);
+                        Factors[i] = c + tweens[i] * (d - c) / (b - a);
                         double rlv = loftedSurface.Domain(0).ParameterAt(Factors[i]);
                         Curve round = loftedSurface.IsoCurve(1, rlv);
                         NurbsCurve recRound = round.ToNurbsCurve();
