@@ -495,13 +495,13 @@ namespace Braravel.Components.Components_Curve._4_Curve
                   // the loft. For example, factor 1.5 with isoparams 0, 0.4, 1 gives 0.4 + 0.5 ×
                   // 0.6 = 0.7.
                   double subintu1 = spanindexes[c] + 1;
-                  // Factors below 0 or above the last index are not clamped here, so they
-                  // extrapolate beyond the span ends.
+                  // Factors below 0 or above the last index use their clamped span factor, so
+                  // they stay at the span ends.
                   double subintv0 = isoparams[spanindexes[c]];
                   double subintv1 = isoparams[spanindexes[c] + 1];
 
                   // remap input value into new  subinterval
-                  values[c] = subintv0 + (values[c] - subintu0) * (subintv1 - subintv0) / (subintu1 - subintu0);
+                  values[c] = subintv0 + adjvalue[c] * (subintv1 - subintv0) / (subintu1 - subintu0);
 
                   // get parameter from 0 to 1
                   double uvparam = loftsrf.Domain(0).ParameterAt(values[c]);
