@@ -378,7 +378,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                             double otherDomT0 = factorTweenedOnCurveComponent[indexes[i]];
                             double otherDomT1 = factorTweenedOnCurveComponent[indexes[i] + 1];
 
-                            factors[i] = otherDomT0 + (factors[i] - iDomT0) * (otherDomT1 - otherDomT0) / (iDomT1 - iDomT0);
+                            factors[i] = otherDomT0 + ts[i] * (otherDomT1 - otherDomT0) / (iDomT1 - iDomT0);
 
                             double finalT = tweenSrf.Domain(0).ParameterAt(factors[i]);
                             Curve tween = tweenSrf.IsoCurve(1, finalT);
