@@ -182,11 +182,11 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 // always added as a corner.
                 if (t < max | curveDup.IsClosed)
                 {
-                    // The modulo wraps t - tolerance around to the domain end for closed curves;
-                    // this assumes the domain starts at 0, e.g. t=0 with max 10 samples
-                    // 9.99999999.
-                    Vector3d v0 = curveDup.TangentAt((t - tolerance + max) % max);
-                    Vector3d v1 = curveDup.TangentAt((t + tolerance) % max);
+                    // The modulo by the domain length, taken from the domain start, wraps
+                    // t - tolerance around to the domain end for closed curves, e.g. t=0 on a
+                    // domain 0 to 10 samples 9.99999999.
+                    Vector3d v0 = curveDup.TangentAt(curveDup.Domain.Min + (t - tolerance - curveDup.Domain.Min + curveDup.Domain.Length) % curveDup.Domain.Length);
+                    Vector3d v1 = curveDup.TangentAt(curveDup.Domain.Min + (t + tolerance - curveDup.Domain.Min) % curveDup.Domain.Length);
 
                     double angle = Vector3d.VectorAngle(v0, v1);
 
