@@ -156,11 +156,11 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 t0 = t_i;
                 if (t_i < t1 || crv.IsClosed)
                 {
-                    // Tangents are sampled a tolerance either side of t_i; the modulo by t1 wraps
-                    // a sample for a closed curve, e.g. t_i = 0, t1 = 4 gives (0 - 1e-8 + 4) % 4,
-                    // just under 4.
-                    Vector3d t_i_tangentBefore = crv.TangentAt((t_i - tol + t1) % t1);
-                    Vector3d t_i_tangentAfter = crv.TangentAt((t_i + tol) % t1);
+                    // Tangents are sampled a tolerance either side of t_i; the modulo by the domain
+                    // length wraps a sample for a closed curve, e.g. t_i = 0 on a domain 0 to 4
+                    // gives just under 4.
+                    Vector3d t_i_tangentBefore = crv.TangentAt(crv.Domain.Min + (t_i - tol - crv.Domain.Min + crv.Domain.Length) % crv.Domain.Length);
+                    Vector3d t_i_tangentAfter = crv.TangentAt(crv.Domain.Min + (t_i + tol - crv.Domain.Min) % crv.Domain.Length);
 
                     // Both tests must pass: a nonzero angle and tangents that are not parallel
                     // (IsParallelTo returns 0), so reversals and tiny kinks are not counted as
