@@ -222,10 +222,10 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // create twisted boxes
             for (int i = 0; i < (ParamsT.Count - 1); i++)
             {
-                // In this component, W true selects arc-length placement and W false selects raw
-                // parameters. Lines have uniform parameterisation, so both modes agree on them,
-                // but they differ on curved rails.
-                if (W)
+                // W false selects arc-length placement and W true selects raw parameters. Lines
+                // have uniform parameterisation, so both modes agree on them, but they differ on
+                // curved rails.
+                if (!W)
                 {
                     GH_TwistedBox B = new GH_TwistedBox();
                     // Corners 0 to 3 are at {t}[i] and corners 4 to 7 are at {t}[i + 1] on the
