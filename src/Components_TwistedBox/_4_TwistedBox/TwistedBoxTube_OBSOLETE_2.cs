@@ -205,6 +205,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             surface_1_nurbs.SetDomain(1, crvDom);
             surface_2_nurbs.SetDomain(0, crvDom);
             surface_2_nurbs.SetDomain(1, crvDom);
+            // A uniform loft places section i at i / (count - 1) of its domain.
+            for (int i = 0; i < XDomUParams.Count; i++)
+                XDomUParams[i] = (double)i / (XDomUParams.Count - 1);
 
             //POINTS FOR FIRST LOFT BREP
             List<Point3d> LoftBrep_1_1_Points = new List<Point3d>();
