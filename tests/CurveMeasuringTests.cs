@@ -488,7 +488,8 @@ namespace Braravel.Tests
         public void OlderTwistedBoxTubesPutTheBoxCornersOnTheSections()
         {
             // Sections at z 0, 1 and 10: the first box spans 0..1 and the second 1..10.
-            foreach (var (name, size) in new[] { ("TwistedBoxTube_OBSOLETE", "D=4"), ("TwistedBoxTube_OBSOLETE_4", "R=2") })
+            foreach (var (name, size) in new[] { ("TwistedBoxTube_OBSOLETE", "D=4"), ("TwistedBoxTube_OBSOLETE_2", "D=4"),
+                ("TwistedBoxTube_OBSOLETE_3", "R=2"), ("TwistedBoxTube_OBSOLETE_4", "R=2") })
             {
                 var component = Solve(name, "C=@v", size, "T=1", "u=0", "u=0.1", "u=1", "v=0", "v=0.25", "w=0", "w=1");
                 Assert.Equal(new[] { 0.0, 0, 0, 0, 1, 1, 1, 1 }, Box(component).Select(p => Math.Round(p.Z, 9)).OrderBy(z => z));

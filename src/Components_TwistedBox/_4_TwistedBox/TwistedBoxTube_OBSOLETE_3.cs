@@ -228,6 +228,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // For easy access point location, loop directions
             NurbsSurface crvISrf1 = LoftSrf1.ToNurbsSurface(); crvISrf1.SetDomain(0, crvDom); crvISrf1.SetDomain(1, crvDom);
             NurbsSurface crvISrf2 = LoftSrf2.ToNurbsSurface(); crvISrf2.SetDomain(0, crvDom); crvISrf2.SetDomain(1, crvDom);
+            // A uniform loft places section i at i / (count - 1) of its domain.
+            for (int i = 0; i < ParametersU.Count; i++)
+                ParametersU[i] = (double)i / (ParametersU.Count - 1);
 
             // Create points from loft tube surface inner and outer points, v direction
             List<Point3d> InnerLoftU = new List<Point3d>();
