@@ -128,8 +128,12 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The curve could not be offset.");
                         return;
                     }
-                    // Reverse works on offset[0] in place, so the first offset piece that is
-                    // joined below is also reversed.
+                    // The pieces come ordered from the start of the curve to its end; reversing
+                    // their order and each piece makes the offset run from the curve's end back to
+                    // its start. Reverse works on offset[0] in place, so the first offset piece
+                    // that is joined below is also reversed.
+                    Array.Reverse(offset);
+                    for (int i = 1; i < offset.Length; i++) { offset[i].Reverse(); }
                     Curve offsetReverse = offset[0];
                     offsetReverse.Reverse();
                     // The blend caps are built between the original curve and the offset, closing
