@@ -178,6 +178,10 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     }
 
                     // Remove negative direction of start-end endpoints so we get smooth cap blends.
+                    // The pieces come ordered from the start of the curve to its end, so their
+                    // order and each piece are reversed.
+                    Array.Reverse(ofdCurAr);
+                    for (int i = 1; i < ofdCurAr.Length; i++) { ofdCurAr[i].Reverse(); }
                     Rhino.Geometry.Curve revCrv = ofdCurAr[0];
                     revCrv.Reverse();
 
