@@ -75,7 +75,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
                     fullCurveParamsFromPts.Add(fullCurveParam);
                 }
 
-                splitCurves = curve.Split(fullCurveParamsFromPts);
+                splitCurves = curve.Split(fullCurveParamsFromPts) ?? new Curve[0];
             }
 
             // Without Alternate the pieces at even indices are kept, counted from the curve start:
