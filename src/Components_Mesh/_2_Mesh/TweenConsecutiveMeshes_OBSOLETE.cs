@@ -131,10 +131,17 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             for (int l = 1; l < verticesA.Count - 1; l++)
                             {
                                 double t = 0;
-                                tween.ClosestPoint(verticesA[l], out t);
+                                tween?.ClosestPoint(verticesA[l], out t);
                                 pts.Add(t);
                             }
-                            Curve[] crvs = tween.Split(pts);
+                            Curve[] crvs = tween?.Split(pts);
+                            // No curve (a vertex that never moves) or fewer spans (a vertex
+                            // repeated in consecutive meshes) leaves this vertex on a straight line.
+                            if (crvs == null || crvs.Length != verticesA.Count - 1)
+                            {
+                                tweenVerts[k] = verticesA[i] + (verticesA[i + 1] - verticesA[i]) * factor[j];
+                                continue;
+                            }
                             var iVal = new Interval(0.0, 1.0);
                             // The factor is taken along normalized arc length, not along the curve
                             // parameter, so 0.5 is halfway along the span's length.
