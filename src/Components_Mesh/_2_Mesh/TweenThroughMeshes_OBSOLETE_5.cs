@@ -166,7 +166,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         // never reaches this line.
                         Curve notNurbsCurve = Curve.CreateInterpolatedCurve(points, degree, knotStyles[interpolation - 1]);
 
-                        nurbsCurve = notNurbsCurve.ToNurbsCurve();
+                        nurbsCurve = notNurbsCurve != null ? notNurbsCurve.ToNurbsCurve() : new Polyline(points).ToNurbsCurve();
                     }
 
                     // Reparameterizing to 0..1 lets a 0..1 factor be used directly as a curve
@@ -274,6 +274,10 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         }
 
                         Curve[] splits = nurbsCurves[i].Split(intersectionsParams);
+                        if (splits == null || splits.Length != meshes.Count - 1)
+                        {
+                            splits = new Curve[meshes.Count - 1];
+                        }
                         // Pieces are stored vertex by vertex, count - 1 at a time. Their order
                         // must match the indexing below.
                         intersections.AddRange(splits);
@@ -290,6 +294,12 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             // meshes, vertex 2, segment 1 is entry 7. Each piece is
                             // reparameterized to 0..1 so the segment factor can be used as a
                             // parameter.
+                            if (intersections[j * (meshes.Count - 1) + realIndex[i]] == null)
+                            {
+                                Point3d a = meshes[realIndex[i]].Vertices[j];
+                                vPoints[j] = a + (meshes[realIndex[i] + 1].Vertices[j] - a) * realFactor[i];
+                                continue;
+                            }
                             intersections[j * (meshes.Count - 1) + realIndex[i]].Domain = domain;
 
                             if (weighted)
@@ -586,7 +596,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     {
                         Curve notNurbsCurve = Curve.CreateInterpolatedCurve(nurbsCurvePoints, degree, knotStyles[interpolation - 1]);
 
-                        nurbsCurve = notNurbsCurve.ToNurbsCurve();
+                        nurbsCurve = notNurbsCurve != null ? notNurbsCurve.ToNurbsCurve() : new Polyline(nurbsCurvePoints).ToNurbsCurve();
                     }
 
                     nurbsCurve.Domain = domain;
@@ -623,7 +633,9 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     }
 
 
-                    if (interpolation == 0 || cPoints.Count < 3 || degree == 1)
+                    // Equal consecutive colours leave fewer curve pieces than colour pairs, so such
+                    // a vertex blends its colours straight.
+                    if (interpolation == 0 || cPoints.Count < 3 || degree == 1 || nurbsCurvePoints.Where((p, k) => k > 0 && p == nurbsCurvePoints[k - 1]).Any())
                     {
                         for (int j = 0; j < factorsCopy.Count; j++)
                         {
@@ -813,7 +825,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         factor = indexMinTarget + (factorsCopy[j] - factorMinSource) * (indexMaxTarget - indexMinTarget) / (factorMaxSource - factorMinSource);
                         // Clamping keeps alpha between the two colours even when the factor sits
                         // exactly on, or slightly outside, a bound.
-                        if (factor <= 0)
+                        if (!(factor > 0))
                         {
                             factor = 0;
                         }
