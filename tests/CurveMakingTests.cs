@@ -202,6 +202,17 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughMeshesTakesARepeatedOrStillMeshAndEqualizesTwo()
+        {
+            var repeated = Runner.Solve("TwnThruMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "F=0.75", "I=1");
+            var still = Runner.Solve("TwnThruMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(0))), "M=@m", "F=0.75", "I=1");
+            var equalized = Solve("TwnThruMshs", "M=@m2", "F=0.25", "E=true", "I=0", "D=1");
+            Assert.All(repeated.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(1, v.Z, 9));
+            Assert.All(still.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(0, v.Z, 9));
+            Assert.All(equalized.Items<Mesh>(0).Single().Vertices.ToPoint3dArray(), v => Assert.Equal(0.5, v.Z, 9));
+        }
+
+        [Fact]
         public void TweenThroughMeshesEqualizedColoursAreTheSameForEveryVertex()
         {
             static Mesh Coloured(double z, Color colour) { var mesh = Grid(z); mesh.VertexColors.CreateMonotoneMesh(colour); return mesh; }

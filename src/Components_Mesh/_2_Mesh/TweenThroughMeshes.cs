@@ -80,7 +80,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 else { CurveKnotStyle knotstyle10 = CurveKnotStyle.ChordPeriodic, knotstyle11 = CurveKnotStyle.ChordSquareRootPeriodic, knotstyle12 = CurveKnotStyle.UniformPeriodic; knotStyles.Add(knotstyle10); knotStyles.Add(knotstyle11); knotStyles.Add(knotstyle12); }
 
                 // If either referencing vertex positions directly or building a nonlinear tween path create tween path curves and/or curves for vertex position references
-                if (interpolation != 0 || meshes.Count >= 3 || degree != 1)
+                if (equalized || interpolation != 0 || meshes.Count >= 3 || degree != 1)
                 {
                     // Create tween path curves and/or curves for vertex position references where each curve is one vertex position through all meshes
                     for (int i = 0; i < meshes[0].Vertices.Count; i++)
@@ -97,7 +97,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         // Interpolation 0 joins the vertex positions with straight segments. Any
                         // other value fits a curve of the given degree through them.
                         if (interpolation == 0) { Polyline curvePoly = new Polyline(bakeVertices); tweenPath = curvePoly.ToNurbsCurve(); }
-                        else { Curve curve = Curve.CreateInterpolatedCurve(bakeVertices, degree, knotStyles[interpolation - 1]); tweenPath = curve.ToNurbsCurve(); }
+                        else { Curve curve = Curve.CreateInterpolatedCurve(bakeVertices, degree, knotStyles[interpolation - 1]); tweenPath = curve != null ? curve.ToNurbsCurve() : new Polyline(bakeVertices).ToNurbsCurve(); }
                         // A 0 to 1 domain lets factors in that range be used directly as curve
                         // parameters.
                         tweenPath.Domain = intervalStandard;
@@ -213,6 +213,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             }
                             // Split the sequence curve to retrieve vertex position interval curves
                             var splitCurves = vertexCurves[i].Split(domainSplits);
+                            // A vertex repeated in consecutive meshes gives fewer pieces; its pieces are left empty and tweened straight
+                            if (splitCurves == null || splitCurves.Length != meshes.Count - 1) { splitCurves = new Curve[meshes.Count - 1]; }
                             // Add split curves to the tween vertex interval curves list
                             tweenSegments.AddRange(splitCurves);
                         }
@@ -231,6 +233,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                 // The segment keeps the parameters of the whole curve after the
                                 // split. Resetting it to 0 to 1 lets factorN, which is always in 0
                                 // to 1, be used directly as the segment parameter.
+                                if (tweenSegments[j * (meshes.Count - 1) + isOrigins[i]] == null) { Point3d origin = meshes[isOrigins[i]].Vertices[j]; points[j] = origin + (meshes[isOrigins[i] + 1].Vertices[j] - origin) * factorNs[i]; continue; }
                                 tweenSegments[j * (meshes.Count - 1) + isOrigins[i]].Domain = intervalStandard;
                                 // Weighted evaluates by curve parameter, so tweens bunch where the
                                 // parameterisation is dense. Otherwise PointAtNormalizedLength
@@ -470,7 +473,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                 for (int i = 0; i < meshes.Count; i++) { currentVertexColorSequence.Add(meshes[i].VertexColors[j]); }
 
                 // If either referencing vertex positions directly or building a nonlinear tween path create tween path curves and/or curves for vertex position references
-                if (interpolation != 0 || meshes.Count >= 3 || degree != 1)
+                if (equalized || interpolation != 0 || meshes.Count >= 3 || degree != 1)
                 {
                     // Create list of curve knot styles for tween paths
                     List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
@@ -483,7 +486,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     // Set tween curve based off of specified interplation value
                     if (interpolation == 0) { Polyline curvePoly = new Polyline(bakePoints); tweenPath = curvePoly.ToNurbsCurve(); }
-                    else { Curve currentTweenPath = Curve.CreateInterpolatedCurve(bakePoints, degree, knotStyles[interpolation - 1]); tweenPath = currentTweenPath.ToNurbsCurve(); }
+                    else { Curve currentTweenPath = Curve.CreateInterpolatedCurve(bakePoints, degree, knotStyles[interpolation - 1]); tweenPath = currentTweenPath != null ? currentTweenPath.ToNurbsCurve() : new Polyline(bakePoints).ToNurbsCurve(); }
                     tweenPath.Domain = intervalStandard;
                 }
 
@@ -517,8 +520,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         factorNs.Add(factorN);
                     }
 
-                    // Choose to use linear interpolation or a higher degree curve based off of tween mesh path
-                    if ((interpolation == 0 || currentVertexColorSequence.Count < 3) || degree == 1)
+                    // Choose to use linear interpolation or a higher degree curve based off of tween mesh path; equal consecutive colours leave fewer curve pieces, so they also go straight
+                    if ((interpolation == 0 || currentVertexColorSequence.Count < 3) || degree == 1 || bakePoints.Where((p, k) => k > 0 && p == bakePoints[k - 1]).Any())
                     {
                         // Create tweens and add them to the list output
                         for (int i = 0; i < tempFactors.Count; i++)
@@ -638,7 +641,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         // splits 0.4 and 0.7, a factor of 0.55 gives 0.5. It is clamped in case
                         // the factor sits outside the pair.
                         tweenFactor = yNormalMin + ((tempFactors[i] - xNormalMin) * (yNormalMax - yNormalMin)) / (xNormalMax - xNormalMin);
-                        if (tweenFactor <= 0) { tweenFactor = 0; }
+                        if (!(tweenFactor > 0)) { tweenFactor = 0; }
                         if (tweenFactor >= 1) { tweenFactor = 1; }
 
                         // Seperate ARGB 0 to 255 values so that they can be worked with
