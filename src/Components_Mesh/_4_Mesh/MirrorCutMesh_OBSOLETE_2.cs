@@ -99,9 +99,10 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             // The search includes vertex i itself, so near is never empty and the division on the
             // next lines never divides by zero.
             List<int> near = RTCloseMesh.IndicesInRange(RTCloseMesh.Points[i], weld); // Check for points within weld input value and make a return list of indices of those points
+            near.RemoveAll(j => visited[j]);
             Point3d movePt = new Point3d(0, 0, 0); // Make empty vertex to move to the average position of all ncompassed vertices
-            // Every vertex in range takes the new index even if an earlier cluster already claimed
-            // it, so a vertex near two clusters follows the later one.
+            // Vertices an earlier cluster already claimed are left out, so each vertex joins one
+            // cluster only.
             foreach (int j in near) { movePt += RTCloseMesh.Points[j]; visited[j] = true; indices[j] = wMesh.Vertices.Count; } // For each near vertice add it to the summative vertex position, mark the vertice as visted, and add its index position to the point list for when the old vertice is re placed by the new
             // Average of the cluster, for example vertices at x = 0 and x = 0.004 with weld 0.01
             // become one vertex at x = 0.002.
@@ -517,6 +518,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
               if (!visited[i])  // check against bool array of visted points to make sure this vertice is not already part of another vertice
               {
                 List<int> near = RTCloseMesh.IndicesInRange(RTCloseMesh.Points[i], weld); // Check for points within weld input value and make a return list of indices of those points
+                near.RemoveAll(j => visited[j]);
                 Point3d movePt = new Point3d(0, 0, 0); // Make empty vertex to move to the average position of all ncompassed vertices
                 foreach (int j in near) { movePt += RTCloseMesh.Points[j]; visited[j] = true; indices[j] = wMesh.Vertices.Count; } // For each near vertice add it to the summative vertex position, mark the vertice as visted, and add its index position to the point list for when the old vertice is re placed by the new
                 wMesh.Vertices.Add(movePt / near.Count); // Put the averaged vertice pose into the new mesh
