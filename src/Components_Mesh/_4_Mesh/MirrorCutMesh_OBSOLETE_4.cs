@@ -128,6 +128,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
           {
             // These are the closest points' indices
             List<int> closestIndices = rtreeMesh.IndicesInRange( points[i] , weld );
+            closestIndices.RemoveAll( index => removed[index] );
 
             // Calculate the average point for the closest points
             Point3d averagePoint = new Point3d( 0 , 0 , 0 );
@@ -564,6 +565,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
               {
                 // These are the closest points' indices
                 List<int> closestIndices = rtreeMesh.IndicesInRange( points[i] , weld );
+                closestIndices.RemoveAll( index => removed[index] );
 
                 // Calculate the average point for the closest points
                 Point3d averagePoint = new Point3d( 0 , 0 , 0 );
