@@ -267,6 +267,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutivePlanesOnCurveTakesPlanesMeetingTheCurveAtOnePoint()
+        {
+            var plane = Assert.Single(Solve("TwnConPlnsCrv", "C=@pl", "Pl=5,1,0", "Pl=5,-1,0;0,1,0;-1,0,0", "F=0.5").Items<Plane>(0));
+            Assert.Equal(new[] { 5.0, 0.0 }, new[] { plane.OriginX, plane.OriginY });
+        }
+
+        [Fact]
         public void TweenThroughPlanesOnCurveTakesIndexFactorsWhenNotNormalized()
         {
             // 1.5: halfway from the plane at (10,0) (x along +y) to the one at (10,10) (x along -x).

@@ -175,14 +175,14 @@ namespace Braravel.Components.Components_Plane._3_Plane
                         Curve tempCrv = crv.Trim(tweenPlaneParameterA, tweenPlaneParameterB);
                         // Setting the domain to 0 to 1 lets the weighted branch treat a factor
                         // directly as a curve parameter.
-                        tempCrv.Domain = tempCrvNorm;
+                        if (tempCrv != null) tempCrv.Domain = tempCrvNorm;
 
                         // Get tween factor weighted by lenght, from closest point parameter of tween start plane to tween factor
                         double factorLengthWeighted = 0.0;
                         // Weighted mode evaluates at the raw parameter, so spacing follows the
                         // curve's parameterization, then turns the factor into the length fraction
                         // up to that parameter for the orientation step.
-                        if (weighted)
+                        if (weighted && tempCrv != null)
                         {
                             // Get the tween point at the factor as a curve parameter
                             prevTweenPoint = tempCrv.PointAt(factors[j]);
@@ -213,7 +213,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                             }
 
                             // Get the tween point at the factor using the normalized length of the curve
-                            prevTweenPoint = tempCrv.PointAtNormalizedLength(factors[j]);
+                            prevTweenPoint = tempCrv != null ? tempCrv.PointAtNormalizedLength(factors[j]) : crv.PointAt(tweenPlaneParameterA);
                         }
 
                         // Check if tweening should be along the curve rotation or with quaternion rotation
