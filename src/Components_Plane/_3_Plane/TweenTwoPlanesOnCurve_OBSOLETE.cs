@@ -94,6 +94,7 @@ public class TweenTwoPlanesOnCurve_OBSOLETE : GH_Component
         C.ClosestPoint(A_Point, out tA);
         C.ClosestPoint(B_Point, out tB);
         Curve Ct = C.Trim(tA, tB);
+        if (Ct == null) { AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Plane origins must project to different points on the curve."); return; }
         // The origin from the blend above is replaced by a point at fraction F of the trimmed
         // piece's arc length, so only the blended axes are kept.
         Point3d t_org = Ct.PointAtNormalizedLength(F);
