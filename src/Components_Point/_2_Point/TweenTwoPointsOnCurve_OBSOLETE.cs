@@ -51,6 +51,11 @@ namespace Braravel.Components.Components_Point._2_Point
             crv.ClosestPoint(pointA, out double sParam);
             crv.ClosestPoint(pointB, out double eParam);
             Curve testSegment = crv.Trim(sParam, eParam);
+            if (testSegment == null)
+            {
+                DA.SetData(0, crv.PointAt(sParam));
+                return;
+            }
 
             // With a factor of 0 the result is at A, with 1 it is at B, and with 0.5 it is at the
             // midpoint of the length between them.
