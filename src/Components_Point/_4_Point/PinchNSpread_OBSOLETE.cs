@@ -175,6 +175,7 @@ namespace Braravel.Components.Components_Point._4_Point
                         // Closest location by distance, not by radius order. The index refers to
                         // the sorted arrays, which Point3dList was built from.
                         int c = list.ClosestIndex(points[i]); // find the closest location index
+                        a[i] = Math.Abs(sInf[c]); // move factor of the closest location
                         if (sInf[c] >= 0) // pinch toward the location
                         {
                             moves[i] = new Line(points[i], sLocs[c]);  //- Sets up the line for the move
