@@ -59,11 +59,11 @@ namespace Braravel.Components.Components_Point._5_Point
                 #region create a control point curve with all the pts
 
                 //sort pnts from lowest x, y, z to highest x, y, z
-                _Points.Sort();
+                Array.Sort(_Point3d_CulledDuplicatePts);
 
                 // Degree 1 makes the curve pass through every point in turn, so the curve is
                 // linear exactly when the sorted points are.
-                Curve PtsCrv = Curve.CreateControlPointCurve(_Points, 1);
+                Curve PtsCrv = Curve.CreateControlPointCurve(_Point3d_CulledDuplicatePts, 1);
 
                 #endregion
 
