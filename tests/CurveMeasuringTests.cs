@@ -384,6 +384,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughPointsOnCurveOfPointsAtOneSpot()
+        {
+            // (4,0) and (4,1) both meet l at (4,0): 0.5 falls between them and gives that point.
+            var component = Solve("TwnThruPtsCrv", "C=@l", "P=0,0,0", "P=4,0,0", "P=4,1,0", "P=8,0,0", "F=0.5");
+
+            Near(new[] { P(4, 0) }, Points(component));
+        }
+
+        [Fact]
         public void TweenTwoPointsOnCurveMeasuresAlongTheCurve()
         {
             // (10,10) to the point closest to (2,1), (2,0): 18 long; a quarter is 4.5 down from (10,10).

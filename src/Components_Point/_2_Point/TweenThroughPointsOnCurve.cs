@@ -204,6 +204,12 @@ namespace Braravel.Components.Components_Point._2_Point
 
                         // Trim curve
                         Curve trimCurve = baseCurve.Trim(segPointA, segPointB);
+                        if (trimCurve == null)
+                        {
+                            // Both points sit at the same curve parameter, so the tween is that point.
+                            newPts.Add(baseCurve.PointAt(segPointA));
+                            continue;
+                        }
 
                         // FINALLY reparameterize the trim curve from 0-1
                         trimCurve.Domain = crvDom;
