@@ -147,7 +147,7 @@ namespace Braravel.Components.Components_Point._2_Point
                         Curve trimCurve = baseCurve.Trim(topPar, btmPar);     
 
                         // Tween
-                        Point3d tween = trimCurve.PointAtNormalizedLength(factor);
+                        Point3d tween = trimCurve == null ? baseCurve.PointAt(topPar) : trimCurve.PointAtNormalizedLength(factor);
 
                         currPt = tween;
                     }
