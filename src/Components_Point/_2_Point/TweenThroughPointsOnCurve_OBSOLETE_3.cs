@@ -117,7 +117,7 @@ A tween factor of 2.5 will result in a tween point halfway between the point at 
                 crv.ClosestPoint(pointsCurve[pointVal[i] + 1], out double eParam);
                 Curve testSegment = crv.Trim(sParam, eParam);
 
-                tween = testSegment.PointAtNormalizedLength(factors[i]);
+                tween = testSegment == null ? crv.PointAt(sParam) : testSegment.PointAtNormalizedLength(factors[i]);
                 tweensList.Add(tween);
 
             }
