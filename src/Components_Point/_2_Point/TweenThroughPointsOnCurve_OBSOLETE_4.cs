@@ -160,6 +160,12 @@ namespace Braravel.Components.Components_Point._2_Point
                         curve.ClosestPoint(PointsInput[firstPointInt[i] + 1], out paramSecondPointNew);
                         //trim curve at the current point location and the next point location
                         Curve curveSegment = curve.Trim(paramFirstPointIntNew, paramSecondPointNew);
+                        //both points at the same curve location, the tween is that point
+                        if (curveSegment == null)
+                        {
+                            ResultTween.Add(curve.PointAt(paramFirstPointIntNew));
+                            continue;
+                        }
                         //set the divsion interval domain to 0-1
                         curveSegment.Domain = TweenInterval;
 
