@@ -152,7 +152,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 {
                     for (int i = 0; i < inSrfs.Count; i++)
                     {
-                        inSrfs[i] = inSrfs[i].Rebuild(inSrfs[i].Degree(0), inSrfs[i].Degree(1), inSample, inSample);
+                        inSrfs[i] = inSrfs[i].Rebuild(inSrfs[i].Degree(0), inSrfs[i].Degree(1), inSample, inSample) ?? inSrfs[i];
                     }
                 }
 
