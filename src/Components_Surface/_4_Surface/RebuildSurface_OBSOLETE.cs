@@ -94,6 +94,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
             }
             //Make the input
             NurbsSurface srfOut = srf.Rebuild(uDegree, vDegree, uPoints, vPoints);
+            if (srfOut == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surface could not be rebuilt; each point count has to be larger than its degree.");
+                return;
+            }
 
             //Set the domain
             if (uDomain.IsSingleton)
