@@ -108,6 +108,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
 
             //NOTE: Rebuild
             NurbsSurface rebuilt = surface.Rebuild(inDegU, inDegV, inU, inV);
+            if (rebuilt == null)
+            {
+                AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surface could not be rebuilt; each point count has to be larger than its degree.");
+                return;
+            }
 
             //NOTE: Domain check
             if (inDomI.IsSingleton)
