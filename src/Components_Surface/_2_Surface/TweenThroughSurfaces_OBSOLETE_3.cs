@@ -308,14 +308,14 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             newSurface = newSurface.Transpose();
                             listOfTweens.Add(newSurface);
                         }
-                        else if (adjustedSurfaceList[indexList[i]].IsClosed(0) && normTweenParameters[i] < 0.001)
+                        else if (adjustedSurfaceList[indexList[i]].IsClosed(0) && tweenParamList[i] < 0.001)
                         {
                             curveList.RemoveAt(curveList.Count - 1);
                             var newSurface = Brep.CreateFromLoft(curveList, Point3d.Unset, Point3d.Unset, LoftType.Tight, true)[0].Surfaces[0];
                             newSurface = newSurface.Transpose();
                             listOfTweens.Add(newSurface);
                         }
-                        else if (adjustedSurfaceList[indexList[i] + 1].IsClosed(0) && normTweenParameters[i] > 0.999)
+                        else if (adjustedSurfaceList[indexList[i] + 1].IsClosed(0) && tweenParamList[i] > 0.999)
                         {
                             curveList.RemoveAt(curveList.Count - 1);
                             var newSurface = Brep.CreateFromLoft(curveList, Point3d.Unset, Point3d.Unset, LoftType.Tight, true)[0].Surfaces[0];
