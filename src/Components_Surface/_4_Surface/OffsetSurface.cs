@@ -116,6 +116,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                         offsetBrep.Append(offsetBrepOpposite);
                     }
 
+                    if (offsetBrep == null) continue;
                     offsetBrep.Faces.SplitKinkyFaces();
 
                     // Unjoined two-sided results are output face by face.
