@@ -131,7 +131,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     // refit acts on the rebuilt curve.
                     if (iPointSample > 0)
                     {
-                        iC[i] = iC[i].Rebuild(iPointSample, iC[i].Degree, false);
+                        iC[i] = iC[i].Rebuild(iPointSample, iC[i].Degree, false) ?? iC[i];
                     }
 
                     if (iRefit > 0)
