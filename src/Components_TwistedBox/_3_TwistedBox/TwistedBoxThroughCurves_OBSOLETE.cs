@@ -122,7 +122,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     // Resampling runs before refitting, so when both are above zero the Fit works
                     // on the rebuilt curve.
                     if (smpl > 0)
-                    { crvs[i] = crvs[i].Rebuild(smpl, crvs[i].Degree, false); }
+                    { crvs[i] = crvs[i].Rebuild(smpl, crvs[i].Degree, false) ?? crvs[i]; }
                     if (rfit > 0)
                     { crvs[i] = crvs[i].Fit(rfit, DocumentTolerance(), DocumentAngleTolerance()); }
 
