@@ -150,7 +150,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             {
                 for (int i = 0; i < surfaces.Count; i++)
                 {
-                    surfaces[i] = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), point, point);
+                    surfaces[i] = surfaces[i].Rebuild(surfaces[i].Degree(0), surfaces[i].Degree(1), point, point) ?? surfaces[i];
                 }
             }
 
