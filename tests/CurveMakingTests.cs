@@ -329,6 +329,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxThroughMeshesLoopsBackThroughTwoMeshes()
+        {
+            // Chord paths out to z 2 and back: w 0.5 of the loop is the second mesh.
+            var component = Solve("TBoxThruMshs", "M=@m2", "L=true", "I=1", "w=0", "w=0.5", "w=1");
+            Assert.Equal(8, component.Items<Point3d[]>(0).Count);
+            Near(Pt(2, 2, 2), Corners(component, 3)[6]);
+            Near(Pt(2, 2, 0), Corners(component, 7)[6]);
+        }
+
+        [Fact]
         public void TwistedBoxExtrudeStepsAlongTheDirectionCurve()
         {
             var component = Solve("TBoxExtr", "P=@sect", "D=@zline", "t=0", "t=0.5", "t=1");

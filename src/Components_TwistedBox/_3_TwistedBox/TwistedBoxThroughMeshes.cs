@@ -199,7 +199,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 								Curve cinterp =
 									Curve.CreateInterpolatedCurve(lp, Degree,
 									interpolation[interpolationtype - 1]);
-								nurb = cinterp.ToNurbsCurve();
+								// Points that leave no interpolated path (too few distinct ones) get the straight
+								// path through them instead.
+								nurb = cinterp == null ? new Polyline(lp).ToNurbsCurve() : cinterp.ToNurbsCurve();
 							}
 							// Every vertex curve is given a 0..1 domain so the equalized branch
 							// can evaluate the same normalized {w} on all of them.
@@ -314,6 +316,12 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 									ts.Add(p);
 								}
 								Curve[] splitcrv = nurbs[i].Split(ts);
+								// A path through repeated points splits into fewer pieces; its pieces are left
+								// empty and blended straight below.
+								if (splitcrv == null || splitcrv.Length != Meshes.Count - 1)
+								{
+									splitcrv = new Curve[Meshes.Count - 1];
+								}
 
 								crvw.AddRange(splitcrv);
 							}
@@ -331,6 +339,13 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 									// example, with 4 meshes, vertex 2 in segment 1 is at index 2
 									// * 3 + 1 = 7. Its domain is reset to 0..1 so that nw[i] can
 									// be used directly as a parameter.
+									if (crvw[(step * (Meshes.Count - 1)) + iw[i]] == null)
+									{
+										Point3d pa = Meshes[iw[i]].Vertices[step];
+										Point3d pb = Meshes[iw[i] + 1].Vertices[step];
+										interppts[step] = pa + (pb - pa) * nw[i];
+										continue;
+									}
 									crvw[(step * (Meshes.Count - 1)) + iw[i]].Domain = intv;
 									if (Weighted == true)
 									{
