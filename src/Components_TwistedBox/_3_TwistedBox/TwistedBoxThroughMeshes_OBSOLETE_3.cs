@@ -129,7 +129,10 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     {
                         // The knot list has no entry for linear, so interpolation 1, 2 and 3 map
                         // to entries 0, 1 and 2: Chord, ChordSquareRoot and Uniform.
-                        path = Curve.CreateInterpolatedCurve(temp, degree, knots[interpolation - 1]).ToNurbsCurve();
+                        // Points that leave no interpolated path (too few distinct ones) get the straight
+                        // path through them instead.
+                        Curve interpolated = Curve.CreateInterpolatedCurve(temp, degree, knots[interpolation - 1]);
+                        path = interpolated == null ? new Polyline(temp).ToNurbsCurve() : interpolated.ToNurbsCurve();
                     }
                     // Each path gets the domain 0 to 1, so the equalized branch can evaluate every
                     // path at the same parameter value.
@@ -240,6 +243,12 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             parameters.Add(t);
                         }
                         Curve[] temp2 = paths[i].Split(parameters);
+                        // A path through repeated points splits into fewer pieces; its pieces are left
+                        // empty and blended straight below.
+                        if (temp2 == null || temp2.Length != meshes.Count - 1)
+                        {
+                            temp2 = new Curve[meshes.Count - 1];
+                        }
                         curves.AddRange(temp2);
                     }
 
@@ -252,6 +261,13 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             // Pieces are stored vertex by vertex, so the piece for vertex i in
                             // segment s is at i*(Count-1)+s. Its domain is reset to 0 to 1 so that
                             // location can serve directly as its parameter.
+                            if (curves[i * (meshes.Count - 1) + indices[j]] == null)
+                            {
+                                Point3d pa = meshes[indices[j]].Vertices[i];
+                                Point3d pb = meshes[indices[j] + 1].Vertices[i];
+                                morphed[i] = pa + (pb - pa) * locations[j];
+                                continue;
+                            }
                             curves[i * (meshes.Count - 1) + indices[j]].Domain = domain;
                             if (weighted)
                             {
