@@ -99,7 +99,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 {
                     for (int i = 0; i < Curves.Count; i++)
                     {
-                        Curves[i] = Curves[i].Rebuild(SamplePoint, Curves[i].Degree, false);
+                        Curves[i] = Curves[i].Rebuild(SamplePoint, Curves[i].Degree, false) ?? Curves[i];
                     }
                 }
 
