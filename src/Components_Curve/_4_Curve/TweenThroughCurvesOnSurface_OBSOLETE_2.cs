@@ -188,7 +188,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
               if (pointsample > 0)
               {
                   // sample curve at input count
-                  tempcurves[i] = tempcurves[i].Rebuild(pointsample, tempcurves[i].Degree, false);
+                  tempcurves[i] = tempcurves[i].Rebuild(pointsample, tempcurves[i].Degree, false) ?? tempcurves[i];
               }
 
               // create new curve to store cleaned one thats outdupl
