@@ -158,7 +158,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     {
                         // Point Sample runs before Refit, so when both are on, the rebuilt curve
                         // is then refit.
-                        curves2[i] = curves2[i].Rebuild(uniform, curves2[i].Degree, false);
+                        curves2[i] = curves2[i].Rebuild(uniform, curves2[i].Degree, false) ?? curves2[i];
                     }
 
                     if (refit > 0)
