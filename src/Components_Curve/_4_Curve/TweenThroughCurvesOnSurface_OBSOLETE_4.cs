@@ -190,7 +190,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     // Rebuilding by point count runs before refitting, so when both are set the
                     // refit is applied to the rebuilt curve.
                     if (ptSmp > 0) {
-                        crvs[i] = (Rhino.Geometry.Curve)crvs[i].Rebuild(ptSmp, crvs[i].Degree, false);
+                        crvs[i] = (Rhino.Geometry.Curve)crvs[i].Rebuild(ptSmp, crvs[i].Degree, false) ?? crvs[i];
                     }
 
                     if (rfDg > 0) {
