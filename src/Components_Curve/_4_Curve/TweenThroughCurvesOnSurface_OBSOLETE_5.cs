@@ -82,7 +82,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     {
                         // Point Sample runs before Refit, so with both set the rebuilt curve is
                         // the one that is refit.
-                        ghCrvs[i] = ghCrvs[i].Rebuild(pointSample, ghCrvs[i].Degree, false);
+                        ghCrvs[i] = ghCrvs[i].Rebuild(pointSample, ghCrvs[i].Degree, false) ?? ghCrvs[i];
                     }
                     if (refit > 0)
                     {
