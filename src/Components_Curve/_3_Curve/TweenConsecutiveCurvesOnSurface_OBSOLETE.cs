@@ -127,7 +127,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
             }
 
             // Use optional sample point or refit match method on curves.
-            if (P > 0) { for (int i = 0; i < C.Count; i++) { C[i] = C[i].Rebuild(P, C[i].Degree, false); } }
+            if (P > 0) { for (int i = 0; i < C.Count; i++) { C[i] = C[i].Rebuild(P, C[i].Degree, false) ?? C[i]; } }
             // Refit runs after the sample rebuild, so with both options set the rebuilt curves are
             // the ones that get fitted.
             if (R) { for (int i = 0; i < C.Count; i++) { C[i] = C[i].Fit(C[i].Degree, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()); } }
