@@ -83,7 +83,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         // The parameter named Point Sample (input 5) drives Rebuild, and Refit
                         // (input 4, default 3) drives Fit. Rebuild runs first, so Fit acts on the
                         // rebuilt curve.
-                        curves[i] = curves[i].Rebuild(rebuildCurves, curves[i].Degree, false);
+                        curves[i] = curves[i].Rebuild(rebuildCurves, curves[i].Degree, false) ?? curves[i];
                     }
                     //(Experimental) Fits input curves if the val is higher than 0.
                     if (refitCurves > 0)
