@@ -100,7 +100,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     // already resampled curve.
                     if (point_sample > 0) //sample points
                     {
-                        curves[i] = curves[i].Rebuild(point_sample, curves[i].Degree, preserveTangents: false);
+                        curves[i] = curves[i].Rebuild(point_sample, curves[i].Degree, preserveTangents: false) ?? curves[i];
                     }
 
                     if (refit > 0)
