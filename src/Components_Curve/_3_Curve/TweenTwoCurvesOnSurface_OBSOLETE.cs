@@ -112,7 +112,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
             List<Curve> tweenCurves = new List<Curve> { A, B };
 
             // Use optional sample point or refit match method on curves.
-            if (P > 0) { for (int i = 0; i < tweenCurves.Count; i++) { tweenCurves[i] = tweenCurves[i].Rebuild(P, tweenCurves[i].Degree, false); } }
+            if (P > 0) { for (int i = 0; i < tweenCurves.Count; i++) { tweenCurves[i] = tweenCurves[i].Rebuild(P, tweenCurves[i].Degree, false) ?? tweenCurves[i]; } }
             // Refit is applied after the sample rebuild, so with both options set the sampled
             // curves are fitted.
             if (R) { for (int i = 0; i < tweenCurves.Count; i++) { tweenCurves[i] = tweenCurves[i].Fit(tweenCurves[i].Degree, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()); } }
