@@ -109,7 +109,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     //Direct refit curve if True
                     if (Refit > 0)
                     {
-                        CurveList[i] = CurveList[i].Rebuild(Refit, CurveList[i].Degree, false);
+                        CurveList[i] = CurveList[i].Rebuild(Refit, CurveList[i].Degree, false) ?? CurveList[i];
                     }
                     //Direct refit curve if True
                     if (PointSample > 0)
