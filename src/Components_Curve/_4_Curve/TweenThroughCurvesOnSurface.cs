@@ -128,7 +128,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
             {
                 if (sample_inp > 0)
                 {
-                    crvlist[i] = crvlist[i].Rebuild(sample_inp, crvlist[i].Degree, false);
+                    crvlist[i] = crvlist[i].Rebuild(sample_inp, crvlist[i].Degree, false) ?? crvlist[i];
                 }
                 if (refit_inp > 0)
                 {
