@@ -115,7 +115,7 @@ namespace Braravel.Components.Components_Color._1_Color
             DA.GetData(8, ref includeAlpha);
 
             //solve
-            if (colorList.Count == 1)
+            if (colorList.Count < 2)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Colors requires atleast two colors. Tweens will be null in lists containing only one color.");
                 return;
