@@ -57,8 +57,8 @@ namespace Braravel.Components.Components_Color._1_Color
             //outputs
             List<Color?> tweenColorOutput = new List<Color?>();
 
-            // Only a single color is caught here. In that case no output is set.
-            if (Clrs.Count == 1)
+            // A single color or none is caught here. In that case no output is set.
+            if (Clrs.Count < 2)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Colors requires atleast two colors. Tweens will be null in lists containing only one color.");
             }
