@@ -76,7 +76,7 @@ namespace Braravel.Components.Components_Color._1_Color
 
             List<Color?> tweenColors = new List<Color?>();
 
-            if (colors.Count == 1)
+            if (colors.Count < 2)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Tween Through Colors requires atleast two colors. Tweens will be null in lists containing only one color.");
             }
