@@ -96,6 +96,7 @@ namespace Braravel.Components.Components_Point._2_Point
             var newPts = new List<Point3d?>();
             
             // With one point, nothing is computed and no output is set.
+            if (basePts.Count == 0) { return; }
             if (basePts.Count == 1)
             {
                 
