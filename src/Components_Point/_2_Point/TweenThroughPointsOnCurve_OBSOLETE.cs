@@ -75,6 +75,7 @@ namespace Braravel.Components.Components_Point._2_Point
             DA.GetData(2, ref tFactor);
 
             // Verify input lists
+            if (basePts.Count == 0) { return; }
             if (basePts.Count == 1)
             {
                 // With one point, no tween is computed and no output is set.
