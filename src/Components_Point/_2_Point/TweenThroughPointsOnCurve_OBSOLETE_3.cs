@@ -51,6 +51,7 @@ A tween factor of 2.5 will result in a tween point halfway between the point at 
             List<Point3d?> tweensList = new List<Point3d?>();
 
             // A single point has no pair to place points between, so nothing is output.
+            if (pointsCurve.Count == 0) { return; }
             if (pointsCurve.Count == 1)
             {
                 this.AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Tween Through Points requires atleast two points. Tweens will be null in lists containing only one point.");
