@@ -75,6 +75,7 @@ namespace Braravel.Components.Components_Point._2_Point
             //initialize output tween list
             List<Point3d?> ResultTween = new List<Point3d?>();
 
+            if (PointsInput.Count == 0) { return; }
             if (PointsInput.Count == 1) //check if user input one point
             {
                 //add runtime error
