@@ -91,6 +91,7 @@ namespace Braravel.Components.Components_Point._3_Point
 
             List<RH.Point3d?> TweenPoints = new List<RH.Point3d?>();
 
+            if (Points.Count == 0) { DA.SetDataList(0, TweenPoints); return; }
             // With one point only an error and a single null tween are prepared, and no output is
             // set.
             if (Points.Count == 1)
