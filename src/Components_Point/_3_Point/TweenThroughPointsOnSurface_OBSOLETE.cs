@@ -84,6 +84,7 @@ namespace Braravel.Components.Components_Point._3_Point
             int Interpolation = 0;
             DA.GetData(3, ref Interpolation);
 
+            if (Points.Count == 0) { return; }
             // With one point there is no segment to tween, so only an error is raised and no
             // output is set.
             if (Points.Count == 1)
