@@ -69,6 +69,7 @@ namespace Braravel.Components.Components_Point._3_Point
             /////////////////////////////////////////////////
 
             List<Point3d?> normalTween = new List<Point3d?>();
+            if (points.Count == 0) { DA.SetDataList(0, normalTween); return; }
             // With one point, only an error is raised and the output stays unset.
             if (points.Count == 1)
             {
