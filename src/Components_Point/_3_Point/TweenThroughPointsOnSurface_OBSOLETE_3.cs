@@ -80,6 +80,7 @@ namespace Braravel.Components.Components_Point._3_Point
             /////////////////////////////////////////////////
 
             List<Point3d?> normalTween = new List<Point3d?>();
+            if (points.Count == 0) { DA.SetDataList(0, normalTween); return; }
             // A single point only produces an error, and no output is set in that case.
             if (points.Count == 1)
             {
