@@ -262,6 +262,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void RebuildMeshWeldsEachVertexIntoOneCluster()
+        {
+            // W = 1 on the grid: (0,0) takes (1,0) and (0,1), so (2,0) welds with (2,1) alone.
+            Mesh welded = Solve("RebMsh", "M=@grid", "W=1").Items<Mesh>(0).Single();
+            Assert.Contains(welded.Vertices.ToPoint3dArray(), v => v.DistanceTo(new Point3d(2, 0.5, 0)) < 1e-9);
+        }
+
+        [Fact]
         public void ReduceMeshReachesTheTargetOnAFlatGrid()
         {
             // 16 quads reduced to 8 faces; the grid keeps its outline and stays flat.

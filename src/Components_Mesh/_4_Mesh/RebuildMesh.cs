@@ -83,12 +83,11 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 var indexConverter = new int[P.Vertices.Count];
                 var weldMesh = new Mesh();
 
-                // Each unvisited vertex gathers every vertex within W of it, and they collapse to
-                // their average. Visited vertices are skipped as seeds but can still be pulled
-                // into a later cluster, so a vertex may move to a newer weld index. For example,
+                // Each unvisited vertex gathers every unvisited vertex within W of it, and they
+                // collapse to their average, so each vertex joins one cluster only. For example,
                 // two vertices at (0,0,0) and (0.2,0,0) with W = 0.5 become one vertex at
                 // (0.1,0,0).
-                for (var vert = 0; vert < treeHelper.Points.Count; vert++) { if (!done[vert]) { var ids = treeHelper.IndicesInRange(treeHelper.Points[vert], W); var sum = new Point3d(0, 0, 0); foreach (var id in ids) { sum += treeHelper.Points[id]; done[id] = true; indexConverter[id] = weldMesh.Vertices.Count; } weldMesh.Vertices.Add(sum / (double)ids.Count); } }
+                for (var vert = 0; vert < treeHelper.Points.Count; vert++) { if (!done[vert]) { var ids = treeHelper.IndicesInRange(treeHelper.Points[vert], W); ids.RemoveAll(id => done[id]); var sum = new Point3d(0, 0, 0); foreach (var id in ids) { sum += treeHelper.Points[id]; done[id] = true; indexConverter[id] = weldMesh.Vertices.Count; } weldMesh.Vertices.Add(sum / (double)ids.Count); } }
 
                 foreach (var face in P.Faces)
                 {
