@@ -129,12 +129,12 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                     // The search sphere includes vertex i itself, so neighbors is never empty for
                     // a nonnegative radius and the division below never divides by zero.
                     var neighbors = helper.IndicesInRange(helper.Points[i], weld);
+                    neighbors.RemoveAll(n => used[n]);
                     var axis = new Point3d(0, 0, 0);
                     foreach (var n in neighbors)
                     {
-                        // Neighbors are not filtered by used, so a vertex already claimed by an
-                        // earlier cluster can be claimed again here, and its index is remapped to
-                        // this later cluster.
+                        // Vertices an earlier cluster already claimed are left out, so each
+                        // vertex joins one cluster only.
                         axis += helper.Points[n];
                         used[n] = true;
                         topVertices[n] = processed.Vertices.Count;
