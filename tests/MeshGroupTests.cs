@@ -440,6 +440,20 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void RecursiveMorphMeshWeldsEachBaseVertexOnce()
+        {
+            // Base quads over x 0..0.3, 0.3..0.6, 0.6..3 with W = 0.4: (0,0) takes (0.3,0), so
+            // (0.6,0) welds alone and two boxes stand on x 0.15..0.6 and 0.6..3.
+            var strip = new Mesh();
+            foreach (var y in new[] { 0.0, 3.0 }) foreach (var x in new[] { 0.0, 0.3, 0.6, 3.0 }) strip.Vertices.Add(x, y, 0);
+            for (int i = 0; i < 3; i++) strip.Faces.AddFace(i, i + 1, i + 5, i + 4);
+            var doc = Solved.Doc(("strip", strip), ("ubox", BoxMesh(0, 1, 0, 1, 0, 1)), ("ubrep", BoxBrep(0, 1, 0, 1, 0, 1)));
+            Mesh morphed = Runner.Solve("ReMorphMsh", doc, "B=@strip", "M=@ubox", "R=@ubrep", "T=1", "W=0.4").Items<Mesh>(0).Single();
+            Assert.Equal(12, morphed.Vertices.Count);
+            Assert.Equal(0.15, morphed.GetBoundingBox(false).Min.X, 6);
+        }
+
+        [Fact]
         public void MirrorCutMeshMirrorsTheKeptSideAcrossThePlane()
         {
             // Split faces without connection at x = 0.5: the kept side x 0.5..2 and its mirror -1..0.5

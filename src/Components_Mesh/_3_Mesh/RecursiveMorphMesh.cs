@@ -175,6 +175,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                         // The search sphere includes the point itself, so the group always has at
                         // least one member and the average below never divides by zero.
                         List<int> closerthanWploc = tree.IndicesInRange(tree.Points[i], weld);
+                        closerthanWploc.RemoveAll(j => isWelded[j]);
                         Point3d weldpt = new Point3d(0, 0, 0);
 
                         //get average of all close points -- average pts as new value
@@ -237,6 +238,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                             if (isWelded[j]) continue;
 
                             List<int> closerthanWploc = tree.IndicesInRange(tree.Points[j], weld);
+                            closerthanWploc.RemoveAll(k => isWelded[k]);
                             Point3d weldpt = new Point3d(0, 0, 0);
 
                             //get average of all close points -- average pts as new value
@@ -369,6 +371,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                             if (isWelded[j]) continue;
                             
                             List<int> closerthanWploc = tree.IndicesInRange(tree.Points[j], weld);
+                            closerthanWploc.RemoveAll(k => isWelded[k]);
                             Point3d weldpt = new Point3d(0, 0, 0);
 
                             //get average of all close points -- average pts as new value
