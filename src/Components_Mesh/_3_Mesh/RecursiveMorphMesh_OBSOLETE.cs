@@ -149,9 +149,9 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                     }
                 }
 
-                // Welding clusters vertices: each unvisited vertex takes all vertices within weld
-                // distance (including itself), they are replaced by their average, and map sends
-                // each old index to that new vertex.
+                // Welding clusters vertices: each unvisited vertex takes all unvisited vertices
+                // within weld distance (including itself), they are replaced by their average, and
+                // map sends each old index to that new vertex.
                 if (weld != 0)
                 {
                     weld = Math.Abs(weld);
@@ -171,6 +171,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                         if (!mask[i])
                         {
                             var neighbours = helper.IndicesInRange(helper.Points[i], weld);
+                            neighbours.RemoveAll(neighbour => mask[neighbour]);
 
                             var avg = new Point3d(0, 0, 0);
                             foreach (int neighbour in neighbours)
@@ -224,6 +225,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                             if (!mask[j])
                             {
                                 var neighbours = helper.IndicesInRange(helper.Points[j], weld);
+                                neighbours.RemoveAll(neighbour => mask[neighbour]);
 
                                 var avg = new Point3d(0, 0, 0);
                                 foreach (int neighbour in neighbours)
@@ -346,6 +348,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                             if (!mask[j])
                             {
                                 var neighbours = helper.IndicesInRange(helper.Points[j], weld);
+                                neighbours.RemoveAll(neighbour => mask[neighbour]);
 
                                 var avg = new Point3d(0, 0, 0);
                                 foreach (int neighbour in neighbours)
