@@ -41,11 +41,12 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             var intersected = false;
             if (T == 0)
             {
-                // Only the first piece of the split is kept. An empty or null result means no
-                // intersection, and the input mesh is passed through unchanged.
+                // Only the split pieces whose vertex average lies on the positive side of the
+                // plane are kept. An empty or null result means no intersection, and the input
+                // mesh is passed through unchanged.
                 var output = M.Split(P);
                 if (output == null || output.Length == 0) { intersected = false; AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Plane does not intersect the mesh."); meshList.Add(M); }
-                else { intersected = true; meshList.Add(output[0]); }
+                else { intersected = true; foreach (var piece in output) { var pts = piece.Vertices.ToPoint3dArray(); if (pts.Length > 0 && P.DistanceTo(new Point3d(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z))) >= 0) { meshList.Add(piece); } } }
             }
             else
             {
