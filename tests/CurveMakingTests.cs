@@ -123,6 +123,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughTwoVectorsEqualizedOnALinearPath()
+        {
+            // Two vectors, linear, degree 1: the path is the line between the tips.
+            var component = Solve("TwnThruVecs", "V=1,0,0", "V=5,0,0", "F=0.25", "E=true", "D=1");
+            Assert.Equal(2, component.Items<Vector3d>(0).Single().X, 9);
+        }
+
+        [Fact]
         public void TweenConsecutiveColorsBlendsEachPair()
         {
             var component = Solve("TwnConCols", "Cl=255,0,0", "Cl=0,0,255", "Cl=0,255,0", "F=0.5");

@@ -151,8 +151,8 @@ namespace Braravel.Components.Components_Vector._1_Vector
                 }
                 NurbsCurve tweenPath = null;
                 // The path is built in every case except linear interpolation of fewer than three
-                // vectors at degree 1. The equalized branch relies on it existing.
-                if (!(interpol == 0 && vectors.Count < 3) || !(degree == 1))
+                // vectors at degree 1 with Equalized off. The equalized branch relies on it existing.
+                if (!(interpol == 0 && vectors.Count < 3) || !(degree == 1) || equalized)
                 {
                     // Knot styles are listed in the order 1, 2, 3 of the Interpolation Type input,
                     // so curveKnots[interpol - 1] picks the matching style.
