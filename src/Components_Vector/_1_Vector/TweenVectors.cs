@@ -265,7 +265,7 @@ namespace Braravel.Components.Components_Vector._1_Vector
 
             NurbsCurve tweenPath = null;
 
-            if (!(inputInterp == 0 && inputVectors.Count < 3) || !(inputDegree == 1))
+            if (!(inputInterp == 0 && inputVectors.Count < 3) || !(inputDegree == 1) || inputEqualize)
             {
                 var knotStyles = new List<CurveKnotStyle>();
                 CurveKnotStyle chordKnot = CurveKnotStyle.Chord;
