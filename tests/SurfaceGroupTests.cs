@@ -419,6 +419,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxThroughCurvesKeepCurvesThatDegreeTwelveCannotRefit()
+        {
+            var component = Solve("TBoxThruCrvs", "C=@lines", "T=1", "R=12", "u=0", "u=0.25", "u=1", "v=0", "v=1", "w=0", "w=1");
+            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+        }
+
+        [Fact]
         public void TwistedBoxArrayFillsTheBox()
         {
             var component = Solve("TBoxArray", "B=@box", "x=0", "x=0.5", "x=1", "y=1", "z=1");

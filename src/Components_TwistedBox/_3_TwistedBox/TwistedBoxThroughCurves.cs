@@ -111,7 +111,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             {
                 // Through curve counts
                 if (ptMatch > 0) { Curve smpCrv = inptCrv[v].Rebuild(ptMatch, Math.Min(inptCrv[v].Degree, ptMatch - 1), false); if (smpCrv != null) { inptCrv[v] = smpCrv; } }
-                if (reFit > 0) { inptCrv[v] = inptCrv[v].Fit(reFit, DocumentTolerance(), DocumentAngleTolerance()); }
+                if (reFit > 0) { inptCrv[v] = inptCrv[v].Fit(reFit, DocumentTolerance(), DocumentAngleTolerance()) ?? inptCrv[v]; }
                 
                 // Join-able and closeable segments fixing
                 Curve setCrv;
