@@ -136,7 +136,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
                     if (iRefit > 0)
                     {
-                        iC[i] = iC[i].Fit(iRefit, DocumentTolerance(), DocumentAngleTolerance());
+                        iC[i] = iC[i].Fit(iRefit, DocumentTolerance(), DocumentAngleTolerance()) ?? iC[i];
                     }
 
                     Curve fitOut;
