@@ -403,6 +403,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxConsecutiveCurvesKeepCurvesThatDegreeTwelveCannotRefit()
+        {
+            var component = Solve("TBoxConCrvs", "C=@lines", "T=1", "R=12", "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");
+            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+        }
+
+        [Fact]
         public void TwistedBoxThroughCurvesDividesThePathThroughTheCurves()
         {
             var component = Solve("TBoxThruCrvs", "C=@lines", "T=1", "u=0", "u=0.25", "u=1", "v=0", "v=1", "w=0", "w=1");

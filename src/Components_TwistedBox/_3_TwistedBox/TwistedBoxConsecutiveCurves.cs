@@ -146,7 +146,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     }
                     if (refitMethod > 0)
                     {
-                        curves[i] = curves[i].Fit(refitMethod, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                        curves[i] = curves[i].Fit(refitMethod, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? curves[i];
                     }
 
                     Curve pCurve;
