@@ -124,7 +124,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     if (smpl > 0)
                     { crvs[i] = crvs[i].Rebuild(smpl, crvs[i].Degree, false) ?? crvs[i]; }
                     if (rfit > 0)
-                    { crvs[i] = crvs[i].Fit(rfit, DocumentTolerance(), DocumentAngleTolerance()); }
+                    { crvs[i] = crvs[i].Fit(rfit, DocumentTolerance(), DocumentAngleTolerance()) ?? crvs[i]; }
 
                     Curve validCrv;
                     // Curves made of several segments are split up so that each degree-2 segment
