@@ -387,6 +387,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxTwoCurvesKeepCurvesThatDegreeTwelveCannotRefit()
+        {
+            var component = Solve("TBox2Crvs", "A=@l0", "B=@l8", "T=1", "R=12", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
+            Near(Pt(0, 0, 4), Box(component, 1)[0]);
+        }
+
+        [Fact]
         public void TwistedBoxConsecutiveCurvesLayersEachPair()
         {
             var component = Solve("TBoxConCrvs", "C=@lines", "T=1", "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");

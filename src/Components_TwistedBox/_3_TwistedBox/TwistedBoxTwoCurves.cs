@@ -137,9 +137,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             {
                 for (int i = 0; i < crvs.Count; i++)
                 {
-
-                    // Fit can return null if it fails. Nothing below checks for this.
-                    crvs[i] = crvs[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                    crvs[i] = crvs[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? crvs[i];
                 }
             }
 
