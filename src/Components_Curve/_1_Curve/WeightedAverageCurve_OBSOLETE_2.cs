@@ -121,7 +121,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
             // refit curve if refit input
             if (refit > 0)
             {
-              curves[i] = curves[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+              curves[i] = curves[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? curves[i];
             }
 
             // join curves into one
