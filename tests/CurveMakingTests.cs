@@ -404,6 +404,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void WeightedAverageCurveKeepsACurveThatDegreeTwelveCannotRefit()
+        {
+            Near(Pt(10, 0), Crv(Solve("WavCrv", "C=@wave", "C=@wave", "W=1", "W=3", "R=12")).PointAtEnd);
+        }
+
+        [Fact]
         public void OffsetCurveMovesToTheRightOfTheCurve()
         {
             var line = Solve("OffCrv", "C=@l0", "T=0");

@@ -122,7 +122,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     // Degree-1 curves are never refit, so polylines keep their corners.
                     if (refitDegreeIn > 0 && crvIn[i].Degree > 1)
                     {
-                        crvIn[i] = crvIn[i].Fit(refitDegreeIn, Grasshopper.Kernel.GH_Component.DocumentTolerance(), Grasshopper.Kernel.GH_Component.DocumentAngleTolerance());
+                        crvIn[i] = crvIn[i].Fit(refitDegreeIn, Grasshopper.Kernel.GH_Component.DocumentTolerance(), Grasshopper.Kernel.GH_Component.DocumentAngleTolerance()) ?? crvIn[i];
                     }
 
 
