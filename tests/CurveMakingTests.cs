@@ -390,6 +390,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void AverageCurveKeepsACurveThatDegreeTwelveCannotRefit()
+        {
+            Near(Pt(10, 0), Crv(Solve("AvrCrv", "C=@wave", "C=@wave", "R=12")).PointAtEnd);
+        }
+
+        [Fact]
         public void WeightedAverageCurveWeighsEachCurve()
         {
             // (0 * 1 + 4 * 3) / 4 = 3.

@@ -93,7 +93,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     //if refit is greater than zero
                     if (refitOrNot > 0 && curveCollection[i].Degree > 1)
                     {
-                        curveCollection[i] = curveCollection[i].Fit(refitOrNot, DocumentTolerance(), DocumentAngleTolerance());
+                        curveCollection[i] = curveCollection[i].Fit(refitOrNot, DocumentTolerance(), DocumentAngleTolerance()) ?? curveCollection[i];
                     }
 
                     Curve[] crvexplodearray = curveCollection[i].DuplicateSegments();
