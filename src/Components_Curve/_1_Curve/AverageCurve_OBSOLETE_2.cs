@@ -96,7 +96,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                     if (fitByRefitCurve > 0)
                     {
                         dupInput[i] = dupInput[i]
-                            .Fit(fitByRefitCurve, DocumentTolerance(), DocumentAngleTolerance());
+                            .Fit(fitByRefitCurve, DocumentTolerance(), DocumentAngleTolerance()) ?? dupInput[i];
                     }
 
                     var segment = dupInput[i].DuplicateSegments();
