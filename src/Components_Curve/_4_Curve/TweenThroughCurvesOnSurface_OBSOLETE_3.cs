@@ -163,7 +163,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
                     if (refit > 0)
                     {
-                        curves2[i] = curves2[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                        curves2[i] = curves2[i].Fit(refit, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? curves2[i];
                     }
 
                     Curve resultCurve;
