@@ -194,7 +194,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     }
 
                     if (rfDg > 0) {
-                        crvs[i] = crvs[i].Fit(rfDg, DocumentTolerance(), DocumentAngleTolerance());
+                        crvs[i] = crvs[i].Fit(rfDg, DocumentTolerance(), DocumentAngleTolerance()) ?? crvs[i];
                     }
 
                     Rhino.Geometry.Curve fitCrv;
