@@ -181,7 +181,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
               if (refit > 0)
               {
                   // refit input curve
-                  tempcurves[i] = tempcurves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                  tempcurves[i] = tempcurves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? tempcurves[i];
               }
 
               // if sample point input is greater than zero
