@@ -86,7 +86,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                     }
                     if (refit > 0)
                     {
-                        ghCrvs[i] = ghCrvs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                        ghCrvs[i] = ghCrvs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? ghCrvs[i];
                     }
                     Curve fitOpenCrv;
 
