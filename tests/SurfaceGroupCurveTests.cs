@@ -79,6 +79,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenTwoCurvesKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("Twn2Crvs", "A=@l0", "B=@l1", "F=0.25", "R=12"), Pt(0, 1), Pt(10, 1));
+        }
+
+        [Fact]
         public void TweenConsecutiveCurvesTweensEachPair()
         {
             Ends(Solve("TwnConCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.5"), Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));

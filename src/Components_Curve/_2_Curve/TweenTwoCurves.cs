@@ -95,7 +95,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                 if (refit > 0)
                 {
-                    crvs[i] = crvs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                    crvs[i] = crvs[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? crvs[i];
                 }
 
                 Curve nCrv;
