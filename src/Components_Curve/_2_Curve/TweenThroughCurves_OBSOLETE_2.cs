@@ -138,7 +138,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 }
                 if (refit > 0)
                 {
-                    curves[c] = curves[c].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                    curves[c] = curves[c].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[c];
                 }
                 // replace open deg 2 polylined curves start/end so loft doesnt fail
                 Curve format;
