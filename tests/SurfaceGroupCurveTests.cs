@@ -112,6 +112,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.25", "F=0.75", "N=true", "R=12"),
+                Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));
+        }
+
+        [Fact]
         public void SlideCurveAlongCurveTurnsTheCurveWithTheGuide()
         {
             var component = Solve("SlideCrvCrv", "C=@ra", "G¹=@g1", "F=0.5");
