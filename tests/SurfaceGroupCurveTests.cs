@@ -91,6 +91,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveCurvesKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("TwnConCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.5", "R=12"), Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));
+        }
+
+        [Fact]
         public void TweenThroughCurvesSpreadsNormalizedFactorsOverTheSet()
         {
             Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.25", "F=0.75", "N=true"),

@@ -138,7 +138,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                 if (refit > 0)
                 {
-                    curves[i] = curves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                    curves[i] = curves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[i];
                 }
 
                 Curve cFit;
