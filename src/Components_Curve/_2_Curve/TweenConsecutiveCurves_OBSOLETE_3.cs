@@ -97,7 +97,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                 // polylines.
                 if (refitDegreeIn > 0)
                 {
-                    crvIn[i] = crvIn[i].Fit(refitDegreeIn, Grasshopper.Kernel.GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                    crvIn[i] = crvIn[i].Fit(refitDegreeIn, Grasshopper.Kernel.GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? crvIn[i];
                 }
 
                 Curve tempCrvL;
