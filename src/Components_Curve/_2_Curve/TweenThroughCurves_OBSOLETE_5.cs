@@ -132,7 +132,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
                     // Fit curve
                     if (refitInt > 0)
                     {
-                        curves[col] = curves[col].Fit(refitInt, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                        curves[col] = curves[col].Fit(refitInt, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? curves[col];
                     }
 
                     // Check for closed curves with sharp corners and make smooth
