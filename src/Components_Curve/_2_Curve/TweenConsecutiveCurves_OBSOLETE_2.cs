@@ -87,7 +87,7 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                     if (refitInt > 0)
                     {
-                        curvesList[i] = curvesList[i].Fit(refitInt, DocumentTolerance(), DocumentAngleTolerance());
+                        curvesList[i] = curvesList[i].Fit(refitInt, DocumentTolerance(), DocumentAngleTolerance()) ?? curvesList[i];
                     }
 
                     Curve workCrv;
