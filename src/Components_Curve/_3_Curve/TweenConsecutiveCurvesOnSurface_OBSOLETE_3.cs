@@ -106,7 +106,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     if (refit > 0)
                     {
                         //refit curves
-                        curves[i] = curves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance());
+                        curves[i] = curves[i].Fit(refit, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[i];
                     }
 
                     //prepare curves for pipe / sweep 1 / loft
