@@ -88,7 +88,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     //(Experimental) Fits input curves if the val is higher than 0.
                     if (refitCurves > 0)
                     {
-                        curves[i] = curves[i].Fit(refitCurves, DocumentTolerance(), DocumentAngleTolerance());
+                        curves[i] = curves[i].Fit(refitCurves, DocumentTolerance(), DocumentAngleTolerance()) ?? curves[i];
                     }
                     //In case the curve is made up of multiple segments, meld it together first to trim it without any errors.
                     Curve workingCurve;
