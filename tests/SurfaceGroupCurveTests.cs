@@ -234,6 +234,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.25", "F=0.75", "N=true", "R=12"),
+                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+        }
+
+        [Fact]
         public void NetOnSurfaceWeavesCurvesAcrossTheSurface()
         {
             // U=4: two curves around u = 0.25 and two around u = 0.75, each from v just above 0 to

@@ -132,7 +132,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 }
                 if (refit_inp > 0)
                 {
-                    crvlist[i] = crvlist[i].Fit(refit_inp, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance());
+                    crvlist[i] = crvlist[i].Fit(refit_inp, GH_Component.DocumentTolerance(), GH_Component.DocumentAngleTolerance()) ?? crvlist[i];
                 }
                 Curve c;
                 Curve[] segments = crvlist[i].DuplicateSegments();
