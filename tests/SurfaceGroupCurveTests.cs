@@ -213,6 +213,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("TwnConCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.5", "R=12"),
+                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+        }
+
+        [Fact]
         public void TweenThroughCurvesOnSurfaceStaysOnTheCylinder()
         {
             Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.25", "F=0.75", "N=true"),
