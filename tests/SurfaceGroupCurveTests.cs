@@ -199,6 +199,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenTwoCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
+        {
+            Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5", "R=12"), Polar(5, 45), Polar(5, 45, 10));
+        }
+
+        [Fact]
         public void TweenConsecutiveCurvesOnSurfaceStaysOnTheCylinder()
         {
             Ends(Solve("TwnConCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.5"),

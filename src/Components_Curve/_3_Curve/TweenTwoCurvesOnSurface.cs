@@ -85,7 +85,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 //Direct refit curve if True
                 if (PointSample > 0)
                 {
-                    CurveList[i] = CurveList[i].Fit(PointSample, DocumentTolerance(), DocumentAngleTolerance());
+                    CurveList[i] = CurveList[i].Fit(PointSample, DocumentTolerance(), DocumentAngleTolerance()) ?? CurveList[i];
                 }
 
                 Curve connectedCurveOut;
