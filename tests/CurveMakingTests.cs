@@ -384,14 +384,9 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void AverageCurveKeepsACurveThatOnePointCannotRebuild()
+        public void AverageCurveKeepsACurveThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
             Near(new[] { Pt(0, 2), Pt(10, 2) }, Cvs(Crv(Solve("AvrCrv", "C=@lines", "P=1"))));
-        }
-
-        [Fact]
-        public void AverageCurveKeepsACurveThatDegreeTwelveCannotRefit()
-        {
             Near(Pt(10, 0), Crv(Solve("AvrCrv", "C=@wave", "C=@wave", "R=12")).PointAtEnd);
         }
 
@@ -404,14 +399,9 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void WeightedAverageCurveKeepsACurveThatOnePointCannotRebuild()
+        public void WeightedAverageCurveKeepsACurveThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
             Near(new[] { Pt(0, 3), Pt(10, 3) }, Cvs(Crv(Solve("WavCrv", "C=@lines", "W=1", "W=3", "P=1"))));
-        }
-
-        [Fact]
-        public void WeightedAverageCurveKeepsACurveThatDegreeTwelveCannotRefit()
-        {
             Near(Pt(10, 0), Crv(Solve("WavCrv", "C=@wave", "C=@wave", "W=1", "W=3", "R=12")).PointAtEnd);
         }
 

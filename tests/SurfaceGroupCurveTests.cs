@@ -111,17 +111,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TweenThroughCurvesKeepsCurvesThatOnePointCannotRebuild()
+        public void TweenThroughCurvesKeepsCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.25", "F=0.75", "N=true", "P=1"),
-                Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));
-        }
-
-        [Fact]
-        public void TweenThroughCurvesKeepsCurvesThatDegreeTwelveCannotRefit()
-        {
-            Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.25", "F=0.75", "N=true", "R=12"),
-                Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.25", "F=0.75", "N=true", setting),
+                    Pt(0, 2), Pt(10, 2), Pt(0, 6, 1), Pt(10, 6, 1));
+            }
         }
 
         [Fact]
@@ -193,15 +189,12 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TweenTwoCurvesOnSurfaceKeepsCurvesThatOnePointCannotRebuild()
+        public void TweenTwoCurvesOnSurfaceKeepsCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5", "P=1"), Polar(5, 45), Polar(5, 45, 10));
-        }
-
-        [Fact]
-        public void TweenTwoCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
-        {
-            Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5", "R=12"), Polar(5, 45), Polar(5, 45, 10));
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                Ends(Solve("Twn2CrvsSrf", "A=@v0", "B=@v90", "S=@cyl", "F=0.5", setting), Polar(5, 45), Polar(5, 45, 10));
+            }
         }
 
         [Fact]
@@ -212,17 +205,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TweenConsecutiveCurvesOnSurfaceKeepsCurvesThatOnePointCannotRebuild()
+        public void TweenConsecutiveCurvesOnSurfaceKeepsCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            Ends(Solve("TwnConCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.5", "P=1"),
-                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
-        }
-
-        [Fact]
-        public void TweenConsecutiveCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
-        {
-            Ends(Solve("TwnConCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.5", "R=12"),
-                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                Ends(Solve("TwnConCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.5", setting),
+                    Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+            }
         }
 
         [Fact]
@@ -240,17 +229,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TweenThroughCurvesOnSurfaceKeepsCurvesThatOnePointCannotRebuild()
+        public void TweenThroughCurvesOnSurfaceKeepsCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.25", "F=0.75", "N=true", "P=1"),
-                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
-        }
-
-        [Fact]
-        public void TweenThroughCurvesOnSurfaceKeepsCurvesThatDegreeTwelveCannotRefit()
-        {
-            Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.25", "F=0.75", "N=true", "R=12"),
-                Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=0.25", "F=0.75", "N=true", setting),
+                    Polar(5, 45), Polar(5, 45, 10), Polar(5, 135), Polar(5, 135, 10));
+            }
         }
 
         [Fact]

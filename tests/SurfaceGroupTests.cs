@@ -380,17 +380,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TwistedBoxTwoCurvesKeepCurvesTooCoarseToSample()
+        public void TwistedBoxTwoCurvesKeepCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            var component = Solve("TBox2Crvs", "A=@l0", "B=@l8", "T=1", "P=1", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Near(Pt(0, 0, 4), Box(component, 1)[0]);
-        }
-
-        [Fact]
-        public void TwistedBoxTwoCurvesKeepCurvesThatDegreeTwelveCannotRefit()
-        {
-            var component = Solve("TBox2Crvs", "A=@l0", "B=@l8", "T=1", "R=12", "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Near(Pt(0, 0, 4), Box(component, 1)[0]);
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                var component = Solve("TBox2Crvs", "A=@l0", "B=@l8", "T=1", setting, "u=0", "u=0.5", "u=1", "v=0", "v=1", "w=0", "w=1");
+                Near(Pt(0, 0, 4), Box(component, 1)[0]);
+            }
         }
 
         [Fact]
@@ -403,17 +399,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TwistedBoxConsecutiveCurvesKeepCurvesTooCoarseToSample()
+        public void TwistedBoxConsecutiveCurvesKeepCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            var component = Solve("TBoxConCrvs", "C=@lines", "T=1", "P=1", "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
-        }
-
-        [Fact]
-        public void TwistedBoxConsecutiveCurvesKeepCurvesThatDegreeTwelveCannotRefit()
-        {
-            var component = Solve("TBoxConCrvs", "C=@lines", "T=1", "R=12", "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                var component = Solve("TBoxConCrvs", "C=@lines", "T=1", setting, "u=0", "u=1", "v=0", "v=1", "w=0", "w=1");
+                Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+            }
         }
 
         [Fact]
@@ -426,17 +418,13 @@ namespace Braravel.Tests
         }
 
         [Fact]
-        public void TwistedBoxThroughCurvesKeepCurvesTooCoarseToSample()
+        public void TwistedBoxThroughCurvesKeepCurvesThatCannotBeRebuiltToOnePointOrRefitToDegreeTwelve()
         {
-            var component = Solve("TBoxThruCrvs", "C=@lines", "T=1", "P=1", "u=0", "u=0.25", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
-        }
-
-        [Fact]
-        public void TwistedBoxThroughCurvesKeepCurvesThatDegreeTwelveCannotRefit()
-        {
-            var component = Solve("TBoxThruCrvs", "C=@lines", "T=1", "R=12", "u=0", "u=0.25", "u=1", "v=0", "v=1", "w=0", "w=1");
-            Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+            foreach (var setting in new[] { "P=1", "R=12" })
+            {
+                var component = Solve("TBoxThruCrvs", "C=@lines", "T=1", setting, "u=0", "u=0.25", "u=1", "v=0", "v=1", "w=0", "w=1");
+                Assert.Equal(8, Box(component, 1).Max(p => p.Z), 6);
+            }
         }
 
         [Fact]
