@@ -375,6 +375,18 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void VectorStarOfOldDocumentsHasNoVectorsAtZeroSteps()
+        {
+            // The hidden version keeps Steps as given: its default 0 gives no vectors in 3D, as in 2D.
+            foreach (var type in new[] { "T=0", "T=1" })
+            {
+                var star = Solve("VectorStar_OBSOLETE", "N=0", type);
+                Assert.Empty(star.RuntimeMessages(GH_RuntimeMessageLevel.Error));
+                Assert.Empty(star.Items<Vector3d>(0));
+            }
+        }
+
+        [Fact]
         public void VectorWorldGivesCardinalsThenDiagonals()
         {
             var cardinal = Solve("VecWorld", "Pl=1,2,3", "T=0").Items<Vector3d>(0);

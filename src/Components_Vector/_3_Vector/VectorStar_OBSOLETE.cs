@@ -84,6 +84,7 @@ namespace Braravel.Components.Components_Vector._3_Vector
                 // Steps is passed straight through as the face division count, with no clamping of
                 // zero or negative values in this component.
                 Mesh creation = Mesh.CreateFromBox(GlyphBox, Steps, Steps, Steps);
+                if (creation == null) creation = new Mesh();
                 // Neighbouring box faces share edge and corner vertices. Merging them makes each
                 // direction appear once.
                 creation.Vertices.CombineIdentical(true, true);
@@ -131,7 +132,9 @@ namespace Braravel.Components.Components_Vector._3_Vector
                     glyphSteps = Steps + 2;
                 }
 
-                Mesh creation = Mesh.CreateFromSphere(GlyphSphere, glyphSteps, glyphSteps);
+                // A sphere cannot be meshed with zero divisions, so Steps 0 gives no vectors, as
+                // in the flat star.
+                Mesh creation = glyphSteps > 0 ? Mesh.CreateFromSphere(GlyphSphere, glyphSteps, glyphSteps) : new Mesh();
                 creation.Vertices.CombineIdentical(true, true);
                 Point3d[] glyph = creation.Vertices.ToPoint3dArray();
                 for (int i = 0; i < creation.Vertices.Count; i++)
