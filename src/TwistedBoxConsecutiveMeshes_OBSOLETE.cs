@@ -180,10 +180,17 @@ namespace Braravel.Components
                                         else
                                         {
                                             Curve temp = Curve.CreateInterpolatedCurve(verts, D_deg, distributions[I_intType - 1]);
+                                            // Repeated points can leave no path; this vertex is then
+                                            // blended straight from mesh i to mesh i + 1.
+                                            if (temp == null)
+                                            {
+                                                nPts[k] = verts[i] + (verts[i + 1] - verts[i]) * W_params[j];
+                                                continue;
+                                            }
                                             interpolation = temp.ToNurbsCurve();
                                         }
                                         // The path is normalised to 0-1 before ClosestPoint and
-                                        // Split, so the split parameters are on a known scale.
+                                        // Trim, so the trim parameters are on a known scale.
                                         interpolation.Domain = baseDomain;
 
                                         List<double> interpolationParams = new List<double>();
@@ -198,7 +205,15 @@ namespace Braravel.Components
                                             interpolationParams.Add(param);
                                         }
 
-                                        Curve[] splitInt = interpolation.Split(interpolationParams);
+                                        Curve[] splitInt = new Curve[verts.Count - 1];
+                                        double t0 = i == 0 ? baseDomain.Min : interpolationParams[i - 1];
+                                        double t1 = i == verts.Count - 2 ? baseDomain.Max : interpolationParams[i];
+                                        splitInt[i] = t1 > t0 ? interpolation.Trim(t0, t1) : null;
+                                        if (splitInt[i] == null)
+                                        {
+                                            nPts[k] = verts[i];
+                                            continue;
+                                        }
                                         // Only the piece between mesh i and mesh i + 1 is used. It
                                         // gets its own 0-1 domain so {w} measures along that span
                                         // alone, not along the whole path.

@@ -319,6 +319,17 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TwistedBoxConsecutiveMeshesOfOldDocumentsTakeARepeatedOrStillMesh()
+        {
+            var repeated = Runner.Solve("TwistedBoxConsecutiveMeshes_OBSOLETE", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "I=1");
+            var still = Runner.Solve("TwistedBoxConsecutiveMeshes_OBSOLETE", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(0))), "M=@m", "I=1");
+            Assert.All(Corners(repeated, 7), p => Assert.Equal(0, p.Z, 9));
+            Near(Pt(2, 2, 2), Corners(repeated, 15)[6]);
+            Assert.Equal(16, still.Items<Point3d[]>(0).Count);
+            Assert.All(Corners(still, 15), p => Assert.Equal(0, p.Z, 9));
+        }
+
+        [Fact]
         public void TwistedBoxThroughMeshesLayersOverAllMeshes()
         {
             // w 0.5 of three meshes is the middle mesh at z 2, so each layer is two units high.
