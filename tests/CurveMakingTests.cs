@@ -239,6 +239,15 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void BlendConsecutiveMeshesTakesARepeatedOrStillMesh()
+        {
+            var repeated = Runner.Solve("BlndConMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(2))), "M=@m", "F=0.5", "I=1");
+            var still = Runner.Solve("BlndConMshs", Solved.Doc(("m", Grid(0)), ("m", Grid(0)), ("m", Grid(0))), "M=@m", "F=0.5", "I=1");
+            Assert.Equal(new double[] { 0, 1 }, repeated.Items<Mesh>(0).Select(m => (double)m.Vertices[8].Z));
+            Assert.Equal(new double[] { 0, 0 }, still.Items<Mesh>(0).Select(m => (double)m.Vertices[8].Z));
+        }
+
+        [Fact]
         public void BlendThroughMeshesMapsEachVertexFactorOverAllMeshes()
         {
             var mesh = Solve("BlndThruMshs", "M=@m3", "F=0.5", "F=1", "F=0").Items<Mesh>(0).Single();

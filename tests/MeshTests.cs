@@ -146,6 +146,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void BlendConsecutiveMeshesKeepsARepeatedColour()
+        {
+            // Red, red, blue on a chord path: the first pair stays red, the second blends halfway to blue.
+            var doc = Solved.Doc(("c", Grid(0, 1, Red)), ("c", Grid(1, 1, Red)), ("c", Grid(2, 1, Blue)));
+            var blends = Runner.Solve("BlndConMshs", doc, "M=@c", "F=0.5", "I=1", "C=2").Items<Mesh>(0);
+            Assert.Equal(new[] { Red.ToArgb() }, Argb(blends[0]));
+            Assert.Equal(new[] { Color.FromArgb(128, 0, 128).ToArgb() }, Argb(blends[1]));
+        }
+
+        [Fact]
         public void TweenTwoMeshesMovesEveryVertexByTheFactor()
         {
             var component = Runner.Solve("Twn2Mshs", Doc(), "A=@a", "B=@b", "F=0.25", "F=1.5", "C=true");

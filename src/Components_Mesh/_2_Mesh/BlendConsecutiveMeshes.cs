@@ -169,6 +169,13 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                 // chord, square-root chord and uniform. The periodic versions are
                                 // used when looping back.
                                 Curve interpCurve = Curve.CreateInterpolatedCurve(vertexBlendPath, degree, knotStyleList[interpolation - 1]);
+                                // Repeated points can leave no path, or fewer pieces than pairs below; this
+                                // vertex is then blended straight from mesh i to mesh i+1.
+                                if (interpCurve == null)
+                                {
+                                    vertices[j] = vertexBlendPath[i] + (vertexBlendPath[i + 1] - vertexBlendPath[i]) * factorsList[j];
+                                    continue;
+                                }
                                 curve = interpCurve.ToNurbsCurve();
                             }
                             // Resetting the domain to 0..1 means the ClosestPoint parameters and
@@ -186,6 +193,11 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                                 localCurveMeshSplits.Add(blendCurveParam);
                             }
                             Curve[] splitCurves = curve.Split(localCurveMeshSplits);
+                            if (splitCurves == null || splitCurves.Length != vertexBlendPath.Count - 1)
+                            {
+                                vertices[j] = vertexBlendPath[i] + (vertexBlendPath[i + 1] - vertexBlendPath[i]) * factorsList[j];
+                                continue;
+                            }
                             // Reparameterising segment i to 0..1 lets a factor be used directly as
                             // a position between mesh i and mesh i+1.
                             splitCurves[i].Domain = domain;
@@ -382,14 +394,20 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     else
                     {
                         Curve interpCurve = Curve.CreateInterpolatedCurve(points, degree, knotStyleList[interpolation - 1]);
-                        curve = interpCurve.ToNurbsCurve();
+                        curve = interpCurve?.ToNurbsCurve();
                     }
-                    curve.Domain = domain;
+                    if (curve != null)
+                    {
+                        curve.Domain = domain;
+                    }
+                    // Equal consecutive colours leave fewer path pieces than colour pairs, so such
+                    // a vertex blends straight.
+                    for (int j = 1; j < points.Count; j++) { if (points[j] == points[j - 1]) { curve = null; } }
                 }
                 
                 // With linear interpolation or fewer than three colours, the channels are blended
                 // in a straight line, matching the fast method.
-                if (interpolation == 0 || colors.Count < 3)
+                if (interpolation == 0 || colors.Count < 3 || curve == null)
                 {
                     for (int j = 0; j < colors.Count - 1; j++)
                     {
