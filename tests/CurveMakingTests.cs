@@ -10,7 +10,7 @@ using Xunit;
 namespace Braravel.Tests
 {
     /// <summary>
-    /// The components of group 3 (curve making): tweens along interpolated paths, averages,
+    /// The curve-making components: tweens along interpolated paths, averages,
     /// offsets, rebuilds, fits, closings and blends of curves.
     /// </summary>
     public class CurveMakingTests
