@@ -9,7 +9,7 @@ using Xunit;
 namespace Braravel.Tests
 {
     /// <summary>
-    /// The Surface and Twisted Box components of group 4 (surfaces): averages and tweens of
+    /// The Surface and Twisted Box components: averages and tweens of
     /// surfaces, unsplit surfaces, spans, and twisted boxes made on, between and through surfaces
     /// and curves.
     /// </summary>
