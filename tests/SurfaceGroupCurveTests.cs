@@ -10,7 +10,7 @@ using Xunit;
 namespace Braravel.Tests
 {
     /// <summary>
-    /// The components of the surface group that tween, slide, map and scale curves, points and
+    /// The components that tween, slide, map and scale curves, points and
     /// planes (subcategories Curve, Number, Transform, Plane and Point), on lines and arcs whose
     /// results can be worked out by hand.
     /// </summary>
