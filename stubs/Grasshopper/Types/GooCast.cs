@@ -669,9 +669,7 @@ namespace Grasshopper.Kernel.Types
             for (int i = 0; i < nc.Points.Count; i++)
             {
                 ControlPoint cp = nc.Points[i];
-                double w = cp.Weight;
-                Point3d p = cp.Location;
-                nc.Points.SetPoint(i, xmorph.MorphPoint(p), w);
+                nc.Points.SetPoint(i, xmorph.MorphPoint(cp.Location), cp.Weight);
             }
             return nc;
         }
@@ -689,9 +687,7 @@ namespace Grasshopper.Kernel.Types
                 for (int v = 0; v < ns.Points.CountV; v++)
                 {
                     ControlPoint cp = ns.Points.GetControlPoint(u, v);
-                    double w = cp.Weight;
-                    Point3d p = cp.Location;
-                    ns.Points.SetPoint(u, v, xmorph.MorphPoint(p), w);
+                    ns.Points.SetPoint(u, v, xmorph.MorphPoint(cp.Location), cp.Weight);
                 }
             }
             return ns;
