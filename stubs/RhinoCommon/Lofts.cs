@@ -585,7 +585,7 @@ namespace Rhino.Geometry
             var list = new List<Curve>(shapes);
             if (list.Count == 0 || list.Exists(c => c == null))
                 return null;
-            double tol = tolerance > 0.0 ? tolerance : 0.001;
+            double tol = tolerance > 0.0 ? tolerance : CurveFitting.DefaultTolerance;
             double length = rail.GetLength();
             if (!(length > 0.0))
                 return null;
@@ -610,7 +610,7 @@ namespace Rhino.Geometry
             var list = new List<Curve>(shapes);
             if (list.Count == 0 || list.Exists(c => c == null))
                 return null;
-            double tol = tolerance > 0.0 ? tolerance : 0.001;
+            double tol = tolerance > 0.0 ? tolerance : CurveFitting.DefaultTolerance;
             double length1 = rail1.GetLength(), length2 = rail2.GetLength();
             if (!(length1 > 0.0) || !(length2 > 0.0))
                 return null;
