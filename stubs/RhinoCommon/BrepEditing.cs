@@ -67,7 +67,7 @@ public static class BrepEditing
         /// <summary>A brep with the shape of surfaceSource and the trim loops of trimSource.</summary>
         public static Brep CreateTrimmedSurface(BrepFace trimSource, Surface surfaceSource)
         {
-            return BrepOffsetting.CopyTrims(trimSource, surfaceSource, 0.001);
+            return BrepOffsetting.CopyTrims(trimSource, surfaceSource, CurveFitting.DefaultTolerance);
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Rhino.Geometry
     {
         internal static double Tol(double tolerance)
         {
-            return tolerance > 1e-9 ? tolerance : 0.001;
+            return tolerance > 1e-9 ? tolerance : CurveFitting.DefaultTolerance;
         }
 
         /// <summary>The root of i in a union-find forest of faces (halving the path on the way).</summary>
