@@ -202,7 +202,7 @@ namespace Rhino.Geometry
             Brep brep = faceList[0].Brep;
             if (brep == null)
                 return false;
-            double tol = 0.001;
+            double tol = CurveFitting.DefaultTolerance;
             double angle = RhinoMath.ToRadians(1.0);
             bool any = false;
             var result = new List<BrepEditFace>();
