@@ -45,18 +45,17 @@ namespace Braravel.Components.Components_Color._2_Color
             //1. Declare placeholder variables and assign input data
             Color InputColor = new Color();
             DA.GetData(0, ref InputColor);
-            bool InputDisableTransparency = false;
-            DA.GetData(1, ref InputDisableTransparency);
+            bool InputInvertAlpha = false;
+            DA.GetData(1, ref InputInvertAlpha);
 
             //2. Declare output variables
             Color InvertedColor = new Color();
 
             //4. Arrange into new variables
             int a = InputColor.A;
-            if (InputDisableTransparency == true)
+            if (InputInvertAlpha == true)
             {
-                // Despite the variable name, setting this flag inverts alpha instead of forcing it
-                // opaque: 200 becomes 55.
+                // Setting this flag inverts alpha: 200 becomes 55.
                 a = Math.Abs(InputColor.A - 255);
             }
             // Channels are 0..255, so Abs(x - 255) equals 255 - x: 30 becomes 225.
