@@ -58,8 +58,8 @@ namespace Braravel.Components.Components_Color._2_Color
             DA.GetData(2, ref InputJoin);
             int InputMirrorType = 0;
             DA.GetData(3, ref InputMirrorType);
-            bool InputDisableTransparency = false;
-            DA.GetData(4, ref InputDisableTransparency);
+            bool InputInvertAlpha = false;
+            DA.GetData(4, ref InputInvertAlpha);
 
             if (InputMirrorType < 0 || InputMirrorType > 1)
             {
@@ -80,7 +80,7 @@ namespace Braravel.Components.Components_Color._2_Color
             int? OutputSplitIndex;
 
             //options to take negative of alpha
-            if (InputDisableTransparency == true)
+            if (InputInvertAlpha == true)
             {
                 for (int c = 0; c < MirroredColors.Count; c++)
                 {
