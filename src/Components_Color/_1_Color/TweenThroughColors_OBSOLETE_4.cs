@@ -441,12 +441,10 @@ namespace Braravel.Components.Components_Color._1_Color
                         int a = 255;
                         if (tweenAlpha)
                         {
-                            int aNew = colors[which_segment_tquery].A;
-                            int aOld = colors[which_segment_tquery + 1].A;
-                            // Despite the names, aNew is the start color's alpha and aOld is the
-                            // end color's, so an alpha factor of 0 gives the segment's first
-                            // color.
-                            a = Convert.ToInt32(aNew + (aOld - aNew) * newlen);
+                            int aStart = colors[which_segment_tquery].A;
+                            int aEnd = colors[which_segment_tquery + 1].A;
+                            // An alpha factor of 0 gives the segment's first color.
+                            a = Convert.ToInt32(aStart + (aEnd - aStart) * newlen);
                         }
 
                         int r2 = Convert.ToInt32(tweenColor_Brep.X);
