@@ -113,16 +113,15 @@ namespace Braravel.Components.Components_Plane._3_Plane
                     double LenNormIntUpper = 1.0;
 
                     double tempCrvLenLower = 0.0;
-                    // Named like a length, but it holds the largest plane index, which is the
-                    // upper end of the remapped range.
-                    double tempCrvLengthFull = (planes.Count - 1);
+                    // The largest plane index is the upper end of the remapped range.
+                    double lastPlaneIndex = (planes.Count - 1);
                     
                     for (int i = 0; i < factors.Count; i++)
                     {
                         // Maps 0 to 1 onto 0 to Count-1: with 5 planes a factor of 0.5 becomes 2.0
                         // and 1.0 becomes 4.0. Values outside 0 to 1 map outside that range and
                         // are clamped below.
-                        factors[i] = tempCrvLenLower + (factors[i] - LenNormIntLower) * (tempCrvLengthFull - tempCrvLenLower) / (LenNormIntUpper - LenNormIntLower);
+                        factors[i] = tempCrvLenLower + (factors[i] - LenNormIntLower) * (lastPlaneIndex - tempCrvLenLower) / (LenNormIntUpper - LenNormIntLower);
                     }
                 }
 
