@@ -112,7 +112,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                     double LenNormIntLower = 0.0;
                     double LenNormIntUpper = 1.0;
 
-                    double tempCrvLenLower = 0.0;
+                    double firstPlaneIndex = 0.0;
                     // The largest plane index is the upper end of the remapped range.
                     double lastPlaneIndex = (planes.Count - 1);
                     
@@ -121,7 +121,7 @@ namespace Braravel.Components.Components_Plane._3_Plane
                         // Maps 0 to 1 onto 0 to Count-1: with 5 planes a factor of 0.5 becomes 2.0
                         // and 1.0 becomes 4.0. Values outside 0 to 1 map outside that range and
                         // are clamped below.
-                        factors[i] = tempCrvLenLower + (factors[i] - LenNormIntLower) * (lastPlaneIndex - tempCrvLenLower) / (LenNormIntUpper - LenNormIntLower);
+                        factors[i] = firstPlaneIndex + (factors[i] - LenNormIntLower) * (lastPlaneIndex - firstPlaneIndex) / (LenNormIntUpper - LenNormIntLower);
                     }
                 }
 
