@@ -65,13 +65,13 @@ namespace Braravel.Components.Components_Transform._5_Transform
             if (factorY <= 0.001) { factorY = 0.001; }
             if (factorZ <= 0.001) { factorZ = 0.001; }
             GH_Transform ghTrans = new GH_Transform();
-            bool flag = DA.GetData(0, ref obj);
+            bool validGeometryInput = DA.GetData(0, ref obj);
             IGH_GeometricGoo tempResultantGeometry = null;
             IGH_GeometricGoo resultantGeometry = null;
             double curveLength = 0.0;
             // An invalid plane skips scaling and leaves the result null, which reports the error
             // below.
-            if ((flag) && (obj != null) && plane.IsValid)
+            if ((validGeometryInput) && (obj != null) && plane.IsValid)
             {
                 ITransform itrans1 = new Scale(plane, factorX, factorY, factorZ);
                 tempResultantGeometry = obj.DuplicateGeometry();

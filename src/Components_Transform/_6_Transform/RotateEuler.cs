@@ -118,12 +118,12 @@ namespace Braravel.Components.Components_Transform._6_Transform
             planeAxis3.Transform(Transform.Rotation((degree3 * (Math.PI / 180)), axis3Vector, planeStart.Origin));
 
             // Transform geometry
-            bool flag = DA.GetData(0, ref obj);
+            bool validGeometryInput = DA.GetData(0, ref obj);
             // Only the final plane defines the geometry transform; the intermediate planes are
             // outputs only.
             ITransform itrans = new Grasshopper.Kernel.Types.Transforms.Orientation(planeStart, planeAxis3);
             IGH_GeometricGoo resultantGeometry = null;
-            if ((flag) && (obj != null))
+            if ((validGeometryInput) && (obj != null))
             {
                 resultantGeometry = obj.DuplicateGeometry();
                 resultantGeometry = resultantGeometry.Transform(itrans.ToMatrix());

@@ -87,12 +87,12 @@ namespace Braravel.Components.Components_Transform._6_Transform
             planeResult = planeResultant;
 
             // Transform geometry
-            bool flag = DA.GetData(0, ref obj);
+            bool validGeometryInput = DA.GetData(0, ref obj);
             // The transform maps Pl¹ onto the result plane, so the geometry is taken to sit
             // relative to Pl¹, not to the world.
             ITransform itrans = new Grasshopper.Kernel.Types.Transforms.Orientation(planeStart, planeResult);
             IGH_GeometricGoo resultantGeometry = null;
-            if ((flag) && (obj != null))
+            if ((validGeometryInput) && (obj != null))
             {
                 resultantGeometry = obj.DuplicateGeometry();
                 resultantGeometry = resultantGeometry.Transform(itrans.ToMatrix());

@@ -116,12 +116,12 @@ namespace Braravel.Components.Components_Transform._6_Transform
             planeAxis3.Transform(Transform.Rotation((degree3 * (Math.PI / 180)), axis3Vector, planeStart.Origin));
 
             // Transform geometry
-            bool flag = DA.GetData(0, ref obj);
+            bool validGeometryInput = DA.GetData(0, ref obj);
             // The transform maps the base plane onto the final plane, so the combined rotation
             // applies once to the geometry.
             ITransform itrans = new Grasshopper.Kernel.Types.Transforms.Orientation(planeStart, planeAxis3);
             IGH_GeometricGoo resultantGeometry = null;
-            if ((flag) && (obj != null))
+            if ((validGeometryInput) && (obj != null))
             {
                 resultantGeometry = obj.DuplicateGeometry();
                 resultantGeometry = resultantGeometry.Transform(itrans.ToMatrix());
