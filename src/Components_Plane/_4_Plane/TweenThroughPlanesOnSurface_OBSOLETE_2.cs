@@ -150,8 +150,8 @@ namespace Braravel.Components.Components_Plane._4_Plane
                     Point3d targetOrigin = planes[planeIndex[i] + 1].Origin;
                     // The origin is blended in world space but only its orientation is kept; the
                     // position used later is recomputed in surface parameter space.
-                    Vector3d travel = (Vector3d)(targetOrigin - sourceOrigin) * tweenFactor[i];
-                    tweenOrigin = (Point3d)sourceOrigin + travel;
+                    Vector3d travel = (targetOrigin - sourceOrigin) * tweenFactor[i];
+                    tweenOrigin = sourceOrigin + travel;
                     planeOrigins.Add(tweenOrigin);
 
                     // Create tween horizontal orientation
@@ -184,13 +184,13 @@ namespace Braravel.Components.Components_Plane._4_Plane
                         Vector3d targetX = planes[planeIndex[i] + 1].XAxis;
                         // Axis blending mixes the raw vectors linearly. The Plane constructor then
                         // makes the axes orthonormal, so tweenY and the plane's Y axis can differ.
-                        Vector3d travelX = (Vector3d)(targetX - sourceX) * tweenFactor[i];
+                        Vector3d travelX = (targetX - sourceX) * tweenFactor[i];
                         Vector3d tweenX = sourceX + travelX;
 
                         // Create Y axis line
                         Vector3d sourceY = planes[planeIndex[i]].YAxis;
                         Vector3d targetY = planes[planeIndex[i] + 1].YAxis;
-                        Vector3d travelY = (Vector3d)(targetY - sourceY) * tweenFactor[i];
+                        Vector3d travelY = (targetY - sourceY) * tweenFactor[i];
                         Vector3d tweenY = sourceY + travelY;
 
                         Plane tweenPlane = new Plane(tweenOrigin, tweenX, tweenY);
@@ -200,8 +200,8 @@ namespace Braravel.Components.Components_Plane._4_Plane
                         // Finds the vector halfway between the unitized blended Y and the plane's
                         // Y axis. The plane is rotated toward it to split the difference lost when
                         // the axes were made orthogonal.
-                        Vector3d diff = (Vector3d)((tweenY - tweenPlane.YAxis) * 0.5);
-                        Vector3d half = (Vector3d)(tweenPlane.YAxis + diff);
+                        Vector3d diff = (tweenY - tweenPlane.YAxis) * 0.5;
+                        Vector3d half = tweenPlane.YAxis + diff;
 
                         tweenPlane.Transform(Transform.Rotation(tweenPlane.YAxis, half, tweenOrigin));
 
