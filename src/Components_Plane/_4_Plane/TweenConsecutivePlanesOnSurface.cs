@@ -228,8 +228,8 @@ namespace Braravel.Components.Components_Plane._4_Plane
                         {
                             Point3d plotA = pullPoints[i];
                             Point3d plotB = pullPoints[i + 1];
-                            Vector3d travel = (Vector3d)(plotB - plotA) * factor;
-                            plot = (Point3d)plotA + travel;
+                            Vector3d travel = (plotB - plotA) * factor;
+                            plot = plotA + travel;
                         }
                         else
                         {
@@ -295,13 +295,13 @@ namespace Braravel.Components.Components_Plane._4_Plane
                             // Create X axis line
                             Vector3d sourceX = planes[i].XAxis;
                             Vector3d targetX = planes[i + 1].XAxis;
-                            Vector3d travelX = (Vector3d)(targetX - sourceX) * factor;
+                            Vector3d travelX = (targetX - sourceX) * factor;
                             Vector3d tweenX = sourceX + travelX;
 
                             // Create Y axis line
                             Vector3d sourceY = planes[i].YAxis;
                             Vector3d targetY = planes[i + 1].YAxis;
-                            Vector3d travelY = (Vector3d)(targetY - sourceY) * factor;
+                            Vector3d travelY = (targetY - sourceY) * factor;
                             Vector3d tweenY = sourceY + travelY;
 
                             // The blended axes are made orthonormal here, so tweenY and the
@@ -313,8 +313,8 @@ namespace Braravel.Components.Components_Plane._4_Plane
                             // Finds the halfway vector between the plane's Y axis and the unitized
                             // blended Y. Rotating toward it splits the difference lost when the
                             // axes were made orthogonal.
-                            Vector3d diff = (Vector3d)((tweenY - tweenPlane.YAxis) * 0.5);
-                            Vector3d half = (Vector3d)(tweenPlane.YAxis + diff);
+                            Vector3d diff = (tweenY - tweenPlane.YAxis) * 0.5;
+                            Vector3d half = tweenPlane.YAxis + diff;
 
                             tweenPlane.Transform(Transform.Rotation(tweenPlane.YAxis, half, pullPoint));
                             resultPlanes.Add(tweenPlane);
