@@ -192,9 +192,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
 
                         Plane tweenPoint = new Plane(tweenOrigin, plane2.XAxis, plane2.YAxis);
 
-                        Plane tween = tweenPoint;
-
-                        tweenInterp.Add(tween);
+                        tweenInterp.Add(tweenPoint);
 
                     }
                     // If a linear tween
@@ -224,9 +222,7 @@ namespace Braravel.Components.Components_Plane._4_Plane
 
                         tweenPoint.Transform(Transform.Rotation(tweenPoint.YAxis, tweenFlip, tweenOrigin));
 
-                        Plane tween = tweenPoint;
-
-                        tweenInterp.Add(tween);
+                        tweenInterp.Add(tweenPoint);
                     }
                 }
 
