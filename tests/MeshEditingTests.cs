@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Braravel.Tests
 {
-    public class MeshGroupTests
+    public class MeshEditingTests
     {
         /// <summary>Box mesh x0..x1, y0..y1, z0..z1: 8 welded vertices, quads pointing out, the
         /// sides listed in <paramref name="skip"/> (0 bottom, 1 top, 2..5 around) left out.</summary>
