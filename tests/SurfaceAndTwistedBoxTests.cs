@@ -13,7 +13,7 @@ namespace Braravel.Tests
     /// surfaces, unsplit surfaces, spans, and twisted boxes made on, between and through surfaces
     /// and curves.
     /// </summary>
-    public class SurfaceGroupTests
+    public class SurfaceAndTwistedBoxTests
     {
         private static Point3d Pt(double x, double y, double z = 0) => new Point3d(x, y, z);
 
