@@ -14,7 +14,7 @@ namespace Braravel.Tests
     /// planes (subcategories Curve, Number, Transform, Plane and Point), on lines and arcs whose
     /// results can be worked out by hand.
     /// </summary>
-    public class SurfaceGroupCurveTests
+    public class SurfaceBasedCurveTests
     {
         private static readonly double R45 = Math.Sqrt(0.5);
 
