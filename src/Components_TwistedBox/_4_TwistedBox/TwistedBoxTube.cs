@@ -35,7 +35,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
     protected override void RegisterOutputParams(GH_OutputParamManager pManager)
     {
       Parameter_TwistedBox param = new Parameter_TwistedBox();
-      pManager.AddParameter(param as SquishyXMorphs.Parameter_TwistedBox, "Twisted Boxes", "TB", "Resulting twisted box tube array along curve", GH_ParamAccess.list);
+      pManager.AddParameter(param, "Twisted Boxes", "TB", "Resulting twisted box tube array along curve", GH_ParamAccess.list);
     }
 
     /// <summary>
@@ -257,14 +257,14 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // order so every box has the same orientation.
             List<Point3d> tempPoints = new List<Point3d>
               {
-                ptsB[(int)meshParamsW[q + 1].Faces[j].A],
-                ptsB[(int)meshParamsW[q + 1].Faces[j].B],
-                ptsB[(int)meshParamsW[q + 1].Faces[j].C],
-                ptsB[(int)meshParamsW[q + 1].Faces[j].D],
-                ptsA[(int)meshParamsW[q].Faces[j].A],
-                ptsA[(int)meshParamsW[q].Faces[j].B],
-                ptsA[(int)meshParamsW[q].Faces[j].C],
-                ptsA[(int)meshParamsW[q].Faces[j].D]
+                ptsB[meshParamsW[q + 1].Faces[j].A],
+                ptsB[meshParamsW[q + 1].Faces[j].B],
+                ptsB[meshParamsW[q + 1].Faces[j].C],
+                ptsB[meshParamsW[q + 1].Faces[j].D],
+                ptsA[meshParamsW[q].Faces[j].A],
+                ptsA[meshParamsW[q].Faces[j].B],
+                ptsA[meshParamsW[q].Faces[j].C],
+                ptsA[meshParamsW[q].Faces[j].D]
               };
             GH_TwistedBox gh_twistedBoxNoodle = new GH_TwistedBox(tempPoints);
             GHTwistedBoxTube.Add(gh_twistedBoxNoodle);
