@@ -133,7 +133,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                 }
 
                 // ABSOLUTE DEGREE
-                curvature_degree = (int)Math.Abs(curvature_degree);
+                curvature_degree = Math.Abs(curvature_degree);
 
                 // ONLY ODD DEGREES ARE SUPPORTED
                 if (curvature_degree <= 0 || curvature_degree % 2 == 0)
