@@ -110,7 +110,7 @@ namespace Braravel.Components.Components_TwistedBox._2_TwistedBox
                 List<NurbsCurve> tweenCurves = new List<NurbsCurve>();
                 List<CurveKnotStyle> knotStyles = new List<CurveKnotStyle>();
 
-                // With the operands of the test at 91 flipped to "or", paths are built for every
+                // With the operands of the warning test above flipped to "or", paths are built for every
                 // two-box input except linear degree-1 ones.
                 if (interpolateInput != 0 || twistedBoxInput.Count >= 3 || degreeInput != 1)
                 {
