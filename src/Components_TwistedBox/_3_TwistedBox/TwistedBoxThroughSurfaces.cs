@@ -228,8 +228,8 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 {
                     if (normalized)
                     {
-                        double divisionWOldMax = 0.0;
-                        double divisionWOldMin = 1.0;
+                        double divisionWOldMin = 0.0;
+                        double divisionWOldMax = 1.0;
                         double divisionWNewMin = 0.0;
                         double divisionWNewMax = surfaces.Count - 1;
                         for (int i = 0; i < divisionW.Count; i++)
@@ -237,7 +237,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                             // This maps w from 0..1 onto 0..(surfaces.Count - 1). With four
                             // surfaces, 0.5 becomes 1.5, which means halfway between surface 1 and
                             // surface 2.
-                            divisionW[i] = divisionWNewMin + ((divisionW[i] - divisionWOldMax) * (divisionWNewMax - divisionWNewMin) / (divisionWOldMin - divisionWOldMax));
+                            divisionW[i] = divisionWNewMin + ((divisionW[i] - divisionWOldMin) * (divisionWNewMax - divisionWNewMin) / (divisionWOldMax - divisionWOldMin));
                         }
                     }
                 }
@@ -245,17 +245,17 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 {
                     if (!normalized)
                     {
-                        double divisionWOldMax = 0.0;
+                        double divisionWOldMin = 0.0;
                         // The divisor here is surfaces.Count - 1, so with two surfaces the mapping
                         // divides by 1.
-                        double divisionWOldMin = surfaces.Count - 1;
+                        double divisionWOldMax = surfaces.Count - 1;
                         double divisionWNewMin = 0.0;
                         double divisionWNewMax = 1.0;
                         for (int i = 0; i < divisionW.Count; i++)
                         {
                             // This maps w from surface indices back to 0..1. With four surfaces,
                             // 1.5 becomes 0.5.
-                            divisionW[i] = divisionWNewMin + ((divisionW[i] - divisionWOldMax) * (divisionWNewMax - divisionWNewMin) / (divisionWOldMin - divisionWOldMax));
+                            divisionW[i] = divisionWNewMin + ((divisionW[i] - divisionWOldMin) * (divisionWNewMax - divisionWNewMin) / (divisionWOldMax - divisionWOldMin));
                         }
                     }
                 }
