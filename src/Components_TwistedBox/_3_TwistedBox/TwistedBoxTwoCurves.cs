@@ -588,9 +588,9 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             }
 
             //create a brep twisted box from the points
-            double lenth = (uParams.Count - 1) * (vParams.Count - 1) * (wParams.Count - 1);
+            double boxCount = (uParams.Count - 1) * (vParams.Count - 1) * (wParams.Count - 1);
             List<GH_TwistedBox> boxes = new List<GH_TwistedBox>();
-            for (int i = 0; i < lenth; i++)
+            for (int i = 0; i < boxCount; i++)
             {
                 List<Point3d> pts = new List<Point3d>();
 
