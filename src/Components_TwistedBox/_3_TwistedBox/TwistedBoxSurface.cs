@@ -109,7 +109,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
             // Box count is the product of the span counts; e.g. the default 5, 5 and 3 values give
             // 4 x 4 x 2 = 32 boxes.
-            double layer = (paramU.Count - 1) * (paramV.Count - 1) * (paramW.Count - 1);
+            double boxCount = (paramU.Count - 1) * (paramV.Count - 1) * (paramW.Count - 1);
 
             // Point sampling runs before refit, so when both are set the refit works on the
             // already rebuilt surface.
@@ -360,7 +360,7 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
             // The corner order is u0v0, u1v0, u1v1, u0v1 on the bottom, then the same order on the
             // top.
-            for (int i = 0; i < layer; i++)
+            for (int i = 0; i < boxCount; i++)
             {
                 List<Point3d> BoxPoints = new List<Point3d>();
                 BoxPoints.Add(botPointsUVW[i]);
