@@ -326,13 +326,13 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                         var desiredRangeMax = 1.0;
                         var desiredWidthMin = isoCrvVParams[k];
                         var desiredWidthMax = isoCrvVParams[k + 1];
-                        var vParam = uParams[i];
+                        var uParam = uParams[i];
                         // The u parameter is mapped from 0..1 into this pair's span. For example,
                         // u = 0.25 between curve positions 0.4 and 0.6 gives 0.4 + 0.25 × 0.2 =
                         // 0.45. The source range is 0..1, so the divisor is 1.
-                        vParam = desiredWidthMin + (uParams[i] - desiredRangeMin) * (desiredWidthMax - desiredWidthMin) / (desiredRangeMax - desiredRangeMin);
+                        uParam = desiredWidthMin + (uParams[i] - desiredRangeMin) * (desiredWidthMax - desiredWidthMin) / (desiredRangeMax - desiredRangeMin);
 
-                        var uParameter = surface.Domain(0).ParameterAt(vParam);
+                        var uParameter = surface.Domain(0).ParameterAt(uParam);
                         // IsoCurve(1, u) holds the first surface parameter fixed. The resulting
                         // curve runs along the input curves' direction at that position.
                         var curve = surface.IsoCurve(1, uParameter);
