@@ -117,7 +117,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                     }
                 }
             }
-            List<NurbsCurve> vectors = new List<NurbsCurve>();
+            List<NurbsCurve> rails = new List<NurbsCurve>();
             GH_Vector gh_Vector = direction as GH_Vector;
             Curve curve = null;
             // This runs before the vector and point checks, so whenever direction converts to a
@@ -135,7 +135,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 for (int i = 0; i < 4; i++)
                 {
                     Line line = new Line(profilePoints[i], vector);
-                    vectors.Add(line.ToNurbsCurve());
+                    rails.Add(line.ToNurbsCurve());
                 }
             }
             else if (curve is object)
@@ -147,7 +147,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                     Vector3d vec = new Vector3d(profilePoints[i] - curve.PointAtStart);
                     Curve curveCopy = curve.DuplicateCurve();
                     curveCopy.Transform(Transform.Translation(vec));
-                    vectors.Add(curveCopy.ToNurbsCurve());
+                    rails.Add(curveCopy.ToNurbsCurve());
                 }
             }
             else if (gH_Point is object)
@@ -161,7 +161,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 for (int i = 0; i < 4; i++)
                 {
                     Line line = new Line(profilePoints[i], point);
-                    vectors.Add(line.ToNurbsCurve());
+                    rails.Add(line.ToNurbsCurve());
                 }
             }
             else
@@ -176,10 +176,10 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // All rails are reparameterised to 0..1, so weighted {t} values read as fractions of
             // each rail's parameter domain.
             Interval interval = new Interval(0.0, 1.0);
-            vectors[0].Domain = interval;
-            vectors[1].Domain = interval;
-            vectors[2].Domain = interval;
-            vectors[3].Domain = interval;
+            rails[0].Domain = interval;
+            rails[1].Domain = interval;
+            rails[2].Domain = interval;
+            rails[3].Domain = interval;
             // N parameters give N-1 boxes; an empty list gives no boxes.
             for (int i = 0; i < parameterTs.Count - 1; i++)
             {
@@ -190,27 +190,27 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                     GH_TwistedBox twistedBox = new GH_TwistedBox();
                     // Corners 0-3 come from rails 3 and 2, and corners 4-7 from rails 0 and 1,
                     // each at t[i] then t[i+1]; the loft component uses the same corner order.
-                    twistedBox.Corner(0, vectors[3].PointAtNormalizedLength(parameterTs[i]));
-                    twistedBox.Corner(1, vectors[2].PointAtNormalizedLength(parameterTs[i]));
-                    twistedBox.Corner(2, vectors[2].PointAtNormalizedLength(parameterTs[i + 1]));
-                    twistedBox.Corner(3, vectors[3].PointAtNormalizedLength(parameterTs[i + 1]));
-                    twistedBox.Corner(4, vectors[0].PointAtNormalizedLength(parameterTs[i]));
-                    twistedBox.Corner(5, vectors[1].PointAtNormalizedLength(parameterTs[i]));
-                    twistedBox.Corner(6, vectors[1].PointAtNormalizedLength(parameterTs[i + 1]));
-                    twistedBox.Corner(7, vectors[0].PointAtNormalizedLength(parameterTs[i + 1]));
+                    twistedBox.Corner(0, rails[3].PointAtNormalizedLength(parameterTs[i]));
+                    twistedBox.Corner(1, rails[2].PointAtNormalizedLength(parameterTs[i]));
+                    twistedBox.Corner(2, rails[2].PointAtNormalizedLength(parameterTs[i + 1]));
+                    twistedBox.Corner(3, rails[3].PointAtNormalizedLength(parameterTs[i + 1]));
+                    twistedBox.Corner(4, rails[0].PointAtNormalizedLength(parameterTs[i]));
+                    twistedBox.Corner(5, rails[1].PointAtNormalizedLength(parameterTs[i]));
+                    twistedBox.Corner(6, rails[1].PointAtNormalizedLength(parameterTs[i + 1]));
+                    twistedBox.Corner(7, rails[0].PointAtNormalizedLength(parameterTs[i + 1]));
                     twistedBoxes.Add(twistedBox);
                 }
                 else
                 {
                     GH_TwistedBox twistedBox = new GH_TwistedBox();
-                    twistedBox.Corner(0, vectors[3].PointAt(parameterTs[i]));
-                    twistedBox.Corner(1, vectors[2].PointAt(parameterTs[i]));
-                    twistedBox.Corner(2, vectors[2].PointAt(parameterTs[i + 1]));
-                    twistedBox.Corner(3, vectors[3].PointAt(parameterTs[i + 1]));
-                    twistedBox.Corner(4, vectors[0].PointAt(parameterTs[i]));
-                    twistedBox.Corner(5, vectors[1].PointAt(parameterTs[i]));
-                    twistedBox.Corner(6, vectors[1].PointAt(parameterTs[i + 1]));
-                    twistedBox.Corner(7, vectors[0].PointAt(parameterTs[i + 1]));
+                    twistedBox.Corner(0, rails[3].PointAt(parameterTs[i]));
+                    twistedBox.Corner(1, rails[2].PointAt(parameterTs[i]));
+                    twistedBox.Corner(2, rails[2].PointAt(parameterTs[i + 1]));
+                    twistedBox.Corner(3, rails[3].PointAt(parameterTs[i + 1]));
+                    twistedBox.Corner(4, rails[0].PointAt(parameterTs[i]));
+                    twistedBox.Corner(5, rails[1].PointAt(parameterTs[i]));
+                    twistedBox.Corner(6, rails[1].PointAt(parameterTs[i + 1]));
+                    twistedBox.Corner(7, rails[0].PointAt(parameterTs[i + 1]));
                     twistedBoxes.Add(twistedBox);
                 }
             }
