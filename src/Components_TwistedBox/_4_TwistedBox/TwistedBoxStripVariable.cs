@@ -134,13 +134,13 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // offset to make the far side of the strip.
             var srf = NurbsSurface.CreateRuledSurface(rail1, rail2).ToBrep();
             var srfOffset = Brep.CreateFromOffsetFace(srf.Faces[0], thickness, GH_Component.DocumentTolerance(), false, false);
-            var breps = srfOffset.DuplicateEdgeCurves();
+            var edgeCurves = srfOffset.DuplicateEdgeCurves();
 
             // Edge 0 of the offset face is taken to lie over Rail 1 and edge 2 over Rail 2; edge 2
             // is reversed so both run the same way as the rails, since one parameter list is read
             // off each.
-            var insideRail = breps[2];
-            var outsideRail = breps[0];
+            var insideRail = edgeCurves[2];
+            var outsideRail = edgeCurves[0];
             insideRail.Reverse();
 
             // Every curve is reparameterised to 0..1 so that the weighted branch can feed the 0..1

@@ -136,13 +136,13 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // on follows the loft surface's normal.
             var srfOffset = srf.Offset(thickness, GH_Component.DocumentTolerance());
             var extrudeBrep = srfOffset.ToBrep();
-            var breps = extrudeBrep.DuplicateEdgeCurves();
+            var edgeCurves = extrudeBrep.DuplicateEdgeCurves();
 
             // These edge indices pick the offset edges taken to lie against Rail 2 and Rail 1; the
             // reversal makes the second one run the same way as Rail 1, since the parameters below
             // are read off both the same way.
-            var insideRail = breps[1];
-            var outsideRail = breps[3]; outsideRail.Reverse();
+            var insideRail = edgeCurves[1];
+            var outsideRail = edgeCurves[3]; outsideRail.Reverse();
 
             // Every curve is reparameterised to 0..1 so that the weighted branch can feed the 0..1
             // parameters straight to PointAt; changing the domains of the rails also changes the
