@@ -68,8 +68,8 @@ namespace Braravel.Components.Components_TwistedBox._6_TwistedBox
             {
                 // Each box is wrapped in a new GH_TwistedBox built from the input, so the list
                 // being tested is separate from the input list.
-                SquishyXMorphs.GH_TwistedBox octree = new SquishyXMorphs.GH_TwistedBox(boxes[i]);
-                TBoxTestInclusionList.Add(new TBoxInclusionParallel(octree));
+                SquishyXMorphs.GH_TwistedBox newTB = new SquishyXMorphs.GH_TwistedBox(boxes[i]);
+                TBoxTestInclusionList.Add(new TBoxInclusionParallel(newTB));
             }
 
             //For output
