@@ -76,23 +76,23 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
             }
 
             List<Mesh> ParamMeshes = new List<Mesh>();
-            var origFaces = mesh.Vertices.ToPoint3dArray();
-            var offsetFaces = offset.Vertices.ToPoint3dArray();
+            var origVertices = mesh.Vertices.ToPoint3dArray();
+            var offsetVertices = offset.Vertices.ToPoint3dArray();
 
             for (int i = 0; i < parameters.Count; i++)
             {
-                Point3d[] paramFaces = new Point3d[origFaces.Length];
+                Point3d[] paramVertices = new Point3d[origVertices.Length];
 
-                for (int j = 0; j < origFaces.Length; j++)
+                for (int j = 0; j < origVertices.Length; j++)
                 {
                     // Each layer moves every vertex by the fraction w toward its offset; e.g. w =
                     // 0.5 with a 2-unit thickness puts the layer about 1 unit out.
-                    Vector3d v = (offsetFaces[j] - origFaces[j]) * parameters[i];
-                    paramFaces[j] = origFaces[j] + v;
+                    Vector3d v = (offsetVertices[j] - origVertices[j]) * parameters[i];
+                    paramVertices[j] = origVertices[j] + v;
                 }
 
                 Mesh m = new Mesh();
-                m.Vertices.AddVertices(paramFaces);
+                m.Vertices.AddVertices(paramVertices);
                 // Every layer mesh copies the input face list, so face j refers to the same
                 // vertices on every layer.
                 m.Faces.AddFaces(mesh.Faces.ToArray()); 
@@ -103,22 +103,22 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
             for (int i = 0; i < ParamMeshes.Count - 1; i++)
             {
-                var botPlane = ParamMeshes[i].Vertices.ToPoint3dArray();
-                var topPlane = ParamMeshes[i + 1].Vertices.ToPoint3dArray();
+                var botVertices = ParamMeshes[i].Vertices.ToPoint3dArray();
+                var topVertices = ParamMeshes[i + 1].Vertices.ToPoint3dArray();
 
                 for (int j = 0; j < mesh.Faces.Count; j++)
                 {
                     if (mesh.Faces[j].IsQuad == true)
                     {
                         List<Point3d> layerBox = new List<Point3d>();
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].A]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].B]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].C]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].D]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].A]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].B]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].C]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].D]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].A]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].B]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].C]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].D]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].A]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].B]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].C]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].D]);
 
                         GH_TwistedBox b = new GH_TwistedBox(layerBox);
                         Boxes.Add(b);
@@ -129,14 +129,14 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                         // Triangles repeat corner A as a fourth corner, giving a box with a
                         // degenerate edge on each side.
                         List<Point3d> layerBox = new List<Point3d>();
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].A]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].B]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].C]);
-                        layerBox.Add(botPlane[ParamMeshes[i].Faces[j].A]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].A]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].B]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].C]);
-                        layerBox.Add(topPlane[ParamMeshes[i + 1].Faces[j].A]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].A]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].B]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].C]);
+                        layerBox.Add(botVertices[ParamMeshes[i].Faces[j].A]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].A]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].B]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].C]);
+                        layerBox.Add(topVertices[ParamMeshes[i + 1].Faces[j].A]);
 
                         GH_TwistedBox b = new GH_TwistedBox(layerBox);
                         Boxes.Add(b);
