@@ -168,33 +168,33 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
 
                         for (int j = 0; j < inMeshes[0].Vertices.Count; j++)
                         {
-                            List<Point3d> interpPlaneList = new List<Point3d>();
+                            List<Point3d> interpPoints = new List<Point3d>();
                             for (int k = 0; k < inMeshes.Count; k++)
                             {
-                                Point3d interpPlane = inMeshes[k].Vertices[j];
-                                interpPlaneList.Add(interpPlane);
+                                Point3d interpPoint = inMeshes[k].Vertices[j];
+                                interpPoints.Add(interpPoint);
                             }
                             // A curve is passed through vertex j of every mesh. It is split at the
                             // interior meshes, so segment index runs from mesh index to index + 1,
                             // and the point is taken at fraction val of that segment's length.
-                            Curve interpCurve = Curve.CreateInterpolatedCurve(interpPlaneList, 3, knotList[interpType - 1]);
+                            Curve interpCurve = Curve.CreateInterpolatedCurve(interpPoints, 3, knotList[interpType - 1]);
                             if (interpCurve == null)
                             {
-                                ptsW[j] = interpPlaneList[index] + (interpPlaneList[index + 1] - interpPlaneList[index]) * val;
+                                ptsW[j] = interpPoints[index] + (interpPoints[index + 1] - interpPoints[index]) * val;
                                 continue;
                             }
                             List<Double> interpParaList = new List<Double>();
-                            for (int k = 1; k < interpPlaneList.Count - 1; k++)
+                            for (int k = 1; k < interpPoints.Count - 1; k++)
                             {
                                 double t = 0;
-                                interpCurve.ClosestPoint(interpPlaneList[k], out t);
+                                interpCurve.ClosestPoint(interpPoints[k], out t);
                                 interpParaList.Add(t);
                             }
 
                             Curve[] interpSplit = interpCurve.Split(interpParaList);
-                            if (interpSplit == null || interpSplit.Length != interpPlaneList.Count - 1)
+                            if (interpSplit == null || interpSplit.Length != interpPoints.Count - 1)
                             {
-                                ptsW[j] = interpPlaneList[index] + (interpPlaneList[index + 1] - interpPlaneList[index]) * val;
+                                ptsW[j] = interpPoints[index] + (interpPoints[index + 1] - interpPoints[index]) * val;
                                 continue;
                             }
                             Interval dom = new Interval(0, 1);
