@@ -122,7 +122,7 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             }
 
             //EXTRACT FRAMES
-            List<Plane> points = new List<Plane>();
+            List<Plane> frames = new List<Plane>();
             for (int i = 0; i < srfUParams.Count; i++)
             {
                 List<double> uFrameParams = new List<double>();
@@ -143,22 +143,22 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                     Plane[] uFrames = inSplit.GetPerpendicularFrames(uFrameParams);
                     uFramePlanes = uFrames[1];
                 }
-                points.Add(uFramePlanes);
+                frames.Add(uFramePlanes);
             }
 
             //APPLY DIMENSIONS
             List<NurbsCurve> crvSet_1 = new List<NurbsCurve>();
             List<NurbsCurve> crvSet_2 = new List<NurbsCurve>();
-            for (int i = 0; i < points.Count; i++)
+            for (int i = 0; i < frames.Count; i++)
             {
                 // The circle is centred at the frame point given by the offset interval's (T0, T1)
                 // as plane x and y. (0, 0) puts the centre on the curve.
-                Circle crvDiameter_1 = new Circle(points[i], points[i].PointAt(offsetDom.T0, offsetDom.T1), Diameter / 2);
+                Circle crvDiameter_1 = new Circle(frames[i], frames[i].PointAt(offsetDom.T0, offsetDom.T1), Diameter / 2);
                 // Rotation 1 turns the circle about its own, possibly offset, centre; Rotation 2
                 // then turns it about the curve point. Degrees become radians here, e.g. 90 gives
                 // π/2.
-                crvDiameter_1.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_1, points[i].ZAxis, points[i].PointAt(offsetDom.T0, offsetDom.T1)));
-                crvDiameter_1.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_2, points[i].ZAxis, points[i].Origin));
+                crvDiameter_1.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_1, frames[i].ZAxis, frames[i].PointAt(offsetDom.T0, offsetDom.T1)));
+                crvDiameter_1.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_2, frames[i].ZAxis, frames[i].Origin));
                 crvSet_1.Add(crvDiameter_1.ToNurbsCurve());
                 // The inner radius is Diameter / 2 - Thickness. With the defaults 4 and 2 this is
                 // 0, so it is raised to the document tolerance to keep a real circle.
@@ -167,9 +167,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
                 {
                     crvSet_2_Thickness = GH_Component.DocumentTolerance();
                 }
-                Circle crvDiameter_2 = new Circle(points[i], points[i].PointAt(offsetDom.T0, offsetDom.T1), crvSet_2_Thickness);
-                crvDiameter_2.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_1, points[i].ZAxis, points[i].PointAt(offsetDom.T0, offsetDom.T1)));
-                crvDiameter_2.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_2, points[i].ZAxis, points[i].Origin));
+                Circle crvDiameter_2 = new Circle(frames[i], frames[i].PointAt(offsetDom.T0, offsetDom.T1), crvSet_2_Thickness);
+                crvDiameter_2.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_1, frames[i].ZAxis, frames[i].PointAt(offsetDom.T0, offsetDom.T1)));
+                crvDiameter_2.Transform(Transform.Rotation((Math.PI / 180.00) * Rotation_2, frames[i].ZAxis, frames[i].Origin));
                 crvSet_2.Add(crvDiameter_2.ToNurbsCurve());
             }
 
