@@ -200,27 +200,27 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                     {
                         double tt= 0.0;
 
-                        List<double> tweaker = new List<double>();
+                        List<double> paramSearch = new List<double>();
 
                         if(tsStart[i] == 0.0)
                         {
-                            tweaker.Add(tsStart[i]);
-                            tweaker.Add(1.0);
+                            paramSearch.Add(tsStart[i]);
+                            paramSearch.Add(1.0);
 
                             // Length parameters are asked for as a pair, and only the entry
                             // matching tsStart[i] is kept. This mirrors the frame workaround
                             // below. With t = 0.5, it gives the parameter where half the curve
                             // length is reached.
-                            double[] tVals = curve.NormalizedLengthParameters(tweaker.ToArray(), DocumentTolerance());
+                            double[] tVals = curve.NormalizedLengthParameters(paramSearch.ToArray(), DocumentTolerance());
 
                             tt = tVals[0];
                         }
                         else
                         {
-                            tweaker.Add(0.0);
-                            tweaker.Add(tsStart[i]);
+                            paramSearch.Add(0.0);
+                            paramSearch.Add(tsStart[i]);
 
-                            double[] tVals = curve.NormalizedLengthParameters(tweaker.ToArray(), DocumentTolerance());
+                            double[] tVals = curve.NormalizedLengthParameters(paramSearch.ToArray(), DocumentTolerance());
 
                             tt = tVals[1];
                         }
@@ -235,28 +235,28 @@ namespace Braravel.Components.Components_TwistedBox._3_TwistedBox
                 //Get a list of curve planes at t
                 for (int i = 0; i < ts.Count; i++)
                 {
-                    List<double> tally = new List<double>();
+                    List<double> paramSearch = new List<double>();
                     Plane cPlane = new Plane();
 
                     //Workaround for weird getcurvepalanes bug at t = 0/1.0, add arbitrary number slighty after 0/1.0, get frame of that, ignore the arbitrary number frame, add frame from 0/1.0
                     if (ts[i] == 0.0)
                     {
-                        tally.Add(ts[i]);
-                        tally.Add(1.0);
+                        paramSearch.Add(ts[i]);
+                        paramSearch.Add(1.0);
 
                         // Only the frame for ts[i] is used. The companion value 1.0 is only there
                         // so the call gets two parameters.
-                        Plane[] temp = curve.GetPerpendicularFrames(tally);
+                        Plane[] temp = curve.GetPerpendicularFrames(paramSearch);
 
                         cPlane = temp[0];
                     }
                     else
                     {                        
-                        tally.Add(0.0);
-                        tally.Add(ts[i]);
+                        paramSearch.Add(0.0);
+                        paramSearch.Add(ts[i]);
 
                         // Index 1 is the frame at ts[i]. The frame at 0.0 is discarded.
-                        Plane[] temp = curve.GetPerpendicularFrames(tally);
+                        Plane[] temp = curve.GetPerpendicularFrames(paramSearch);
 
                         cPlane = temp[1];
                     }
