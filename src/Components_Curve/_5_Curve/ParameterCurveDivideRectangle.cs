@@ -66,8 +66,8 @@ namespace Braravel.Components.Components_Curve._5_Curve
             recSrf.SetDomain(0, surfIntervalUV);
             recSrf.SetDomain(1, surfIntervalUV);
 
-            List<Curve> crvsFlowingInX = new List<Curve>();
             List<Curve> crvsFlowingInY = new List<Curve>();
+            List<Curve> crvsFlowingInX = new List<Curve>();
 
             //For each y parameter, generate a curve flowing in the {x} direction
             for (int j = 0; j < yParams.Count; j++)
@@ -78,20 +78,20 @@ namespace Braravel.Components.Components_Curve._5_Curve
                 // Direction 0 means the curve runs along u, the corner 0 to corner 1 side of the
                 // rectangle, at constant v.
                 Curve isoX = recSrf.IsoCurve(0, crvSrfParamX);
-                crvsFlowingInY.Add(isoX);
+                crvsFlowingInX.Add(isoX);
             }
             //For each x parameter, generate a curve flowing in the {y} direction
             for (int j = 0; j < xParams.Count; j++)
             {
                 double crvSrfParamY = recSrf.Domain(0).ParameterAt(xParams[j]);
                 Curve isoY = recSrf.IsoCurve(1, crvSrfParamY);
-                crvsFlowingInX.Add(isoY);
+                crvsFlowingInY.Add(isoY);
             }
 
             // Output 0 receives the curves built from the y parameters, and output 1 those built
             // from the x parameters.
-            DA.SetDataList(0, crvsFlowingInY);
-            DA.SetDataList(1, crvsFlowingInX);
+            DA.SetDataList(0, crvsFlowingInX);
+            DA.SetDataList(1, crvsFlowingInY);
         }
 
         protected override System.Drawing.Bitmap Icon
