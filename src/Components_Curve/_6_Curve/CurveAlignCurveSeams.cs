@@ -142,7 +142,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
             double t1 = crv.Domain.Max;
             double t_i = t0;
             double tol = 1e-08;
-            Continuity _ = Continuity.C1_locus_continuous;
+            Continuity continuityType = Continuity.C1_locus_continuous;
 
             if (!crv.IsClosed)
             {
@@ -151,7 +151,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
 
             // Each discontinuity found becomes the next search start, so the loop walks the domain
             // once from low to high.
-            while (t0 < t1 && crv.GetNextDiscontinuity(_, t0, t1, out t_i))
+            while (t0 < t1 && crv.GetNextDiscontinuity(continuityType, t0, t1, out t_i))
             {
                 t0 = t_i;
                 if (t_i < t1 || crv.IsClosed)
