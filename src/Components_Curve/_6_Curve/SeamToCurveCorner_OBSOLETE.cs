@@ -127,14 +127,14 @@ namespace Braravel.Components.Components_Curve._6_Curve
             double t1 = curve.Domain.Max;
             double t_i = t0;
             double tol = 1e-08;
-            Continuity _ = Continuity.C1_locus_continuous;
+            Continuity continuityType = Continuity.C1_locus_continuous;
 
             if (!curve.IsClosed)
             {
                 points.Add(curve.PointAt(t0));
             }
 
-            while (t0 < t1 && curve.GetNextDiscontinuity(_, t0, t1, out t_i))
+            while (t0 < t1 && curve.GetNextDiscontinuity(continuityType, t0, t1, out t_i))
             {
                 t0 = t_i;
                 if (t_i < t1 || curve.IsClosed)
