@@ -46,7 +46,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
             DA.GetData(1, ref guidePoint);
 
             // Saves the domain so it can be restored after the seam change.
-            Interval _ = curve.Domain;
+            Interval originalDomain = curve.Domain;
 
             Point3d seamPoint = new Point3d();
             bool validResult = false;
@@ -89,7 +89,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
 
                     curve.ChangeClosedCurveSeam(closestCornerRemap);
 
-                    curve.Domain = _;
+                    curve.Domain = originalDomain;
                 }
 
                 else
