@@ -148,12 +148,12 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 List<BlendContinuity> blendType1 = new List<BlendContinuity>();
                 // List order matches the close type: 0 is Position (a straight join), 1 Tangency,
                 // 2 Curvature.
-                BlendContinuity type03 = BlendContinuity.Position;
-                BlendContinuity type11 = BlendContinuity.Tangency;
-                BlendContinuity type21 = BlendContinuity.Curvature;
-                blendType1.Add(type03);
-                blendType1.Add(type11);
-                blendType1.Add(type21);
+                BlendContinuity type0 = BlendContinuity.Position;
+                BlendContinuity type1 = BlendContinuity.Tangency;
+                BlendContinuity type2 = BlendContinuity.Curvature;
+                blendType1.Add(type0);
+                blendType1.Add(type1);
+                blendType1.Add(type2);
 
                 //Creating closed blend curves
                 Curve blendCurve = Curve.CreateBlendCurve(C, C, blendType1[T], B, B);
