@@ -159,10 +159,10 @@ namespace Braravel.Components.Components_Curve._6_Curve
                 Curve blendCurve = Curve.CreateBlendCurve(C, C, blendType1[T], B, B);
 
                 //Combining the curve with its closing blend
-                Curve[] vault = { C, blendCurve };
+                Curve[] joinArr = { C, blendCurve };
 
                 //Joining the curve and the blend
-                Curve[] blendCurves = Curve.JoinCurves(vault);
+                Curve[] blendCurves = Curve.JoinCurves(joinArr);
 
                 //Taking the joined result
                 closeCurve = blendCurves[0];
