@@ -56,10 +56,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
             DA.GetData(3, ref LoopBack);
             var Interp = 0;
             DA.GetData(4, ref Interp);
-            var PointSample = 0;
-            DA.GetData(5, ref PointSample);
             var Refit = 0;
-            DA.GetData(6, ref Refit);
+            DA.GetData(5, ref Refit);
+            var PointSample = 0;
+            DA.GetData(6, ref PointSample);
 
             //Init data
             var curveOutList = new System.Collections.Generic.List<NurbsCurve>();
@@ -107,14 +107,14 @@ namespace Braravel.Components.Components_Curve._3_Curve
                 for (int i = 0; i < CurveList.Count; i++)
                 {
                     //Direct refit curve if True
-                    if (Refit > 0)
-                    {
-                        CurveList[i] = CurveList[i].Rebuild(Refit, CurveList[i].Degree, false) ?? CurveList[i];
-                    }
-                    //Direct refit curve if True
                     if (PointSample > 0)
                     {
-                        CurveList[i] = CurveList[i].Fit(PointSample, DocumentTolerance(), DocumentAngleTolerance()) ?? CurveList[i];
+                        CurveList[i] = CurveList[i].Rebuild(PointSample, CurveList[i].Degree, false) ?? CurveList[i];
+                    }
+                    //Direct refit curve if True
+                    if (Refit > 0)
+                    {
+                        CurveList[i] = CurveList[i].Fit(Refit, DocumentTolerance(), DocumentAngleTolerance()) ?? CurveList[i];
                     }
 
                     Curve connectedCurveOut;

@@ -54,10 +54,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
             Surface SurfaceIn = null; ghSurface.CastTo<Surface>(out SurfaceIn); DA.GetData(2, ref SurfaceIn);
             var TweenFactor = 0.0;
             DA.GetData(3, ref TweenFactor);
-            var PointSample = 0;
-            DA.GetData(4, ref PointSample);
             var Refit = 0;
-            DA.GetData(5, ref Refit);
+            DA.GetData(4, ref Refit);
+            var PointSample = 0;
+            DA.GetData(5, ref PointSample);
 
             //Output Variable:
             Curve tweenOut;
@@ -78,14 +78,14 @@ namespace Braravel.Components.Components_Curve._3_Curve
             for (int i = 0; i < CurveList.Count; i++)
             {
                 //Direct refit curve if True
-                if (Refit > 0)
-                {
-                    CurveList[i] = CurveList[i].Rebuild(Refit, CurveList[i].Degree, false) ?? CurveList[i];
-                }
-                //Direct refit curve if True
                 if (PointSample > 0)
                 {
-                    CurveList[i] = CurveList[i].Fit(PointSample, DocumentTolerance(), DocumentAngleTolerance()) ?? CurveList[i];
+                    CurveList[i] = CurveList[i].Rebuild(PointSample, CurveList[i].Degree, false) ?? CurveList[i];
+                }
+                //Direct refit curve if True
+                if (Refit > 0)
+                {
+                    CurveList[i] = CurveList[i].Fit(Refit, DocumentTolerance(), DocumentAngleTolerance()) ?? CurveList[i];
                 }
 
                 Curve connectedCurveOut;
