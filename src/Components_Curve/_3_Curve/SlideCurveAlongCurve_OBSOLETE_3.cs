@@ -84,20 +84,20 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			DA.GetDataList(3, amt);
 			bool align = false;
 			DA.GetData(4, ref align);
-			int subSample = 0;
-			DA.GetData(5, ref subSample);
-			int refit = 0;
-			DA.GetData(6, ref refit);
+			int refitDegree = 0;
+			DA.GetData(5, ref refitDegree);
+			int pointSampleCount = 0;
+			DA.GetData(6, ref pointSampleCount);
 
 
 			List<Curve> trail = new List<Curve>();
 
 			// Rebuild or/and fit the input curve
-			if (refit > 0)
+			if (pointSampleCount > 0)
 			{
 				// The input value is passed as the rebuild point count, and the current degree is
 				// kept.
-				Curve rebuiltA = crvA.Rebuild(refit, crvA.Degree, false);
+				Curve rebuiltA = crvA.Rebuild(pointSampleCount, crvA.Degree, false);
 				if (rebuiltA == null)
 				{
 					AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Point Sample must be greater than the curve degree.");
@@ -105,10 +105,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
 				}
 				crvA = rebuiltA;
 			}
-			if (subSample > 0)
+			if (refitDegree > 0)
 			{
 				// The input value is passed to Fit as the target degree.
-				crvA = crvA.Fit(subSample, DocumentTolerance(), DocumentAngleTolerance()) ?? crvA;
+				crvA = crvA.Fit(refitDegree, DocumentTolerance(), DocumentAngleTolerance()) ?? crvA;
 			}
 
 			Curve cvAfit;

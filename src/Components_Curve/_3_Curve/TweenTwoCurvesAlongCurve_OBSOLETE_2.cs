@@ -89,10 +89,10 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
 			double amount = 0.0;
 			DA.GetData(4, ref amount);
-			int subSample = 0;
-			DA.GetData(5, ref subSample);
-			int refit = 0;
-			DA.GetData(6, ref refit);
+			int refitDegree = 0;
+			DA.GetData(5, ref refitDegree);
+			int pointSampleCount = 0;
+			DA.GetData(6, ref pointSampleCount);
 
 
 			List<Curve> cvs = new List<Curve> { cvA, cvB };
@@ -100,16 +100,16 @@ namespace Braravel.Components.Components_Curve._3_Curve
 			for (int i = 0; i < cvs.Count; i++)
 			{
 				// nurbsification
-				if (refit > 0)
+				if (pointSampleCount > 0)
 				{
 					// The input value is passed as the rebuild point count, and the current degree
 					// is kept.
-					cvs[i] = (Curve)cvs[i].Rebuild(refit, cvs[i].Degree, false) ?? cvs[i];
+					cvs[i] = (Curve)cvs[i].Rebuild(pointSampleCount, cvs[i].Degree, false) ?? cvs[i];
 				}
-				if (subSample > 0)
+				if (refitDegree > 0)
 				{
 					// The input value is passed to Fit as the target degree.
-					cvs[i] = cvs[i].Fit(subSample, DocumentTolerance(), DocumentAngleTolerance()) ?? cvs[i];
+					cvs[i] = cvs[i].Fit(refitDegree, DocumentTolerance(), DocumentAngleTolerance()) ?? cvs[i];
 				}
 			}
 
