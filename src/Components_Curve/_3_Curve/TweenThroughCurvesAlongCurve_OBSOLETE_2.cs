@@ -64,8 +64,8 @@ namespace Braravel.Components.Components_Curve._3_Curve {
             List<double> f = new List<double>();
             DA.GetDataList(3, f);
 
-            int refitTol = 0;
-            DA.GetData(4, ref refitTol);
+            int refitDegree = 0;
+            DA.GetData(4, ref refitDegree);
 
             int pointSampleCount = 0;
             DA.GetData(5, ref pointSampleCount);
@@ -109,8 +109,8 @@ namespace Braravel.Components.Components_Curve._3_Curve {
                     if (pointSampleCount > 0) {
                         c[i] = (Curve)c[i].Rebuild(pointSampleCount, c[i].Degree, false) ?? c[i];
                     }
-                    if (refitTol > 0) {
-                        c[i] = c[i].Fit(refitTol,
+                    if (refitDegree > 0) {
+                        c[i] = c[i].Fit(refitDegree,
                             DocumentTolerance(),
                             DocumentAngleTolerance()) ?? c[i];
                     }
