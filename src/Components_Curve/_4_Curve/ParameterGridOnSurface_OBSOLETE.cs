@@ -60,11 +60,11 @@ namespace Braravel.Components.Components_Curve._4_Curve
             GH_Surface ghSurface = null;
             // An invalid or missing surface ends the solve with no output rather than an error.
             if (!DA.GetData<GH_Surface>(0, ref ghSurface) || !ghSurface.IsValid) return;
-            Surface crv = null;
-            ghSurface.CastTo(out crv);
-            // This re-reads input 0 straight into the Surface, replacing the CastTo result, so crv
+            Surface srf = null;
+            ghSurface.CastTo(out srf);
+            // This re-reads input 0 straight into the Surface, replacing the CastTo result, so srf
             // is set by whichever succeeds last.
-            DA.GetData<Surface>(0, ref crv);
+            DA.GetData<Surface>(0, ref srf);
 
             List<double> uValues = new List<double>();
             DA.GetDataList(1, uValues);
@@ -88,8 +88,8 @@ namespace Braravel.Components.Components_Curve._4_Curve
             Interval dominterval = new Interval(0, 1);
             // Reparameterizing both directions to 0..1 is what lets the inputs act as normalized
             // fractions; this changes the domain of the surface object itself.
-            crv.SetDomain(0, dominterval);
-            crv.SetDomain(1, dominterval);
+            srf.SetDomain(0, dominterval);
+            srf.SetDomain(1, dominterval);
 
             List<Point3d> pts = new List<Point3d>();
 
@@ -100,7 +100,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 {
                     // Points are stored u-major: the point for (i, j) sits at index i * vCount +
                     // j, and later indexing depends on that order.
-                    Point3d evalPt = crv.PointAt(uValues[i], vValues[j]);
+                    Point3d evalPt = srf.PointAt(uValues[i], vValues[j]);
                     pts.Add(evalPt);
                 }
             }
