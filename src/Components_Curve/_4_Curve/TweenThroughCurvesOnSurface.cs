@@ -76,8 +76,8 @@ namespace Braravel.Components.Components_Curve._4_Curve
             List<double> tFactor_inp = new List<double>();
             DA.GetDataList(2, tFactor_inp);
 
-            bool native_factor = false;
-            DA.GetData(3, ref native_factor);
+            bool normalized = false;
+            DA.GetData(3, ref normalized);
 
             bool equi = false;
             DA.GetData(4, ref equi);
@@ -283,7 +283,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
                 if (equi == true)
                 {
-                    if (native_factor == false)
+                    if (normalized == false)
                     {
                         double old_min_2 = 0.0;
                         // Turns raw index factors into the 0..1 loft range. With 4 curves, a
@@ -312,7 +312,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
                 if (equi == false)
                 {
-                    if (native_factor == true)
+                    if (normalized == true)
                     {
                         double old_min = 0.0;
                         double old_max = 1.0;
@@ -442,7 +442,7 @@ namespace Braravel.Components.Components_Curve._4_Curve
 
 
               
-                    if (native_factor == true)
+                    if (normalized == true)
                     {
                         
 
