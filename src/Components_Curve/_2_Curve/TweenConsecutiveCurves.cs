@@ -289,19 +289,19 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                         for (int o = 0; o < addAVG.Count; o++)
                         {
-                            bool newVal = false;
+                            bool found = false;
 
                             for (int w = 0; w < s1Vals.Count; w++)
                             {
                                 if (s1Vals[w] == addAVG[o])
                                 {
                                     valCount[w] += 1;
-                                    newVal = true;
+                                    found = true;
                                     break;
                                 }
                             }
 
-                            if (newVal == false)
+                            if (found == false)
                             {
                                 s1Vals.Add(addAVG[o]);
                                 valCount.Add(1);
