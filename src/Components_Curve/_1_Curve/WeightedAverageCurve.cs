@@ -342,8 +342,8 @@ namespace Braravel.Components.Components_Curve._1_Curve
                                     fPtsSorted.Insert(fPtsSorted.Count, moveStart);
 
                                 }
-                                NurbsCurve sky = Curve.CreateControlPointCurve(fPtsSorted, 1).ToNurbsCurve();
-                                equalCrv.Add(sky);
+                                NurbsCurve curveFromControlPointCurve = Curve.CreateControlPointCurve(fPtsSorted, 1).ToNurbsCurve();
+                                equalCrv.Add(curveFromControlPointCurve);
                             }
                         }
                         else
