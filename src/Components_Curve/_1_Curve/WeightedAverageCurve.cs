@@ -371,7 +371,7 @@ namespace Braravel.Components.Components_Curve._1_Curve
                                 double divide = new double();
                                 divide = 1.0 / (maximumCtrlPtCount - 1);
                                 equalCrv[p].Domain = domain;
-                                Point3d point = (Point3d)equalCrv[p].PointAt(i * divide);
+                                Point3d point = equalCrv[p].PointAt(i * divide);
                                 ptsConsecutive.Add(point);
                             }
                         }
