@@ -80,7 +80,7 @@ namespace Braravel.Components.Components_Curve._5_Curve
                 Double baseCurveAreaComputed = baseCurveArea.Area;
 
                 //Compute a scale value from the target-defined area and the ellipse area
-                Double areaScaleValue = (Double)polyArea / baseCurveAreaComputed;
+                Double areaScaleValue = polyArea / baseCurveAreaComputed;
                 // Factors 1 and 2 give an area of about 6.283. A target of 8 then gives a ratio of
                 // about 1.273 and a scale of about 1.128, so the radii become about 1.128 and
                 // 2.257.
