@@ -108,7 +108,7 @@ namespace Braravel.Components.Components_Curve._5_Curve
                 Double baseCurveAreaComputed = baseCurveArea.Area;
 
                 //Compute a scale value from the target-defined area and the polyline area
-                Double areaScaleValue = (Double)polyArea / baseCurveAreaComputed;
+                Double areaScaleValue = polyArea / baseCurveAreaComputed;
                 // Area grows with the square of a uniform scale, hence the root. A base area of
                 // 0.5 and a target of 8 give a ratio of 16 and a scale of 4.
                 areaScaleValue = Math.Sqrt(areaScaleValue);
