@@ -660,12 +660,12 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         {
                             // start and end
                             double l1 = Math.Min(crvLens[i] * 0.499, crvLens[i + 1] * 0.499);
-                            double lS = Math.Min(l1, length);
+                            double lE = Math.Min(l1, length);
                             double l2 = Math.Min(crvLens[i] * 0.499, crvLens[crvRes.Count - 1] * 0.499);
-                            double lE = Math.Min(l2, length);
+                            double lS = Math.Min(l2, length);
 
-                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lS));
-                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lE));
+                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lE));
+                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lS));
                             p.Add(crvRes[i]);
                         }
 
@@ -674,12 +674,12 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         {
                             // start and end
                             double l1 = Math.Min(crvLens[i] * 0.499, crvLens[0] * 0.499);
-                            double lS = Math.Min(l1, length);
+                            double lE = Math.Min(l1, length);
                             double l2 = Math.Min(crvLens[i] * 0.499, crvLens[i - 1] * 0.499);
-                            double lE = Math.Min(l2, length);
+                            double lS = Math.Min(l2, length);
 
-                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lS));
-                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lE));
+                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lE));
+                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lS));
                             p.Add(crvRes[i]);
                         }
                         // if its in the middle of the chain
@@ -687,14 +687,14 @@ namespace Braravel.Components.Components_Curve._3_Curve
                         {
                             // start and end
                             double l1 = Math.Min(crvLens[i] * 0.499, crvLens[i + 1] * 0.499);
-                            double lS = Math.Min(l1, length);
+                            double lE = Math.Min(l1, length);
                             double l2 = Math.Min(crvLens[i] * 0.499, crvLens[i - 1] * 0.499);
-                            double lE = Math.Min(l2, length);
+                            double lS = Math.Min(l2, length);
 
                             //end
-                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lS));
+                            crvRes[i].SetEndPoint(crvRes[i].PointAtLength(crvRes[i].GetLength() - lE));
                             //start
-                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lE));
+                            crvRes[i].SetStartPoint(crvRes[i].PointAtLength(lS));
                             p.Add(crvRes[i]);
                         }
                     }
