@@ -139,8 +139,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
 
             // GetData reports whether Guide 2 has data, so guide2 stays null when it is
             // unconnected; that null later selects the single-rail sweep.
-            bool crv2 = DA.GetData(2, ref crvgContainer2);
-            if (crv2)
+            bool twoGuides = DA.GetData(2, ref crvgContainer2);
+            if (twoGuides)
             {
                 if (!DA.GetData(2, ref crvgContainer2))
                     return;
