@@ -52,14 +52,14 @@ namespace Braravel.Components.Components_Curve._3_Curve
             GH_G1.CastTo(out g1Curve);
             DA.GetData(2, ref g1Curve);
 
-            GH_Curve GH_G2CrvBool = null;
+            GH_Curve GH_G2 = null;
             Curve g2Curve = null;
-            bool g2CrvBool = DA.GetData(3, ref GH_G2CrvBool);
+            bool g2CrvBool = DA.GetData(3, ref GH_G2);
             if (g2CrvBool)
             {
-                if (!DA.GetData(3, ref GH_G2CrvBool)) { return; }
-                if (!GH_G2CrvBool.IsValid) { return; }
-                GH_G2CrvBool.CastTo(out g2Curve);
+                if (!DA.GetData(3, ref GH_G2)) { return; }
+                if (!GH_G2.IsValid) { return; }
+                GH_G2.CastTo(out g2Curve);
                 DA.GetData(3, ref g2Curve);
             }
 
