@@ -137,8 +137,8 @@ namespace Braravel.Components.Components_Curve._3_Curve
             GH_Curve crvgContainer2 = null;
             Curve crvG2 = null;
 
-            bool crv2 = DA.GetData(3, ref crvgContainer2);
-            if (crv2)
+            bool twoGuides = DA.GetData(3, ref crvgContainer2);
+            if (twoGuides)
             {
                 if (!DA.GetData(3, ref crvgContainer2))
                     return;
@@ -215,7 +215,7 @@ namespace Braravel.Components.Components_Curve._3_Curve
             Surface sweepSrf = null;
 
             // This test takes the two-rail path whenever Guide 2 had data.
-            if (crv2 || crvG2 != null)
+            if (twoGuides || crvG2 != null)
             {
 
                 // make sure closed curves are trimmed before sent to sweep
