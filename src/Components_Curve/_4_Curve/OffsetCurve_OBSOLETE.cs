@@ -150,12 +150,12 @@ namespace Braravel.Components.Components_Curve._4_Curve
                 // because cap 0 selects an uncapped branch.
                 BlendContinuity nul = BlendContinuity.Position;
                 BlendContinuity tan = BlendContinuity.Tangency;
-                BlendContinuity crv = BlendContinuity.Curvature;
+                BlendContinuity curv = BlendContinuity.Curvature;
 
                 tps.Add(nul);
                 tps.Add(nul);
                 tps.Add(tan);
-                tps.Add(crv);
+                tps.Add(curv);
 
                 // The four branches cover every combination of one side versus both sides and
                 // capped versus uncapped, so exactly one runs.
