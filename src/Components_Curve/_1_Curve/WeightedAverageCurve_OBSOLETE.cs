@@ -208,17 +208,17 @@ namespace Braravel.Components.Components_Curve._1_Curve
                                 // going to the first segments. For a difference of 7 over 3
                                 // segments, each segment gets 2 points and segment 0 gets 1 more,
                                 // so the split is 3, 2, 2.
-                                int remainder = difference / length;
-                                int remainder2 = difference % length;
+                                int amountPointsEach = difference / length;
+                                int remainderPoints = difference % length;
 
 
                                 List<int> midPtsPerSegment = new List<int>();
                                 for (int j = 0; j < length; j++)
                                 {
-                                    midPtsPerSegment.Add(remainder);
+                                    midPtsPerSegment.Add(amountPointsEach);
                                 }
 
-                                for (int k = 0; k < remainder2; k++)
+                                for (int k = 0; k < remainderPoints; k++)
                                 {
                                     midPtsPerSegment[k] = midPtsPerSegment[k] + 1;
                                 }
