@@ -45,8 +45,8 @@ namespace Braravel.Components.Components_Domain._2_Domain
         }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<Interval> omains = new List<Interval>();
-            DA.GetDataList(0, omains);
+            List<Interval> domains = new List<Interval>();
+            DA.GetDataList(0, domains);
             List<double> factor = new List<double>();
             DA.GetDataList(1, factor);
             bool normal = false;
@@ -59,7 +59,7 @@ namespace Braravel.Components.Components_Domain._2_Domain
             // Exactly one domain leaves no pair to tween between. The output is never set in that
             // case, so downstream it reads as null. An empty list skips this branch and yields no
             // tweens.
-            if (omains.Count == 1)
+            if (domains.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Domains requires atleast two domains. Tweens will be null in lists containing only one domain.");
             }
@@ -71,17 +71,17 @@ namespace Braravel.Components.Components_Domain._2_Domain
                     // top of the range tween from the last domain back to the first. It must be
                     // added before t0/t1 are filled and before Count is used in the remapping
                     // below.
-                    omains.Add(omains[0]);
+                    domains.Add(domains[0]);
                 }
                 Interval u = new Interval();
                 double x = 0.0;
                 double y = 0.0;
                 List<double> t0 = new List<double>();
                 List<double> t1 = new List<double>();
-                for (int i = 0; i < omains.Count; i++)
+                for (int i = 0; i < domains.Count; i++)
                 {
-                    double it0 = omains[i].T0;
-                    double it1 = omains[i].T1;
+                    double it0 = domains[i].T0;
+                    double it1 = domains[i].T1;
                     t0.Add(it0);
                     t1.Add(it1);
                 }
@@ -94,7 +94,7 @@ namespace Braravel.Components.Components_Domain._2_Domain
                     double old0 = 0.0;
                     double old1 = 1.0;
                     double new0 = 0.0;
-                    double new1 = omains.Count - 1;
+                    double new1 = domains.Count - 1;
                     for (int i = 0; i < factor.Count; i++)
                     {
                         // The factor list is overwritten in place, so the Equalized branch below
@@ -114,11 +114,11 @@ namespace Braravel.Components.Components_Domain._2_Domain
                             factIndx = 0;
                             factPara = 0.0;
                         }
-                        else if (factor[i] >= omains.Count - 1)
+                        else if (factor[i] >= domains.Count - 1)
                         {
                             // Uses the last pair (Count-2, Count-1) at parameter 1, which yields
                             // exactly the last domain. This also keeps factIndx+1 inside the list.
-                            factIndx = omains.Count - 2;
+                            factIndx = domains.Count - 2;
                             factPara = 1.0;
                         }
                         else
@@ -145,7 +145,7 @@ namespace Braravel.Components.Components_Domain._2_Domain
                     // to the largest start and end values over 0..Count-1. With a single pair the
                     // divisor Count-1 would be 0, but that case never reaches here.
                     double old0 = 0.0;
-                    double new0 = omains.Count - 1;
+                    double new0 = domains.Count - 1;
                     double new1 = t0.Min();
                     double new2 = t0.Max();
                     double new3 = t1.Min();
