@@ -36,8 +36,8 @@ namespace Braravel.Components.Components_Domain._5_Domain
             DA.GetDataList(0, uvis);
             List<double> tfsOfI2s = new List<double>();
             DA.GetDataList(1, tfsOfI2s);
-            List<double> tfsOfI2sU = new List<double>();
-            DA.GetDataList(2, tfsOfI2sU);
+            List<double> tfsOfI2sV = new List<double>();
+            DA.GetDataList(2, tfsOfI2sV);
             bool loopback = false;
             DA.GetData(3, ref loopback);
             List<UVInterval?> tweenUVIs = new List<UVInterval?>();
@@ -60,23 +60,23 @@ namespace Braravel.Components.Components_Domain._5_Domain
                 // The shorter factor list is padded with its last value so both lists have the
                 // same length; an empty factor list would fail at index count - 1.
                 int count = tfsOfI2s.Count;
-                int countU = tfsOfI2sU.Count;
-                double countDifference = Math.Abs(count - countU);
-                if (count > countU)
+                int countV = tfsOfI2sV.Count;
+                double countDifference = Math.Abs(count - countV);
+                if (count > countV)
                 {
                     for (int p = 0; p < countDifference; p++)
                     {
-                        tfsOfI2sU.Add(tfsOfI2sU[countU - 1]);
+                        tfsOfI2sV.Add(tfsOfI2sV[countV - 1]);
                     }
                 }
-                if (countU > count)
+                if (countV > count)
                 {
                     for (int v = 0; v < countDifference; v++)
                     {
                         tfsOfI2s.Add(tfsOfI2s[count - 1]);
                     }
                 }
-                double adjT = count > countU ? count : countU;
+                double adjT = count > countV ? count : countV;
 
                 List<double> u0s = new List<double>(){};
                 List<double> u1s = new List<double>(){};
@@ -107,9 +107,9 @@ namespace Braravel.Components.Components_Domain._5_Domain
                         double u0tween = u0s[n] + u0diff;
                         double u1diff = (u1s[n + 1] - u1s[n]) * tfsOfI2s[k];
                         double u1tween = u1s[n] + u1diff;
-                        double v0diff = (v0s[n + 1] - v0s[n]) * tfsOfI2sU[k];
+                        double v0diff = (v0s[n + 1] - v0s[n]) * tfsOfI2sV[k];
                         double v0tween = v0s[n] + v0diff;
-                        double v1diff = (v1s[n + 1] - v1s[n]) * tfsOfI2sU[k];
+                        double v1diff = (v1s[n + 1] - v1s[n]) * tfsOfI2sV[k];
                         double v1tween = v1s[n] + v1diff;
                         Interval iU = new Interval(u0tween, u1tween);
                         Interval iV = new Interval(v0tween, v1tween);

@@ -40,8 +40,8 @@ namespace Braravel.Components.Components_Domain._5_Domain
             DA.GetDataList(0, uvis);
             List<double> tfsOfI2s = new List<double>();
             DA.GetDataList(1, tfsOfI2s);
-            List<double> tfsOfI2sU = new List<double>();
-            DA.GetDataList(2, tfsOfI2sU);
+            List<double> tfsOfI2sV = new List<double>();
+            DA.GetDataList(2, tfsOfI2sV);
             bool normalized = false;
             DA.GetData(3, ref normalized);
             bool equalized = false;
@@ -59,23 +59,23 @@ namespace Braravel.Components.Components_Domain._5_Domain
                 // The shorter factor list is padded with its own last value so both lists can be
                 // indexed up to adjCount; an empty list would fail at index -1.
                 int tfCount = tfsOfI2s.Count;
-                int tfCountU = tfsOfI2sU.Count;
-                double countDifference = Math.Abs(tfCount - tfCountU);
-                if (tfCount > tfCountU)
+                int tfCountV = tfsOfI2sV.Count;
+                double countDifference = Math.Abs(tfCount - tfCountV);
+                if (tfCount > tfCountV)
                 {
                     for (int p = 0; p < countDifference; p++)
                     {
-                        tfsOfI2sU.Add(tfsOfI2sU[tfCountU - 1]);
+                        tfsOfI2sV.Add(tfsOfI2sV[tfCountV - 1]);
                     }
                 }
-                if (tfCountU > tfCount)
+                if (tfCountV > tfCount)
                 {
                     for (int v = 0; v < countDifference; v++)
                     {
                         tfsOfI2s.Add(tfsOfI2s[tfCount - 1]);
                     }
                 }
-                double adjCount = tfCount > tfCountU ? tfCount : tfCountU;
+                double adjCount = tfCount > tfCountV ? tfCount : tfCountV;
 
                 UVInterval tweenUVI = new UVInterval();
                 Interval iU = new Interval();
@@ -119,9 +119,9 @@ namespace Braravel.Components.Components_Domain._5_Domain
                         /
                         (presumedFactorsOfI2sMaximum - presumedFactorsOfI2sMinimum))
                         );
-                        tfsOfI2sU[q] = assumedFactorsOfI2sMinimum +
+                        tfsOfI2sV[q] = assumedFactorsOfI2sMinimum +
                         (
-                        (tfsOfI2sU[q] - presumedFactorsOfI2sMinimum)
+                        (tfsOfI2sV[q] - presumedFactorsOfI2sMinimum)
                         * ((assumedFactorsOfI2sMaximum - assumedFactorsOfI2sMinimum)
                         /
                         (presumedFactorsOfI2sMaximum - presumedFactorsOfI2sMinimum))
@@ -159,20 +159,20 @@ namespace Braravel.Components.Components_Domain._5_Domain
                         }
                         int m = 0;
                         double j = 0.0;
-                        if (tfsOfI2sU[p] <= 0.0)
+                        if (tfsOfI2sV[p] <= 0.0)
                         {
                             m = 0;
                             j = 0.0;
                         }
-                        else if (tfsOfI2sU[p] >= uvis.Count - 1)
+                        else if (tfsOfI2sV[p] >= uvis.Count - 1)
                         {
                             m = uvis.Count - 2;
                             j = 1.0;
                         }
                         else
                         {
-                            m = (int)Math.Floor(tfsOfI2sU[p]);
-                            j = tfsOfI2sU[p] % 1.0;
+                            m = (int)Math.Floor(tfsOfI2sV[p]);
+                            j = tfsOfI2sV[p] % 1.0;
                         }
                         double u0diff = (u0s[n + 1] - u0s[n]) * d;
                         u0tween = u0s[n] + u0diff;
@@ -222,14 +222,14 @@ namespace Braravel.Components.Components_Domain._5_Domain
                         );
                         v0tween = v0Min +
                         (
-                        (tfsOfI2sU[p] - presumedFactorsOfI2sMinimum)
+                        (tfsOfI2sV[p] - presumedFactorsOfI2sMinimum)
                         * (v0Max - v0Min)
                         /
                         (presumedFactorsOfI2sMaximum - presumedFactorsOfI2sMinimum)
                         );
                         v1tween = v1Min +
                         (
-                        (tfsOfI2sU[p] - presumedFactorsOfI2sMinimum)
+                        (tfsOfI2sV[p] - presumedFactorsOfI2sMinimum)
                         * (v1Max - v1Min)
                         /
                         (presumedFactorsOfI2sMaximum - presumedFactorsOfI2sMinimum)
