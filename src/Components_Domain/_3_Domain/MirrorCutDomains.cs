@@ -55,27 +55,27 @@ namespace Braravel.Components.Components_Domain._3_Domain
             bool intersect = true;
             // A negative index uses its absolute value but reverses the final halves and swaps
             // which half is negated.
-            int absminorind = Math.Abs(mirrorindex);
+            int absMirrorIndex = Math.Abs(mirrorindex);
             // With one domain any index is forced to 0, so the result is just that domain and its
             // mirror.
             if(domains.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Cannot mirror cut with one domain, it will be mirrored normally.");
-                absminorind = 0;
+                absMirrorIndex = 0;
             }
-            else if (absminorind > domains.Count - 1)
+            else if (absMirrorIndex > domains.Count - 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mirror index is outside of the domain set range, domains set cannot be further mirror cut.");
                 // An index past the end is clamped to the last domain, and Intersected reports
                 // false.
-                absminorind = domains.Count-1;
+                absMirrorIndex = domains.Count-1;
                 intersect = false;
             }
             if (!flip)
             {
                 // Unflipped keeps indices 0 through the index inclusive, so the mirror domain
                 // appears in both halves.
-                for (int i = 0; i < absminorind + 1; i++)
+                for (int i = 0; i < absMirrorIndex + 1; i++)
                 {
                     mirrored1.Add(domains[i]);
                     mirrored2.Add(domains[i]);
@@ -102,7 +102,7 @@ namespace Braravel.Components.Components_Domain._3_Domain
             {
                 // Flipped keeps the index through the end, again including the mirror domain in
                 // both halves.
-                for (int i = absminorind; i < domains.Count; i++)
+                for (int i = absMirrorIndex; i < domains.Count; i++)
                 {
                     mirrored1.Add(domains[i]);
                     mirrored2.Add(domains[i]);
