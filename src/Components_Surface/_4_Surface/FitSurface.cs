@@ -54,7 +54,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             DA.GetData(3, ref inputTolerance);
 
             BrepFace sourceFacePlaceHolder = sourceBrep.Faces[0];
-            NurbsSurface sourceSrf = ((Surface)(sourceFacePlaceHolder)).ToNurbsSurface();
+            NurbsSurface sourceSrf = sourceFacePlaceHolder.ToNurbsSurface();
 
             // GetData is called again here only to learn whether the optional degree inputs were
             // supplied; the earlier calls ignored that result.
@@ -62,16 +62,16 @@ namespace Braravel.Components.Components_Surface._4_Surface
             bool checkDegreeV = DA.GetData(2, ref inputFitDegreeV);
             if (!checkDegreeU)
             {
-                inputFitDegreeU = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Degree(0); // The source surface {u} degree
+                inputFitDegreeU = sourceSrf.ToNurbsSurface().Degree(0); // The source surface {u} degree
             }
             if (!checkDegreeV)
             {
-                inputFitDegreeV = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Degree(1); // The source surface {v} degree
+                inputFitDegreeV = sourceSrf.ToNurbsSurface().Degree(1); // The source surface {v} degree
             }
 
             // Fit can return null, for example when the tolerance cannot be met; in that case the
             // source surface is used and the flag is false.
-            Surface fitResult = ((Surface)(sourceSrf)).Fit(inputFitDegreeU, inputFitDegreeV, inputTolerance);
+            Surface fitResult = sourceSrf.Fit(inputFitDegreeU, inputFitDegreeV, inputTolerance);
             NurbsSurface fittedSrf = fitResult == null ? null : fitResult.ToNurbsSurface(); // Fitted surface
 
             bool fitBool = false;
@@ -87,11 +87,11 @@ namespace Braravel.Components.Components_Surface._4_Surface
             
             // Trims are copied in the same way whether or not fitting succeeded, so a failed fit
             // still returns the trimmed source face.
-            Brep fittedBrep = Brep.CopyTrimCurves(sourceBrep.Faces[0], ((Surface)(fittedSrf)), DocumentTolerance());
+            Brep fittedBrep = Brep.CopyTrimCurves(sourceBrep.Faces[0], fittedSrf, DocumentTolerance());
 
             if (fittedBrep == null)
             {
-                fittedBrep = ((Surface)(fittedSrf)).ToBrep(); // Fitted Brep
+                fittedBrep = fittedSrf.ToBrep(); // Fitted Brep
             }
 
             DA.SetData(0, fittedBrep); // Fitted surface
