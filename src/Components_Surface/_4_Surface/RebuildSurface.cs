@@ -70,7 +70,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             DA.GetData(6, ref inputDomainV);
 
             BrepFace sourceFacePlaceHolder = sourceBrep.Faces[0];
-            NurbsSurface sourceSrf = ((Surface)(sourceFacePlaceHolder)).ToNurbsSurface();
+            NurbsSurface sourceSrf = sourceFacePlaceHolder.ToNurbsSurface();
 
             // The second GetData calls only detect which optional inputs were supplied; a value of
             // 0 cannot be told apart from an omitted input by the value alone.
@@ -85,34 +85,34 @@ namespace Braravel.Components.Components_Surface._4_Surface
 
             if (!checkU)
             {
-                inputU = ((Surface)(sourceSrf)).ToNurbsSurface().Points.CountU; // Source surface {u} control point count
+                inputU = sourceSrf.ToNurbsSurface().Points.CountU; // Source surface {u} control point count
             }
             if (!checkV)
             {
-                inputV = ((Surface)(sourceSrf)).ToNurbsSurface().Points.CountV; // Source surface {v} control point count
+                inputV = sourceSrf.ToNurbsSurface().Points.CountV; // Source surface {v} control point count
             }
 
             if (!checkDegreeU)
             {
-                inputDegreeU = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Degree(0); // The source surface {u} degree
+                inputDegreeU = sourceSrf.ToNurbsSurface().Degree(0); // The source surface {u} degree
             }
             if (!checkDegreeV)
             {
-                inputDegreeV = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Degree(1); // The source surface {v} degree
+                inputDegreeV = sourceSrf.ToNurbsSurface().Degree(1); // The source surface {v} degree
             }
 
             if (!checkDomainU)
             {
-                inputDomainU = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Domain(0); // The source surface {u} domain
+                inputDomainU = sourceSrf.ToNurbsSurface().Domain(0); // The source surface {u} domain
             }
             if (!checkDomainV)
             {
-                inputDomainV = ((Surface)(((Surface)(sourceSrf)).ToNurbsSurface())).Domain(1); // The source surface {v} domain
+                inputDomainV = sourceSrf.ToNurbsSurface().Domain(1); // The source surface {v} domain
             }
 
             // Rebuild is given degrees before point counts; each point count has to be larger than
             // its degree for the rebuild to succeed.
-            NurbsSurface rebuiltSrf = ((Surface)(sourceSrf)).Rebuild(inputDegreeU, inputDegreeV, inputU, inputV);
+            NurbsSurface rebuiltSrf = sourceSrf.Rebuild(inputDegreeU, inputDegreeV, inputU, inputV);
             if (rebuiltSrf == null)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The surface could not be rebuilt; each point count has to be larger than its degree.");
@@ -123,8 +123,8 @@ namespace Braravel.Components.Components_Surface._4_Surface
             // domain is kept instead.
             if (inputDomainU.IsSingleton)
             {
-                var u1 = new Interval(((Surface)(sourceSrf)).Domain(0).T0, ((Surface)(sourceSrf)).Domain(0).T1);
-                ((Surface)(rebuiltSrf)).SetDomain(0, u1);
+                var u1 = new Interval(sourceSrf.Domain(0).T0, sourceSrf.Domain(0).T1);
+                rebuiltSrf.SetDomain(0, u1);
             }
             else
             {
@@ -132,19 +132,19 @@ namespace Braravel.Components.Components_Surface._4_Surface
                 // increasing interval.
                 inputDomainU.MakeIncreasing();
                 var u1 = new Interval(inputDomainU.T0, inputDomainU.T1);
-                ((Surface)(rebuiltSrf)).SetDomain(0, u1);
+                rebuiltSrf.SetDomain(0, u1);
             }
 
             if (inputDomainV.IsSingleton)
             {
-                var v1 = new Interval(((Surface)(sourceSrf)).Domain(1).T0, ((Surface)(sourceSrf)).Domain(1).T1);
-                ((Surface)(rebuiltSrf)).SetDomain(1, v1);
+                var v1 = new Interval(sourceSrf.Domain(1).T0, sourceSrf.Domain(1).T1);
+                rebuiltSrf.SetDomain(1, v1);
             }
             else
             {
                 inputDomainV.MakeIncreasing();
                 var v1 = new Interval(inputDomainV.T0, inputDomainV.T1);
-                ((Surface)(rebuiltSrf)).SetDomain(1, v1);
+                rebuiltSrf.SetDomain(1, v1);
             }
 
             // If at least one domain was given, copy the trims onto the rebuilt surface
@@ -154,7 +154,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             // the parameter space they already have.
             if (checkDomainU || checkDomainV)
             {
-                rebuiltSurface = Brep.CopyTrimCurves(sourceBrep.Faces[0], ((Surface)(rebuiltSrf)), DocumentTolerance());
+                rebuiltSurface = Brep.CopyTrimCurves(sourceBrep.Faces[0], rebuiltSrf, DocumentTolerance());
             }
             // If no domain was given
             else
@@ -165,7 +165,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             // If retrimming fails, the untrimmed rebuilt surface is output.
             if (rebuiltSurface == null)
             {
-                rebuiltSurface = ((Surface)(rebuiltSrf)).ToBrep(); // Rebuilt Brep
+                rebuiltSurface = rebuiltSrf.ToBrep(); // Rebuilt Brep
             }
 
             DA.SetData(0, rebuiltSurface); // Rebuilt and/or retrimmed surface
