@@ -48,23 +48,23 @@ namespace Braravel.Components.Components_Surface._4_Surface
             DA.GetData(3, ref swapInputUV);
 
             BrepFace sourceFacePlaceHolder = sourceBrep.Faces[0];
-            NurbsSurface sourceSrf = ((Surface)(sourceFacePlaceHolder)).ToNurbsSurface();
+            NurbsSurface sourceSrf = sourceFacePlaceHolder.ToNurbsSurface();
 
             // The order matters: reversals are applied before the transpose, so Reverse U acts on
             // the original {u} direction.
             if (reverseInputU)
             {
-                sourceSrf = ((Surface)(sourceSrf.Reverse(0))).ToNurbsSurface();
+                sourceSrf = sourceSrf.Reverse(0).ToNurbsSurface();
             }
 
             if (reverseInputV)
             {
-                sourceSrf = ((Surface)(sourceSrf.Reverse(1))).ToNurbsSurface();
+                sourceSrf = sourceSrf.Reverse(1).ToNurbsSurface();
             }
 
             if (swapInputUV)
             {
-                sourceSrf = ((Surface)(sourceSrf.Transpose())).ToNurbsSurface();
+                sourceSrf = sourceSrf.Transpose().ToNurbsSurface();
             }
 
             Brep reversedSwapped;
@@ -72,19 +72,19 @@ namespace Braravel.Components.Components_Surface._4_Surface
             if (sourceBrep.Trims.Count != 0)
             {
                 // Reverse or swap trims
-                reversedSwapped = Brep.CopyTrimCurves(sourceBrep.Faces[0], ((Surface)(sourceSrf)), DocumentTolerance());
+                reversedSwapped = Brep.CopyTrimCurves(sourceBrep.Faces[0], sourceSrf, DocumentTolerance());
                 // Copied trims are also checked for validity, because a copy that does not fit the
                 // transformed surface can still come back non-null.
                 if (reversedSwapped == null || !reversedSwapped.IsValid)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Surface trims could not be swapped or reversed.");
-                    reversedSwapped = ((Surface)(sourceSrf)).ToBrep();
+                    reversedSwapped = sourceSrf.ToBrep();
                 }
             }
             // If source surface is not a trimmed surface
             else
             {
-                reversedSwapped = ((Surface)(sourceSrf)).ToBrep(); // Reversed and/or swapped Brep
+                reversedSwapped = sourceSrf.ToBrep(); // Reversed and/or swapped Brep
             }
             
             DA.SetData(0, reversedSwapped); // The swapped or reversed surface
