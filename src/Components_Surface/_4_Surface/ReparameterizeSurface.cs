@@ -44,24 +44,24 @@ namespace Braravel.Components.Components_Surface._4_Surface
             DA.GetData(0, ref sourceBrep);
 
             BrepFace sourceFacePlaceHolder = sourceBrep.Faces[0];
-            NurbsSurface sourceSrf = ((Surface)(sourceFacePlaceHolder)).ToNurbsSurface();
+            NurbsSurface sourceSrf = sourceFacePlaceHolder.ToNurbsSurface();
 
             // Captured before SetDomain is called, because after that the surface reports 0 to 1
             // and the original range would be lost.
-            UVInterval domainOriginal = new UVInterval(((Surface)sourceSrf).Domain(0), ((Surface)sourceSrf).Domain(1)); // The existing surface {uv} domains
+            UVInterval domainOriginal = new UVInterval(sourceSrf.Domain(0), sourceSrf.Domain(1)); // The existing surface {uv} domains
             Interval domainNew = new Interval(0.0, 1.0); // The surface's new {uv} domains
 
-            ((Surface)sourceSrf).SetDomain(0, domainNew); // Reset the surface {u} domain
-            ((Surface)sourceSrf).SetDomain(1, domainNew); // Reset the surface {v} domain
+            sourceSrf.SetDomain(0, domainNew); // Reset the surface {u} domain
+            sourceSrf.SetDomain(1, domainNew); // Reset the surface {v} domain
             // Trims are copied from the original face onto the new surface, so the trim curves
             // follow the surface's new parameter space.
-            Brep reparamSurface = Brep.CopyTrimCurves(sourceBrep.Faces[0],((Surface) sourceSrf), DocumentTolerance());
+            Brep reparamSurface = Brep.CopyTrimCurves(sourceBrep.Faces[0],sourceSrf, DocumentTolerance());
 
             // When trims cannot be copied, the untrimmed reparameterized surface is output
             // instead.
             if (reparamSurface == null)
             {
-                reparamSurface = ((Surface)sourceSrf).ToBrep(); // reparameterized Brep
+                reparamSurface = sourceSrf.ToBrep(); // reparameterized Brep
             }
 
             DA.SetData(0, reparamSurface); // reparameterized surface
