@@ -66,7 +66,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             DA.GetData(2, ref I);
 
             // Only the first face is remapped, working on a NURBS form of its underlying surface.
-            NurbsSurface S = ((Surface)BS.Faces[0]).ToNurbsSurface();
+            NurbsSurface S = BS.Faces[0].ToNurbsSurface();
 
             // Read before SetDomain below, so O reports the range the surface had on input.
             UVInterval o = new UVInterval(S.Domain(0), S.Domain(1));
@@ -92,7 +92,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
             Brep rS = Brep.CopyTrimCurves(BS.Faces[0], S, DocumentTolerance());
             if (rS == null)
             {
-                rS = ((Surface)S).ToBrep();
+                rS = S.ToBrep();
             }
 
             DA.SetData(0, rS);
