@@ -333,7 +333,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
                             // Cut edges, their mirrors and the blends are joined into closed
                             // loops. Each loop's segments become the 2 to 4 edges of an edge
                             // surface.
-                            Curve[] crvEdgeSrfBlend = Curve.JoinCurves((IEnumerable<Curve>)singleCurvesCutJoin);
+                            Curve[] crvEdgeSrfBlend = Curve.JoinCurves(singleCurvesCutJoin);
                             for (int e = 0; e < crvEdgeSrfBlend.Length; e++)
                             {
                                 Curve[] esb = crvEdgeSrfBlend[e].DuplicateSegments();
