@@ -134,8 +134,8 @@ namespace Braravel.Components.Components_Surface._4_Surface
                     // distance of zero or less, measured against the flipped reach plane, is
                     // treated as the kept side, so the surface is still mirrored without Keep.
                     Point3d x = surfaceToBrep.Vertices[0].Location;
-                    double sizing = reachPlane.DistanceTo(x);
-                    if (sizing <= 0)
+                    double distToPlane = reachPlane.DistanceTo(x);
+                    if (distToPlane <= 0)
                     {
                         Brep keepB = surfaceToBrep.DuplicateBrep();
                         keepB.Transform(Transform.Translation(mirrorPlane.ZAxis * inputOffset));
