@@ -590,17 +590,17 @@ namespace Braravel.Components.Components_Surface._4_Surface
             // Each operation is applied to the result of the earlier ones, in the order U, V,
             // swap. With all three inputs false, the input surface is returned as it
             // is.
-            Surface reversedUSrf = null;
+            Surface swappedSrf = null;
             if (reU)
-                reversedUSrf = inputSrf.Reverse(0);
+                swappedSrf = inputSrf.Reverse(0);
             if (reV)
-                reversedUSrf = (reversedUSrf ?? inputSrf).Reverse(1);
+                swappedSrf = (swappedSrf ?? inputSrf).Reverse(1);
             if (swap)
-                reversedUSrf = (reversedUSrf ?? inputSrf).Transpose();
+                swappedSrf = (swappedSrf ?? inputSrf).Transpose();
             if (!reU && !reV && !swap)
-                reversedUSrf = inputSrf;
+                swappedSrf = inputSrf;
 
-            DA.SetData(0, reversedUSrf);
+            DA.SetData(0, swappedSrf);
         }
 
         protected override System.Drawing.Bitmap Icon { get { return Braravel.Properties.Resources.PfSwapSrfDirIcon; } }
