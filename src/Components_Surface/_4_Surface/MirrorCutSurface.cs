@@ -428,7 +428,7 @@ namespace Braravel.Components.Components_Surface._4_Surface
 
             // Integer division: 6 results give 3, 5 give 2. The index separates the halves only
             // when both sides produced the same number of pieces.
-            splitIndex = Convert.ToInt32(mirrorCutSrfs.Count / 2);
+            splitIndex = mirrorCutSrfs.Count / 2;
 
             if (join)
             {
