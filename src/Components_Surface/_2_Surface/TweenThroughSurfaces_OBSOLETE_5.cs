@@ -116,7 +116,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                     for (int i = 0; i < sceneSurfaces.Count; i++) {
                         // A refit that fails leaves the surface as it was. A null result is not
                         // treated as an error.
-                        Surface refitSurface = (Surface)sceneSurfaces[i].Fit(refit, refit, GH_Component.DocumentTolerance());
+                        Surface refitSurface = sceneSurfaces[i].Fit(refit, refit, GH_Component.DocumentTolerance());
                         if (refitSurface != null) {
                             sceneSurfaces[i] = refitSurface;
                         }
