@@ -141,10 +141,10 @@ namespace Braravel.Components.Components_Surface._2_Surface
                 // Every surface gets the domain 0..1 in both directions. This lets one shared
                 // step, such as x * stepU, sample the same relative spot on every surface whatever
                 // its original parameters.
-                Interval iPope = new Interval(0, 1);
+                Interval unitDomain = new Interval(0, 1);
                 foreach (var sceneSurface in sceneSurfacesSet) {
-                    sceneSurface.SetDomain(0, iPope);
-                    sceneSurface.SetDomain(1, iPope);
+                    sceneSurface.SetDomain(0, unitDomain);
+                    sceneSurface.SetDomain(1, unitDomain);
                 }
 
                 NurbsCurve itCurve = null;
@@ -363,7 +363,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                                 // The path is set to a 0..1 domain before the closest-point
                                 // search, so the split parameters share one scale.
-                                itCurve.Domain = iPope;
+                                itCurve.Domain = unitDomain;
 
                                 //ordering curve parameters
                                 var paraList = new List<double>();
@@ -400,7 +400,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                                     // Each piece is set back to 0..1, so the local time is read
                                     // across that piece only.
-                                    messyCurveList[x * (sceneSurfaces.Count - 1) + tweenCount[i]].Domain = iPope;
+                                    messyCurveList[x * (sceneSurfaces.Count - 1) + tweenCount[i]].Domain = unitDomain;
                                     //and then getting points from each sorted curve per index
                                     Point3d pursuedPoint;
                                     // Weighted reads by curve parameter, so spacing follows the
@@ -468,7 +468,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                                 itCurve = interCurve.ToNurbsCurve();
                             }
 
-                            itCurve.Domain = iPope;
+                            itCurve.Domain = unitDomain;
 
                             messyCurveList.Add(itCurve);
                         }
