@@ -258,7 +258,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                         #region from start to end surfaces and 1/(DegreeU+1) U RuledSurfaces for rest
 
                         //3pos&4pos start to end ruled surface factorization
-                        var mess2 = new List<Surface>();
+                        var ruledSurfaces = new List<Surface>();
                         // Ruled surfaces are stored pair by pair, with maxCountU + 1 strips per
                         // pair. Strip e of pair k sits at index e + (maxCountU + 1) * k.
                         for (int i = 0; i < sceneSurfacesSet.Count - 1; i++) {
@@ -274,7 +274,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                                 Surface ruled = NurbsSurface.CreateRuledSurface(isoCrv1, isoCrv2);
 
-                                mess2.Add(ruled);
+                                ruledSurfaces.Add(ruled);
                             }
                         }
 
@@ -284,8 +284,8 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             for (int e = 0; e < maxCountU + 1; e++) {
                                 // The strip's second direction runs from surface k to surface k +
                                 // 1, so the local time picks the in-between section curve.
-                                double paraV = mess2[e + (maxCountU + 1) * tweenCount[i]].Domain(1).ParameterAt(timeFactor[i]);
-                                Curve isoCurve = mess2[e + (maxCountU + 1) * tweenCount[i]].IsoCurve(0, paraV);
+                                double paraV = ruledSurfaces[e + (maxCountU + 1) * tweenCount[i]].Domain(1).ParameterAt(timeFactor[i]);
+                                Curve isoCurve = ruledSurfaces[e + (maxCountU + 1) * tweenCount[i]].IsoCurve(0, paraV);
                                 finalCurveList.Add(isoCurve);
                             }
 
