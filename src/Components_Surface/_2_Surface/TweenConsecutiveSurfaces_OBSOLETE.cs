@@ -87,7 +87,7 @@ namespace Braravel.Components.Components_Surface._2_Surface
                     {
                         // Sample point rebuild runs before refit, so when both are on the refit
                         // works on the resampled surface.
-                        surfaces[d] = (Surface)surfaces[d].Rebuild(surfaces[d].Degree(0), surfaces[d].Degree(1), samplePointAmount, samplePointAmount) ?? surfaces[d];
+                        surfaces[d] = surfaces[d].Rebuild(surfaces[d].Degree(0), surfaces[d].Degree(1), samplePointAmount, samplePointAmount) ?? surfaces[d];
                     }
                 }
 
