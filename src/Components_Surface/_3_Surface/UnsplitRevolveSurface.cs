@@ -59,10 +59,10 @@ namespace Braravel.Components.Components_Surface._3_Surface
 
             // Converts degrees to radians for RevSurface.Create, for example 0 to 360 becomes 0 to
             // about 6.2832.
-            double startRevDeg = rev.T0 * Math.PI / 180;
-            double endRevDeg = rev.T1 * Math.PI / 180;
+            double startRevRad = rev.T0 * Math.PI / 180;
+            double endRevRad = rev.T1 * Math.PI / 180;
 
-            RevSurface resultSurface = RevSurface.Create(profileCurve, axis, startRevDeg, endRevDeg);
+            RevSurface resultSurface = RevSurface.Create(profileCurve, axis, startRevRad, endRevRad);
             if (resultSurface != null)
             {
                 unsplitSurface = resultSurface.ToNurbsSurface();
