@@ -128,17 +128,17 @@ namespace Braravel.Components.Components_Surface._3_Surface
                 }
 
                 NurbsCurve railNurbsCurve1 = rail1.ToNurbsCurve();
-                Curve[] c11 = rail1.DuplicateSegments();
+                Curve[] rail1Segments = rail1.DuplicateSegments();
                 // A rail made of more than one segment has corners, so it is rebuilt with small
                 // tangent blends before sweeping.
-                if (c11.Length > 1)
+                if (rail1Segments.Length > 1)
                 {
                     railNurbsCurve1 = PrudeCurve(railNurbsCurve1, 0.01);
                 }
 
                 NurbsCurve railNurbsCurve2 = rail2.ToNurbsCurve();
-                Curve[] c12 = rail2.DuplicateSegments();
-                if (c12.Length > 1)
+                Curve[] rail2Segments = rail2.DuplicateSegments();
+                if (rail2Segments.Length > 1)
                 {
                     railNurbsCurve2 = PrudeCurve(railNurbsCurve2, 0.01);
                 }
@@ -150,8 +150,8 @@ namespace Braravel.Components.Components_Surface._3_Surface
             else
             {
                 NurbsCurve railNurbsCurve = rail1.ToNurbsCurve();
-                Curve[] c11 = rail1.DuplicateSegments();
-                if (c11.Length > 1)
+                Curve[] rail1Segments = rail1.DuplicateSegments();
+                if (rail1Segments.Length > 1)
                 {
                     railNurbsCurve = PrudeCurve(railNurbsCurve, 0.01);
                 }
