@@ -156,11 +156,11 @@ namespace Braravel.Components.Components_Surface._1_Surface
 
                     // Each weight is divided by this sum, so the weights need not add up to 1. For
                     // example, weights 1 and 3 contribute 25% and 75%.
-                    double weightedSum = weights.Sum();
+                    double weightSum = weights.Sum();
 
                     // This check runs only after all sampling is done. A zero total would
                     // otherwise divide every weight by zero.
-                    if (weightedSum == 0 && weights.Count != 0)
+                    if (weightSum == 0 && weights.Count != 0)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "The added weights of all surfaces equals zero, this is not valid.");
                         return;
@@ -183,7 +183,7 @@ namespace Braravel.Components.Components_Surface._1_Surface
                         {
                             // Weights are indexed by surface position, so the first surface pairs
                             // with the first weight.
-                            oneAvgCp += cpsSet[k] * (weights[k] / weightedSum);
+                            oneAvgCp += cpsSet[k] * (weights[k] / weightSum);
                         }
 
                         avgCps.Add(oneAvgCp);
@@ -195,7 +195,7 @@ namespace Braravel.Components.Components_Surface._1_Surface
                     {
                         // A weight within 0.001 of the total means that surface carries all of the
                         // blend, as with weights 0, 1, 0.
-                        if (Math.Abs(weights[i] - weightedSum) < 0.001)    // if there is a surface in weights where it = 100%
+                        if (Math.Abs(weights[i] - weightSum) < 0.001)    // if there is a surface in weights where it = 100%
                         {
                             indexWeight1.Add(i);    // store it's index in the weights list
                         }
