@@ -234,20 +234,20 @@ namespace Braravel.Components.Components_Surface._2_Surface
         double spacingU = 1.0 / (double)maxU;
         double spacingV = 1.0 / (double)maxV;
 
-        List<int> fDegrees = new List<int>();
+        List<int> uDegrees = new List<int>();
         List<int> vDegrees = new List<int>();
 
         for (int i = 0; i < rebuildSrfs.Count; i++)
         {
-          int fDegree = rebuildSrfs[i].Degree(0);
+          int uDegree = rebuildSrfs[i].Degree(0);
           int vDegree = rebuildSrfs[i].Degree(1);
 
-          fDegrees.Add(fDegree);
+          uDegrees.Add(uDegree);
           vDegrees.Add(vDegree);
         }
 
 
-        int maxDegreeU = fDegrees.Max();
+        int maxDegreeU = uDegrees.Max();
         int maxDegreeV = vDegrees.Max();
         #endregion
 
