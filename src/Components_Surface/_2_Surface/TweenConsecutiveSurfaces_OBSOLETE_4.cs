@@ -396,8 +396,8 @@ namespace Braravel.Components.Components_Surface._2_Surface
                                     {
                                         // knotStyles holds Chord, Square Root and Uniform in that
                                         // order, so the index I-1 maps I = 1, 2, 3 onto them.
-                                        Curve linearCurve = Curve.CreateInterpolatedCurve(samplePoints, D, knotStyles[I-1]);
-                                        tweenPathCurve = linearCurve.ToNurbsCurve();
+                                        Curve interpolatedCurve = Curve.CreateInterpolatedCurve(samplePoints, D, knotStyles[I-1]);
+                                        tweenPathCurve = interpolatedCurve.ToNurbsCurve();
                                     }
 
                                     tweenPathCurve.Domain = new Interval(0,1);
