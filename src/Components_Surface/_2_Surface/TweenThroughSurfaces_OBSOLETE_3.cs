@@ -345,8 +345,8 @@ namespace Braravel.Components.Components_Surface._2_Surface
                     // Get prep info
                     var listCountU = new List<int> { };
                     var listCountV = new List<int> { };
-                    var surface2Degree = new List<int> { };
-                    var surface3Degree = new List<int> { };
+                    var degreesU = new List<int> { };
+                    var degreesV = new List<int> { };
 
                     for (var i = 0; i < adjustedSurfaceList.Count; i++)
                     {
@@ -362,16 +362,16 @@ namespace Braravel.Components.Components_Surface._2_Surface
 
                         int degree1 = adjustedSurfaceList[i].Degree(0);
                         int degree2 = adjustedSurfaceList[i].Degree(1);
-                        surface2Degree.Add(degree1);
-                        surface3Degree.Add(degree2);
+                        degreesU.Add(degree1);
+                        degreesV.Add(degree2);
                     }
 
                     var maxCountU = listCountU.Max();
                     var maxCountV = listCountV.Max();
                     var newParamIntervalU = 1.0 / maxCountU;
                     var newParamIntervalV = 1.0 / maxCountV;
-                    var maxDegreeU = surface2Degree.Max();
-                    var maxDegreeV = surface3Degree.Max();
+                    var maxDegreeU = degreesU.Max();
+                    var maxDegreeV = degreesV.Max();
 
                     // Painstakingly retrieve point preservation
                     var curveList1 = new List<Curve> { };
