@@ -278,8 +278,8 @@ namespace Braravel.Components.Components_Surface._2_Surface
                             // in it. Each ruled surface is read across its V direction at the
                             // tween value.
                             var curveParam = newSurfaceList[x + ((maxSurfaceCount + 1) * indexList[i])].Domain(1).ParameterAt(tweenParamList[i]);
-                            var curveList1 = newSurfaceList[x + ((maxSurfaceCount + 1) * indexList[i])].IsoCurve(0, curveParam);
-                            curveList.Add(curveList1);
+                            var isoCurve = newSurfaceList[x + ((maxSurfaceCount + 1) * indexList[i])].IsoCurve(0, curveParam);
+                            curveList.Add(isoCurve);
                         }
 
                         // Create surface from curves
