@@ -233,26 +233,26 @@ namespace Braravel.Components.Components_Surface._2_Surface
                         // back, instead of a loft through sampled curves.
                         if (inputFactorList[i] == 0.0)
                         {
-                            var edgeIndex0 = inputSrfList[0];
-                            edgeIndex0 = edgeIndex0.Transpose();
+                            var edgeSrf0 = inputSrfList[0];
+                            edgeSrf0 = edgeSrf0.Transpose();
 
-                            outputSrfs.Add(edgeIndex0);
+                            outputSrfs.Add(edgeSrf0);
                         }
 
                         else if (inputFactorList[i] == Math.Round(inputFactorList[i], MidpointRounding.AwayFromZero))
                         {
                             int edgeIndex = (int)Math.Round(inputFactorList[i], MidpointRounding.AwayFromZero);
                             edgeIndex = Math.Max(0, Math.Min(inputSrfList.Count - 1, edgeIndex));
-                            var edgeIndexN = inputSrfList[edgeIndex];
-                            edgeIndexN = edgeIndexN.Transpose();
-                            outputSrfs.Add(edgeIndexN);
+                            var edgeSrfN = inputSrfList[edgeIndex];
+                            edgeSrfN = edgeSrfN.Transpose();
+                            outputSrfs.Add(edgeSrfN);
                         }
 
                         else if (inputFactorList[i] > inputSrfList.Count - 1)
                         {
-                            var edgeIndexLast = inputSrfList[inputSrfList.Count - 1];
-                            edgeIndexLast = edgeIndexLast.Transpose();
-                            outputSrfs.Add(edgeIndexLast);
+                            var edgeSrfLast = inputSrfList[inputSrfList.Count - 1];
+                            edgeSrfLast = edgeSrfLast.Transpose();
+                            outputSrfs.Add(edgeSrfLast);
                         }
 
                         else if (nurbsList[factorIndexList[i]].IsClosed(0) && nurbsList[factorIndexList[i] + 1].IsClosed(0))
