@@ -377,12 +377,12 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     for (int j = 0; j < colors.Count; j++)
                     {
-                        int A = colors[j].R;
-                        int R = colors[j].G;
-                        int G = colors[j].B;
+                        int red = colors[j].R;
+                        int green = colors[j].G;
+                        int blue = colors[j].B;
                         // The point's X, Y and Z coordinates hold the red, green and blue channels
                         // of the colour.
-                        Point3d pointColor = new Point3d(A, R, G);
+                        Point3d pointColor = new Point3d(red, green, blue);
                         points.Add(pointColor);
                     }
 
