@@ -159,14 +159,12 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             // Flipping reverses the plane normal, which swaps which side of the cut counts as the
             // kept side.
             if (flipped) mirrorPlane.Flip();
-            var normalPlane = new Plane(mirrorPlane);
-            // normalPlane is the actual cutting plane: the mirror plane moved along its normal by
-            // reach. It is output as the Reach Plane.
-            if (reach != 0) normalPlane.Transform(Transform.Translation(mirrorPlane.ZAxis * reach));
-            var reachPlane = new Plane(normalPlane);
-            // reachPlane is normalPlane moved further by offset, so it lies where the open cut
-            // edges sit after the offset move. It is output as the Offset Plane.
-            if (offset != 0) reachPlane.Transform(Transform.Translation(mirrorPlane.ZAxis * offset));
+            var reachPlane = new Plane(mirrorPlane);
+            // The cutting plane is the mirror plane moved along its normal by reach.
+            if (reach != 0) reachPlane.Transform(Transform.Translation(mirrorPlane.ZAxis * reach));
+            var offsetPlane = new Plane(reachPlane);
+            // Moved further by offset, it lies where the open cut edges sit after the offset move.
+            if (offset != 0) offsetPlane.Transform(Transform.Translation(mirrorPlane.ZAxis * offset));
             var intersected = false;
             var cutMesh = new Mesh();
             #endregion
@@ -175,7 +173,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             if (connectionType == 0 || connectionType == 3)
             {
                 // Only splitResult[0] is used further down as the kept piece.
-                var splitResult = mesh.Split(normalPlane);
+                var splitResult = mesh.Split(reachPlane);
                 // when the mesh is not intersected by the plane, then the mesh will not be split.
                 if (splitResult == null || splitResult.Length == 0)
                 {
@@ -197,7 +195,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                         // mesh is on the kept side, so it is kept and mirrored. A vertex at index
                         // 0 is assumed to exist here.
                         var p = (Point3d)mesh.Vertices[0];
-                        var t = normalPlane.DistanceTo(p);
+                        var t = reachPlane.DistanceTo(p);
                         if (t >= 0)
                         {
                             var dup = mesh.DuplicateMesh();
@@ -255,7 +253,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 var remove = new List<int>();
                 // Vertices strictly behind the cutting plane are marked for removal. Vertices
                 // lying exactly on the plane are kept.
-                for (int i = 0; i < verts.Length; i++) if (normalPlane.DistanceTo(verts[i]) < 0) remove.Add(i);
+                for (int i = 0; i < verts.Length; i++) if (reachPlane.DistanceTo(verts[i]) < 0) remove.Add(i);
                 cutMesh = mesh.DuplicateMesh();
                 // The second argument picks how faces are treated. With false, faces touching a
                 // removed vertex are removed (types 1 and 4). With true, they are shrunk instead
@@ -354,7 +352,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                             // On an open mesh, only the naked edges lying on the offset cut plane
                             // (within document tolerance) come from the cut. The mesh's original
                             // open boundary is left out.
-                            var dis = reachPlane.DistanceTo(linear[i].PointAt(0.5));
+                            var dis = offsetPlane.DistanceTo(linear[i].PointAt(0.5));
                             if (dis <= Grasshopper.Kernel.GH_Component.DocumentTolerance() && dis >= -Grasshopper.Kernel.GH_Component.DocumentTolerance())
                             {
                                 curveOutput.Add(linear[i].ToNurbsCurve());
@@ -556,10 +554,8 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             if (join == true) split = null;
             DA.SetDataList(0, meshes);
             DA.SetData(1, split);
-            // normalPlane, the cutting plane at the reach distance, goes to the Reach Plane
-            // output. reachPlane, the plane at reach plus offset, goes to the Offset Plane output.
-            DA.SetData(2, normalPlane);
-            DA.SetData(3, reachPlane);
+            DA.SetData(2, reachPlane);
+            DA.SetData(3, offsetPlane);
             DA.SetData(4, intersected);
             #endregion
         }
