@@ -205,13 +205,13 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                     crvpolyline = CurveToPolylineParameters(duplicatecurve, parametersV, weightV);
                 }
 
-                int crvLength = crvpolyline.SegmentCount;
+                int crvSegmentCount = crvpolyline.SegmentCount;
 
-                for (int i = 0; i <= crvLength; i++)
+                for (int i = 0; i <= crvSegmentCount; i++)
                 {
                     allPolylines.Add(new Polyline(polyline));
                 }
-                for (int i = 0; i <= crvLength; i++)
+                for (int i = 0; i <= crvSegmentCount; i++)
                 {
                     Point3d point0 = crvpolyline.PointAt(i);
                     // Each profile copy is moved so its first point sits on the next division
