@@ -245,10 +245,10 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
                 List<NurbsCurve> lines = new List<NurbsCurve>();
 
                 // A polyline with N segments has N+1 points, so the loop runs through index
-                // polyLength and builds one ray from every vertex to the target point.
-                int polyLength = polyline.SegmentCount;
+                // polySegmentCount and builds one ray from every vertex to the target point.
+                int polySegmentCount = polyline.SegmentCount;
 
-                for (int i = 0; i <= polyLength; i++)
+                for (int i = 0; i <= polySegmentCount; i++)
                 {
                     Line segment = new Line(polyline.PointAt(i), end);
 
