@@ -389,7 +389,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
             return finishMesh;
         }
 
-        public Polyline CurveToPolylineParameters(Curve curve, List<double> parameters, bool weigthed)
+        public Polyline CurveToPolylineParameters(Curve curve, List<double> parameters, bool weighted)
         {
             // Resets the curve's domain to 0..1 so a weighted {v} can go straight to PointAt. The
             // unweighted branch uses normalized arc length, which spaces points evenly by length.
@@ -399,7 +399,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
             Polyline polyline = new Polyline();
             for (int i = 0; i < parameters.Count; i++)
             {
-                if (!weigthed)
+                if (!weighted)
                 {
                     polyline.Add(curve.PointAtNormalizedLength(parameters[i]));
                 }
