@@ -23,8 +23,8 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
         protected override void RegisterOutputParams(GH_OutputParamManager pManager) { pManager.AddMeshParameter("Rebuilt", "R", "Resulting rebuilt mesh", GH_ParamAccess.item); }
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            var P = new Mesh();
-            DA.GetData(0, ref P);
+            var M = new Mesh();
+            DA.GetData(0, ref M);
             var R = false;
             DA.GetData(1, ref R);
             var C = false;
@@ -42,45 +42,45 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             // recomputed before and after each step, so later steps see current normals.
             if (R)
             {
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
             if (C)
             {
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Faces.CullDegenerateFaces();
-                P.Vertices.CullUnused();
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Faces.CullDegenerateFaces();
+                M.Vertices.CullUnused();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
             if (I)
             {
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Faces.CullDegenerateFaces();
-                P.Vertices.CullUnused();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Faces.CullDegenerateFaces();
+                M.Vertices.CullUnused();
                 // Duplicate vertices are merged only after unused ones are culled, so orphan
                 // points cannot absorb referenced vertices.
-                P.Vertices.CombineIdentical(true, true);
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M.Vertices.CombineIdentical(true, true);
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
             if (W != 0.0)
             {
                 // A negative weld distance is treated as its magnitude. Zero skips welding
                 // entirely.
                 W = Math.Abs(W);
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                var treeHelper = new RTreeHelper(P);
-                var done = new bool[P.Vertices.Count];
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                var treeHelper = new RTreeHelper(M);
+                var done = new bool[M.Vertices.Count];
                 // This maps each original vertex index to its index in weldMesh, so faces can be
                 // rebuilt from the old corner indices.
-                var indexConverter = new int[P.Vertices.Count];
+                var indexConverter = new int[M.Vertices.Count];
                 var weldMesh = new Mesh();
 
                 // Each unvisited vertex gathers every unvisited vertex within W of it, and they
@@ -89,7 +89,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 // (0.1,0,0).
                 for (var vert = 0; vert < treeHelper.Points.Count; vert++) { if (!done[vert]) { var ids = treeHelper.IndicesInRange(treeHelper.Points[vert], W); ids.RemoveAll(id => done[id]); var sum = new Point3d(0, 0, 0); foreach (var id in ids) { sum += treeHelper.Points[id]; done[id] = true; indexConverter[id] = weldMesh.Vertices.Count; } weldMesh.Vertices.Add(sum / (double)ids.Count); } }
 
-                foreach (var face in P.Faces)
+                foreach (var face in M.Faces)
                 {
                     var a = indexConverter[face.A];
                     var b = indexConverter[face.B];
@@ -100,36 +100,36 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
 
                 // Welding can collapse two or more corners of a face onto one vertex, so the
                 // degenerate faces it leaves are culled here before the cleanup runs.
-                P = weldMesh;
-                P.Faces.CullDegenerateFaces();
-                P.Vertices.CullUnused();
-                P.Vertices.CombineIdentical(true, true);
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M = weldMesh;
+                M.Faces.CullDegenerateFaces();
+                M.Vertices.CullUnused();
+                M.Vertices.CombineIdentical(true, true);
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
             // Unify and flip run after welding, so they act on the welded topology. Running flip
             // before unify would let unify undo the flip's orientation.
             if (U)
             {
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.UnifyNormals();
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.UnifyNormals();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
             if (F)
             {
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Flip(true, true, true);
-                P.Normals.ComputeNormals();
-                P.FaceNormals.ComputeFaceNormals();
-                P.Compact();
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Flip(true, true, true);
+                M.Normals.ComputeNormals();
+                M.FaceNormals.ComputeFaceNormals();
+                M.Compact();
             }
 
-            DA.SetData(0, P);
+            DA.SetData(0, M);
         }
         protected override System.Drawing.Bitmap Icon => Properties.Resources.PfRebMshIcon;
         public override GH_Exposure Exposure => GH_Exposure.quarternary;
