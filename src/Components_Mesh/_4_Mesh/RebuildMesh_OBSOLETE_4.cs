@@ -130,18 +130,18 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                     // a nonnegative radius and the division below never divides by zero.
                     var neighbors = helper.IndicesInRange(helper.Points[i], weld);
                     neighbors.RemoveAll(n => used[n]);
-                    var axis = new Point3d(0, 0, 0);
+                    var sum = new Point3d(0, 0, 0);
                     foreach (var n in neighbors)
                     {
                         // Vertices an earlier cluster already claimed are left out, so each
                         // vertex joins one cluster only.
-                        axis += helper.Points[n];
+                        sum += helper.Points[n];
                         used[n] = true;
                         topVertices[n] = processed.Vertices.Count;
                     }
                     // The cluster collapses to its centroid. For example, points (0,0,0) and
                     // (0.1,0,0) within range give one vertex at (0.05,0,0).
-                    processed.Vertices.Add(axis / neighbors.Count);
+                    processed.Vertices.Add(sum / neighbors.Count);
                 }
                 // Faces are rebuilt on the new vertex indices. A face whose corners fall in the
                 // same cluster becomes degenerate here.
