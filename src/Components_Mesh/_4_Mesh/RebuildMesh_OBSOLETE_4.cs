@@ -107,16 +107,16 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 mesh.FaceNormals.ComputeFaceNormals();
                 // Degenerate faces and unused vertices are removed and identical vertices merged
                 // before the tree is built. This keeps vertex indices stable while used and
-                // topVertices are sized from Vertices.Count.
+                // indexConverter are sized from Vertices.Count.
                 mesh.Faces.CullDegenerateFaces();
                 mesh.Vertices.CullUnused();
                 mesh.Vertices.CombineIdentical(true, true);
                 var helper = new RTreeHelper(mesh);
 
-                // used marks vertices already assigned to a cluster, and topVertices maps each old
-                // vertex index to its new index in processed.
+                // used marks vertices already assigned to a cluster, and indexConverter maps each
+                // old vertex index to its new index in processed.
                 var used = new bool[mesh.Vertices.Count];
-                var topVertices = new int[mesh.Vertices.Count];
+                var indexConverter = new int[mesh.Vertices.Count];
                 Mesh processed = new Mesh();
 
                 for (var i = 0; i < helper.Points.Count; i++)
@@ -137,7 +137,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                         // vertex joins one cluster only.
                         sum += helper.Points[n];
                         used[n] = true;
-                        topVertices[n] = processed.Vertices.Count;
+                        indexConverter[n] = processed.Vertices.Count;
                     }
                     // The cluster collapses to its centroid. For example, points (0,0,0) and
                     // (0.1,0,0) within range give one vertex at (0.05,0,0).
@@ -147,14 +147,14 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
                 // same cluster becomes degenerate here.
                 foreach (var face in mesh.Faces)
                 {
-                    var a = topVertices[face.A];
-                    var b = topVertices[face.B];
-                    var c = topVertices[face.C];
+                    var a = indexConverter[face.A];
+                    var b = indexConverter[face.B];
+                    var c = indexConverter[face.C];
                     if (face.IsTriangle)
                         processed.Faces.AddFace(a, b, c);
                     else
                     {
-                        var d = topVertices[face.D];
+                        var d = indexConverter[face.D];
                         processed.Faces.AddFace(a, b, c, d);
                     }
                 }
