@@ -251,9 +251,9 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             {
                 // A fresh result holder is created per call and passed as the tag, so concurrent
                 // or repeated searches do not share id lists.
-                var bt = new DistanceSearchData();
-                Tree.Search(new Sphere(searchPoint, range), DistanceCallback, bt);
-                return bt.Ids;
+                var searchData = new DistanceSearchData();
+                Tree.Search(new Sphere(searchPoint, range), DistanceCallback, searchData);
+                return searchData.Ids;
             }
 
             /// <summary>
