@@ -55,18 +55,18 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             List<Mesh> tweenList = new List<Mesh>();
 
 
-            double averageVertexCount = 0;
+            double vertexCountTotal = 0;
 
             for (int i = 0; i < meshes.Count; i++)
             {
-                averageVertexCount = averageVertexCount + meshes[i].Vertices.Count;
+                vertexCountTotal = vertexCountTotal + meshes[i].Vertices.Count;
             }
 
 
             // The vertex counts are summed and averaged, then compared with the first mesh's
             // count; only vertex counts are checked, never face layout, so meshes with equal
             // counts but different faces pass.
-            if ((averageVertexCount / meshes.Count) != meshes[0].Vertices.Count)
+            if ((vertexCountTotal / meshes.Count) != meshes[0].Vertices.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Consecutive Meshes requires meshes to have the same topology.");
             }

@@ -68,15 +68,15 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             List<Mesh> tweenList = new List<Mesh>();
             
 
-            double averageVertexCount = 0;
+            double vertexCountTotal = 0;
 
             for (int i = 0; i < meshes.Count; i++)
             {
-                averageVertexCount = averageVertexCount + meshes[i].Vertices.Count;
+                vertexCountTotal = vertexCountTotal + meshes[i].Vertices.Count;
             }
 
             
-            if ((averageVertexCount / meshes.Count) != meshes[0].Vertices.Count)
+            if ((vertexCountTotal / meshes.Count) != meshes[0].Vertices.Count)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Through Meshes requires meshes to have the same topology.");
             }
