@@ -124,7 +124,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             // pairs * factors * vertices.
                             var tween = Curve.CreateInterpolatedCurve(verticesA, 3, knotStyle[interType - 1]);
 
-                            var pts = new List<double>();
+                            var splitParameters = new List<double>();
                             // Only interior meshes are split points; with 4 meshes the curve is
                             // cut at meshes 1 and 2, giving 3 spans, and span i joins mesh i to
                             // mesh i + 1.
@@ -132,9 +132,9 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             {
                                 double t = 0;
                                 tween?.ClosestPoint(verticesA[l], out t);
-                                pts.Add(t);
+                                splitParameters.Add(t);
                             }
-                            Curve[] crvs = tween?.Split(pts);
+                            Curve[] crvs = tween?.Split(splitParameters);
                             // No curve (a vertex that never moves) or fewer spans (a vertex
                             // repeated in consecutive meshes) leaves this vertex on a straight line.
                             if (crvs == null || crvs.Length != verticesA.Count - 1)

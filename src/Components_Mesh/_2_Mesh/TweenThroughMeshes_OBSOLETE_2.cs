@@ -174,16 +174,16 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         }
                         continue;
                     }
-                    var pts = new List<double>();
+                    var splitParameters = new List<double>();
                     // Cutting at the interior meshes gives count - 1 spans per vertex, and span j
                     // joins mesh j to mesh j + 1.
                     for (int l = 1; l < meshes.Count - 1; l++)
                     {
                         double t = 0;
                         tweenList[q].ClosestPoint(meshes[l].Vertices[q], out t);
-                        pts.Add(t);
+                        splitParameters.Add(t);
                     }
-                    Curve[] crvs = tweenList[q].Split(pts);
+                    Curve[] crvs = tweenList[q].Split(splitParameters);
                     if (crvs == null || crvs.Length != meshes.Count - 1)
                     {
                         crvs = new Curve[meshes.Count - 1];

@@ -186,16 +186,16 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                         resultCurves.AddRange(new Curve[meshes.Count - 1]);
                         continue;
                     }
-                    var pts = new List<double>();
+                    var splitParameters = new List<double>();
                     // Splitting at every interior mesh yields count - 1 spans per vertex, appended
                     // in vertex order.
                     for (int l = 1; l < meshes.Count - 1; l++)
                     {
                         double t = 0;
                         tweenList[q].ClosestPoint(meshes[l].Vertices[q], out t);
-                        pts.Add(t);
+                        splitParameters.Add(t);
                     }
-                    Curve[] crvs = tweenList[q].Split(pts);
+                    Curve[] crvs = tweenList[q].Split(splitParameters);
                     if (crvs == null || crvs.Length != meshes.Count - 1)
                     {
                         crvs = new Curve[meshes.Count - 1];
