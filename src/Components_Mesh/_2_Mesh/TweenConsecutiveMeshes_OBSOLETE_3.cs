@@ -43,8 +43,8 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             bool wtd = false;
             DA.GetData(2, ref wtd);
 
-            int ceg = 0;
-            DA.GetData(3, ref ceg);
+            int degree = 0;
+            DA.GetData(3, ref degree);
 
             int itp = 0;
             DA.GetData(4, ref itp);
@@ -89,16 +89,16 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             }
 
             //Fix Even Tween Path Degree
-            ceg = Math.Abs(ceg);
+            degree = Math.Abs(degree);
             // Odd degrees pass as they are; even ones step up by one, so 2 becomes 3 and 0 becomes
             // 1.
-            if ((ceg <= 0) || (ceg % 2 == 0))
+            if ((degree <= 0) || (degree % 2 == 0))
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Degree cannot be less than or equal to 0 and must be an odd number. The next"
                 + " highest positive odd number will be used.");
-                ceg = ceg + 1;
+                degree = degree + 1;
             }
-            if ((itp == 0 || Msh.Count < 3 || ceg == 1) && wtd)
+            if ((itp == 0 || Msh.Count < 3 || degree == 1) && wtd)
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Linear interpolation and degree 1 tween paths cannot be weighted, weighted"
                 + " distribution requires a tween path with curvature.");
 
@@ -109,7 +109,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
             // The three styles sit in the order of interpolation values 1 to 3, so knotStyl[itp -
             // 1] chooses the style the input names.
-            if (!(itp == 0 && Msh.Count < 3) || ceg != 1)
+            if (!(itp == 0 && Msh.Count < 3) || degree != 1)
             {
                 knotStyl.Add(CurveKnotStyle.Chord);
                 knotStyl.Add(CurveKnotStyle.ChordSquareRoot);
@@ -126,7 +126,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
                     // Fewer than three meshes, linear interpolation or degree 1 gives a straight
                     // blend per pair, with no curve through all meshes.
-                    if (itp == 0 || Msh.Count < 3 || ceg == 1)
+                    if (itp == 0 || Msh.Count < 3 || degree == 1)
                     {
                         Point3d[] aVrts = Msh[i].Vertices.ToPoint3dArray(); //X
                         Point3d[] bVrts = Msh[i + 1].Vertices.ToPoint3dArray(); //X + 1
@@ -157,7 +157,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                             }
                             else
                             {
-                                Curve iCrv = Rhino.Geometry.Curve.CreateInterpolatedCurve(pnts, ceg, knotStyl[itp - 1]);
+                                Curve iCrv = Rhino.Geometry.Curve.CreateInterpolatedCurve(pnts, degree, knotStyl[itp - 1]);
                                 if (iCrv == null)
                                 {
                                     bldVrts[k] = pnts[i] + (pnts[i + 1] - pnts[i]) * fctrs[j];
@@ -238,7 +238,7 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
                     if (col == 1)
                         clrs = TweenConsecutiveMeshColorsFast(Msh, fctrs);
                     else //(col == 2)
-                        clrs = TweenConsecutiveMeshColorsAccurate(Msh, fctrs, wtd, ceg, itp);
+                        clrs = TweenConsecutiveMeshColorsAccurate(Msh, fctrs, wtd, degree, itp);
 
                     for (int i = 0; i < twnMshs.Count; i++)
                     {
