@@ -55,14 +55,14 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             List<Mesh> twnMshs = new List<Mesh>();
 
             //Check Meshes Topology
-            double vrts = 0;
+            double vrtsDff = 0;
             for (int i = 0; i < Msh.Count; i++)
             {
-                vrts = vrts + Math.Abs(Msh[i].Vertices.Count - Msh[0].Vertices.Count);
+                vrtsDff = vrtsDff + Math.Abs(Msh[i].Vertices.Count - Msh[0].Vertices.Count);
             }
             // The summed difference from the first mesh's count is zero only when every mesh has
             // the same vertex count.
-            if (vrts != 0)
+            if (vrtsDff != 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "Tween Consecutive Meshes requires meshes to have the same topology.");
                 return;
