@@ -58,16 +58,16 @@ namespace Braravel.Components.Components_Mesh._5_Curve
             naked.Clear();
             naked.AddRange(mesh.GetNakedEdgePointStatus());
 
-            List<int> myi = new List<int>();
-            myi.AddRange(mesh.Vertices.GetConnectedVertices(index));
+            List<int> neis = new List<int>();
+            neis.AddRange(mesh.Vertices.GetConnectedVertices(index));
             // The start vertex is removed from its own neighbour list so each entry is a real edge
             // direction.
-            clean(ref myi, index);
+            clean(ref neis, index);
 
 
             // One loop per edge leaving the vertex; the two directions of one loop are merged by
             // deleteSame.
-            for (int i = 0; i <= myi.Count - 1; i++)
+            for (int i = 0; i <= neis.Count - 1; i++)
             {
                 looppls.Add(meshloop(mesh, index, i));
             }
