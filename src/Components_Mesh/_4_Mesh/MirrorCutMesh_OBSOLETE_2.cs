@@ -389,8 +389,7 @@ namespace Braravel.Components.Components_Mesh._4_Mesh
             {
               var index = centerPtsMeshEnd2.ClosestIndex(splitMeshEnd1NakedSegments[i].PointAt(0.5));
               double dist;
-              var test = centerPtsMeshEnd2[index];
-              dist = test.DistanceTo(splitMeshEnd1NakedSegments[i].PointAt(0.5));
+              dist = centerPtsMeshEnd2[index].DistanceTo(splitMeshEnd1NakedSegments[i].PointAt(0.5));
               // Segments with no matching midpoint on the original naked edges were made by
               // removing faces, so they are the cut outline to bridge.
               if (dist >= Grasshopper.Kernel.GH_Component.DocumentTolerance()) { importantCrvs.Add(splitMeshEnd1NakedSegments[i].ToNurbsCurve()); }
