@@ -84,7 +84,7 @@ namespace Braravel.Components.Components_Mesh._3_Mesh
 
                     // An open polyline with N segments has N+1 points, so the loop copies points 0
                     // through N.
-                    var count = (int)c.SegmentCount;
+                    var count = c.SegmentCount;
 
                     var cpt = new List<Point3d>();
 
