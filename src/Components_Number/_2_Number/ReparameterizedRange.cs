@@ -34,7 +34,7 @@ namespace Braravel.Components.Components_Number._2_Number
             DA.GetData(1, ref bInclude);
 
             List<double> range = new List<double>();
-            double start = 1;
+            double rangeEnd = 1;
 
             if (bInclude)
             {
@@ -46,7 +46,7 @@ namespace Braravel.Components.Components_Number._2_Number
                 {
                     // With endpoints, the unit is split into n parts, giving n + 1 values; n = 4
                     // gives 0, 0.25, 0.5, 0.75, 1.
-                    double part = start / n;
+                    double part = rangeEnd / n;
                     for (int i = 0; i < n + 1; i++)
                     {
                         double value = part * i;
@@ -59,14 +59,14 @@ namespace Braravel.Components.Components_Number._2_Number
                 if (n == 0)
                 {
                     // Without endpoints and zero steps, the single midpoint 0.5 is returned.
-                    range.Add(start / 2);
+                    range.Add(rangeEnd / 2);
                 }
                 else
                 {
                     // Without endpoints, the unit is split into n + 2 parts and the first and last
                     // points are skipped, leaving n + 1 interior values; n = 2 gives 0.25, 0.5,
                     // 0.75.
-                    double part = start / (n + 2);
+                    double part = rangeEnd / (n + 2);
                     for (int i = 1; i < n + 2; i++)
                     {
                         double value = part * i;
