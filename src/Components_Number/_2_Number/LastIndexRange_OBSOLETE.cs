@@ -48,17 +48,17 @@ namespace Braravel.Components.Components_Number._2_Number
             DA.GetData(2, ref include);
 
             List<double> ranj = new List<double>();
-            double rger = 0.0;
+            double rangeEnd = 0.0;
             if (input.Count > 0)
             {
                 // The top of the range is the last index, Count-1. For an empty list it falls back
                 // to 1, so the range stays 0..1. A single-item list gives 0, and every output is
                 // then 0.
-                rger = input.Count - 1;
+                rangeEnd = input.Count - 1;
             }
             else
             {
-                rger = 1.0;
+                rangeEnd = 1.0;
             }
 
             if (include == true)
@@ -73,7 +73,7 @@ namespace Braravel.Components.Components_Number._2_Number
                     // Steps+1 values from 0 to the last index inclusive. For example, 5 items and
                     // 4 steps give 0, 1, 2, 3, 4. Negative steps leave the loop without any
                     // iteration.
-                    double stepsize = rger / steps;
+                    double stepsize = rangeEnd / steps;
                     for (int i = 0; i < steps + 1; i++)
                     {
                         double stepsizemult = stepsize * i;
@@ -85,13 +85,13 @@ namespace Braravel.Components.Components_Number._2_Number
             {
                 if (steps == 0)
                 {
-                    ranj.Add(rger / 2);
+                    ranj.Add(rangeEnd / 2);
                 }
                 else
                 {
                     // Excluding the endpoints divides into steps+2 parts and keeps the steps+1
                     // inner points. For example, a top of 4 and 2 steps give 1, 2, 3.
-                    double stepsize = rger / (steps + 2);
+                    double stepsize = rangeEnd / (steps + 2);
                     for (int i = 1; i < steps + 2; i++)
                     {
                         double stepsizemult = stepsize * i;

@@ -48,16 +48,16 @@ namespace Braravel.Components.Components_Number._2_Number
             DA.GetData(2, ref include);
 
             List<double> ranj = new List<double>();
-            double rger = 0.0;
+            double rangeEnd = 0.0;
             if (input.Count > 0)
             {
                 // Here the top is the count itself, not the last index. An empty list falls back
                 // to 1.
-                rger = input.Count;
+                rangeEnd = input.Count;
             }
             else
             {
-                rger = 1.0;
+                rangeEnd = 1.0;
             }
 
             if (include == true)
@@ -71,7 +71,7 @@ namespace Braravel.Components.Components_Number._2_Number
                 {
                     // For example, 4 items and 2 steps give 0, 2, 4. That is steps+1 values,
                     // ending at the list length.
-                    double stepsize = rger / steps;
+                    double stepsize = rangeEnd / steps;
                     for (int i = 0; i < steps + 1; i++)
                     {
                         double stepsizemult = stepsize * i;
@@ -85,13 +85,13 @@ namespace Braravel.Components.Components_Number._2_Number
                 {
                     // With no steps and endpoints excluded, the single value is the midpoint of
                     // the range.
-                    ranj.Add(rger / 2);
+                    ranj.Add(rangeEnd / 2);
                 }
                 else
                 {
                     // Splits into steps+2 parts and drops both ends, so steps+1 values are
                     // returned. For example, a length of 6 and 1 step give 2 and 4.
-                    double stepsize = rger / (steps + 2);
+                    double stepsize = rangeEnd / (steps + 2);
                     for (int i = 1; i < steps + 2; i++)
                     {
                         double stepsizemult = stepsize * i;

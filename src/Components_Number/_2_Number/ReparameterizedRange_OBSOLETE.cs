@@ -46,7 +46,7 @@ namespace Braravel.Components.Components_Number._2_Number
 
             List<double> ranj = new List<double>();
             // The range is always 0..1; no list input is involved.
-            double rger = 1.0;
+            double rangeEnd = 1.0;
 
             if (include == true)
             {
@@ -57,7 +57,7 @@ namespace Braravel.Components.Components_Number._2_Number
                 else
                 {
                     // For example, 4 steps give 0, 0.25, 0.5, 0.75, 1.
-                    double stepsize = rger / steps;
+                    double stepsize = rangeEnd / steps;
                     for (int i = 0; i < steps + 1; i++)
                     {
                         double stepsizemult = stepsize * i;
@@ -70,13 +70,13 @@ namespace Braravel.Components.Components_Number._2_Number
                 if (steps == 0)
                 {
                     // With no steps and endpoints excluded, this gives 0.5 alone.
-                    ranj.Add(rger / 2);
+                    ranj.Add(rangeEnd / 2);
                 }
                 else
                 {
                     // For example, 2 steps give 0.25, 0.5, 0.75. That is steps+1 inner points from
                     // steps+2 divisions.
-                    double stepsize = rger / (steps + 2);
+                    double stepsize = rangeEnd / (steps + 2);
                     for (int i = 1; i < steps + 2; i++)
                     {
                         double stepsizemult = stepsize * i;
