@@ -65,8 +65,8 @@ namespace Braravel.Components.Components_Number._1_Number
         // This is the method that actually does the work.
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<double> points = new List<double>();
-            DA.GetDataList(0, points);
+            List<double> numbers = new List<double>();
+            DA.GetDataList(0, numbers);
 
             double tweenFactor = 0;
             DA.GetData(1, ref tweenFactor);
@@ -78,9 +78,9 @@ namespace Braravel.Components.Components_Number._1_Number
 
             #region error Handling
 
-            if (points.Count == 1)
+            if (numbers.Count == 1)
             {
-                // Only a single value is caught; an empty list reaches points[0] below and throws.
+                // Only a single value is caught; an empty list reaches numbers[0] below and throws.
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Blank,
                   "Tween Through Numbers requires atleast two points. Tweens will be null in lists containing " +
                   "only one number.");
@@ -98,23 +98,23 @@ namespace Braravel.Components.Components_Number._1_Number
                 z = 0;
                 microTweenNum = 0;
             }
-            else if (tweenFactor >= points.Count - 1)
+            else if (tweenFactor >= numbers.Count - 1)
             {
-                // Count - 2 selects the final pair so points[z + 1] exists.
-                z = points.Count - 2;
+                // Count - 2 selects the final pair so numbers[z + 1] exists.
+                z = numbers.Count - 2;
                 microTweenNum = 1;
             }
             else
             {
                 z = (int)Math.Floor(tweenFactor);
-                // With points {0, 10, 20} and a factor of 1.5, z is 1, the fraction is 0.5, and
+                // With numbers {0, 10, 20} and a factor of 1.5, z is 1, the fraction is 0.5, and
                 // the result is 15.
                 microTweenNum = (tweenFactor) % 1;
             }
 
-            double factorRange = (points[z + 1] - points[z]) * (microTweenNum);
+            double factorRange = (numbers[z + 1] - numbers[z]) * (microTweenNum);
 
-            double tweenNum = points[z] + factorRange;
+            double tweenNum = numbers[z] + factorRange;
 
             if (integer)
             {

@@ -66,8 +66,8 @@ namespace Braravel.Components.Components_Number._1_Number
         // This is the method that actually does the work.
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<double> points = new List<double>();
-            DA.GetDataList(0, points);
+            List<double> numbers = new List<double>();
+            DA.GetDataList(0, numbers);
 
             List<double> tweenFactor = new List<double>();
             DA.GetDataList(1, tweenFactor);
@@ -80,8 +80,8 @@ namespace Braravel.Components.Components_Number._1_Number
 
             #region error Handling
 
-            // Only a single value is caught; an empty list reaches points[0] below and throws.
-            if (points.Count == 1)
+            // Only a single value is caught; an empty list reaches numbers[0] below and throws.
+            if (numbers.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Blank,
                   "Tween Through Numbers requires atleast two points. Tweens will be null in lists containing " +
@@ -102,24 +102,24 @@ namespace Braravel.Components.Components_Number._1_Number
                     z = 0;
                     microTweenNum = 0;
                 }
-                else if (tweenFactor[f] >= points.Count - 1)
+                else if (tweenFactor[f] >= numbers.Count - 1)
                 {
                     // Factors at or past Count - 1 use the last pair at its end, keeping z + 1 in
                     // range.
-                    z = points.Count - 2;
+                    z = numbers.Count - 2;
                     microTweenNum = 1;
                 }
                 else
                 {
                     z = (int)Math.Floor(tweenFactor[f]);
-                    // For a factor of 2.5, z is 2 and the result is halfway between points[2] and
-                    // points[3].
+                    // For a factor of 2.5, z is 2 and the result is halfway between numbers[2] and
+                    // numbers[3].
                     microTweenNum = (tweenFactor[f]) % 1;
                 }
 
-                double factorRange = (points[z + 1] - points[z]) * (microTweenNum);
+                double factorRange = (numbers[z + 1] - numbers[z]) * (microTweenNum);
 
-                double tweenNum = points[z] + factorRange;
+                double tweenNum = numbers[z] + factorRange;
 
                 if (integer)
                 {

@@ -70,8 +70,8 @@ namespace Braravel.Components.Components_Number._1_Number
         // This is the method that actually does the work.
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            List<double> points = new List<double>();
-            DA.GetDataList(0, points);
+            List<double> numbers = new List<double>();
+            DA.GetDataList(0, numbers);
 
             List<double> tweenFactor = new List<double>();
             DA.GetDataList(1, tweenFactor);
@@ -87,8 +87,8 @@ namespace Braravel.Components.Components_Number._1_Number
 
             #region error Handling
 
-            // Only a single value is caught; an empty list reaches points[0] below and throws.
-            if (points.Count == 1)
+            // Only a single value is caught; an empty list reaches numbers[0] below and throws.
+            if (numbers.Count == 1)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Blank,
                   "Tween Through Numbers requires atleast two points. Tweens will be null in lists containing " +
@@ -105,7 +105,7 @@ namespace Braravel.Components.Components_Number._1_Number
 
                 double numStart = 0;
                 // With 4 values a normalized factor of 1.0 becomes 3.0, the last index.
-                double numEnd = points.Count - 1; // to set the max factor at the last number
+                double numEnd = numbers.Count - 1; // to set the max factor at the last number
 
                 for(int f = 0; f < tweenFactor.Count; f++)
                 {
@@ -127,23 +127,23 @@ namespace Braravel.Components.Components_Number._1_Number
                     z = 0;
                     microTweenNum = 0;
                 }
-                else if (tweenFactor[f] >= points.Count - 1)
+                else if (tweenFactor[f] >= numbers.Count - 1)
                 {
                     // Count - 2 selects the final pair so that z + 1 stays within the list.
-                    z = points.Count - 2;
+                    z = numbers.Count - 2;
                     microTweenNum = 1;
                 }
                 else
                 {
                     z = (int)Math.Floor(tweenFactor[f]);
                     // For a factor of 1.25, z is 1 and the result lies a quarter of the way from
-                    // points[1] to points[2].
+                    // numbers[1] to numbers[2].
                     microTweenNum = (tweenFactor[f]) % 1;
                 }
 
-                double factorRange = (points[z + 1] - points[z]) * (microTweenNum);
+                double factorRange = (numbers[z + 1] - numbers[z]) * (microTweenNum);
 
-                double tweenNum = points[z] + factorRange;
+                double tweenNum = numbers[z] + factorRange;
 
                 if (integer)
                 {
