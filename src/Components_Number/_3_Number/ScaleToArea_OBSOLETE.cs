@@ -72,7 +72,7 @@ namespace Braravel.Components.Components_Number._3_Number
             bool geo_boo = DA.GetData<IGH_GeometricGoo>(0, ref geo);
             IGH_GeometricGoo geo_out = null;
             IGH_GeometricGoo geo_out_scaled = null;
-            double scaleAmount = 0;
+            double geoArea = 0;
 
             // 2. Scale geometry from plane, return scaled geometry AND all transformations
             if (geo_boo == true & geo != null && plane.IsValid)
@@ -95,7 +95,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Surface area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = amp.Area;
+                    geoArea = amp.Area;
                 }
                 else if (geo_out is GH_Box)
                 {
@@ -106,7 +106,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Box area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = area_;
+                    geoArea = area_;
                 }
                 else if (geo_out is GH_Brep)
                 {
@@ -117,7 +117,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Brep area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = amp.Area;
+                    geoArea = amp.Area;
                 }
                 else if (geo_out is GH_Mesh)
                 {
@@ -128,7 +128,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mesh area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = amp.Area;
+                    geoArea = amp.Area;
                 }
                 else if (geo_out is GH_Circle)
                 {
@@ -141,7 +141,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Circle area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = area_;
+                    geoArea = area_;
                 }
                 else if (geo_out is GH_Rectangle)
                 {
@@ -152,7 +152,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Rectangle area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = area_;
+                    geoArea = area_;
                 }
                 else if (geo_out is GH_Curve)
                 {
@@ -175,7 +175,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Curve area mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = amp.Area;
+                    geoArea = amp.Area;
                 }
                 else
                 {
@@ -184,14 +184,14 @@ namespace Braravel.Components.Components_Number._3_Number
                 }
 
                 // FIND SCALE AMOUNT AND CORRECT SCALE FACTOR
-                if (scaleAmount == 0)
+                if (geoArea == 0)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Geometry was scaled into non existance");
                     return;
                 }
                 // Area grows with the square of a uniform scale, so the factor is the square root
                 // of the ratio. Example: measured 25, target 100, ratio 4, factor 2.
-                double scaleStep = area / scaleAmount;
+                double scaleStep = area / geoArea;
                 double scaleAmountSq = Math.Sqrt(scaleStep);
                 // Scales about the same plane as the proportional step, so the plane origin stays
                 // fixed through both.
