@@ -65,7 +65,7 @@ namespace Braravel.Components.Components_Number._3_Number
             bool geo_boo = DA.GetData<IGH_GeometricGoo>(0, ref geo);
             IGH_GeometricGoo geo_out = null;
             IGH_GeometricGoo geo_out_scaled = null;
-            double scaleAmount = 0;
+            double geoVolume = 0;
 
             // 2. Scale geometry from plane, return scaled geometry AND all transformations
             if (geo_boo == true && geo != null && plane.IsValid)
@@ -88,7 +88,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Surface volume mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = vmp.Volume;
+                    geoVolume = vmp.Volume;
                 }
                 else if (geo_out is GH_Box)
                 {
@@ -99,7 +99,7 @@ namespace Braravel.Components.Components_Number._3_Number
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Box volume mass properties could not be solved");
                         return;
                     }
-                    scaleAmount = volume_;
+                    geoVolume = volume_;
                 }
                 else if (geo_out is GH_Brep)
                 {
@@ -115,11 +115,11 @@ namespace Braravel.Components.Components_Number._3_Number
                     if (!brep.IsSolid)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Brep is not closed, volume results are not to be trusted");
-                        scaleAmount = vmp.Volume;
+                        geoVolume = vmp.Volume;
                     }
                     else
                     {
-                        scaleAmount = vmp.Volume;
+                        geoVolume = vmp.Volume;
                     }
                 }
                 else if (geo_out is GH_Mesh)
@@ -136,11 +136,11 @@ namespace Braravel.Components.Components_Number._3_Number
                     if (!mesh.IsClosed)
                     {
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Remark, "Mesh is not closed, volume results are not to be trusted");
-                        scaleAmount = vmp.Volume;
+                        geoVolume = vmp.Volume;
                     }
                     else
                     {
-                        scaleAmount = vmp.Volume;
+                        geoVolume = vmp.Volume;
                     }
                 }
                 else
@@ -150,14 +150,14 @@ namespace Braravel.Components.Components_Number._3_Number
                 }
 
                 // FIND SCALE AMOUNT AND CORRECT SCALE FACTOR
-                if (scaleAmount == 0)
+                if (geoVolume == 0)
                 {
                     AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Geometry was scaled into non existance");
                     return;
                 }
                 // Volume grows with the cube of a uniform scale. Example: measured 2, target 16,
                 // ratio 8, factor 2.
-                double scaleStep = volume / scaleAmount;
+                double scaleStep = volume / geoVolume;
                 double scaleAmountSq = Math.Pow(scaleStep, 1.0 / 3.0); // Cube root
                 ITransform XformSq = new Grasshopper.Kernel.Types.Transforms.Scale(plane, scaleAmountSq, scaleAmountSq, scaleAmountSq);
                 geo_out_scaled = geo_out.DuplicateGeometry();
