@@ -47,12 +47,6 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
             var interType = 0;
             DA.GetData(2, ref interType);
 
-            // Total vertex count across all meshes.
-            var vertexCountTotal = 0.0;
-            for (int i = 0; i < meshes.Count; i++)
-            {
-                vertexCountTotal += meshes[i].Vertices.Count;
-            }
             // Only vertex counts are compared, against the first mesh; face lists are not
             // compared.
             if (meshes.Any(m => m.Vertices.Count != meshes[0].Vertices.Count))
