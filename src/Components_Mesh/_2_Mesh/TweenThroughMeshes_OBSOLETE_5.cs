@@ -76,12 +76,6 @@ namespace Braravel.Components.Components_Mesh._2_Mesh
 
             // check if the meshes have the same topology
 
-            double vertexSum = 0;
-            for (int i = 0; i < meshes.Count; i++)
-            {
-                vertexSum += meshes[i].Vertices.Count;
-            }
-
             // Compares every mesh's vertex count with the first mesh's count, so a set whose counts
             // differ from the first mesh's is rejected before any per-vertex indexing.
             if (meshes.Any(m => m.Vertices.Count != meshes[0].Vertices.Count))
