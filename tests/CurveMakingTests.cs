@@ -546,6 +546,16 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void PrudeCurvePassesTangentJoinsThroughUnchanged()
+        {
+            // Both polylines run straight along x, so no joint is kinked.
+            var component = Solve("PrudeCrv", "C=@plines", "L=1");
+            Near(new[] { Pt(0, 0), Pt(8, 0) }, new[] { Crv(component).PointAtStart, Crv(component).PointAtEnd });
+            Near(new[] { Pt(0, 4), Pt(2, 4), Pt(4, 4), Pt(8, 4) }, Cvs(Crv(component, 0, 1)));
+            Assert.Equal(new[] { false, false }, component.Items<bool>(1));
+        }
+
+        [Fact]
         public void RebuildCurveSegmentsRebuildsOnlyTheSearchedDegrees()
         {
             var component = Solve("RebCrvSegs", "C=@mixed", "S=1", "P=4");

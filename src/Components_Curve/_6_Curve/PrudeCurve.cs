@@ -114,9 +114,15 @@ namespace Braravel.Components.Components_Curve._6_Curve
             Curve[] curveTwo = C.DuplicateSegments();
             List<Curve> curveSegments = curveTwo.ToList();
 
-            // A single segment has no kinks, and a zero or negative length or bulge gives no
-            // usable blend, so the curve is passed through as NURBS and reported unchanged.
-            if (curveSegments.Count <= 1 || L <= 0.0 || B <= 0.0)
+            // A closed curve is also tested at its seam, an open one only at its inner joints.
+            double tKink;
+            bool kinked = C.GetNextDiscontinuity(C.IsClosed ? Continuity.G1_locus_continuous : Continuity.G1_continuous,
+                C.Domain.Min, C.Domain.Max, out tKink);
+
+            // A single segment or tangent-continuous joints have no kinks, and a zero or negative
+            // length or bulge gives no usable blend, so the curve is passed through as NURBS and
+            // reported unchanged.
+            if (curveSegments.Count <= 1 || !kinked || L <= 0.0 || B <= 0.0)
             {
                 prudeCurve = C.ToNurbsCurve();
                 intersected = false;
@@ -124,8 +130,7 @@ namespace Braravel.Components.Components_Curve._6_Curve
             }
             else
             {
-                // Set for every curve with two or more segments, whether or not the joints are
-                // actually kinked.
+                // Set only when at least one joint is kinked; every joint is still blended.
                 intersected = true;
 
                 // Lengths are taken before any trimming, so a later segment's trim is never based
