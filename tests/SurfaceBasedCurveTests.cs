@@ -450,6 +450,17 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenConsecutiveCurvesObsoleteClosesTheTweensOfEveryPair()
+        {
+            // Three closed circles give two pairs; the tween of the second pair closes as the first does.
+            var doc = Solved.Doc(("c", new ArcCurve(new Circle(5))), ("c", new ArcCurve(new Circle(new Plane(Pt(0, 0, 10), Vector3d.ZAxis), 3))),
+                ("c", new ArcCurve(new Circle(new Plane(Pt(0, 0, 20), Vector3d.ZAxis), 5))));
+            var tweens = Runner.Solve("TweenConsecutiveCurves_OBSOLETE", doc, "C=@c", "F=0.5").Items<Curve>(0);
+            Assert.Equal(2, tweens.Count);
+            Assert.All(tweens, t => Assert.True(t.IsClosed));
+        }
+
+        [Fact]
         public void TwoGuidesStretchTheTweenBetweenThem()
         {
             // Between the guides A spans all of the gap (2), B one and a half gaps (3): halfway 1.25 gaps.

@@ -285,9 +285,8 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
             // closed updating
             double docTol = DocumentTolerance();
-            // This loop covers only the first factors.Count tweens, which belong to the first
-            // curve pair. Tweens of later pairs are never closed here.
-            for (int tWC = 0; tWC < factors.Count; tWC++)
+            // Every tween of every curve pair is checked, so all pairs close alike.
+            for (int tWC = 0; tWC < tweenCurves.Count; tWC++)
             {
                 if (tweenCurves[tWC].IsClosable(docTol * (tryIter * 2.0)))
                 {
