@@ -431,6 +431,14 @@ namespace Braravel.Tests
         }
 
         [Fact]
+        public void TweenThroughCurvesObsoleteEqualizedClampsFactorsToTheEndCurves()
+        {
+            // Equalized, as not equalized: 1.5 stops at the last line and -0.5 at the first.
+            Ends(Solve("TweenThroughCurves_OBSOLETE_5", "C=@l0", "C=@l1", "C=@l2", "F=1.5", "F=-0.5", "N=true", "E=true"),
+                Pt(0, 8, 2), Pt(10, 8, 2), Pt(0, 0), Pt(10, 0));
+        }
+
+        [Fact]
         public void TweenFactorsAsIndicesClampingAndLoopback()
         {
             // Not normalized: 1.5 is halfway between the second and third curve; normalized 1.5 clamps to the last.

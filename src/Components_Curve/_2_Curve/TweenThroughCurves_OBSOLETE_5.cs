@@ -256,8 +256,8 @@ namespace Braravel.Components.Components_Curve._2_Curve
                             for (int fac = 0; fac < factors.Count; fac++)
                             {
                                 // With N curves, index factor 0 maps to 0 and N-1 maps to 1; for 5
-                                // curves a factor of 2 becomes 0.5. Factors outside 0..N-1 are not
-                                // clamped here and give surface parameters outside 0..1.
+                                // curves a factor of 2 becomes 0.5. Factors outside 0..N-1 give
+                                // values outside 0..1, which are clamped below.
                                 factors[fac] = Lo2 + (factors[fac] - Lo1) * (Hi2 - Lo2) / (Hi1 - Lo1);
                             }
                         }
@@ -266,7 +266,9 @@ namespace Braravel.Components.Components_Curve._2_Curve
                         {
                             // Equalized mode reads the isocurve at the factor as a u parameter,
                             // without reference to where the input curves sit on the surface.
-                            Curve isocurve = extractedSrf.IsoCurve(1, factors[tween]);
+                            // Factors outside 0..1 clamp to the first or last curve, as in the
+                            // other modes, instead of reading the surface beyond its ends.
+                            Curve isocurve = extractedSrf.IsoCurve(1, Math.Min(Math.Max(factors[tween], 0.0), 1.0));
                             tweenCurves.Add(isocurve);
                         }
                     }
