@@ -428,6 +428,8 @@ namespace Braravel.Tests
             // Straight and equalized: halfway along the polyline 4 + √20 long, 0.236 into the second span.
             double f = (8.4721359550 / 2 - 4) / Math.Sqrt(20);
             Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=0.5", "N=true", "E=true"), Pt(0, 4 + 4 * f, 2 * f), Pt(10, 4 + 4 * f, 2 * f));
+            // Equalized factors past the ends stop at the first and last line.
+            Ends(Solve("TwnThruCrvs", "C=@l0", "C=@l1", "C=@l2", "F=1.5", "F=-0.5", "N=true", "E=true"), Pt(0, 8, 2), Pt(10, 8, 2), Pt(0, 0), Pt(10, 0));
         }
 
         [Fact]

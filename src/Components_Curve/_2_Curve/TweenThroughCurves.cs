@@ -279,7 +279,9 @@ namespace Braravel.Components.Components_Curve._2_Curve
 
                     for (int i = 0; i < factor.Count; i++)
                     {
-                        Curve isoCrv = facetSurface.IsoCurve(1, factor[i]);
+                        // Factors outside 0 to 1 clamp to the first or last curve, as when not
+                        // equalized, instead of reading the surface beyond its ends.
+                        Curve isoCrv = facetSurface.IsoCurve(1, Math.Min(Math.Max(factor[i], 0.0), 1.0));
 
                         tweens.Add(isoCrv);
                     }
