@@ -384,10 +384,11 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     }
 
                     // In equalized mode the factor is the U parameter itself, so the spacing
-                    // follows the surface and ignores where the profiles sit.
+                    // follows the surface and ignores where the profiles sit. Factors outside
+                    // 0..1 clamp to the first or last profile, as when not equalized.
                     for (int i = 0; i < tw.Count; i++)
                     {
-                        Curve twCrv = sweepSrf.IsoCurve(1, tw[i]);
+                        Curve twCrv = sweepSrf.IsoCurve(1, Math.Min(Math.Max(tw[i], 0.0), 1.0));
                         twCrv.Domain = new Interval(domainStarts.Min(), domainEnds.Max());
                         tws.Add(twCrv);
                     }
