@@ -302,8 +302,9 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         for (int i = 0; i < tFactor_inp.Count; i++)
                         {
                             // Equalized factors pick isocurves at evenly spaced loft parameters
-                            // and ignore where the input curves sit along the loft.
-                            Curve c3 = srftemp2.IsoCurve(1, tFactor_inp[i]);
+                            // and ignore where the input curves sit along the loft. Factors
+                            // outside 0..1 clamp to the first or last curve, as when not equalized.
+                            Curve c3 = srftemp2.IsoCurve(1, Math.Min(Math.Max(tFactor_inp[i], 0.0), 1.0));
                             NurbsCurve nc2 = c3.ToNurbsCurve();
                             crvs2.Add(nc2);
 
