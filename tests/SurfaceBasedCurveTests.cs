@@ -175,6 +175,8 @@ namespace Braravel.Tests
                 Polar(10, 90), Polar(12, 90), Polar(10, 0), Polar(12, 0));
             Ends(Solve("TwnThruCrvsCrv", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=1.5", "F=-0.5", "N=true", "E=true"),
                 Polar(10, 90), Polar(12, 90), Polar(10, 0), Polar(12, 0));
+            Ends(Solve("TweenThroughCurvesAlongCurve_OBSOLETE_6", "C=@ra", "C=@rm", "C=@rb", "G¹=@g1", "F=1.5", "F=-0.5", "N=true", "E=true"),
+                Polar(10, 90), Polar(12, 90), Polar(10, 0), Polar(12, 0));
         }
 
         [Fact]

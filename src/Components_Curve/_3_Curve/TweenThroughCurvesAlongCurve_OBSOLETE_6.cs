@@ -302,8 +302,9 @@ namespace Braravel.Components.Components_Curve._3_Curve
                     for (int i = 0; i < factors.Count; i++)
                     {
                         // Direction 1 isocurves run across the sweep, and each one is a tween
-                        // curve.
-                        Curve iso = tweenThruCurves.IsoCurve(1, factors[i]);
+                        // curve. Factors outside 0..1 clamp to the first or last curve, as when
+                        // not equalized.
+                        Curve iso = tweenThruCurves.IsoCurve(1, Math.Min(Math.Max(factors[i], 0.0), 1.0));
                         iso.Domain = new Interval(curveStarts.Min(), curveEnds.Max());
                         tween.Add(iso);
                     }
