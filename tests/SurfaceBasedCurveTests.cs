@@ -232,6 +232,8 @@ namespace Braravel.Tests
                 Polar(5, 0), Polar(5, 0, 10), Polar(5, 180), Polar(5, 180, 10));
             Ends(Solve("TwnThruCrvsSrf", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=-0.5", "F=1.5", "I=1", "E=true"),
                 Polar(5, 0), Polar(5, 0, 10), Polar(5, 180), Polar(5, 180, 10));
+            Ends(Solve("TweenThroughCurvesOnSurface_OBSOLETE_5", "C=@v0", "C=@v90", "C=@v180", "S=@cyl", "F=-0.5", "F=1.5", "I=1", "E=true"),
+                Polar(5, 0), Polar(5, 0, 10), Polar(5, 180), Polar(5, 180, 10));
         }
 
         [Fact]

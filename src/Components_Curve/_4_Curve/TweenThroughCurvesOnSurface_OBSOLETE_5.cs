@@ -245,8 +245,9 @@ namespace Braravel.Components.Components_Curve._4_Curve
                         for (int i = 0; i < factors.Count; i++)
                         {
                             // With equalized tweens the factor is used as the loft parameter
-                            // directly, ignoring where the input curves sit on the loft.
-                            Curve tween = tweenSrf.IsoCurve(1, factors[i]);
+                            // directly, ignoring where the input curves sit on the loft. Factors
+                            // outside 0..1 clamp to the first or last curve, as when not equalized.
+                            Curve tween = tweenSrf.IsoCurve(1, Math.Min(Math.Max(factors[i], 0.0), 1.0));
                             NurbsCurve nTween = tween.ToNurbsCurve();
                             tweens.Add(nTween);
                         }
