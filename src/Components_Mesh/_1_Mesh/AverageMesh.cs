@@ -64,8 +64,8 @@ namespace Braravel.Components.Components_Mesh._1_Mesh
                     "Average Mesh requires atleast two meshes, the output mesh will be the same as the input mesh.");
                 if (!colored)
                 {
-                    // This clears colours on the mesh object read from the input, not on a
-                    // separate new mesh.
+                    // This clears colours on a copy of the input mesh, so the input keeps them.
+                    meshes[0] = meshes[0].DuplicateMesh();
                     meshes[0].VertexColors.Clear();
                 }
 
