@@ -128,10 +128,10 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
 
             for (int x = 0; x < (parameters.Count - 1); x++)
             {
-                // With Weighted on, each t is read as a fraction of arc length. Equal steps then
-                // give equal lengths along each rail. With it off, t is a plain curve parameter,
+                // With Weighted off, each t is read as a fraction of arc length. Equal steps then
+                // give equal lengths along each rail. With it on, t is a plain curve parameter,
                 // so spacing follows the curve's parameterisation.
-                if (doWeighted) 
+                if (!doWeighted) 
                 {
                 GH_TwistedBox tempBox = new GH_TwistedBox();
                 // Corners 0 to 3 lie on rails 1 and 2, and corners 4 to 7 on rails 4 and 3, each
