@@ -479,10 +479,13 @@ namespace Braravel.Tests
             // which only Weighted reads.
             PolylineCurve Uneven(double x, double y) => new PolylineCurve(new[] { P(x, y, 0), P(x, y, 10), P(x, y, 40) });
             var doc = Solved.Doc(("u1", Uneven(-1, -1)), ("u2", Uneven(1, -1)), ("u3", Uneven(1, 1)), ("u4", Uneven(-1, 1)));
-            var even = Runner.Solve("TBoxSweep", doc, "R¹=@u1", "R²=@u2", "R³=@u3", "R⁴=@u4", "t=0", "t=0.5");
-            var weighted = Runner.Solve("TBoxSweep", doc, "R¹=@u1", "R²=@u2", "R³=@u3", "R⁴=@u4", "t=0", "t=0.5", "W=true");
-            Assert.Equal(20, Box(even).Max(p => p.Z), 9);
-            Assert.Equal(10, Box(weighted).Max(p => p.Z), 9);
+            foreach (var name in new[] { "TBoxSweep", "TwistedBoxSweep_OBSOLETE_2" })
+            {
+                var even = Runner.Solve(name, doc, "R¹=@u1", "R²=@u2", "R³=@u3", "R⁴=@u4", "t=0", "t=0.5");
+                var weighted = Runner.Solve(name, doc, "R¹=@u1", "R²=@u2", "R³=@u3", "R⁴=@u4", "t=0", "t=0.5", "W=true");
+                Assert.Equal(20, Box(even).Max(p => p.Z), 9);
+                Assert.Equal(10, Box(weighted).Max(p => p.Z), 9);
+            }
         }
 
         [Fact]

@@ -127,9 +127,9 @@ namespace Braravel.Components.Components_TwistedBox._4_TwistedBox
             // Loop through parameter pairs creating boxes.
             for (int rExt = 0; rExt < rParam.Count - 1; rExt++)
             {
-                // Weighted true uses normalized arc length, so equal t steps give equal lengths
+                // Weighted false uses normalized arc length, so equal t steps give equal lengths
                 // along each rail. Otherwise t is used as a raw curve parameter.
-                if (weighted == true)
+                if (weighted == false)
                 {
                     GH_TwistedBox outputBox = new GH_TwistedBox();
                     outputBox.Corner(0, cornerFirstFifthRail.PointAtNormalizedLength(rParam[rExt]));
