@@ -137,11 +137,15 @@ namespace Braravel.Tests
         {
             var away = Runner.Solve("FlipPln", "Pl=" + WorldXY, "G=0,0,0;1,0,0;0,-1,0");
             var along = Runner.Solve("FlipPln", "Pl=" + WorldXY, "G=5,5,5");
+            // X opposes the guide and is turned; that also turns Z, which then agrees with the guide.
+            var xOnly = Runner.Solve("FlipPln", "Pl=" + WorldXY, "G=0,0,0;-1,0,0;0,1,0", "X=true");
 
             Near(new Vector3d(0, 0, -1), away.Items<Plane>(0).Single().ZAxis);
             Assert.Equal(new[] { true }, away.Items<bool>(1));
             Near(new Vector3d(0, 0, 1), along.Items<Plane>(0).Single().ZAxis);
             Assert.Equal(new[] { false }, along.Items<bool>(1));
+            Near(new Vector3d(-1, 0, 0), xOnly.Items<Plane>(0).Single().XAxis);
+            Assert.Equal(new[] { true }, xOnly.Items<bool>(1));
         }
 
         [Fact]

@@ -99,6 +99,8 @@ namespace Braravel.Components.Components_Plane._5_Plane
             }
             else
             {
+                // The result starts false and is only set true, so it reports whether any checked
+                // axis was flipped.
                 if(flip_x)
                 {
                     // A negative dot product means the axis points more than 90 degrees away from
@@ -107,12 +109,6 @@ namespace Braravel.Components.Components_Plane._5_Plane
                     {
                         output_plane.Transform(Transform.Rotation(Math.PI, output_plane.YAxis, output_plane.Origin));
                         output_bool = true;
-                    }
-                    else
-                    {
-                        // Each checked axis overwrites the result, so the returned boolean
-                        // reflects only the last selected axis, in the order X, Y, Z.
-                        output_bool = false;
                     }
                 }
                 
@@ -125,10 +121,6 @@ namespace Braravel.Components.Components_Plane._5_Plane
                         output_plane.Transform(Transform.Rotation(Math.PI, output_plane.XAxis, output_plane.Origin));
                         output_bool = true;
                     }
-                    else
-                    {
-                        output_bool = false;
-                    }
                 }
                 
                 if(flip_z)
@@ -137,10 +129,6 @@ namespace Braravel.Components.Components_Plane._5_Plane
                     {
                         output_plane.Flip();
                         output_bool = true;
-                    }
-                    else
-                    {
-                        output_bool = false;
                     }
                 }
             }
